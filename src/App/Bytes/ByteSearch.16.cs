@@ -1,0 +1,1346 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Buffers;
+using Compression;
+
+namespace App.Bytes
+{
+	internal partial class ByteSearch
+	{
+		public static int ReadBytes(Writer writer, long offset, uint count, BufferPointer target)
+		{
+			uint index = 0u;
+			int result;
+			// The request must end within the disk, TotalSectors times BytesPerSector bytes;
+			// otherwise it fails with -207 before any extent is touched.
+			bool flag = offset + (long)(ulong)count > (long)((ulong)writer.Geometry.TotalSectors * (ulong)writer.Geometry.BytesPerSector);
+			if (flag)
+			{
+				result = -207;
+			}
+			else
+			{
+				// The starting extent or stream is found from the 512-byte sector that holds the
+				// first requested byte.
+				index = ByteSearch.FindPageIndex(writer, (uint)(offset / 512L));
+				long start = (writer.Kind == 0u) ? writer.Extents[(int)index].StartSector : writer.Streams[(int)index].Capacity;
+				// From here on, offset is relative to the start of the current extent, not to the
+				// whole disk.
+				offset -= start * 512L;
+				while (count > 0u)
+				{
+					long position = offset;
+					ulong length = (writer.Kind == 0u) ? writer.Extents[(int)index].SectorCount : writer.Streams[(int)index].Flags;
+					// This is how many bytes are left in the current extent after offset, so one
+					// read never crosses into the next extent.
+					long remaining = (long)length * 512L - offset;
+					bool flag2 = remaining > (long)(ulong)count;
+					uint chunk;
+					if (flag2)
+					{
+						chunk = count;
+					}
+					else
+					{
+						chunk = (uint)remaining;
+					}
+					bool flag3 = writer.Kind == 0u;
+					int status;
+					if (flag3)
+					{
+						// Each piece goes to a duplicate of the extent or stream. Any state the
+						// read changes, such as the loaded table or cached grain, lands on the
+						// copy.
+						status = ByteSearch.ReadExtent(FileHandle.Duplicate(writer.Extents[(int)index]), position, chunk, target);
+					}
+					else
+					{
+						status = ByteSearch.ReadStreamSegment(StreamState.Duplicate(writer.Streams[(int)index]), position, chunk, target);
+					}
+					bool flag4 = status != 0;
+					if (flag4)
+					{
+						result = status;
+						return result;
+					}
+					count -= chunk;
+					// The target moves forward by the bytes just read, so the next extent's data
+					// follows on directly.
+					target = BufferPointer.Add(ref target, (int)chunk);
+					// Every extent after the first is read from its beginning, so the in-extent
+					// offset drops to zero.
+					offset = 0L;
+					index += 1u;
+				}
+				result = 0;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Checks a sparse extent header and returns 1 only if every field passes. Any single
+		/// failure returns 0 and nothing is repaired.
+		/// </summary>
+		public static byte IsValidBootSector(BootSector2 sector)
+		{
+			byte valid;
+			bool flag = sector.GetHeader().Magic != 1447904331u;
+			if (flag)
+			{
+				valid = 0;
+			}
+			else
+			{
+				bool flag2 = sector.GetHeader().Version != 1u && sector.GetHeader().Version != 3u;
+				if (flag2)
+				{
+					valid = 0;
+				}
+				else
+				{
+					// A descriptor offset of 1 means an embedded descriptor of 1 to 64 sectors.
+					// Offset 0 means no descriptor, and then its size must also be 0. Any other
+					// offset is rejected.
+					bool flag3 = sector.GetHeader().DescriptorOffset == 1u;
+					if (flag3)
+					{
+						bool flag4 = sector.GetHeader().DescriptorSize <= 0u || sector.GetHeader().DescriptorSize > 64u;
+						if (flag4)
+						{
+							valid = 0;
+							return valid;
+						}
+					}
+					else
+					{
+						bool flag5 = sector.GetHeader().DescriptorOffset == 0u;
+						if (flag5)
+						{
+							bool flag6 = sector.GetHeader().DescriptorSize != 0u;
+							if (flag6)
+							{
+								valid = 0;
+								return valid;
+							}
+						}
+						else
+						{
+							valid = 0;
+							return valid;
+						}
+					}
+					// Only tables of exactly 512 entries are accepted; the directory and grain
+					// table sizing later depends on this.
+					bool flag7 = sector.GetHeader().TableEntries != 512u;
+					if (flag7)
+					{
+						valid = 0;
+					}
+					else if (sector.GetHeader().GrainSectors == 0u || sector.GetHeader().GrainSectors > uint.MaxValue / (sector.GetHeader().TableEntries * 512u))
+					{
+						valid = 0;
+					}
+					else
+					{
+						bool flag8 = sector.GetHeader().LineEndMarker != 220203520u;
+						if (flag8)
+						{
+							valid = 0;
+						}
+						else
+						{
+							bool flag9 = sector.GetHeader().Layout != 10u && sector.GetHeader().Layout != 266u;
+							if (flag9)
+							{
+								valid = 0;
+							}
+							else
+							{
+								valid = 1;
+							}
+						}
+					}
+				}
+			}
+			return valid;
+		}
+
+		/// <summary>
+		/// Puts the handle back to its empty state. Pointers become null so ReleaseState can tell
+		/// what is still allocated.
+		/// </summary>
+		public static void ResetState(FileHandle handle)
+		{
+			handle.Stream = null;
+			BufferPointer.Fill(HeaderBuffer.ToBuffer(HeaderBuffer.Wrap(handle.Header)), 0, (int)HeaderBuffer.Size());
+			handle.SectorCount = 0u;
+			handle.DirectoryEntries = 0u;
+			UIntPointer directory = UIntPointer.FromValue(null);
+			handle.Directory = directory;
+			UIntPointer backupDirectory = UIntPointer.FromValue(null);
+			handle.BackupDirectory = backupDirectory;
+			handle.LoadedTable = 0u;
+			UIntPointer grainTable = UIntPointer.FromValue(null);
+			handle.GrainTable = grainTable;
+			handle.ImageSectors = 0u;
+			handle.Parent = null;
+			handle.StartSector = 0u;
+			handle.Compressed = 0;
+			handle.Inflater = null;
+			handle.GrainBytes = 0u;
+			BufferPointer compressedBuffer = BufferPointer.FromValue(null);
+			handle.CompressedBuffer = compressedBuffer;
+			BufferPointer grainBuffer = BufferPointer.FromValue(null);
+			handle.GrainBuffer = grainBuffer;
+			// uint.MaxValue means no decompressed grain is cached. Grain indexes never reach it,
+			// because tables have 512 entries.
+			handle.CachedGrain = uint.MaxValue;
+		}
+
+		/// <summary>
+		/// Frees whatever the handle owns and then resets it. A second call finds only nulls and
+		/// releases nothing.
+		/// </summary>
+		public static void ReleaseState(FileHandle handle)
+		{
+			bool flag = handle.Stream != null;
+			if (flag)
+			{
+				ByteSearch.CloseStream(handle.Stream);
+			}
+			bool flag2 = UIntPointer.AreNotEqual(handle.Directory, null);
+			if (flag2)
+			{
+				ByteSearch.ReleaseObject(handle.Directory);
+			}
+			bool flag3 = UIntPointer.AreNotEqual(handle.BackupDirectory, null);
+			if (flag3)
+			{
+				ByteSearch.ReleaseObject(handle.BackupDirectory);
+			}
+			bool flag4 = UIntPointer.AreNotEqual(handle.GrainTable, null);
+			if (flag4)
+			{
+				ByteSearch.ReleaseObject(handle.GrainTable);
+			}
+			bool flag5 = BufferPointer.AreNotEqual(handle.CompressedBuffer, null);
+			if (flag5)
+			{
+				ByteSearch.ReleaseBuffer(handle.CompressedBuffer);
+			}
+			bool flag6 = BufferPointer.AreNotEqual(handle.GrainBuffer, null);
+			if (flag6)
+			{
+				ByteSearch.ReleaseBuffer(handle.GrainBuffer);
+			}
+			ByteSearch.ResetState(handle);
+		}
+
+		/// <summary>
+		/// Opens one sparse extent and reads its header, grain directory and every grain table. On
+		/// any failure the handle is released and a negative code is returned; 0 means success.
+		/// </summary>
+		public static int LoadFileTable(FileHandle handle, BytePointer path, byte mode, uint extentKind, Tag parent, CompressionStream inflater, uint startSector, uint sectorCount)
+		{
+			UIntPointer backupTable = UIntPointer.FromValue(null);
+			int result;
+			bool flag = ByteSearch.TryOpenFile(path, mode, ref handle.Stream) == 0;
+			if (flag)
+			{
+				result = -201;
+			}
+			else
+			{
+				BufferPointer headerBuffer = HeaderBuffer.ToBuffer(HeaderBuffer.Wrap(handle.Header));
+				bool flag2 = ByteSearch.TryReadBlock(handle.Stream, 0L, HeaderBuffer.Size(), headerBuffer) == 0;
+				if (flag2)
+				{
+					result = -202;
+				}
+				else
+				{
+					bool flag3 = ByteSearch.IsValidBootSector(BootSector2.From(HeaderBuffer.Wrap(handle.Header))) == 0;
+					if (flag3)
+					{
+						result = -206;
+					}
+					else
+					{
+						// Extent kind 0 must carry an embedded descriptor (offset 1); every other
+						// kind must have none (offset 0).
+						bool flag4 = extentKind == 0u;
+						if (flag4)
+						{
+							bool flag5 = handle.Header.DescriptorOffset != 1u;
+							if (flag5)
+							{
+								return ByteSearch.FailLoad(handle, backupTable, -206);
+							}
+						}
+						else
+						{
+							bool flag6 = handle.Header.DescriptorOffset != 0u;
+							if (flag6)
+							{
+								return ByteSearch.FailLoad(handle, backupTable, -206);
+							}
+						}
+						handle.SectorCount = sectorCount;
+						// Bit 65536 of the header flags marks grains as stored compressed.
+						bool flag7 = (handle.Header.Flags & 65536u) == 0u;
+						if (flag7)
+						{
+							handle.Compressed = 0;
+						}
+						else
+						{
+							handle.Compressed = 1;
+						}
+						handle.Inflater = inflater;
+						bool flag8 = handle.Header.DirectoryOffset == 0uL;
+						if (flag8)
+						{
+							result = -206;
+						}
+						else
+						{
+							uint tableSectors = handle.Header.GrainSectors * handle.Header.TableEntries;
+							// Rounds up, so a partial last table still gets an entry. Example: 128
+							// grain sectors * 512 entries = 65536 sectors per table, and 100000
+							// sectors need 2 directory entries.
+							handle.DirectoryEntries = (handle.SectorCount + (tableSectors - 1u)) / tableSectors;
+							BufferPointer directoryBuffer = ByteSearch.CreateBuffer(handle.DirectoryEntries * 4u);
+							UIntPointer directory = UIntPointer.FromBufferPointer(ref directoryBuffer);
+							handle.Directory = directory;
+							bool flag9 = UIntPointer.AreEqual(handle.Directory, null);
+							if (flag9)
+							{
+								result = -205;
+							}
+							else
+							{
+								BufferPointer directoryTarget = UIntPointer.ToBufferPointer(ref handle.Directory);
+								bool flag10 = ByteSearch.TryReadBlock(handle.Stream, (long)handle.Header.DirectoryOffset * 512L, handle.DirectoryEntries * 4u, directoryTarget) == 0;
+								if (flag10)
+								{
+									result = -202;
+								}
+								else
+								{
+									bool flag11 = handle.Header.BackupDirectoryOffset != 0uL;
+									if (flag11)
+									{
+										BufferPointer backupBuffer = ByteSearch.CreateBuffer(handle.DirectoryEntries * 4u);
+										UIntPointer backupDirectory = UIntPointer.FromBufferPointer(ref backupBuffer);
+										handle.BackupDirectory = backupDirectory;
+										bool flag12 = UIntPointer.AreEqual(handle.BackupDirectory, null);
+										if (flag12)
+										{
+											return ByteSearch.FailLoad(handle, backupTable, -205);
+										}
+										BufferPointer backupTarget = UIntPointer.ToBufferPointer(ref handle.BackupDirectory);
+										bool flag13 = ByteSearch.TryReadBlock(handle.Stream, (long)handle.Header.BackupDirectoryOffset * 512L, handle.DirectoryEntries * 4u, backupTarget) == 0;
+										if (flag13)
+										{
+											return ByteSearch.FailLoad(handle, backupTable, -202);
+										}
+									}
+									// One shared buffer holds a single grain table at a time. The
+									// scan below reuses it for every table.
+									BufferPointer grainTableBuffer = ByteSearch.CreateBuffer(handle.Header.TableEntries * 4u);
+									UIntPointer grainTable = UIntPointer.FromBufferPointer(ref grainTableBuffer);
+									handle.GrainTable = grainTable;
+									bool flag14 = UIntPointer.AreEqual(handle.GrainTable, null);
+									if (flag14)
+									{
+										result = -205;
+									}
+									else
+									{
+										bool flag15 = handle.Header.BackupDirectoryOffset != 0uL;
+										if (flag15)
+										{
+											// backupTable is a local buffer the handle does not
+											// own. That is why every failure path from here passes
+											// it to FailLoad.
+											BufferPointer backupTableBuffer = ByteSearch.CreateBuffer(handle.Header.TableEntries * 4u);
+											backupTable = UIntPointer.FromBufferPointer(ref backupTableBuffer);
+											bool flag16 = UIntPointer.AreEqual(backupTable, null);
+											if (flag16)
+											{
+												return ByteSearch.FailLoad(handle, backupTable, -205);
+											}
+										}
+										uint highestGrain = 0u;
+										// Tables are walked from last to first, so the shared
+										// buffer ends holding table 0. That matches LoadedTable =
+										// 0 set after the loop.
+										int tableIndex = (int)handle.DirectoryEntries - 1;
+										while (tableIndex >= 0)
+										{
+											bool flag17 = handle.Header.BackupDirectoryOffset == 0uL;
+											if (flag17)
+											{
+												// A zero directory entry is treated as a corrupt
+												// extent here, even though ReadCluster can handle
+												// zero entries as unallocated.
+												bool flag18 = handle.Directory[tableIndex] == 0u;
+												if (flag18)
+												{
+													return ByteSearch.FailLoad(handle, backupTable, -202);
+												}
+											}
+											else
+											{
+												bool flag19 = handle.Directory[tableIndex] == 0u || handle.BackupDirectory[tableIndex] == 0u;
+												if (flag19)
+												{
+													return ByteSearch.FailLoad(handle, backupTable, -202);
+												}
+											}
+											BufferPointer grainTableTarget = UIntPointer.ToBufferPointer(ref handle.GrainTable);
+											bool flag20 = ByteSearch.TryReadBlock(handle.Stream, handle.Directory[tableIndex] * 512L, handle.Header.TableEntries * 4u, grainTableTarget) == 0;
+											if (flag20)
+											{
+												return ByteSearch.FailLoad(handle, backupTable, -202);
+											}
+											bool flag21 = handle.Header.BackupDirectoryOffset != 0uL;
+											if (flag21)
+											{
+												BufferPointer backupTableTarget = UIntPointer.ToBufferPointer(ref backupTable);
+												bool flag22 = ByteSearch.TryReadBlock(handle.Stream, handle.BackupDirectory[tableIndex] * 512L, handle.Header.TableEntries * 4u, backupTableTarget) == 0;
+												if (flag22)
+												{
+													return ByteSearch.FailLoad(handle, backupTable, -202);
+												}
+											}
+											for (uint entry = 0u; entry < handle.Header.TableEntries; entry += 1u)
+											{
+												// With a backup directory present, each primary
+												// grain table must match its backup entry for entry;
+												// any difference rejects the extent.
+												bool flag23 = handle.Header.BackupDirectoryOffset != 0uL && handle.GrainTable[(int)entry] != backupTable[(int)entry];
+												if (flag23)
+												{
+													return ByteSearch.FailLoad(handle, backupTable, -206);
+												}
+												// Tracks the largest grain sector offset across all
+												// tables. The file length check below uses it.
+												bool flag24 = highestGrain < handle.GrainTable[(int)entry];
+												if (flag24)
+												{
+													highestGrain = handle.GrainTable[(int)entry];
+												}
+											}
+											tableIndex--;
+										}
+										bool flag25 = UIntPointer.AreNotEqual(backupTable, null);
+										if (flag25)
+										{
+											ByteSearch.ReleaseObject(backupTable);
+										}
+										backupTable = UIntPointer.FromValue(null);
+										// Tells ReadCluster that the table in the buffer is table
+										// 0, so reads from table 0 skip a reload.
+										handle.LoadedTable = 0u;
+										long fileLength = 0L;
+										bool flag26 = ByteSearch.TryGetLength(handle.Stream, ref fileLength) == 0;
+										if (flag26)
+										{
+											result = -204;
+										}
+										else
+										{
+											// Compressed extents skip the file length check,
+											// because their grains have no fixed on-disk size.
+											bool flag27 = handle.Compressed != 0;
+											if (flag27)
+											{
+												handle.ImageSectors = 0u;
+											}
+											else
+											{
+												// When no grain is allocated, the file must be
+												// exactly Capacity sectors long.
+												bool flag28 = highestGrain == 0u;
+												if (flag28)
+												{
+													handle.ImageSectors = handle.Header.Capacity;
+													bool flag29 = (long)(unchecked(handle.Header.Capacity * 512uL)) != fileLength;
+													if (flag29)
+													{
+														return ByteSearch.FailLoad(handle, backupTable, -206);
+													}
+													handle.ImageSectors = handle.Header.Capacity;
+												}
+												else
+												{
+													// The last grain ends GrainSectors after its start,
+													// and the file must end there. Example: highest
+													// grain at 2048 with 128-sector grains means 2176
+													// sectors, so the file must be 1114112 bytes.
+													handle.ImageSectors = highestGrain + handle.Header.GrainSectors;
+													bool flag30 = (long)(unchecked(handle.ImageSectors * 512uL)) != fileLength;
+													if (flag30)
+													{
+														return ByteSearch.FailLoad(handle, backupTable, -206);
+													}
+												}
+											}
+											handle.Parent = parent;
+											handle.StartSector = startSector;
+											bool flag31 = handle.Compressed != 0;
+											if (flag31)
+											{
+												handle.GrainBytes = handle.Header.GrainSectors * 512u;
+												// The compressed buffer is twice the grain size.
+												// ReadSegment rejects any stored block larger than
+												// this, so reads into it stay in bounds.
+												BufferPointer compressedBuffer = ByteSearch.CreateBuffer(handle.GrainBytes * 2u);
+												handle.CompressedBuffer = compressedBuffer;
+												bool flag32 = BufferPointer.AreEqual(handle.CompressedBuffer, null);
+												if (flag32)
+												{
+													return ByteSearch.FailLoad(handle, backupTable, -205);
+												}
+												BufferPointer grainBuffer = ByteSearch.CreateBuffer(handle.GrainBytes);
+												handle.GrainBuffer = grainBuffer;
+												bool flag33 = BufferPointer.AreEqual(handle.GrainBuffer, null);
+												if (flag33)
+												{
+													return ByteSearch.FailLoad(handle, backupTable, -205);
+												}
+											}
+											int success = 0;
+											return success;
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			return ByteSearch.FailLoad(handle, backupTable, result);
+		}
+
+		/// <summary>
+		/// Frees the local backup table as well as the handle's own buffers, then passes the error
+		/// code through unchanged.
+		/// </summary>
+		private static int FailLoad(FileHandle handle, UIntPointer backupTable, int result)
+		{
+			bool flag = UIntPointer.AreNotEqual(backupTable, null);
+			if (flag)
+			{
+				ByteSearch.ReleaseObject(backupTable);
+			}
+			ByteSearch.ReleaseState(handle);
+			return result;
+		}
+
+		/// <summary>
+		/// Splits a request into pieces that each stay inside one grain table's span (tableSectors
+		/// * 512 bytes) and reads them one by one.
+		/// </summary>
+		public static int ReadExtent(FileHandle handle, long offset, uint count, BufferPointer target)
+		{
+			ClusterRange range = default(ClusterRange);
+			uint tableSectors = handle.Header.GrainSectors * handle.Header.TableEntries;
+			uint tableBytes = tableSectors * 512u;
+			ByteSearch.InitChunkCursor(ref range, tableBytes, (ulong)offset, count);
+			int status;
+			int result;
+			while (ByteSearch.HasChunkRemaining(ref range) != 0)
+			{
+				// The first sector covered by table range.Index is tableSectors * range.Index.
+				// ReadCluster uses it for the parent offset and for the compressed sector check.
+				status = ByteSearch.ReadCluster(handle, tableSectors * range.Index, range.Index, range.Offset, range.Length, target);
+				bool flag = status != 0;
+				if (flag)
+				{
+					result = status;
+					return result;
+				}
+				target = BufferPointer.Add(ref target, (int)range.Length);
+				ByteSearch.AdvanceChunkCursor(ref range);
+			}
+			result = 0;
+			return result;
+		}
+
+		/// <summary>
+		/// Reads bytes that fall under a single grain table. count must not run past that table's
+		/// span.
+		/// </summary>
+		public static int ReadCluster(FileHandle handle, uint sector, uint table, uint offset, uint count, BufferPointer target)
+		{
+			BitCursor cursor = default(BitCursor);
+			uint grainSectors = handle.Header.GrainSectors;
+			uint grainBytes = grainSectors * 512u;
+			int result;
+			// A zero directory entry means the whole table is unallocated. Data comes from the
+			// parent if there is one, and zeros otherwise.
+			bool flag = handle.Directory[(int)table] == 0u;
+			if (flag)
+			{
+				bool flag2 = handle.Parent == null;
+				if (flag2)
+				{
+					BufferPointer.Fill(target, 0, (int)count);
+					result = 0;
+				}
+				else
+				{
+					// The parent is addressed by the sector within this extent plus StartSector,
+					// which places the extent inside the parent disk.
+					long position = (handle.StartSector + sector) * 512L + offset;
+					result = ByteSearch.ReadFromDriver(handle.Parent, position, count, target);
+				}
+			}
+			else
+			{
+				// Only one grain table is kept in memory. Reading a different table replaces it.
+				bool flag3 = table != handle.LoadedTable;
+				if (flag3)
+				{
+					BufferPointer tableTarget = UIntPointer.ToBufferPointer(ref handle.GrainTable);
+					bool flag4 = ByteSearch.TryReadBlock(handle.Stream, handle.Directory[(int)table] * 512L, handle.Header.TableEntries * 4u, tableTarget) == 0;
+					if (flag4)
+					{
+						result = -202;
+						return result;
+					}
+					handle.LoadedTable = table;
+					// The cached grain index belongs to the old table, so the cache must be
+					// dropped when the table changes. Otherwise a grain with the same index in the
+					// new table would return stale data.
+					handle.CachedGrain = uint.MaxValue;
+				}
+				ByteSearch.InitBitCursor(ref cursor, grainBytes, offset, count);
+				while (ByteSearch.HasBitsRemaining(ref cursor) != 0)
+				{
+					// The sector passed on is the absolute sector of this grain, which compressed
+					// grains check against their block header.
+					int status = ByteSearch.ReadSegment(handle, sector + grainSectors * cursor.Index, cursor.Index, cursor.Offset, cursor.Length, target);
+					bool flag5 = status != 0;
+					if (flag5)
+					{
+						result = status;
+						return result;
+					}
+					target = BufferPointer.Add(ref target, (int)cursor.Length);
+					ByteSearch.AdvanceBitCursor(ref cursor);
+				}
+				result = 0;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Reads bytes from a single grain. offset + count must stay within GrainBytes.
+		/// </summary>
+		public static int ReadSegment(FileHandle handle, uint sector, uint grain, uint offset, uint count, BufferPointer target)
+		{
+			int result;
+			// A zero grain table entry is an unallocated grain. It falls back to the parent disk,
+			// or to zeros when there is no parent.
+			bool flag = handle.GrainTable[(int)grain] == 0u;
+			if (flag)
+			{
+				bool flag2 = handle.Parent == null;
+				if (flag2)
+				{
+					BufferPointer.Fill(target, 0, (int)count);
+					result = 0;
+				}
+				else
+				{
+					long position = (handle.StartSector + sector) * 512L + offset;
+					result = ByteSearch.ReadFromDriver(handle.Parent, position, count, target);
+				}
+			}
+			else
+			{
+				bool flag3 = handle.Compressed != 0;
+				if (flag3)
+				{
+					// Only one decompressed grain is cached. Repeated reads from the same grain
+					// skip reading and inflating it again.
+					bool flag4 = handle.CachedGrain != grain;
+					if (flag4)
+					{
+						DirectoryBlock block = new DirectoryBlock();
+						BufferPointer blockBuffer = DirectoryBlock.ToBuffer(DirectoryBlock.Wrap(block));
+						bool flag5 = ByteSearch.TryReadBlock(handle.Stream, handle.GrainTable[(int)grain] * 512L, DirectoryBlock.Size(), blockBuffer) == 0;
+						if (flag5)
+						{
+							result = -202;
+							return result;
+						}
+						// The block header must name the same sector this grain covers; a mismatch
+						// means the table points at the wrong block.
+						bool flag6 = block.Sector != sector;
+						if (flag6)
+						{
+							result = -206;
+							return result;
+						}
+						// The stored size is bounded by the compressed buffer's size, which is
+						// twice GrainBytes.
+						bool flag7 = block.DataSize > handle.GrainBytes * 2u;
+						if (flag7)
+						{
+							result = -206;
+							return result;
+						}
+						bool flag8 = ByteSearch.TryReadBlock(handle.Stream, handle.GrainTable[(int)grain] * 512L + DirectoryBlock.Size(), block.DataSize, handle.CompressedBuffer) == 0;
+						if (flag8)
+						{
+							result = -202;
+							return result;
+						}
+						int status = ByteSearch.ValidateBackup(handle, block.DataSize);
+						bool flag9 = status != 0;
+						if (flag9)
+						{
+							// A failed inflate may leave the grain buffer partly written, so the
+							// cache is marked empty rather than left naming this grain.
+							handle.CachedGrain = uint.MaxValue;
+							result = status;
+							return result;
+						}
+						handle.CachedGrain = grain;
+					}
+					// The grain is fully decompressed, so any offset inside it can be copied
+					// straight from the cached buffer.
+					BufferPointer source = BufferPointer.Add(ref handle.GrainBuffer, (int)offset);
+					BytePointer sourceBytes = BufferPointer.ToBytePointer(ref source);
+					BufferPointer.CopyFromBytes(ref sourceBytes, ref target, (int)count);
+				}
+				else
+				{
+					// Uncompressed grains are read straight from the file, at the grain's sector
+					// plus the byte offset.
+					bool flag10 = ByteSearch.TryReadBlock(handle.Stream, handle.GrainTable[(int)grain] * 512L + offset, count, target) == 0;
+					if (flag10)
+					{
+						result = -202;
+						return result;
+					}
+				}
+				result = 0;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Inflates size bytes from the compressed buffer into the grain buffer. It succeeds only
+		/// when exactly GrainBytes come out.
+		/// </summary>
+		public static int ValidateBackup(FileHandle handle, uint size)
+		{
+			ByteArrayMemory input = handle.CompressedBuffer.Storage as ByteArrayMemory;
+			byte[] inputBytes = input.ToArray() as byte[];
+			handle.Inflater.NextIn = inputBytes;
+			handle.Inflater.NextInIndex = handle.CompressedBuffer.Offset;
+			handle.Inflater.AvailIn = (int)size;
+			ByteArrayMemory output = handle.GrainBuffer.Storage as ByteArrayMemory;
+			byte[] outputBytes = output.ToArray() as byte[];
+			handle.Inflater.NextOut = outputBytes;
+			handle.Inflater.NextOutIndex = handle.GrainBuffer.Offset;
+			handle.Inflater.AvailOut = (int)handle.GrainBytes;
+			int status = handle.Inflater.InitializeInflate();
+			bool flag = status != 0;
+			int result;
+			if (flag)
+			{
+				result = -202;
+			}
+			else
+			{
+				status = handle.Inflater.Inflate(4);
+				uint produced = handle.GrainBytes - (uint)handle.Inflater.AvailOut;
+				// Status 1 or -5 is accepted only together with a completely filled grain. Any
+				// short output fails with -202.
+				bool flag2 = (status != 1 && status != -5) || produced != handle.GrainBytes;
+				if (flag2)
+				{
+					// The inflater is ended on both paths, so the shared inflater can be used
+					// again for the next grain.
+					handle.Inflater.EndInflate();
+					result = -202;
+				}
+				else
+				{
+					handle.Inflater.EndInflate();
+					result = 0;
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Reads the text descriptor, either embedded after a sparse header or as the whole small
+		/// file. On success the descriptor owns the buffer; on every failure the buffer is freed
+		/// here.
+		/// </summary>
+		public static int OpenImage(FileStream stream, ref FileHeader2 header, ref StringBuffer descriptor)
+		{
+			long length = 0L;
+			BufferPointer sectorBuffer = new BufferPointer(512u);
+			BufferPointer data = default(BufferPointer);
+			NativeString text = default(NativeString);
+			BootSectorReader reader = default(BootSectorReader);
+			int result;
+			bool flag = ByteSearch.TryGetLength(stream, ref length) == 0;
+			if (flag)
+			{
+				result = -204;
+			}
+			else
+			{
+				uint readSize;
+				bool flag2 = length < 512L;
+				if (flag2)
+				{
+					readSize = (uint)length;
+				}
+				else
+				{
+					readSize = 512u;
+				}
+				// Zeroing first keeps the unread tail of a file shorter than 512 bytes from
+				// holding stale bytes.
+				BufferPointer.Fill(sectorBuffer, 0, 512);
+				bool flag3 = ByteSearch.TryReadBlock(stream, 0L, readSize, sectorBuffer) == 0;
+				if (flag3)
+				{
+					result = -202;
+				}
+				else
+				{
+					reader = BootSectorReader.FromBuffer(sectorBuffer);
+					byte sparse;
+					// A file shorter than one sector cannot hold a sparse header, so it is treated
+					// as a plain descriptor.
+					if (length < 512L)
+					{
+						sparse = 0;
+					}
+					else if (ByteSearch.IsValidBootSector(BootSector2.From(reader)) != 0)
+					{
+						sparse = 1;
+					}
+					else
+					{
+						sparse = 0;
+					}
+					uint start;
+					uint size;
+					if (sparse != 0)
+					{
+						bool flag4 = reader.GetHeader().DescriptorSize == 0u;
+						if (flag4)
+						{
+							result = -206;
+							return result;
+						}
+						// The embedded descriptor starts right after the 512-byte header.
+						start = 512u;
+						size = reader.GetHeader().DescriptorSize * 512u;
+					}
+					else
+					{
+						// Plain descriptor files are capped at 32768 bytes, the same limit applied
+						// to embedded ones below.
+						bool flag5 = length > 32768L;
+						if (flag5)
+						{
+							result = -206;
+							return result;
+						}
+						start = 0u;
+						size = (uint)length;
+					}
+					bool flag6 = size > 32768u;
+					if (flag6)
+					{
+						result = -206;
+					}
+					else
+					{
+						data = ByteSearch.CreateBuffer(size);
+						bool flag7 = BufferPointer.AreEqual(data, null);
+						if (flag7)
+						{
+							result = -205;
+						}
+						else if (ByteSearch.TryReadBlock(stream, start, size, data) == 0)
+						{
+							ByteSearch.ReleaseBuffer(data);
+							result = -202;
+						}
+						else
+						{
+							BytePointer terminator = ByteSearch.ResolveBytePointer(NativeString.EncodingKind);
+							bool flag8 = ByteSearch.FindByteSequence(BufferPointer.ToBytePointer(ref data), size, terminator, ref text.ByteLength) == 0;
+							if (flag8)
+							{
+								ByteSearch.ReleaseBuffer(data);
+								result = -206;
+							}
+							else
+							{
+								BytePointer bytes = BufferPointer.ToBytePointer(ref data);
+								text.Bytes = bytes;
+								// uint.MaxValue from the search means no terminator was found. The
+								// whole buffer is then taken as text.
+								bool flag9 = text.ByteLength == uint.MaxValue;
+								if (flag9)
+								{
+									text.ByteLength = size;
+								}
+								ByteSearch.InitializeState(ref header);
+								bool flag10 = ByteSearch.ParseDescriptor(ref header, ref text) == 0;
+								if (flag10)
+								{
+									ByteSearch.ReleaseBuffer(data);
+									result = -202;
+								}
+								else
+								{
+									// A sparse file whose parsed descriptor sets Width is rejected
+									// as inconsistent.
+									bool flag11 = sparse != 0 && header.Width != 0u;
+									if (flag11)
+									{
+										ByteSearch.ReleaseBuffer(data);
+										result = -206;
+									}
+									else
+									{
+										descriptor.Data = data;
+										descriptor.Capacity = size;
+										descriptor.Length = text.ByteLength;
+										result = 0;
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			return result;
+		}
+
+		public static Saver CreateContext2()
+		{
+			Saver saver = new Saver();
+			return saver;
+		}
+
+		public static void ResetContext(Saver saver)
+		{
+			saver.Image = null;
+			saver.Geometry.TotalSectors = 0u;
+			saver.Geometry.Heads = 0u;
+			saver.Geometry.SectorsPerTrack = 0u;
+			saver.Geometry.BytesPerSector = 0u;
+			saver.ReadOnly = 0;
+			BufferPointer data = BufferPointer.FromValue(null);
+			saver.Data = data;
+			saver.Modified = 0;
+		}
+
+		/// <summary>
+		/// Opens a raw floppy image whose single section size matches one of four standard layouts.
+		/// The whole image is loaded into memory.
+		/// </summary>
+		public static int DetectGeometry(Saver saver, BytePointer path, byte readOnly)
+		{
+			try
+			{
+				DiskGeometry2[] geometries = new DiskGeometry2[]
+				{
+					default(DiskGeometry2),
+					default(DiskGeometry2),
+					default(DiskGeometry2),
+					default(DiskGeometry2)
+				};
+				// Sizes in bytes are 737280, 1228800, 1474560 and 2949120, all distinct, so at
+				// most one entry can match.
+				geometries[0].TotalSectors = 1440u;
+				geometries[0].Heads = 2u;
+				geometries[0].SectorsPerTrack = 9u;
+				geometries[0].BytesPerSector = 512u;
+				geometries[1].TotalSectors = 2400u;
+				geometries[1].Heads = 2u;
+				geometries[1].SectorsPerTrack = 15u;
+				geometries[1].BytesPerSector = 512u;
+				geometries[2].TotalSectors = 2880u;
+				geometries[2].Heads = 2u;
+				geometries[2].SectorsPerTrack = 18u;
+				geometries[2].BytesPerSector = 512u;
+				geometries[3].TotalSectors = 5760u;
+				geometries[3].Heads = 2u;
+				geometries[3].SectorsPerTrack = 36u;
+				geometries[3].BytesPerSector = 512u;
+				NativeString name = default(NativeString);
+				BufferPointer data = BufferPointer.FromValue(null);
+				ByteSearch.AssignBytes(ref name, path);
+				FileAccess access = (readOnly != 0) ? FileAccess.Read : FileAccess.ReadWrite;
+				a.ImageStream image = new a.ImageStream(name.Decode(NativeString.EncodingKind), access);
+				// Only images with exactly one section are accepted.
+				bool flag = image.SectionCount != 1;
+				int result;
+				if (flag)
+				{
+					image.Close();
+					result = -206;
+				}
+				else
+				{
+					IEnumerator<a.ImageSection> sections = image.Sections.GetEnumerator();
+					sections.MoveNext();
+					a.ImageSection section = sections.Current;
+					Stream input = section.OpenStream();
+					uint match = (uint)geometries.Length;
+					for (uint index = 0u; index < (uint)geometries.Length; index += 1u)
+					{
+						bool flag2 = (long)(ulong)(geometries[(int)index].TotalSectors * geometries[(int)index].BytesPerSector) == section.Length;
+						if (flag2)
+						{
+							match = index;
+						}
+					}
+					bool flag3 = match == (uint)geometries.Length;
+					if (flag3)
+					{
+						input.Close();
+						image.Close();
+						result = -206;
+					}
+					else
+					{
+						data = ByteSearch.CreateBuffer((uint)section.Length);
+						bool flag4 = BufferPointer.AreEqual(data, null);
+						if (flag4)
+						{
+							input.Close();
+							image.Close();
+							result = -206;
+						}
+						else
+						{
+							// The image stays open in the saver, while the section stream is
+							// closed once its data has been copied.
+							data.ReadFrom(input, (int)section.Length);
+							input.Close();
+							saver.Image = image;
+							saver.Geometry = geometries[(int)match];
+							saver.ReadOnly = readOnly;
+							saver.Data = data;
+							saver.Modified = 0;
+							result = 0;
+						}
+					}
+				}
+				return result;
+			}
+			catch (Exception)
+			{
+			}
+			return -206;
+		}
+
+		/// <summary>
+		/// Closes the image and frees the buffer, then resets the saver so a repeated close does
+		/// nothing.
+		/// </summary>
+		public static void CloseContext(Saver saver)
+		{
+			bool flag = saver.Image != null;
+			if (flag)
+			{
+				saver.Image.Close();
+			}
+			bool flag2 = BufferPointer.AreNotEqual(saver.Data, null);
+			if (flag2)
+			{
+				ByteSearch.ReleaseBuffer(saver.Data);
+			}
+			ByteSearch.ResetContext(saver);
+		}
+
+		public static void GetGeometry(Saver saver, ref DiskGeometry2 geometry)
+		{
+			geometry = saver.Geometry;
+		}
+
+		/// <summary>
+		/// Reads come straight from the in-memory copy after the same end-of-disk check as
+		/// ReadBytes.
+		/// </summary>
+		public static int ReadFromContext(Saver saver, long offset, uint count, BufferPointer target)
+		{
+			bool flag = offset + (long)(ulong)count > (long)((ulong)saver.Geometry.TotalSectors * (ulong)saver.Geometry.BytesPerSector);
+			int result;
+			if (flag)
+			{
+				result = -207;
+			}
+			else
+			{
+				BytePointer start = BufferPointer.ToBytePointer(ref saver.Data);
+				BytePointer source = BytePointer.Add(ref start, (int)offset);
+				BufferPointer.CopyFromBytes(ref source, ref target, (int)count);
+				result = 0;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Converts a record between big-endian and host order. When source and target differ, the
+		/// whole record is copied first, so any field not swapped below still carries the source
+		/// value. When they are the same record, the swap happens in place.
+		/// </summary>
+		public static void CopyStatus(AttributeList source, RecordInfo target)
+		{
+			AttributeList current = AttributeList.FromInfo(target);
+			bool flag = AttributeList.NotEquals(source, current);
+			if (flag)
+			{
+				RecordInfo.ExtractRecord(target).CopyFrom(AttributeList.ExtractRecord(source));
+			}
+			target.GetRecord().Field01 = ByteSearch.SwapUInt32(source.GetRecord().Field01);
+			target.GetRecord().Field02 = ByteSearch.SwapUInt32(source.GetRecord().Field02);
+			target.GetRecord().Field03 = ByteSearch.SwapUInt64(source.GetRecord().Field03);
+			target.GetRecord().Field04 = ByteSearch.SwapUInt64(source.GetRecord().Field04);
+			target.GetRecord().Field05 = ByteSearch.SwapUInt64(source.GetRecord().Field05);
+			target.GetRecord().Field06 = ByteSearch.SwapUInt64(source.GetRecord().Field06);
+			target.GetRecord().Field07 = ByteSearch.SwapUInt64(source.GetRecord().Field07);
+			target.GetRecord().Field08 = ByteSearch.SwapUInt64(source.GetRecord().Field08);
+			target.GetRecord().Field09 = ByteSearch.SwapUInt64(source.GetRecord().Field09);
+			target.GetRecord().Field10 = ByteSearch.SwapUInt32(source.GetRecord().Field10);
+			target.GetRecord().Field11 = ByteSearch.SwapUInt32(source.GetRecord().Field11);
+			target.GetRecord().Field12 = ByteSearch.SwapUInt32(source.GetRecord().Field12);
+			target.GetRecord().Field13 = ByteSearch.SwapUInt32(source.GetRecord().Field13);
+			target.GetRecord().Field14 = ByteSearch.SwapUInt32(source.GetRecord().Field14);
+			target.GetRecord().Field15 = ByteSearch.SwapUInt16(source.GetRecord().Field15);
+			target.GetRecord().Field16 = ByteSearch.SwapUInt16(source.GetRecord().Field16);
+			target.GetRecord().Field17 = ByteSearch.SwapUInt16(source.GetRecord().Field17);
+			target.GetRecord().Field18 = ByteSearch.SwapUInt16(source.GetRecord().Field18);
+			target.GetRecord().Field19 = ByteSearch.SwapUInt64(source.GetRecord().Field19);
+			target.GetRecord().Field20 = ByteSearch.SwapUInt64(source.GetRecord().Field20);
+			target.GetRecord().Field21 = ByteSearch.SwapUInt64(source.GetRecord().Field21);
+			target.GetRecord().Field22 = ByteSearch.SwapUInt64(source.GetRecord().Field22);
+			target.GetRecord().Field23 = ByteSearch.SwapUInt64(source.GetRecord().Field23);
+			target.GetRecord().Field24 = ByteSearch.SwapUInt64(source.GetRecord().Field24);
+			target.GetRecord().Field25 = ByteSearch.SwapUInt16(source.GetRecord().Field25);
+			target.GetRecord().Field26 = ByteSearch.SwapUInt32(source.GetRecord().Field26);
+			target.GetRecord().Field27 = ByteSearch.SwapUInt32(source.GetRecord().Field27);
+			target.GetRecord().Field28 = ByteSearch.SwapUInt32(source.GetRecord().Field28);
+			target.GetRecord().Field29 = ByteSearch.SwapUInt16(source.GetRecord().Field29);
+			target.GetRecord().Field30 = ByteSearch.SwapUInt32(source.GetRecord().Field30);
+			target.GetRecord().Field31 = ByteSearch.SwapUInt32(source.GetRecord().Field31);
+		}
+
+		/// <summary>
+		/// Same pattern as CopyStatus. The two-element arrays Field05 and Field07 are swapped
+		/// element by element.
+		/// </summary>
+		public static void CopyExtendedHeader(Record64Array source, Record64Span target)
+		{
+			Record64Array current = Record64Array.FromSpan(target);
+			bool flag = Record64Array.NotEquals(source, current);
+			if (flag)
+			{
+				Record64Span.ExtractRecord(target).CopyFrom(Record64Array.ExtractRecord(source));
+			}
+			target.GetRecordCopy().Field01 = ByteSearch.SwapUInt32(source.GetRecord().Field01);
+			target.GetRecordCopy().Field02 = ByteSearch.SwapUInt32(source.GetRecord().Field02);
+			target.GetRecordCopy().Field03 = ByteSearch.SwapUInt32(source.GetRecord().Field03);
+			target.GetRecordCopy().Field04 = ByteSearch.SwapUInt32(source.GetRecord().Field04);
+			uint index = 0u;
+			while (index < 2u)
+			{
+				UIntPointer sourceValues = source.GetRecord().Field05;
+				UIntPointer targetValues = target.GetRecordCopy().Field05;
+				targetValues[(int)index] = ByteSearch.SwapUInt32(sourceValues[(int)index]);
+				index += 1u;
+			}
+			target.GetRecordCopy().Field06 = ByteSearch.SwapUInt32(source.GetRecord().Field06);
+			index = 0u;
+			while (index < 2u)
+			{
+				UIntPointer sourceValues2 = source.GetRecord().Field07;
+				UIntPointer targetValues2 = target.GetRecordCopy().Field07;
+				targetValues2[(int)index] = ByteSearch.SwapUInt32(sourceValues2[(int)index]);
+				index += 1u;
+			}
+			target.GetRecordCopy().Field08 = ByteSearch.SwapUInt32(source.GetRecord().Field08);
+			target.GetRecordCopy().Field09 = ByteSearch.SwapUInt32(source.GetRecord().Field09);
+			target.GetRecordCopy().Field10 = ByteSearch.SwapUInt32(source.GetRecord().Field10);
+			target.GetRecordCopy().Field11 = ByteSearch.SwapUInt32(source.GetRecord().Field11);
+			target.GetRecordCopy().Field12 = ByteSearch.SwapUInt32(source.GetRecord().Field12);
+			target.GetRecordCopy().Field13 = ByteSearch.SwapUInt32(source.GetRecord().Field13);
+			target.GetRecordCopy().Field14 = ByteSearch.SwapUInt32(source.GetRecord().Field14);
+		}
+
+		public static void CopyPartHeader(Record16Array source, Record16Span target)
+		{
+			Record16Array current = Record16Array.FromSpan(target);
+			bool flag = Record16Array.NotEquals(source, current);
+			if (flag)
+			{
+				Record16Span.ExtractRecord(target).CopyFrom(Record16Array.ExtractRecord(source));
+			}
+			target.GetRecord().Field01 = ByteSearch.SwapUInt32(source.GetRecord().Field01);
+			target.GetRecord().Field02 = ByteSearch.SwapUInt16(source.GetRecord().Field02);
+			target.GetRecord().Field03 = ByteSearch.SwapUInt16(source.GetRecord().Field03);
+			target.GetRecord().Field04 = ByteSearch.SwapUInt32(source.GetRecord().Field04);
+			target.GetRecord().Field05 = ByteSearch.SwapUInt32(source.GetRecord().Field05);
+		}
+
+		public static void CopyTableHeader(Record44Array source, Record44Span target)
+		{
+			Record44Array current = Record44Array.FromSpan(target);
+			bool flag = Record44Array.NotEquals(source, current);
+			if (flag)
+			{
+				Record44Span.ExtractRecord(target).CopyFrom(Record44Array.ExtractRecord(source));
+			}
+			target.GetRecord().Field01 = ByteSearch.SwapUInt32(source.GetRecord().Field01);
+			target.GetRecord().Field02 = ByteSearch.SwapUInt32(source.GetRecord().Field02);
+			target.GetRecord().Field03 = ByteSearch.SwapUInt32(source.GetRecord().Field03);
+			target.GetRecord().Field04 = ByteSearch.SwapUInt32(source.GetRecord().Field04);
+			target.GetRecord().Field05 = ByteSearch.SwapUInt32(source.GetRecord().Field05);
+			target.GetRecord().Field06 = ByteSearch.SwapUInt32(source.GetRecord().Field06);
+			target.GetRecord().Field07 = ByteSearch.SwapUInt32(source.GetRecord().Field07);
+			target.GetRecord().Field08 = ByteSearch.SwapUInt32(source.GetRecord().Field08);
+			target.GetRecord().Field09 = ByteSearch.SwapUInt32(source.GetRecord().Field09);
+			target.GetRecord().Field10 = ByteSearch.SwapUInt32(source.GetRecord().Field10);
+			// The 64 entries of Field11 are copied without swapping.
+			uint index = 0u;
+			while (index < 64u)
+			{
+				UIntPointer sourceValues = source.GetRecord().Field11;
+				UIntPointer targetValues = target.GetRecord().Field11;
+				targetValues[(int)index] = sourceValues[(int)index];
+				index += 1u;
+			}
+		}
+
+		public static void CopyTableEntry(RecordArray2 source, PairHandle2 target)
+		{
+			RecordArray2 current = RecordArray2.FromHandle(target);
+			bool flag = RecordArray2.NotEquals(source, current);
+			if (flag)
+			{
+				PairHandle2.ToPair(target).CopyFrom(RecordArray2.ExtractRecord(source));
+			}
+			target.GetPair().First = ByteSearch.SwapUInt32(source.GetRecord().First);
+			target.GetPair().Second = ByteSearch.SwapUInt32(source.GetRecord().Second);
+		}
+
+		/// <summary>
+		/// The three nested pairs are converted with CopyTableEntry, in the same way as the scalar
+		/// fields.
+		/// </summary>
+		public static void CopyBranchNode(RecordRef3 source, RecordHandle6 target)
+		{
+			RecordRef3 current = RecordRef3.FromHandle(target);
+			bool flag = RecordRef3.AreNotEqual(source, current);
+			if (flag)
+			{
+				RecordHandle6.ToRecord(target).CopyFrom(RecordRef3.ToRecord(source));
+			}
+			target.GetRecord().Field01 = ByteSearch.SwapUInt16(source.GetRecord().Field01);
+			target.GetRecord().Field02 = ByteSearch.SwapUInt16(source.GetRecord().Field02);
+			target.GetRecord().Field03 = ByteSearch.SwapUInt16(source.GetRecord().Field03);
+			target.GetRecord().Field04 = ByteSearch.SwapUInt32(source.GetRecord().Field04);
+			target.GetRecord().Field05 = ByteSearch.SwapUInt32(source.GetRecord().Field05);
+			target.GetRecord().Field06 = ByteSearch.SwapUInt32(source.GetRecord().Field06);
+			target.GetRecord().Field07 = ByteSearch.SwapUInt16(source.GetRecord().Field07);
+			target.GetRecord().Field08 = ByteSearch.SwapUInt16(source.GetRecord().Field08);
+			PairView targetFirst = default(PairView);
+			target.GetRecord().ReadFirstPair(ref targetFirst);
+			PairHandle2 firstHandle = PairHandle2.FromPair(PairView.Identity(targetFirst));
+			PairView sourceFirst = default(PairView);
+			source.GetRecord().ReadFirstPair(ref sourceFirst);
+			ByteSearch.CopyTableEntry(RecordArray2.FromRecord(PairView.Identity(sourceFirst)), firstHandle);
+			PairView targetSecond = default(PairView);
+			target.GetRecord().ReadSecondPair(ref targetSecond);
+			PairHandle2 secondHandle = PairHandle2.FromPair(PairView.Identity(targetSecond));
+			PairView sourceSecond = default(PairView);
+			source.GetRecord().ReadSecondPair(ref sourceSecond);
+			ByteSearch.CopyTableEntry(RecordArray2.FromRecord(PairView.Identity(sourceSecond)), secondHandle);
+			PairView targetThird = default(PairView);
+			target.GetRecord().ReadThirdPair(ref targetThird);
+			PairHandle2 thirdHandle = PairHandle2.FromPair(PairView.Identity(targetThird));
+			PairView sourceThird = default(PairView);
+			source.GetRecord().ReadThirdPair(ref sourceThird);
+			ByteSearch.CopyTableEntry(RecordArray2.FromRecord(PairView.Identity(sourceThird)), thirdHandle);
+			target.GetRecord().Field09 = ByteSearch.SwapUInt64(source.GetRecord().Field09);
+			target.GetRecord().Field10 = ByteSearch.SwapUInt64(source.GetRecord().Field10);
+			target.GetRecord().Field11 = ByteSearch.SwapUInt32(source.GetRecord().Field11);
+			target.GetRecord().Field12 = ByteSearch.SwapUInt32(source.GetRecord().Field12);
+			target.GetRecord().Field13 = ByteSearch.SwapUInt16(source.GetRecord().Field13);
+			target.GetRecord().Field14 = ByteSearch.SwapUInt32(source.GetRecord().Field14);
+			target.GetRecord().Field15 = ByteSearch.SwapUInt16(source.GetRecord().Field15);
+			target.GetRecord().Field16 = ByteSearch.SwapUInt16(source.GetRecord().Field16);
+			target.GetRecord().Field17 = ByteSearch.SwapUInt32(source.GetRecord().Field17);
+		}
+
+		public static void CopyLeafNode(ShortPairRef source, ShortPairHandle target)
+		{
+			ShortPairRef current = ShortPairRef.FromHandle(target);
+			bool flag = ShortPairRef.AreNotEqual(source, current);
+			if (flag)
+			{
+				ShortPairHandle.ToView(target).CopyFrom(ShortPairRef.ToView(source));
+			}
+			target.GetView().Low = ByteSearch.SwapUInt16(source.GetView().Low);
+			target.GetView().High = ByteSearch.SwapUInt16(source.GetView().High);
+		}
+
+		/// <summary>
+		/// Field01 is swapped here, and each of the three short pairs is converted with
+		/// CopyLeafNode.
+		/// </summary>
+		public static void CopyNodeChildren(BlockRef3 source, BlockHandle2 target)
+		{
+			BlockRef3 current = BlockRef3.FromHandle(target);
+			bool flag = BlockRef3.AreNotEqual(source, current);
+			if (flag)
+			{
+				BlockHandle2.ToView(target).CopyFrom(BlockRef3.ToView(source));
+			}
+			target.GetView().Field01 = ByteSearch.SwapUInt32(source.GetView().Field01);
+			uint index = 0u;
+			while (index < 3u)
+			{
+				ShortPairView targetPair = default(ShortPairView);
+				target.GetView().ReadPair(ref targetPair, (int)index);
+				ShortPairHandle targetHandle = ShortPairHandle.FromView(ShortPairView.Identity(targetPair));
+				ShortPairView sourcePair = default(ShortPairView);
+				source.GetView().ReadPair(ref sourcePair, (int)index);
+				ByteSearch.CopyLeafNode(ShortPairRef.FromView(ShortPairView.Identity(sourcePair)), targetHandle);
+				index += 1u;
+			}
+		}
+
+		public static void CopyIndexHeader(RecordArray3 source, RecordView6 target)
+		{
+			RecordArray3 current = RecordArray3.FromView(target);
+			bool flag = RecordArray3.ContentNotEquals(source, current);
+			if (flag)
+			{
+				RecordView6.RecordOf(target).CopyFrom(RecordArray3.ToRecord(source));
+			}
+			target.GetRecord().Field01 = ByteSearch.SwapUInt64(source.GetRecord().Field01);
+		}
+	}
+}
