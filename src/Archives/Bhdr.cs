@@ -416,6 +416,13 @@ namespace Archives
         {
             return SectorTotal;
         }
+
+        public virtual void Refresh()
+        {
+            ByteSearch.ReleaseDirState(Device);
+            ByteSearch.ReleaseObject(Device);
+            Device = null;
+        }
     }
 
     /// <summary>

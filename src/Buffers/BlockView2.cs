@@ -13,14 +13,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 0);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				uint result = UIntPointer.ToUIntReader(ref pointer).hja();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 0);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 

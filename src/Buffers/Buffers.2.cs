@@ -44,13 +44,13 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 64);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref field).hja();
+				return UIntPointer.ToUIntReader(ref field).ReadUInt();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 64);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref field).hiz(value);
+				UIntPointer.ToUIntReader(ref field).WriteUInt(value);
 			}
 		}
 
@@ -60,13 +60,13 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 68);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref field).hja();
+				return UIntPointer.ToUIntReader(ref field).ReadUInt();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 68);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref field).hiz(value);
+				UIntPointer.ToUIntReader(ref field).WriteUInt(value);
 			}
 		}
 
@@ -379,13 +379,13 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 0);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref field).hja();
+				return UIntPointer.ToUIntReader(ref field).ReadUInt();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 0);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref field).hiz(value);
+				UIntPointer.ToUIntReader(ref field).WriteUInt(value);
 			}
 		}
 
@@ -395,13 +395,13 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 4);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref field).hja();
+				return UIntPointer.ToUIntReader(ref field).ReadUInt();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 4);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref field).hiz(value);
+				UIntPointer.ToUIntReader(ref field).WriteUInt(value);
 			}
 		}
 
@@ -411,13 +411,13 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 8);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref field).hja();
+				return UIntPointer.ToUIntReader(ref field).ReadUInt();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 8);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref field).hiz(value);
+				UIntPointer.ToUIntReader(ref field).WriteUInt(value);
 			}
 		}
 
@@ -427,13 +427,13 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 12);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref field).hja();
+				return UIntPointer.ToUIntReader(ref field).ReadUInt();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 12);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref field).hiz(value);
+				UIntPointer.ToUIntReader(ref field).WriteUInt(value);
 			}
 		}
 
@@ -447,13 +447,13 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 16);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				return BufferCursor.ToReader(ref cursor).hew();
+				return BufferCursor.ToReader(ref cursor).ReadValue();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 16);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				BufferCursor.ToReader(ref cursor).hev(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 
@@ -1103,13 +1103,13 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 0);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref field).hja();
+				return UIntPointer.ToUIntReader(ref field).ReadUInt();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 0);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref field).hiz(value);
+				UIntPointer.ToUIntReader(ref field).WriteUInt(value);
 			}
 		}
 
@@ -1119,13 +1119,13 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 4);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref field).hja();
+				return UIntPointer.ToUIntReader(ref field).ReadUInt();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 4);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref field).hiz(value);
+				UIntPointer.ToUIntReader(ref field).WriteUInt(value);
 			}
 		}
 
@@ -1135,13 +1135,13 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 8);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref field).hja();
+				return UIntPointer.ToUIntReader(ref field).ReadUInt();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 8);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref field).hiz(value);
+				UIntPointer.ToUIntReader(ref field).WriteUInt(value);
 			}
 		}
 
@@ -1151,13 +1151,13 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 12);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref field).hja();
+				return UIntPointer.ToUIntReader(ref field).ReadUInt();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 12);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref field).hiz(value);
+				UIntPointer.ToUIntReader(ref field).WriteUInt(value);
 			}
 		}
 
@@ -1327,12 +1327,12 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 26);
-				return BufferPointer.ToReader(ref pointer).hiw();
+				return BufferPointer.ToReader(ref pointer).ReadByte();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 26);
-				BufferPointer.ToReader(ref pointer).hiv(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 
@@ -1341,12 +1341,12 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 27);
-				return BufferPointer.ToReader(ref pointer).hiw();
+				return BufferPointer.ToReader(ref pointer).ReadByte();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 27);
-				BufferPointer.ToReader(ref pointer).hiv(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 
@@ -1359,13 +1359,13 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 28);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref field).hja();
+				return UIntPointer.ToUIntReader(ref field).ReadUInt();
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 28);
 				UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref field).hiz(value);
+				UIntPointer.ToUIntReader(ref field).WriteUInt(value);
 			}
 		}
 

@@ -64,13 +64,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 14);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).ReadUInt16();
+				ushort num = ShortCursor.ToReader(ref by).Read();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 14);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).WriteUInt16(value);
+				ShortCursor.ToReader(ref by).Write(value);
 				return;
 			}
 		}
@@ -79,13 +79,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 16);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).ReadUInt16();
+				ushort num = ShortCursor.ToReader(ref by).Read();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 16);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).WriteUInt16(value);
+				ShortCursor.ToReader(ref by).Write(value);
 				return;
 			}
 		}
@@ -94,13 +94,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 18);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).ReadUInt16();
+				ushort num = ShortCursor.ToReader(ref by).Read();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 18);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).WriteUInt16(value);
+				ShortCursor.ToReader(ref by).Write(value);
 				return;
 			}
 		}
@@ -109,13 +109,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 20);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).ReadUInt16();
+				ushort num = ShortCursor.ToReader(ref by).Read();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 20);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).WriteUInt16(value);
+				ShortCursor.ToReader(ref by).Write(value);
 				return;
 			}
 		}
@@ -124,13 +124,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 22);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).ReadUInt16();
+				ushort num = ShortCursor.ToReader(ref by).Read();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 22);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).WriteUInt16(value);
+				ShortCursor.ToReader(ref by).Write(value);
 				return;
 			}
 		}
@@ -139,13 +139,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 24);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).ReadUInt16();
+				ushort num = ShortCursor.ToReader(ref by).Read();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 24);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).WriteUInt16(value);
+				ShortCursor.ToReader(ref by).Write(value);
 				return;
 			}
 		}
@@ -154,13 +154,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 26);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).ReadUInt16();
+				ushort num = ShortCursor.ToReader(ref by).Read();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 26);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).WriteUInt16(value);
+				ShortCursor.ToReader(ref by).Write(value);
 				return;
 			}
 		}
@@ -169,13 +169,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 28);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt32();
+				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 28);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt32(value);
+				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
 				return;
 			}
 		}
@@ -533,13 +533,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 26);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).ReadUInt16();
+				ushort num = ShortCursor.ToReader(ref by).Read();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 26);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).WriteUInt16(value);
+				ShortCursor.ToReader(ref by).Write(value);
 				return;
 			}
 		}
@@ -1069,13 +1069,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 2);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).ReadUInt16();
+				ushort num = ShortCursor.ToReader(ref by).Read();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 2);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).WriteUInt16(value);
+				ShortCursor.ToReader(ref by).Write(value);
 				return;
 			}
 		}
@@ -1110,13 +1110,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 6);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).ReadUInt16();
+				ushort num = ShortCursor.ToReader(ref by).Read();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 6);
 				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).WriteUInt16(value);
+				ShortCursor.ToReader(ref by).Write(value);
 				return;
 			}
 		}
@@ -1125,13 +1125,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 8);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt32();
+				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 8);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt32(value);
+				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
 				return;
 			}
 		}
@@ -1140,13 +1140,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 12);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt32();
+				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Data, 12);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt32(value);
+				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
 				return;
 			}
 		}
@@ -1225,13 +1225,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 8);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt32();
+				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 8);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt32(value);
+				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
 				return;
 			}
 		}
@@ -1240,13 +1240,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 12);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt32();
+				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 12);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt32(value);
+				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
 				return;
 			}
 		}
@@ -1255,13 +1255,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 16);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt32();
+				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 16);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt32(value);
+				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
 				return;
 			}
 		}
@@ -1270,13 +1270,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 20);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt32();
+				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 20);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt32(value);
+				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
 				return;
 			}
 		}
@@ -1285,13 +1285,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 24);
 				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				ulong num = BufferCursor.ToReader(ref by).ReadUInt64();
+				ulong num = BufferCursor.ToReader(ref by).ReadValue();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 24);
 				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				BufferCursor.ToReader(ref by).WriteUInt64(value);
+				BufferCursor.ToReader(ref by).WriteValue(value);
 				return;
 			}
 		}
@@ -1300,13 +1300,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 32);
 				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				ulong num = BufferCursor.ToReader(ref by).ReadUInt64();
+				ulong num = BufferCursor.ToReader(ref by).ReadValue();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 32);
 				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				BufferCursor.ToReader(ref by).WriteUInt64(value);
+				BufferCursor.ToReader(ref by).WriteValue(value);
 				return;
 			}
 		}
@@ -1315,13 +1315,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 40);
 				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				ulong num = BufferCursor.ToReader(ref by).ReadUInt64();
+				ulong num = BufferCursor.ToReader(ref by).ReadValue();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 40);
 				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				BufferCursor.ToReader(ref by).WriteUInt64(value);
+				BufferCursor.ToReader(ref by).WriteValue(value);
 				return;
 			}
 		}
@@ -1330,13 +1330,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 48);
 				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				ulong num = BufferCursor.ToReader(ref by).ReadUInt64();
+				ulong num = BufferCursor.ToReader(ref by).ReadValue();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 48);
 				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				BufferCursor.ToReader(ref by).WriteUInt64(value);
+				BufferCursor.ToReader(ref by).WriteValue(value);
 				return;
 			}
 		}
@@ -1352,13 +1352,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 72);
 				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				ulong num = BufferCursor.ToReader(ref by).ReadUInt64();
+				ulong num = BufferCursor.ToReader(ref by).ReadValue();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 72);
 				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				BufferCursor.ToReader(ref by).WriteUInt64(value);
+				BufferCursor.ToReader(ref by).WriteValue(value);
 				return;
 			}
 		}
@@ -1367,13 +1367,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 80);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt32();
+				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 80);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt32(value);
+				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
 				return;
 			}
 		}
@@ -1382,13 +1382,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 84);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt32();
+				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 84);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt32(value);
+				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
 				return;
 			}
 		}
@@ -1397,13 +1397,13 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 88);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt32();
+				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
 				return num;
 			}
 			set {
 				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 88);
 				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt32(value);
+				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
 				return;
 			}
 		}

@@ -197,6 +197,11 @@ namespace Buffers
                 this.storage = ptr;
                 this.offset = offset;
             }
+
+            public byte ReadByte()
+            {
+                return this.storage.GetNibble(this.offset);
+            }
         }
     }
     /// <summary>
@@ -622,6 +627,11 @@ namespace Buffers
                 byte num = (byte)this.storage.GetNibble(this.offset);
                 byte num1 = num;
                 return num1;
+            }
+
+            public void WriteByte(byte value)
+            {
+                this.storage.SetByte(this.offset, value);
             }
         }
     }

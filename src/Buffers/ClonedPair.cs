@@ -960,14 +960,14 @@ namespace Buffers
 				// offset 32 covers bytes 32 to 35 and ends where the next field begins.
 				BufferPointer address = BufferPointer.Add(ref Storage, 32);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref address);
-				uint result = UIntPointer.ToUIntReader(ref pointer).ReadValue();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer address = BufferPointer.Add(ref Storage, 32);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref address);
-				UIntPointer.ToUIntReader(ref pointer).WriteValue(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 
@@ -977,14 +977,14 @@ namespace Buffers
 			{
 				BufferPointer address = BufferPointer.Add(ref Storage, 36);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref address);
-				uint result = UIntPointer.ToUIntReader(ref pointer).ReadValue();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer address = BufferPointer.Add(ref Storage, 36);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref address);
-				UIntPointer.ToUIntReader(ref pointer).WriteValue(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 
@@ -994,14 +994,14 @@ namespace Buffers
 			{
 				BufferPointer address = BufferPointer.Add(ref Storage, 40);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref address);
-				uint result = UIntPointer.ToUIntReader(ref pointer).ReadValue();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer address = BufferPointer.Add(ref Storage, 40);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref address);
-				UIntPointer.ToUIntReader(ref pointer).WriteValue(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 
@@ -1011,14 +1011,14 @@ namespace Buffers
 			{
 				BufferPointer address = BufferPointer.Add(ref Storage, 44);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref address);
-				uint result = UIntPointer.ToUIntReader(ref pointer).ReadValue();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer address = BufferPointer.Add(ref Storage, 44);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref address);
-				UIntPointer.ToUIntReader(ref pointer).WriteValue(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 
@@ -1028,14 +1028,14 @@ namespace Buffers
 			{
 				BufferPointer address = BufferPointer.Add(ref Storage, 48);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref address);
-				uint result = UIntPointer.ToUIntReader(ref pointer).ReadValue();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer address = BufferPointer.Add(ref Storage, 48);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref address);
-				UIntPointer.ToUIntReader(ref pointer).WriteValue(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 
@@ -1045,14 +1045,14 @@ namespace Buffers
 			{
 				BufferPointer address = BufferPointer.Add(ref Storage, 52);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref address);
-				uint result = UIntPointer.ToUIntReader(ref pointer).ReadValue();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer address = BufferPointer.Add(ref Storage, 52);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref address);
-				UIntPointer.ToUIntReader(ref pointer).WriteValue(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 

@@ -17,13 +17,13 @@ namespace Buffers
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 0);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				return UIntPointer.ToUIntReader(ref cursor).hja();
+				return UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 			}
 			set
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 0);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				UIntPointer.ToUIntReader(ref cursor).hiz(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
 		}
 
@@ -33,13 +33,13 @@ namespace Buffers
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 4);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref position);
-				return ShortCursor.ToReader(ref cursor).exx();
+				return ShortCursor.ToReader(ref cursor).Read();
 			}
 			set
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 4);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref position);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 
@@ -49,13 +49,13 @@ namespace Buffers
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 6);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref position);
-				return ShortCursor.ToReader(ref cursor).exx();
+				return ShortCursor.ToReader(ref cursor).Read();
 			}
 			set
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 6);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref position);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 
@@ -65,13 +65,13 @@ namespace Buffers
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 8);
 				BufferCursor cursor = BufferCursor.FromPointer(ref position);
-				return BufferCursor.ToReader(ref cursor).hew();
+				return BufferCursor.ToReader(ref cursor).ReadValue();
 			}
 			set
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 8);
 				BufferCursor cursor = BufferCursor.FromPointer(ref position);
-				BufferCursor.ToReader(ref cursor).hev(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 
@@ -85,13 +85,13 @@ namespace Buffers
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 16);
 				BufferCursor cursor = BufferCursor.FromPointer(ref position);
-				return BufferCursor.ToReader(ref cursor).hew();
+				return BufferCursor.ToReader(ref cursor).ReadValue();
 			}
 			set
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 16);
 				BufferCursor cursor = BufferCursor.FromPointer(ref position);
-				BufferCursor.ToReader(ref cursor).hev(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 

@@ -216,6 +216,11 @@ namespace Buffers
                 ulong @as = this.storage.GetLong(this.offset);
                 return @as;
             }
+
+            public void WriteValue(ulong value)
+            {
+                this.storage.SetUInt64(this.offset, value);
+            }
         }
     }
 
@@ -545,13 +550,13 @@ namespace Buffers
             get
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 0);
-                byte by = BufferPointer.ToReader(ref @as).ReadValue();
+                byte by = BufferPointer.ToReader(ref @as).ReadByte();
                 return by;
             }
             set
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 0);
-                BufferPointer.ToReader(ref @as).WriteValue(value);
+                BufferPointer.ToReader(ref @as).WriteByte(value);
             }
         }
         public byte Tag
@@ -559,13 +564,13 @@ namespace Buffers
             get
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 1);
-                byte by = BufferPointer.ToReader(ref @as).ReadValue();
+                byte by = BufferPointer.ToReader(ref @as).ReadByte();
                 return by;
             }
             set
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 1);
-                BufferPointer.ToReader(ref @as).WriteValue(value);
+                BufferPointer.ToReader(ref @as).WriteByte(value);
             }
         }
         public byte Level
@@ -573,13 +578,13 @@ namespace Buffers
             get
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 2);
-                byte by = BufferPointer.ToReader(ref @as).ReadValue();
+                byte by = BufferPointer.ToReader(ref @as).ReadByte();
                 return by;
             }
             set
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 2);
-                BufferPointer.ToReader(ref @as).WriteValue(value);
+                BufferPointer.ToReader(ref @as).WriteByte(value);
             }
         }
         public byte Mode
@@ -587,13 +592,13 @@ namespace Buffers
             get
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 3);
-                byte by = BufferPointer.ToReader(ref @as).ReadValue();
+                byte by = BufferPointer.ToReader(ref @as).ReadByte();
                 return by;
             }
             set
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 3);
-                BufferPointer.ToReader(ref @as).WriteValue(value);
+                BufferPointer.ToReader(ref @as).WriteByte(value);
             }
         }
         /// <summary>
@@ -605,14 +610,14 @@ namespace Buffers
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 4);
                 ShortCursor by = ShortCursor.FromBuffer(ref @as);
-                ushort @do = ShortCursor.ToReader(ref by).ReadValue();
+                ushort @do = ShortCursor.ToReader(ref by).Read();
                 return @do;
             }
             set
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 4);
                 ShortCursor by = ShortCursor.FromBuffer(ref @as);
-                ShortCursor.ToReader(ref by).WriteValue(value);
+                ShortCursor.ToReader(ref by).Write(value);
             }
         }
         public byte Reserved
@@ -620,13 +625,13 @@ namespace Buffers
             get
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 6);
-                byte by = BufferPointer.ToReader(ref @as).ReadValue();
+                byte by = BufferPointer.ToReader(ref @as).ReadByte();
                 return by;
             }
             set
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 6);
-                BufferPointer.ToReader(ref @as).WriteValue(value);
+                BufferPointer.ToReader(ref @as).WriteByte(value);
             }
         }
         public byte Status
@@ -634,13 +639,13 @@ namespace Buffers
             get
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 7);
-                byte by = BufferPointer.ToReader(ref @as).ReadValue();
+                byte by = BufferPointer.ToReader(ref @as).ReadByte();
                 return by;
             }
             set
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 7);
-                BufferPointer.ToReader(ref @as).WriteValue(value);
+                BufferPointer.ToReader(ref @as).WriteByte(value);
             }
         }
         public byte Extra
@@ -648,13 +653,13 @@ namespace Buffers
             get
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 8);
-                byte by = BufferPointer.ToReader(ref @as).ReadValue();
+                byte by = BufferPointer.ToReader(ref @as).ReadByte();
                 return by;
             }
             set
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 8);
-                BufferPointer.ToReader(ref @as).WriteValue(value);
+                BufferPointer.ToReader(ref @as).WriteByte(value);
             }
         }
         /// <summary>
@@ -678,14 +683,14 @@ namespace Buffers
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 14);
                 ShortCursor by = ShortCursor.FromBuffer(ref @as);
-                ushort @do = ShortCursor.ToReader(ref by).ReadValue();
+                ushort @do = ShortCursor.ToReader(ref by).Read();
                 return @do;
             }
             set
             {
                 BufferPointer @as = BufferPointer.Add(ref this.Data, 14);
                 ShortCursor by = ShortCursor.FromBuffer(ref @as);
-                ShortCursor.ToReader(ref by).WriteValue(value);
+                ShortCursor.ToReader(ref by).Write(value);
             }
         }
     }

@@ -774,12 +774,12 @@ namespace Buffers {
 			get {
 				BufferPointer pointer = BufferPointer.Add(ref Bytes, 8);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				return BufferCursor.ToReader(ref cursor).ReadUInt64();
+				return BufferCursor.ToReader(ref cursor).ReadValue();
 			}
 			set {
 				BufferPointer pointer = BufferPointer.Add(ref Bytes, 8);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				BufferCursor.ToReader(ref cursor).WriteUInt64(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 		public uint
@@ -787,12 +787,12 @@ namespace Buffers {
 			get {
 				BufferPointer pointer = BufferPointer.Add(ref Bytes, 16);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref cursor).ReadUInt32();
+				return UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 			}
 			set {
 				BufferPointer pointer = BufferPointer.Add(ref Bytes, 16);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref cursor).WriteUInt32(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
 		}
 		public uint
@@ -800,12 +800,12 @@ namespace Buffers {
 			get {
 				BufferPointer pointer = BufferPointer.Add(ref Bytes, 20);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
-				return UIntPointer.ToUIntReader(ref cursor).ReadUInt32();
+				return UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 			}
 			set {
 				BufferPointer pointer = BufferPointer.Add(ref Bytes, 20);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref cursor).WriteUInt32(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
 		}
 		public BufferPointer
@@ -1043,12 +1043,12 @@ namespace Buffers {
 			get {
 				BufferPointer pointer = BufferPointer.Add(ref Bytes, 0);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				return BufferCursor.ToReader(ref cursor).ReadUInt64();
+				return BufferCursor.ToReader(ref cursor).ReadValue();
 			}
 			set {
 				BufferPointer pointer = BufferPointer.Add(ref Bytes, 0);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				BufferCursor.ToReader(ref cursor).WriteUInt64(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 		public ulong
@@ -1056,12 +1056,12 @@ namespace Buffers {
 			get {
 				BufferPointer pointer = BufferPointer.Add(ref Bytes, 8);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				return BufferCursor.ToReader(ref cursor).ReadUInt64();
+				return BufferCursor.ToReader(ref cursor).ReadValue();
 			}
 			set {
 				BufferPointer pointer = BufferPointer.Add(ref Bytes, 8);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				BufferCursor.ToReader(ref cursor).WriteUInt64(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 		
@@ -1317,12 +1317,12 @@ namespace Buffers {
 			get {
 				BufferPointer pointer = BufferPointer.Add(ref Bytes, 32);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				return BufferCursor.ToReader(ref cursor).ReadUInt64();
+				return BufferCursor.ToReader(ref cursor).ReadValue();
 			}
 			set {
 				BufferPointer pointer = BufferPointer.Add(ref Bytes, 32);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				BufferCursor.ToReader(ref cursor).WriteUInt64(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 		public void

@@ -16,13 +16,13 @@ namespace Buffers
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 0);
 				BufferCursor cursor = BufferCursor.FromPointer(ref position);
-				return BufferCursor.ToReader(ref cursor).hew();
+				return BufferCursor.ToReader(ref cursor).ReadValue();
 			}
 			set
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 0);
 				BufferCursor cursor = BufferCursor.FromPointer(ref position);
-				BufferCursor.ToReader(ref cursor).hev(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 
@@ -31,12 +31,12 @@ namespace Buffers
 			get
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 8);
-				return BufferPointer.ToReader(ref position).hiw();
+				return BufferPointer.ToReader(ref position).ReadByte();
 			}
 			set
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 8);
-				BufferPointer.ToReader(ref position).hiv(value);
+				BufferPointer.ToReader(ref position).WriteByte(value);
 			}
 		}
 

@@ -18,13 +18,13 @@ internal class RecordCell
         get
         {
             BufferPointer pointer = BufferPointer.Add(ref Buffer, 0);
-            byte _ = BufferPointer.ToReader(ref pointer).hiw();
+            byte _ = BufferPointer.ToReader(ref pointer).ReadByte();
             return _;
         }
         set
         {
             BufferPointer pointer = BufferPointer.Add(ref Buffer, 0);
-            BufferPointer.ToReader(ref pointer).hiv(value);
+            BufferPointer.ToReader(ref pointer).WriteByte(value);
         }
     }
     
@@ -47,14 +47,14 @@ internal class RecordCell
         {
             BufferPointer pointer = BufferPointer.Add(ref Buffer, 20);
             UIntPointer temp0 = UIntPointer.FromBufferPointer(ref pointer);
-            uint _ = UIntPointer.ToUIntReader(ref temp0).hja();
+            uint _ = UIntPointer.ToUIntReader(ref temp0).ReadUInt();
             return _;
         }
         set
         {
             BufferPointer pointer = BufferPointer.Add(ref Buffer, 20);
             UIntPointer temp0 = UIntPointer.FromBufferPointer(ref pointer);
-            UIntPointer.ToUIntReader(ref temp0).hiz(value);
+            UIntPointer.ToUIntReader(ref temp0).WriteUInt(value);
         }
     }
     
@@ -66,14 +66,14 @@ internal class RecordCell
         {
             BufferPointer pointer = BufferPointer.Add(ref Buffer, 24);
             BufferCursor temp0 = BufferCursor.FromPointer(ref pointer);
-            ulong _ = BufferCursor.ToReader(ref temp0).hew();
+            ulong _ = BufferCursor.ToReader(ref temp0).ReadValue();
             return _;
         }
         set
         {
             BufferPointer pointer = BufferPointer.Add(ref Buffer, 24);
             BufferCursor temp0 = BufferCursor.FromPointer(ref pointer);
-            BufferCursor.ToReader(ref temp0).hev(value);
+            BufferCursor.ToReader(ref temp0).WriteValue(value);
         }
     }
     

@@ -21,14 +21,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 0);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ushort result = ShortCursor.ToReader(ref cursor).exx();
+				ushort result = ShortCursor.ToReader(ref cursor).Read();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 0);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 		public ushort SecondWord
@@ -37,14 +37,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 2);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ushort result = ShortCursor.ToReader(ref cursor).exx();
+				ushort result = ShortCursor.ToReader(ref cursor).Read();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 2);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 		public byte Tag
@@ -52,13 +52,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 4);
-				byte result = BufferPointer.ToReader(ref field).hiw();
+				byte result = BufferPointer.ToReader(ref field).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 4);
-				BufferPointer.ToReader(ref field).hiv(value);
+				BufferPointer.ToReader(ref field).WriteByte(value);
 			}
 		}
 		public byte Kind
@@ -66,13 +66,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 5);
-				byte result = BufferPointer.ToReader(ref field).hiw();
+				byte result = BufferPointer.ToReader(ref field).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 5);
-				BufferPointer.ToReader(ref field).hiv(value);
+				BufferPointer.ToReader(ref field).WriteByte(value);
 			}
 		}
 		public ushort ThirdWord
@@ -81,14 +81,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 6);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ushort result = ShortCursor.ToReader(ref cursor).exx();
+				ushort result = ShortCursor.ToReader(ref cursor).Read();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 6);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 		/// <summary>
@@ -100,14 +100,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 8);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				uint result = UIntPointer.ToUIntReader(ref pointer).hja();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 8);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 		public uint Checksum
@@ -116,14 +116,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 12);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				uint result = UIntPointer.ToUIntReader(ref pointer).hja();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 12);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 		public uint Length
@@ -132,14 +132,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 16);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				uint result = UIntPointer.ToUIntReader(ref pointer).hja();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 16);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 		public ushort Count
@@ -148,14 +148,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 20);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ushort result = ShortCursor.ToReader(ref cursor).exx();
+				ushort result = ShortCursor.ToReader(ref cursor).Read();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 20);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 		/// <summary>
@@ -177,14 +177,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 30);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ushort result = ShortCursor.ToReader(ref cursor).exx();
+				ushort result = ShortCursor.ToReader(ref cursor).Read();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 30);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 
@@ -250,14 +250,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 56);
 				BufferCursor cursor = BufferCursor.FromPointer(ref field);
-				ulong result = BufferCursor.ToReader(ref cursor).hew();
+				ulong result = BufferCursor.ToReader(ref cursor).ReadValue();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 56);
 				BufferCursor cursor = BufferCursor.FromPointer(ref field);
-				BufferCursor.ToReader(ref cursor).hev(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 		public ulong Serial
@@ -266,14 +266,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 64);
 				BufferCursor cursor = BufferCursor.FromPointer(ref field);
-				ulong result = BufferCursor.ToReader(ref cursor).hew();
+				ulong result = BufferCursor.ToReader(ref cursor).ReadValue();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 64);
 				BufferCursor cursor = BufferCursor.FromPointer(ref field);
-				BufferCursor.ToReader(ref cursor).hev(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 		public uint Offset
@@ -282,14 +282,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 72);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				uint result = UIntPointer.ToUIntReader(ref pointer).hja();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 72);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 		public uint Extent
@@ -298,14 +298,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 76);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				uint result = UIntPointer.ToUIntReader(ref pointer).hja();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 76);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 		/// <summary>
@@ -317,14 +317,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 80);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ushort result = ShortCursor.ToReader(ref cursor).exx();
+				ushort result = ShortCursor.ToReader(ref cursor).Read();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 80);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 		public byte Flag
@@ -332,13 +332,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 82);
-				byte result = BufferPointer.ToReader(ref field).hiw();
+				byte result = BufferPointer.ToReader(ref field).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 82);
-				BufferPointer.ToReader(ref field).hiv(value);
+				BufferPointer.ToReader(ref field).WriteByte(value);
 			}
 		}
 		public byte Status
@@ -346,13 +346,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 83);
-				byte result = BufferPointer.ToReader(ref field).hiw();
+				byte result = BufferPointer.ToReader(ref field).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 83);
-				BufferPointer.ToReader(ref field).hiv(value);
+				BufferPointer.ToReader(ref field).WriteByte(value);
 			}
 		}
 		public uint Bits
@@ -361,14 +361,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 84);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				uint result = UIntPointer.ToUIntReader(ref pointer).hja();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 84);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 		public ushort Group
@@ -377,14 +377,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 88);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ushort result = ShortCursor.ToReader(ref cursor).exx();
+				ushort result = ShortCursor.ToReader(ref cursor).Read();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 88);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 		public ushort Rank
@@ -393,14 +393,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 90);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ushort result = ShortCursor.ToReader(ref cursor).exx();
+				ushort result = ShortCursor.ToReader(ref cursor).Read();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 90);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 		/// <summary>
@@ -412,14 +412,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 92);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				uint result = UIntPointer.ToUIntReader(ref pointer).hja();
+				uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 92);
 				UIntPointer pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 

@@ -403,13 +403,13 @@ namespace Buffers
 			get {
 				BufferPointer position = BufferPointer.Add(ref this.data, 2);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				uint result = UIntPointer.ToUIntReader(ref cursor).Read();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set {
 				BufferPointer position = BufferPointer.Add(ref this.data, 2);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				UIntPointer.ToUIntReader(ref cursor).Write(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
         }
 
@@ -1088,13 +1088,13 @@ namespace Buffers
 			get {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 4);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				uint result = UIntPointer.ToUIntReader(ref cursor).Read();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 4);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				UIntPointer.ToUIntReader(ref cursor).Write(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
         }
 
@@ -1102,13 +1102,13 @@ namespace Buffers
 			get {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 8);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				uint result = UIntPointer.ToUIntReader(ref cursor).Read();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 8);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				UIntPointer.ToUIntReader(ref cursor).Write(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
         }
 
@@ -1116,13 +1116,13 @@ namespace Buffers
 			get {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 12);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				uint result = UIntPointer.ToUIntReader(ref cursor).Read();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 12);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				UIntPointer.ToUIntReader(ref cursor).Write(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
         }
 
@@ -1130,13 +1130,13 @@ namespace Buffers
 			get {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 16);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				uint result = UIntPointer.ToUIntReader(ref cursor).Read();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 16);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				UIntPointer.ToUIntReader(ref cursor).Write(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
         }
 
@@ -1144,13 +1144,13 @@ namespace Buffers
 			get {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 20);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				uint result = UIntPointer.ToUIntReader(ref cursor).Read();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 20);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				UIntPointer.ToUIntReader(ref cursor).Write(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
         }
 
@@ -1158,13 +1158,13 @@ namespace Buffers
 			get {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 24);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				uint result = UIntPointer.ToUIntReader(ref cursor).Read();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 24);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				UIntPointer.ToUIntReader(ref cursor).Write(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
         }
 
@@ -1172,13 +1172,13 @@ namespace Buffers
 			get {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 28);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				uint result = UIntPointer.ToUIntReader(ref cursor).Read();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 28);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				UIntPointer.ToUIntReader(ref cursor).Write(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
         }
 
@@ -1217,13 +1217,13 @@ namespace Buffers
 			get {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 80);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				uint result = UIntPointer.ToUIntReader(ref cursor).Read();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 80);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				UIntPointer.ToUIntReader(ref cursor).Write(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
         }
 
@@ -1231,13 +1231,13 @@ namespace Buffers
 			get {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 84);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				uint result = UIntPointer.ToUIntReader(ref cursor).Read();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set {
 				BufferPointer position = BufferPointer.Add(ref this.buffer, 84);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref position);
-				UIntPointer.ToUIntReader(ref cursor).Write(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
         }
 

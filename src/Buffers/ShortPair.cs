@@ -15,13 +15,13 @@ namespace Buffers
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 0);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref position);
-				return ShortCursor.ToReader(ref cursor).exx();
+				return ShortCursor.ToReader(ref cursor).Read();
 			}
 			set
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 0);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref position);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 
@@ -31,13 +31,13 @@ namespace Buffers
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 2);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref position);
-				return ShortCursor.ToReader(ref cursor).exx();
+				return ShortCursor.ToReader(ref cursor).Read();
 			}
 			set
 			{
 				BufferPointer position = BufferPointer.Add(ref Buffer, 2);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref position);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 

@@ -13,14 +13,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 0);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ushort result = ShortCursor.ToReader(ref cursor).exx();
+				ushort result = ShortCursor.ToReader(ref cursor).Read();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 0);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 		public ushort High
@@ -29,14 +29,14 @@ namespace Buffers
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 2);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ushort result = ShortCursor.ToReader(ref cursor).exx();
+				ushort result = ShortCursor.ToReader(ref cursor).Read();
 				return result;
 			}
 			set
 			{
 				BufferPointer field = BufferPointer.Add(ref Buffer, 2);
 				ShortCursor cursor = ShortCursor.FromBuffer(ref field);
-				ShortCursor.ToReader(ref cursor).exw(value);
+				ShortCursor.ToReader(ref cursor).Write(value);
 			}
 		}
 

@@ -18,13 +18,13 @@ internal class WordCell
         get
         {
             BufferPointer pointer = BufferPointer.Add(ref Data, 0);
-            byte _ = BufferPointer.ToReader(ref pointer).hiw();
+            byte _ = BufferPointer.ToReader(ref pointer).ReadByte();
             return _;
         }
         set
         {
             BufferPointer pointer = BufferPointer.Add(ref Data, 0);
-            BufferPointer.ToReader(ref pointer).hiv(value);
+            BufferPointer.ToReader(ref pointer).WriteByte(value);
         }
     }
     
@@ -35,13 +35,13 @@ internal class WordCell
         get
         {
             BufferPointer pointer = BufferPointer.Add(ref Data, 1);
-            byte _ = BufferPointer.ToReader(ref pointer).hiw();
+            byte _ = BufferPointer.ToReader(ref pointer).ReadByte();
             return _;
         }
         set
         {
             BufferPointer pointer = BufferPointer.Add(ref Data, 1);
-            BufferPointer.ToReader(ref pointer).hiv(value);
+            BufferPointer.ToReader(ref pointer).WriteByte(value);
         }
     }
     

@@ -18,14 +18,14 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 0);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				ulong result = BufferCursor.ToReader(ref cursor).GetValue();
+				ulong result = BufferCursor.ToReader(ref cursor).ReadValue();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 0);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				BufferCursor.ToReader(ref cursor).SetValue(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 		public ulong Stamp
@@ -34,14 +34,14 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 8);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				ulong result = BufferCursor.ToReader(ref cursor).GetValue();
+				ulong result = BufferCursor.ToReader(ref cursor).ReadValue();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 8);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				BufferCursor.ToReader(ref cursor).SetValue(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 		public uint Size
@@ -50,14 +50,14 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 16);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
-				uint result = UIntPointer.ToUIntReader(ref cursor).GetValue();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 16);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref cursor).SetValue(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
 		}
 		public uint Weight
@@ -66,14 +66,14 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 20);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
-				uint result = UIntPointer.ToUIntReader(ref cursor).GetValue();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 20);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref cursor).SetValue(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
 		}
 		public Record6(Record6 source)

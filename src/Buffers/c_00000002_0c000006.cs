@@ -18,14 +18,14 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 0);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
-				uint result = UIntPointer.ToUIntReader(ref cursor).GetValue();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 0);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref cursor).SetValue(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
 		}
 		/// <summary>
@@ -46,14 +46,14 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 20);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
-				uint result = UIntPointer.ToUIntReader(ref cursor).GetValue();
+				uint result = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 20);
 				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
-				UIntPointer.ToUIntReader(ref cursor).SetValue(value);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 			}
 		}
 		public ulong Ticks
@@ -62,14 +62,14 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 24);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				ulong result = BufferCursor.ToReader(ref cursor).GetValue();
+				ulong result = BufferCursor.ToReader(ref cursor).ReadValue();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 24);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				BufferCursor.ToReader(ref cursor).SetValue(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 		public ulong Hash
@@ -78,14 +78,14 @@ namespace Buffers
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 32);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				ulong result = BufferCursor.ToReader(ref cursor).GetValue();
+				ulong result = BufferCursor.ToReader(ref cursor).ReadValue();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 32);
 				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-				BufferCursor.ToReader(ref cursor).SetValue(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 		[SpecialName]
@@ -261,13 +261,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 0);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 0);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public byte Second
@@ -275,13 +275,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 1);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 1);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public BytePair(BytePair source)
@@ -349,13 +349,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 10);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 10);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public Frame2(Frame2 source)
@@ -417,13 +417,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 0);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 0);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public byte Second
@@ -431,13 +431,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 1);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 1);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public FlagPair(FlagPair source)

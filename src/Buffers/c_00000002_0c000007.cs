@@ -16,13 +16,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 0);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 0);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public byte Flag1
@@ -30,13 +30,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 1);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 1);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public byte Flag2
@@ -44,13 +44,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 2);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 2);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public byte Flag3
@@ -58,13 +58,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 3);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 3);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public byte Flag4
@@ -72,13 +72,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 4);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 4);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public byte Flag5
@@ -86,13 +86,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 5);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 5);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public byte Flag6
@@ -100,13 +100,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 6);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 6);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public byte Flag7
@@ -114,13 +114,13 @@ namespace Buffers
 			get
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 7);
-				byte result = BufferPointer.ToReader(ref pointer).GetValue();
+				byte result = BufferPointer.ToReader(ref pointer).ReadByte();
 				return result;
 			}
 			set
 			{
 				BufferPointer pointer = BufferPointer.Add(ref Data, 7);
-				BufferPointer.ToReader(ref pointer).SetValue(value);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 			}
 		}
 		public ByteBlock(ByteBlock source)

@@ -264,14 +264,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 0);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 0);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -281,14 +281,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 4);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 4);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -298,14 +298,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 8);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 8);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -315,14 +315,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 12);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 12);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -346,14 +346,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 24);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 24);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -377,14 +377,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 36);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 36);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -394,14 +394,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 40);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 40);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -411,14 +411,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 44);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 44);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -428,14 +428,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 48);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 48);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -445,14 +445,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 52);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 52);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -462,14 +462,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 56);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 56);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -479,14 +479,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 60);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 60);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -814,14 +814,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 0);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 0);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -833,7 +833,7 @@ namespace Buffers
                 // The 16-bit fields use ShortCursor rather than UIntPointer, so only 2 bytes are
                 // read or written and the neighbouring half is left alone.
                 ShortCursor field = ShortCursor.FromBuffer(ref offset);
-                ushort result = ShortCursor.ToReader(ref field).ReadValue();
+                ushort result = ShortCursor.ToReader(ref field).Read();
                 return result;
             }
             set
@@ -841,7 +841,7 @@ namespace Buffers
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 4);
                 ShortCursor field = ShortCursor.FromBuffer(ref offset);
                 // The value passed in is already a ushort, so this cast drops no bits.
-                ShortCursor.ToReader(ref field).WriteValue((ushort)value);
+                ShortCursor.ToReader(ref field).Write((ushort)value);
             }
         }
 
@@ -851,14 +851,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 6);
                 ShortCursor field = ShortCursor.FromBuffer(ref offset);
-                ushort result = ShortCursor.ToReader(ref field).ReadValue();
+                ushort result = ShortCursor.ToReader(ref field).Read();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 6);
                 ShortCursor field = ShortCursor.FromBuffer(ref offset);
-                ShortCursor.ToReader(ref field).WriteValue((ushort)value);
+                ShortCursor.ToReader(ref field).Write((ushort)value);
             }
         }
 
@@ -868,14 +868,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 8);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 8);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -885,14 +885,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 12);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 12);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -1203,14 +1203,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 0);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 0);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -1220,14 +1220,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 4);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 4);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -1237,14 +1237,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 8);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 8);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -1254,14 +1254,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 12);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 12);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -1271,14 +1271,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 16);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 16);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -1288,14 +1288,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 20);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 20);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -1305,14 +1305,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 24);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 24);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -1322,14 +1322,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 28);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 28);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -1339,14 +1339,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 32);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 32);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 
@@ -1356,14 +1356,14 @@ namespace Buffers
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 36);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadValue();
+                uint result = (uint)UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return result;
             }
             set
             {
                 BufferPointer offset = BufferPointer.Add(ref this.Bytes, 36);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref offset);
-                UIntPointer.ToUIntReader(ref field).WriteValue(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
 

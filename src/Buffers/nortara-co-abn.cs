@@ -157,14 +157,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 272);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 272);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public byte Mode
@@ -172,13 +172,13 @@ namespace Buffers
             get
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 276);
-                byte value = BufferPointer.ToReader(ref pointer).Read();
+                byte value = BufferPointer.ToReader(ref pointer).ReadByte();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 276);
-                BufferPointer.ToReader(ref pointer).Write(value);
+                BufferPointer.ToReader(ref pointer).WriteByte(value);
             }
         }
         public byte Kind
@@ -186,13 +186,13 @@ namespace Buffers
             get
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 277);
-                byte value = BufferPointer.ToReader(ref pointer).Read();
+                byte value = BufferPointer.ToReader(ref pointer).ReadByte();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 277);
-                BufferPointer.ToReader(ref pointer).Write(value);
+                BufferPointer.ToReader(ref pointer).WriteByte(value);
             }
         }
         public BufferPointer Payload
@@ -309,14 +309,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 272);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 272);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public byte Mode
@@ -324,13 +324,13 @@ namespace Buffers
             get
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 276);
-                byte value = BufferPointer.ToReader(ref pointer).Read();
+                byte value = BufferPointer.ToReader(ref pointer).ReadByte();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 276);
-                BufferPointer.ToReader(ref pointer).Write(value);
+                BufferPointer.ToReader(ref pointer).WriteByte(value);
             }
         }
         public byte Kind
@@ -338,13 +338,13 @@ namespace Buffers
             get
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 277);
-                byte value = BufferPointer.ToReader(ref pointer).Read();
+                byte value = BufferPointer.ToReader(ref pointer).ReadByte();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 277);
-                BufferPointer.ToReader(ref pointer).Write(value);
+                BufferPointer.ToReader(ref pointer).WriteByte(value);
             }
         }
         public BufferPointer Payload
@@ -374,14 +374,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 944);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 944);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public BufferPointer Trailer
@@ -462,14 +462,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 16);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 16);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Value1
@@ -478,14 +478,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 20);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 20);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Value2
@@ -494,14 +494,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 24);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 24);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Value3
@@ -510,14 +510,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 28);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 28);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Value4
@@ -526,14 +526,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 32);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 32);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Value5
@@ -542,14 +542,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 36);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 36);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Value6
@@ -558,14 +558,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 40);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 40);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Value7
@@ -574,14 +574,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 44);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 44);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Value8
@@ -590,14 +590,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 48);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 48);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Value9
@@ -606,14 +606,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 52);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 52);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Value10
@@ -622,14 +622,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 56);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 56);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Value11
@@ -638,14 +638,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 60);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Buffer, 60);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public SmallRecord2(SmallRecord2 source)

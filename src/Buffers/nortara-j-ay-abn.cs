@@ -440,14 +440,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 0);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 0);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Flags
@@ -456,14 +456,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 4);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 4);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public ulong Stamp
@@ -472,14 +472,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 8);
                 BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-                ulong value = BufferCursor.ToReader(ref cursor).Read();
+                ulong value = BufferCursor.ToReader(ref cursor).ReadValue();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 8);
                 BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-                BufferCursor.ToReader(ref cursor).Write(value);
+                BufferCursor.ToReader(ref cursor).WriteValue(value);
             }
         }
         public uint Checksum
@@ -488,14 +488,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 16);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 16);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public uint Value20
@@ -504,14 +504,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 20);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 20);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public ulong Size
@@ -520,14 +520,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 24);
                 BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-                ulong value = BufferCursor.ToReader(ref cursor).Read();
+                ulong value = BufferCursor.ToReader(ref cursor).ReadValue();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 24);
                 BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-                BufferCursor.ToReader(ref cursor).Write(value);
+                BufferCursor.ToReader(ref cursor).WriteValue(value);
             }
         }
         public byte Kind
@@ -535,13 +535,13 @@ namespace Buffers
             get
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 32);
-                byte value = BufferPointer.ToReader(ref pointer).Read();
+                byte value = BufferPointer.ToReader(ref pointer).ReadByte();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 32);
-                BufferPointer.ToReader(ref pointer).Write(value);
+                BufferPointer.ToReader(ref pointer).WriteByte(value);
             }
         }
         public byte Mode
@@ -549,13 +549,13 @@ namespace Buffers
             get
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 33);
-                byte value = BufferPointer.ToReader(ref pointer).Read();
+                byte value = BufferPointer.ToReader(ref pointer).ReadByte();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 33);
-                BufferPointer.ToReader(ref pointer).Write(value);
+                BufferPointer.ToReader(ref pointer).WriteByte(value);
             }
         }
         public byte Level
@@ -563,13 +563,13 @@ namespace Buffers
             get
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 34);
-                byte value = BufferPointer.ToReader(ref pointer).Read();
+                byte value = BufferPointer.ToReader(ref pointer).ReadByte();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 34);
-                BufferPointer.ToReader(ref pointer).Write(value);
+                BufferPointer.ToReader(ref pointer).WriteByte(value);
             }
         }
         public byte Tag
@@ -577,13 +577,13 @@ namespace Buffers
             get
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 35);
-                byte value = BufferPointer.ToReader(ref pointer).Read();
+                byte value = BufferPointer.ToReader(ref pointer).ReadByte();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 35);
-                BufferPointer.ToReader(ref pointer).Write(value);
+                BufferPointer.ToReader(ref pointer).WriteByte(value);
             }
         }
         public uint Count
@@ -592,14 +592,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 36);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                uint value = UIntPointer.ToUIntReader(ref field).Read();
+                uint value = UIntPointer.ToUIntReader(ref field).ReadUInt();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 36);
                 UIntPointer field = UIntPointer.FromBufferPointer(ref pointer);
-                UIntPointer.ToUIntReader(ref field).Write(value);
+                UIntPointer.ToUIntReader(ref field).WriteUInt(value);
             }
         }
         public ulong Offset
@@ -608,14 +608,14 @@ namespace Buffers
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 40);
                 BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-                ulong value = BufferCursor.ToReader(ref cursor).Read();
+                ulong value = BufferCursor.ToReader(ref cursor).ReadValue();
                 return value;
             }
             set
             {
                 BufferPointer pointer = BufferPointer.Add(ref Memory, 40);
                 BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
-                BufferCursor.ToReader(ref cursor).Write(value);
+                BufferCursor.ToReader(ref cursor).WriteValue(value);
             }
         }
         /// <summary>

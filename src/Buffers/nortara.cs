@@ -21,7 +21,7 @@ namespace Buffers
 				// re-targets every property at once.
 				field = BufferPointer.Add(ref Segment, 0);
 				pointer = UIntPointer.FromBufferPointer(ref field);
-				result = UIntPointer.ToUIntReader(ref pointer).hja();
+				result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set {
@@ -29,7 +29,7 @@ namespace Buffers
 				UIntPointer pointer;
 				field = BufferPointer.Add(ref Segment, 0);
 				pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 
@@ -40,7 +40,7 @@ namespace Buffers
 				uint result;
 				field = BufferPointer.Add(ref Segment, 0x4);
 				pointer = UIntPointer.FromBufferPointer(ref field);
-				result = UIntPointer.ToUIntReader(ref pointer).hja();
+				result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set {
@@ -48,7 +48,7 @@ namespace Buffers
 				UIntPointer pointer;
 				field = BufferPointer.Add(ref Segment, 0x4);
 				pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 
@@ -60,7 +60,7 @@ namespace Buffers
 				// Timestamp is 8 bytes wide and fills the record up to HeaderSize (8 + 8 = 16).
 				field = BufferPointer.Add(ref Segment, 0x8);
 				cursor = BufferCursor.FromPointer(ref field);
-				result = BufferCursor.ToReader(ref cursor).hew();
+				result = BufferCursor.ToReader(ref cursor).ReadValue();
 				return result;
 			}
 			set {
@@ -68,7 +68,7 @@ namespace Buffers
 				BufferCursor cursor;
 				field = BufferPointer.Add(ref Segment, 0x8);
 				cursor = BufferCursor.FromPointer(ref field);
-				BufferCursor.ToReader(ref cursor).hev(value);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 			}
 		}
 
@@ -644,7 +644,7 @@ namespace Buffers
 				uint result;
 				field = BufferPointer.Add(ref segment, 0);
 				pointer = UIntPointer.FromBufferPointer(ref field);
-				result = UIntPointer.ToUIntReader(ref pointer).hja();
+				result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set {
@@ -652,7 +652,7 @@ namespace Buffers
 				UIntPointer pointer;
 				field = BufferPointer.Add(ref segment, 0);
 				pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 
@@ -663,7 +663,7 @@ namespace Buffers
 				uint result;
 				field = BufferPointer.Add(ref segment, 0x4);
 				pointer = UIntPointer.FromBufferPointer(ref field);
-				result = UIntPointer.ToUIntReader(ref pointer).hja();
+				result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set {
@@ -671,7 +671,7 @@ namespace Buffers
 				UIntPointer pointer;
 				field = BufferPointer.Add(ref segment, 0x4);
 				pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 
@@ -682,7 +682,7 @@ namespace Buffers
 				uint result;
 				field = BufferPointer.Add(ref segment, 0x8);
 				pointer = UIntPointer.FromBufferPointer(ref field);
-				result = UIntPointer.ToUIntReader(ref pointer).hja();
+				result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set {
@@ -690,7 +690,7 @@ namespace Buffers
 				UIntPointer pointer;
 				field = BufferPointer.Add(ref segment, 0x8);
 				pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 
@@ -701,7 +701,7 @@ namespace Buffers
 				uint result;
 				field = BufferPointer.Add(ref segment, 0xc);
 				pointer = UIntPointer.FromBufferPointer(ref field);
-				result = UIntPointer.ToUIntReader(ref pointer).hja();
+				result = UIntPointer.ToUIntReader(ref pointer).ReadUInt();
 				return result;
 			}
 			set {
@@ -709,7 +709,7 @@ namespace Buffers
 				UIntPointer pointer;
 				field = BufferPointer.Add(ref segment, 0xc);
 				pointer = UIntPointer.FromBufferPointer(ref field);
-				UIntPointer.ToUIntReader(ref pointer).hiz(value);
+				UIntPointer.ToUIntReader(ref pointer).WriteUInt(value);
 			}
 		}
 

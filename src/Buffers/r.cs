@@ -355,6 +355,11 @@ internal class ArchiveFileItem : IArchiveNode {
 		uint attributes = this.Attributes;
 		return attributes;
 	}
+	public virtual void Refresh(){
+		App.Bytes.ByteSearch.ReleaseFileState(this.Source);
+		App.Bytes.ByteSearch.ReleaseObject(this.Source);
+		this.Source = null;
+	}
 }
 /// <summary>
 /// Same two-pass listing and chunked extract as ArchiveFileItem, but over a StateHeader with

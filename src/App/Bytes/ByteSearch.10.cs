@@ -949,14 +949,14 @@ internal partial class ByteSearch {
 		for (n = 0; n < (uint)(count - 1); n++) {
 			at = Buffers.BufferPointer.Add (ref ds, (int)n * 512 + 510);
 			x = Buffers.ShortCursor.FromBuffer (ref at);
-			if (Buffers.ShortCursor.ToReader (ref x).ReadValue () != mark)
+			if (Buffers.ShortCursor.ToReader (ref x).Read () != mark)
 				return 0;
 		}
 
 		for (n = 0; n < (uint)(count - 1); n++) {
 			at = Buffers.BufferPointer.Add (ref ds, (int)n * 512 + 510);
 			x = Buffers.ShortCursor.FromBuffer (ref at);
-			Buffers.ShortCursor.ToReader (ref x).WriteValue (sig[(int)n + 1]);
+			Buffers.ShortCursor.ToReader (ref x).Write (sig[(int)n + 1]);
 		}
 		return 1;
 	}

@@ -58,7 +58,7 @@ internal partial class ByteSearch
 			switch( state )  {
 			case 0:
 				// Text seen before '<' is reported as kind 0, even when it is empty.
-				if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x3C) { /* '<' */
+				if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x3C) { /* '<' */
 					NativeString token = new NativeString();
 					BytePointer tokenStart;
 					tokenStart = BytePointer.Add( ref text, (int)(start));
@@ -69,7 +69,7 @@ internal partial class ByteSearch
 					}
 					state = 1; // change state
 					pos += tokenLength;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x3E) { /* '>' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x3E) { /* '>' */
 					return 0; // PARSE_ERROR;
 				} else {
 					pos += tokenLength; // advance
@@ -78,25 +78,25 @@ internal partial class ByteSearch
 			case 1:
 				if (IsWhitespace( current, tokenLength) !=  0) {
 					pos += tokenLength; // advance
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x2F) { /* '/' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x2F) { /* '/' */
 					state = 5; // change state
 					pos += tokenLength;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x3F) { /* '?' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x3F) { /* '?' */
 					state = 7; // change state
 					pos += tokenLength;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x21) { /* '!' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x21) { /* '!' */
 					pos += tokenLength; // advance!
 					current = BytePointer.Add(ref text, (int)pos);
 					remaining = length - pos;
 					if (InvokeMeasure (current, remaining, ref tokenLength, 2) == 0) {
 						return 0; // PARSE_ERROR;
-					} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x2D) { /* '-' */
+					} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x2D) { /* '-' */
 						pos += tokenLength;
 						current = BytePointer.Add( ref text, (int)(pos));
 						remaining = length - pos;
 						if (InvokeMeasure (current, remaining, ref tokenLength, 2) == 0) { 
 							return 0; // PARSE_ERROR
-						} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x2D) { /* '-' */
+						} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x2D) { /* '-' */
 							state = 10; // change state
 							pos += tokenLength;
 							start = pos; // starts here
@@ -108,9 +108,9 @@ internal partial class ByteSearch
 					}
 				} else {
 					if (tokenLength == 1) { 
-						if ((BytePointer.ToHandle(ref current).end() == 0x3C) || (BytePointer.ToHandle(ref current).end() == 0x3E) || 
-							(BytePointer.ToHandle(ref current).end() == 0x27) || (BytePointer.ToHandle(ref current).end() == 0x22) || 
-							(BytePointer.ToHandle(ref current).end() == 0x3D)) {
+						if ((BytePointer.ToHandle(ref current).ReadByte() == 0x3C) || (BytePointer.ToHandle(ref current).ReadByte() == 0x3E) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x27) || (BytePointer.ToHandle(ref current).ReadByte() == 0x22) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x3D)) {
 							return 0; // PARSE_ERROR;
 						}
 					}
@@ -131,7 +131,7 @@ internal partial class ByteSearch
 					}
 					state = 3; // change state
 					pos += tokenLength;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x3E) { /* '>' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x3E) { /* '>' */
 					NativeString token = new NativeString();
 					BytePointer tokenStart;
 					tokenStart = BytePointer.Add( ref text, (int)(start) );
@@ -148,7 +148,7 @@ internal partial class ByteSearch
 					state = 0; // change state
 					pos += tokenLength;
 					start = pos; // start new token
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x2F) { /* '/' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x2F) { /* '/' */
 					NativeString token;
 					token = default(NativeString);
 					BytePointer tokenStart;
@@ -167,8 +167,8 @@ internal partial class ByteSearch
 					pos += tokenLength;
 				} else { 
 					if (tokenLength == 1) { 
-						if ((BytePointer.ToHandle(ref current).end() == 0x3C) || (BytePointer.ToHandle(ref current).end() == 0x27) || 
-							(BytePointer.ToHandle(ref current).end() == 0x22) || (BytePointer.ToHandle(ref current).end() == 0x3D)) {
+						if ((BytePointer.ToHandle(ref current).ReadByte() == 0x3C) || (BytePointer.ToHandle(ref current).ReadByte() == 0x27) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x22) || (BytePointer.ToHandle(ref current).ReadByte() == 0x3D)) {
 							return 0; // PARSE_ERROR;
 						}
 					}
@@ -178,7 +178,7 @@ internal partial class ByteSearch
 			case 3:
 				if (IsWhitespace( current, tokenLength) !=  0) {
 					pos += tokenLength;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x3E) { /* '>' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x3E) { /* '>' */
 					NativeString token;
 					token = default(NativeString);
 					token.Bytes = current;
@@ -189,7 +189,7 @@ internal partial class ByteSearch
 					state = 0; // change state
 					pos += tokenLength;
 					start = pos; // start new token
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x2F) { /* '/' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x2F) { /* '/' */
 					NativeString token;
 					token = default(NativeString);
 					token.Bytes = current;
@@ -201,8 +201,8 @@ internal partial class ByteSearch
 					pos += tokenLength;
 				} else  {
 					if (tokenLength == 1) { 
-						if ((BytePointer.ToHandle(ref current).end() == 0x3C) || (BytePointer.ToHandle(ref current).end() == 0x27) || 
-							(BytePointer.ToHandle(ref current).end() == 0x22) || (BytePointer.ToHandle(ref current).end() == 0x3D)) {
+						if ((BytePointer.ToHandle(ref current).ReadByte() == 0x3C) || (BytePointer.ToHandle(ref current).ReadByte() == 0x27) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x22) || (BytePointer.ToHandle(ref current).ReadByte() == 0x3D)) {
 							return 0; // PARSE_ERROR;
 						}
 					}
@@ -217,7 +217,7 @@ internal partial class ByteSearch
 			case 4:
 				if (IsWhitespace( current, tokenLength) !=  0) {
 					pos += tokenLength;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x3E) { /* '>' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x3E) { /* '>' */
 					state = 0; // change state
 					pos += tokenLength;
 					start = pos; // start new token
@@ -230,9 +230,9 @@ internal partial class ByteSearch
 					pos += tokenLength; 
 				} else {
 					if (tokenLength == 1) { 
-						if ((BytePointer.ToHandle(ref current).end() == 0x2F) || (BytePointer.ToHandle(ref current).end() == 0x3C) || 
-							(BytePointer.ToHandle(ref current).end() == 0x3E) || (BytePointer.ToHandle(ref current).end() == 0x27) || 
-							(BytePointer.ToHandle(ref current).end() == 0x22) || (BytePointer.ToHandle(ref current).end() == 0x3D)) {
+						if ((BytePointer.ToHandle(ref current).ReadByte() == 0x2F) || (BytePointer.ToHandle(ref current).ReadByte() == 0x3C) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x3E) || (BytePointer.ToHandle(ref current).ReadByte() == 0x27) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x22) || (BytePointer.ToHandle(ref current).ReadByte() == 0x3D)) {
 							return 0; // PARSE_ERROR;
 						}
 					}
@@ -253,7 +253,7 @@ internal partial class ByteSearch
 					}
 					state = 4; // change state
 					pos += tokenLength;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x3E) { /* '>' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x3E) { /* '>' */
 					NativeString token = new NativeString();
 					BytePointer tokenStart;
 					tokenStart = BytePointer.Add( ref text, (int)(start) );
@@ -267,9 +267,9 @@ internal partial class ByteSearch
 					start = pos; // start new token
 				} else {
 					if (tokenLength == 1) { 
-						if ((BytePointer.ToHandle(ref current).end() == 0x2F) || (BytePointer.ToHandle(ref current).end() == 0x3C) || 
-							(BytePointer.ToHandle(ref current).end() == 0x27) || (BytePointer.ToHandle(ref current).end() == 0x22) ||
-							(BytePointer.ToHandle(ref current).end() == 0x3D)) {
+						if ((BytePointer.ToHandle(ref current).ReadByte() == 0x2F) || (BytePointer.ToHandle(ref current).ReadByte() == 0x3C) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x27) || (BytePointer.ToHandle(ref current).ReadByte() == 0x22) ||
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x3D)) {
 							return 0; // PARSE_ERROR;
 						}
 					}
@@ -281,10 +281,10 @@ internal partial class ByteSearch
 					pos += tokenLength; 
 				} else {
 					if (tokenLength == 1) { 
-						if ((BytePointer.ToHandle(ref current).end() == 0x3F) || (BytePointer.ToHandle(ref current).end() == 0x2F) || 
-							(BytePointer.ToHandle(ref current).end() == 0x3C) || (BytePointer.ToHandle(ref current).end() == 0x3E) || 
-							(BytePointer.ToHandle(ref current).end() == 0x27) || (BytePointer.ToHandle(ref current).end() == 0x22) ||
-							(BytePointer.ToHandle(ref current).end() == 0x3D)) {
+						if ((BytePointer.ToHandle(ref current).ReadByte() == 0x3F) || (BytePointer.ToHandle(ref current).ReadByte() == 0x2F) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x3C) || (BytePointer.ToHandle(ref current).ReadByte() == 0x3E) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x27) || (BytePointer.ToHandle(ref current).ReadByte() == 0x22) ||
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x3D)) {
 							return 0; // PARSE_ERROR;
 						}
 					}
@@ -305,7 +305,7 @@ internal partial class ByteSearch
 					}
 					state = 9; // change state
 					pos += tokenLength;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x3F) { /* '?' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x3F) { /* '?' */
 					NativeString token;
 					token = default(NativeString);
 					token.Bytes = current;
@@ -317,9 +317,9 @@ internal partial class ByteSearch
 					pos += tokenLength;
 				} else {
 					if (tokenLength == 1) { 
-						if ((BytePointer.ToHandle(ref current).end() == 0x2F) || (BytePointer.ToHandle(ref current).end() == 0x3C) || 
-							(BytePointer.ToHandle(ref current).end() == 0x3E) || (BytePointer.ToHandle(ref current).end() == 0x27) || 
-							(BytePointer.ToHandle(ref current).end() == 0x22) || (BytePointer.ToHandle(ref current).end() == 0x3D)) {
+						if ((BytePointer.ToHandle(ref current).ReadByte() == 0x2F) || (BytePointer.ToHandle(ref current).ReadByte() == 0x3C) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x3E) || (BytePointer.ToHandle(ref current).ReadByte() == 0x27) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x22) || (BytePointer.ToHandle(ref current).ReadByte() == 0x3D)) {
 							return 0; // PARSE_ERROR;
 						}
 					}
@@ -329,7 +329,7 @@ internal partial class ByteSearch
 			case 9:
 				if (IsWhitespace( current, tokenLength) !=  0) {
 					pos += tokenLength;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x3F) { /* '?' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x3F) { /* '?' */
 					NativeString token = new NativeString();
 					BytePointer tokenStart;
 					tokenStart = BytePointer.Add( ref text, (int)(start));
@@ -342,9 +342,9 @@ internal partial class ByteSearch
 					pos += tokenLength;
 				} else {
 					if (tokenLength == 1) { 
-						if ((BytePointer.ToHandle(ref current).end() == 0x2F) || (BytePointer.ToHandle(ref current).end() == 0x3C) || 
-							(BytePointer.ToHandle(ref current).end() == 0x3E) || (BytePointer.ToHandle(ref current).end() == 0x27) || 
-							(BytePointer.ToHandle(ref current).end() == 0x22) || (BytePointer.ToHandle(ref current).end() == 0x3D)) {
+						if ((BytePointer.ToHandle(ref current).ReadByte() == 0x2F) || (BytePointer.ToHandle(ref current).ReadByte() == 0x3C) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x3E) || (BytePointer.ToHandle(ref current).ReadByte() == 0x27) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x22) || (BytePointer.ToHandle(ref current).ReadByte() == 0x3D)) {
 							return 0; // PARSE_ERROR;
 						}
 					}
@@ -359,7 +359,7 @@ internal partial class ByteSearch
 				// with the character after it is skipped as part of the comment. The comment body
 				// runs from start up to the first '-' of "--", and the '>' that follows is matched
 				// in state 4.
-				if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x2D) { /* '-' */
+				if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x2D) { /* '-' */
 					BytePointer next;
 					uint nextPos;
 					uint nextRemaining;
@@ -368,7 +368,7 @@ internal partial class ByteSearch
 					nextRemaining = length-nextPos;
 					if (InvokeMeasure (next, nextRemaining, ref nextLength, 2) == 0) { 
 						return 0; // PARSE_ERROR
-					} else if ( nextLength == 1 && BytePointer.ToHandle(ref next).end() == 0x2D) { /* '-' */
+					} else if ( nextLength == 1 && BytePointer.ToHandle(ref next).ReadByte() == 0x2D) { /* '-' */
 						NativeString token = new NativeString();
 						BytePointer tokenStart;
 						tokenStart = BytePointer.Add( ref text, (int)(start));
@@ -441,7 +441,7 @@ internal partial class ByteSearch
 					}
 					state = 8; // change state
 					pos += tokenLength;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x3D) { /* '=' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x3D) { /* '=' */
 					NativeString token = new NativeString();
 					BytePointer tokenStart;
 					tokenStart = BytePointer.Add( ref text, (int)(start) );
@@ -454,9 +454,9 @@ internal partial class ByteSearch
 					pos += tokenLength;
 				} else {
 					if (tokenLength == 1) { 
-						if ((BytePointer.ToHandle(ref current).end() == 0x2F) || (BytePointer.ToHandle(ref current).end() == 0x3C) || 
-							(BytePointer.ToHandle(ref current).end() == 0x3E) || (BytePointer.ToHandle(ref current).end() == 0x27) || 
-							(BytePointer.ToHandle(ref current).end() == 0x22)) {
+						if ((BytePointer.ToHandle(ref current).ReadByte() == 0x2F) || (BytePointer.ToHandle(ref current).ReadByte() == 0x3C) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x3E) || (BytePointer.ToHandle(ref current).ReadByte() == 0x27) || 
+							(BytePointer.ToHandle(ref current).ReadByte() == 0x22)) {
 							return 0; // PARSE_ERROR;
 						}
 					}
@@ -466,7 +466,7 @@ internal partial class ByteSearch
 			case 8:
 				if (IsWhitespace( current, tokenLength) !=  0) {
 					pos += tokenLength;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x3D) { /* '=' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x3D) { /* '=' */
 					state = 9; // change state
 					pos += tokenLength;
 				} else {  
@@ -476,11 +476,11 @@ internal partial class ByteSearch
 			case 9:
 				if (IsWhitespace( current, tokenLength) !=  0) {
 					pos += tokenLength;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x22) { /* '"' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x22) { /* '"' */
 					state = 10; // change state
 					pos += tokenLength;
 					start = pos;
-				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x27) { /* ASCII ''' */
+				} else if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x27) { /* ASCII ''' */
 					state = 11; // change state
 					pos += tokenLength;
 					start = pos;
@@ -491,7 +491,7 @@ internal partial class ByteSearch
 			case 10:
 				// Inside a quoted value any character except the matching quote is taken
 				// literally, including '<' and the other quote kind.
-				if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x22) { /* '"' */
+				if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x22) { /* '"' */
 					NativeString token = new NativeString();
 					BytePointer tokenStart;
 					tokenStart = BytePointer.Add( ref text, (int)(start));
@@ -508,7 +508,7 @@ internal partial class ByteSearch
 				}
 				break ;
 			case 11:
-				if (tokenLength == 1 && BytePointer.ToHandle(ref current).end() == 0x27) { /* ASCII ''' */
+				if (tokenLength == 1 && BytePointer.ToHandle(ref current).ReadByte() == 0x27) { /* ASCII ''' */
 					NativeString token = new NativeString();
 					BytePointer tokenStart;
 					tokenStart = BytePointer.Add( ref text, (int)(start));
@@ -539,8 +539,8 @@ internal partial class ByteSearch
 		if ( tokenLength != 1 )  {
 			return 0;
 		}
-		if ( (BytePointer.ToHandle(ref current).end() == 0x20) || (BytePointer.ToHandle(ref current).end() == 0x09) || 
-			(BytePointer.ToHandle(ref current).end() == 0x0D) || (BytePointer.ToHandle(ref current).end() == 0x0A) ) {
+		if ( (BytePointer.ToHandle(ref current).ReadByte() == 0x20) || (BytePointer.ToHandle(ref current).ReadByte() == 0x09) || 
+			(BytePointer.ToHandle(ref current).ReadByte() == 0x0D) || (BytePointer.ToHandle(ref current).ReadByte() == 0x0A) ) {
 			return 1;
 		} else {
 			return 0;

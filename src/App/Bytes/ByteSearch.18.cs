@@ -54,7 +54,7 @@ namespace App.Bytes
                             BufferCursor cursor = BufferCursor.FromPointer(ref pointers);
                             for (uint i = 0u; i < header.GetHeader().Length; i++)
                             {
-                                result = ReadExtentBlocksBelow(volume, SwapUInt64(BufferCursor.ToReader(ref cursor).ReadUInt64()), runs, ref count, level);
+                                result = ReadExtentBlocksBelow(volume, SwapUInt64(BufferCursor.ToReader(ref cursor).ReadValue()), runs, ref count, level);
                                 if (result != 0)
                                 {
                                     break;

@@ -16,7 +16,7 @@ namespace App.Bytes
             uint crc = seed;
             for (uint position = 0u; position < length; position += 1u)
             {
-                crc ^= (uint) BytePointer.ToHandle(ref data).end();
+                crc ^= (uint) BytePointer.ToHandle(ref data).ReadByte();
                 data = BytePointer.Add(ref data, 1);
                 crc = (crc >> 4) ^ crc_table[(int) crc & 15];
                 crc = (crc >> 4) ^ crc_table[(int) crc & 15];

@@ -1141,8 +1141,8 @@ namespace App.Bytes {
 						BytePointer qb = BytePointer.Add(ref right.Bytes, (int)i);
 
 						// Each side gives one raw byte at the current position.
-						byte c1 = BytePointer.ToHandle(ref qa).end();
-						byte c2 = BytePointer.ToHandle(ref qb).end();
+						byte c1 = BytePointer.ToHandle(ref qa).ReadByte();
+						byte c2 = BytePointer.ToHandle(ref qb).ReadByte();
 
 						// Just compare 1byte
 						if (c1 < c2)
