@@ -230,6 +230,45 @@ namespace Archives
         TextBox tagItem;
         string tagStr;
 
+        public HexEditDialog()
+        {
+            // If any step before the end throws, the finally block disposes the partly built form.
+            bool disp = false;
+
+            try
+            {
+                Data = new BufferPointer(16U);
+                tagStr = "";
+                Size = new System.Drawing.Size(
+                    ScaleX(27) - 8, ScaleY(8) + 12);
+                FormBorderStyle = FormBorderStyle.FixedDialog;
+                StartPosition = FormStartPosition.CenterParent;
+                ShowInTaskbar = false;
+
+                tagItem = ControlFactory.CreateTextBox(1, 1, 24, 2, 0);
+                Button okBtn = ControlFactory.CreateButton(10, 4, 7, 2,
+                    "OkButton", 1);
+                okBtn.Click += okButtonClick;
+                Button cancelBtn = ControlFactory.CreateButton(18, 4, 7, 2,
+                    "CancelButton", 2);
+                cancelBtn.Click += cancelButtonClick;
+                Controls.Add(tagItem);
+                Controls.Add(okBtn);
+                Controls.Add(cancelBtn);
+
+                AcceptButton = okBtn;
+                CancelButton = cancelBtn;
+                disp = true;
+            }
+            finally
+            {
+                if (!disp)
+                {
+                    Dispose(true);
+                }
+            }
+        }
+
         public DialogResult ShowHexDialog(IWin32Window f)
         {
             tagItem.Text = tagStr;

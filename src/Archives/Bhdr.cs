@@ -41,7 +41,7 @@ namespace Archives
             {
                 // The first pass uses an empty span, so EnumerateClusters only reports the entry
                 // count in tj.
-                CacheBlockSpan tx = CacheBlockSpan.dff(null);
+                CacheBlockSpan tx = CacheBlockSpan.FromValue(null);
                 ulong tj = 0;
                 int tk = ByteSearch.EnumerateClusters(Handle, ItemId, tx, ref tj);
                 if (tk != 0)
@@ -53,7 +53,7 @@ namespace Archives
                     // The second pass fills a buffer sized to the count from the first pass.
                     CacheBlockSpan rx = new CacheBlockSpan((uint)tj);
                     CacheBlockSpan qx = rx;
-                    if (CacheBlockSpan.dfg(qx, null))
+                    if (CacheBlockSpan.AreEqual(qx, null))
                     {
                         return -205;
                     }
@@ -76,7 +76,7 @@ namespace Archives
                                 // A single bad entry discards every entry already added. This
                                 // leaves Children empty but non-null, so later calls return 0
                                 // without retrying.
-                                tk = ra.ilu(ref qx.Blocks[qx.Offset + t], t);
+                                tk = ra.LoadFromCacheBlock(ref qx.Blocks[qx.Offset + t], t);
                                 if (tk != 0)
                                 {
                                     Children.Clear();
@@ -132,7 +132,7 @@ namespace Archives
             state.Owner = this;
             state.Children = entries;
             state.Path = path;
-            QuestionProgressDialog dialog = new QuestionProgressDialog(new QuestionProgressDialog.WorkerStartFunc(IArchiveNode.hfu), state);
+            QuestionProgressDialog dialog = new QuestionProgressDialog(new QuestionProgressDialog.WorkerStartFunc(ArchiveExtractor.ExtractWorker), state);
             dialog.ShowProgress(owner);
             return dialog.ResultCode;
         }
@@ -155,12 +155,12 @@ namespace Archives
             int k = ByteSearch.SeekEnumerationCluster(Handle, di, v.Flags, v.Size);
             if (k == 0)
             {
-                // The cursor walks the entry's byte count in steps of size. staff.bri holds the
+                // The cursor walks the entry's byte count in steps of size. staff.ChunkLength holds the
                 // length of the current chunk.
                 ByteSearch.InitChunkCursor(ref staff, size, 0, u);
                 while (ByteSearch.HasChunkRemaining(ref staff) != 0)
                 {
-                    k = ByteSearch.ReadEnumerationBytes(Handle, di, staff.bri, ti);
+                    k = ByteSearch.ReadEnumerationBytes(Handle, di, staff.ChunkLength, ti);
                     if (k != 0)
                         break;
 
@@ -168,7 +168,7 @@ namespace Archives
                     {
                         // Only the bytes read for this chunk are written, so a short final chunk
                         // does not write stale buffer data.
-                        ti.WriteTo(stm, (int)staff.bri);
+                        ti.WriteTo(stm, (int)staff.ChunkLength);
                     }
                     catch (Exception)
                     {
@@ -178,7 +178,7 @@ namespace Archives
 
                     // Progress is chunk index times chunk size. With size 4096 after three chunks
                     // this reports 12288 of u.
-                    if (!proc((ulong)staff.brj * (ulong)staff.brg, u, obj))
+                    if (!proc((ulong)staff.ChunkIndex * (ulong)staff.ChunkSize, u, obj))
                     {
                         k = 1;
                         break;
@@ -343,7 +343,7 @@ namespace Archives
             state.Owner = this;
             state.Children = entries;
             state.Path = path;
-            QuestionProgressDialog dialog = new QuestionProgressDialog(new QuestionProgressDialog.WorkerStartFunc(IArchiveNode.hfu), state);
+            QuestionProgressDialog dialog = new QuestionProgressDialog(new QuestionProgressDialog.WorkerStartFunc(ArchiveExtractor.ExtractWorker), state);
             dialog.ShowProgress(owner);
             return dialog.ResultCode;
         }
@@ -368,13 +368,13 @@ namespace Archives
                 ByteSearch.InitChunkCursor(ref staff, size, 0, u);
                 while (ByteSearch.HasChunkRemaining(ref staff) != 0)
                 {
-                    k = ByteSearch.WriteFileData(Device, di, staff.bri, ti);
+                    k = ByteSearch.WriteFileData(Device, di, staff.ChunkLength, ti);
                     if (k != 0)
                         break;
 
                     try
                     {
-                        ti.WriteTo(stm, (int)staff.bri);
+                        ti.WriteTo(stm, (int)staff.ChunkLength);
                     }
                     catch (Exception)
                     {
@@ -382,7 +382,7 @@ namespace Archives
                         break;
                     }
 
-                    if (!proc((ulong)staff.brj * (ulong)staff.brg, u, obj))
+                    if (!proc((ulong)staff.ChunkIndex * (ulong)staff.ChunkSize, u, obj))
                     {
                         k = 1;
                         break;
@@ -539,7 +539,7 @@ namespace Archives
             state.Owner = this;
             state.Children = entries;
             state.Path = path;
-            QuestionProgressDialog dialog = new QuestionProgressDialog(new QuestionProgressDialog.WorkerStartFunc(IArchiveNode.hfu), state);
+            QuestionProgressDialog dialog = new QuestionProgressDialog(new QuestionProgressDialog.WorkerStartFunc(ArchiveExtractor.ExtractWorker), state);
             dialog.ShowProgress(owner);
             return dialog.ResultCode;
         }
@@ -558,19 +558,19 @@ namespace Archives
             if (di == null)
                 return -205;
             ByteSearch.ResetParserState(Device, di);
-            int k = ByteSearch.akl(Device, di, v.Crc);
+            int k = ByteSearch.OpenHfsFork(Device, di, v.Crc);
             if (k == 0)
             {
                 ByteSearch.InitChunkCursor(ref staff, size, 0, u);
                 while (ByteSearch.HasChunkRemaining(ref staff) != 0)
                 {
-                    k = ByteSearch.CopyDataBlocks(Device, di, staff.bri, ti);
+                    k = ByteSearch.CopyDataBlocks(Device, di, staff.ChunkLength, ti);
                     if (k != 0)
                         break;
 
                     try
                     {
-                        ti.WriteTo(stm, (int)staff.bri);
+                        ti.WriteTo(stm, (int)staff.ChunkLength);
                     }
                     catch (Exception)
                     {
@@ -578,7 +578,7 @@ namespace Archives
                         break;
                     }
 
-                    if (!proc((ulong)staff.brj * (ulong)staff.brg, u, obj))
+                    if (!proc((ulong)staff.ChunkIndex * (ulong)staff.ChunkSize, u, obj))
                     {
                         k = 1;
                         break;
@@ -618,7 +618,7 @@ namespace Archives
         /// </summary>
         public virtual void Refresh()
         {
-            ByteSearch.ajt(Device);
+            ByteSearch.CloseHfsVolume(Device);
             ByteSearch.ReleaseObject(Device);
             Device = null;
         }

@@ -30,7 +30,7 @@ namespace Archives
 
                 Buffers.NativeString pPath = new Buffers.NativeString();
                 App.Bytes.ByteSearch.AssignBytes(ref pPath, pDir);
-                String hstrXml = pPath.bky();
+                String hstrXml = pPath.ToText();
 
                 XmlDocument XDoc = new XmlDocument();
                 // A null resolver keeps the parser from fetching external DTDs or entities named
@@ -136,7 +136,7 @@ namespace Archives
                 Buffers.StringBuffer pProperty = new Buffers.StringBuffer(260);
                 Buffers.StringBuffer pmIdName = new Buffers.StringBuffer();
                 App.Bytes.ByteSearch.InitBuffer(ref pmIdName, pVdi.diskId, 0, 260);
-                if (App.Bytes.ByteSearch.avp(ref pVdiPath, ref pParentPath, ref pProperty, ref pmIdName) == 0)
+                if (App.Bytes.ByteSearch.ResolveRelativePath(ref pVdiPath, ref pParentPath, ref pProperty, ref pmIdName) == 0)
                 {
                     return false;
                 }
@@ -185,7 +185,7 @@ namespace Archives
                 Buffers.StringBuffer pProperty = new Buffers.StringBuffer(260);
                 Buffers.StringBuffer pmIdName = new Buffers.StringBuffer();
                 App.Bytes.ByteSearch.InitBuffer(ref pmIdName, pVdi.diskId, 0, 260);
-                if (App.Bytes.ByteSearch.avp(ref pVdiPath, ref pParentDir, ref pProperty, ref pmIdName) == 0)
+                if (App.Bytes.ByteSearch.ResolveRelativePath(ref pVdiPath, ref pParentDir, ref pProperty, ref pmIdName) == 0)
                 {
                     return false;
                 }
@@ -214,7 +214,7 @@ namespace Archives
         public class DiskEntry
         {
             public uint ParentIndex;
-            public Buffers.BufferPointer diskId;
+            public Buffers.BufferPointer diskId = new Buffers.BufferPointer(260U);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace Archives
                 App.Bytes.ByteSearch.AssignBytes(ref pVdiPath, pVdiSysPath);
 
                 TreeNode pVdiNode = new TreeNode();
-                pVdiNode.Text = pVdiPath.bky();
+                pVdiNode.Text = pVdiPath.ToText();
                 pVdiNode.Tag = i;
 
                 if (pVdi.ParentIndex == uint.MaxValue)

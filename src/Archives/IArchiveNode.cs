@@ -36,39 +36,39 @@ namespace Archives {
     internal class FileRecord : ArchiveEntry
     {
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsDirectory()
+        public override bool IsDirectory()
         {
             // Bit 0x10000000 of Attributes marks a directory; every other bit is ignored here.
             bool result = ((this.Attributes & 268435456U) > 0U ? 1 : 0) != 0;
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsVisible()
+        public override bool IsVisible()
         {
             // An entry is hidden when the low 16 bits of Attributes equal 6, when the low two bits
             // of Flags equal 2, or when CompressedSize is below 15.
             bool result = (this.Attributes & 65535U) != 6U && (this.Flags & 3) != 2 && this.CompressedSize >= 15UL;
             return result;
         }
-        public virtual string GetName()
+        public override string GetName()
         {
             string result = this.Name;
             return result;
         }
-        public virtual ulong GetSize()
+        public override ulong GetSize()
         {
             ulong result = this.Size;
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsFile()
+        public override bool IsFile()
         {
             // Anything that is not a directory counts as a file, so no entry here is ever reported
             // as a link.
             bool result = ((!this.IsDirectory()) ? 1 : 0) != 0;
             return result;
         }
-        public virtual string GetTypeLabel()
+        public override string GetTypeLabel()
         {
             string result = null;
             if (this.IsDirectory())
@@ -82,7 +82,7 @@ namespace Archives {
             DateTime result = this.Created;
             return result;
         }
-        public virtual DateTime GetModified()
+        public override DateTime GetModified()
         {
             DateTime result = this.Modified;
             return result;
@@ -109,7 +109,7 @@ namespace Archives {
             uint result = this.Index;
             return result;
         }
-        public virtual IArchiveNode GetParent()
+        public override IArchiveNode GetParent()
         {
             IArchiveNode result = this.Parent;
             return result;
@@ -164,7 +164,7 @@ namespace Archives {
     internal class TarEntry : ArchiveEntry
     {
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsDirectory()
+        public override bool IsDirectory()
         {
             bool result = ((this.Mode & 61440) == 16384 ? 1 : 0) != 0;
             return result;
@@ -182,7 +182,7 @@ namespace Archives {
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsVisible()
+        public override bool IsVisible()
         {
             bool result;
             // "." and ".." are hidden, and so is every type other than directory, regular file or
@@ -201,24 +201,24 @@ namespace Archives {
             }
             return result;
         }
-        public virtual string GetName()
+        public override string GetName()
         {
             string result = this.Name;
             return result;
         }
-        public virtual ulong GetSize()
+        public override ulong GetSize()
         {
             ulong result = this.Size;
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsFile()
+        public override bool IsFile()
         {
             // Only regular files count as files; directories and symlinks do not.
             bool result = ((this.IsRegularFile()) ? 1 : 0) != 0;
             return result;
         }
-        public virtual string GetTypeLabel()
+        public override string GetTypeLabel()
         {
             string result;
             if (this.IsDirectory())
@@ -240,7 +240,7 @@ namespace Archives {
             DateTime result = this.Created;
             return result;
         }
-        public virtual DateTime GetModified()
+        public override DateTime GetModified()
         {
             DateTime result = this.Modified;
             return result;
@@ -262,7 +262,7 @@ namespace Archives {
             string result = String.Format("{0,8:X8}", this.Checksum);
             return result;
         }
-        public virtual IArchiveNode GetParent()
+        public override IArchiveNode GetParent()
         {
             IArchiveNode result = this.Parent;
             return result;
@@ -281,19 +281,19 @@ namespace Archives {
         public int LoadFromTarHeader(ref Element st, uint offset)
         {
             this.Mode = st.Mode;
-            this.Name = st.Name.ToText();
+            this.Name = st.NameText.ToText();
             this.Size = st.Size;
             // Timestamps are seconds since 1970-01-01 with DateTimeKind unspecified and no local
             // conversion. Multiplying by 10,000,000 turns seconds into 100 ns ticks, e.g. 86400
             // gives one day later, 1970-01-02.
             System.DateTime t = new System.DateTime(1970, 1, 1);
-            this.Created = t.AddTicks(st.CreateTime * 10000000L);
+            this.Created = t.AddTicks(st.ChangeTime * 10000000L);
             System.DateTime t2 = new System.DateTime(1970, 1, 1);
             this.Modified = t2.AddTicks(st.ModifyTime * 10000000L);
             System.DateTime t3 = new System.DateTime(1970, 1, 1);
             this.Accessed = t3.AddTicks(st.AccessTime * 10000000L);
-            this.Flags = st.Flags;
-            this.Checksum = st.Checksum;
+            this.Flags = st.Inode;
+            this.Checksum = st.BlockMask;
             this.Parent = null;
             this.Index = offset;
             int result = 0;
@@ -323,7 +323,7 @@ namespace Archives {
     internal class CpioEntry : ArchiveEntry
     {
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsDirectory()
+        public override bool IsDirectory()
         {
             bool result = ((this.Mode & 61440) == 16384 ? 1 : 0) != 0;
             return result;
@@ -341,7 +341,7 @@ namespace Archives {
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsVisible()
+        public override bool IsVisible()
         {
             bool result;
             if (checked(this.Name.Length == 1 && this.Name[0] == '.') || (checked(this.Name.Length == 2 && this.Name[0] == '.' && this.Name[1] == '.')))
@@ -356,23 +356,23 @@ namespace Archives {
             }
             return result;
         }
-        public virtual string GetName()
+        public override string GetName()
         {
             string result = this.Name;
             return result;
         }
-        public virtual ulong GetSize()
+        public override ulong GetSize()
         {
             ulong result = this.Size;
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsFile()
+        public override bool IsFile()
         {
             bool result = ((this.IsRegularFile()) ? 1 : 0) != 0;
             return result;
         }
-        public virtual string GetTypeLabel()
+        public override string GetTypeLabel()
         {
             string result;
             if (this.IsDirectory())
@@ -394,7 +394,7 @@ namespace Archives {
             DateTime result = this.Created;
             return result;
         }
-        public virtual DateTime GetModified()
+        public override DateTime GetModified()
         {
             DateTime result = this.Modified;
             return result;
@@ -414,7 +414,7 @@ namespace Archives {
             string result = String.Format("{0,8:X8}", this.Checksum);
             return result;
         }
-        public virtual IArchiveNode GetParent()
+        public override IArchiveNode GetParent()
         {
             IArchiveNode result = this.Parent;
             return result;
@@ -475,7 +475,7 @@ namespace Archives {
     internal class FatEntry : ArchiveEntry
     {
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsDirectory()
+        public override bool IsDirectory()
         {
             bool result = ((this.Attributes & 16) > 0 ? 1 : 0) != 0;
             return result;
@@ -493,7 +493,7 @@ namespace Archives {
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsVisible()
+        public override bool IsVisible()
         {
             bool result;
             // Hides the "." and ".." entries. Since IsRegularFile is the negation of IsDirectory,
@@ -510,23 +510,23 @@ namespace Archives {
             }
             return result;
         }
-        public virtual string GetName()
+        public override string GetName()
         {
             string result = this.Name;
             return result;
         }
-        public virtual ulong GetSize()
+        public override ulong GetSize()
         {
             ulong result = this.Size;
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsFile()
+        public override bool IsFile()
         {
             bool result = ((this.IsRegularFile()) ? 1 : 0) != 0;
             return result;
         }
-        public virtual string GetTypeLabel()
+        public override string GetTypeLabel()
         {
             string result;
             if (this.IsDirectory())
@@ -548,7 +548,7 @@ namespace Archives {
             DateTime result = this.Created;
             return result;
         }
-        public virtual DateTime GetModified()
+        public override DateTime GetModified()
         {
             DateTime result = this.Modified;
             return result;
@@ -568,7 +568,7 @@ namespace Archives {
             string result = String.Format("{0,8:X8}", this.Checksum);
             return result;
         }
-        public virtual IArchiveNode GetParent()
+        public override IArchiveNode GetParent()
         {
             IArchiveNode result = this.Parent;
             return result;
@@ -580,6 +580,55 @@ namespace Archives {
         }
         public FatEntry()
         {
+        }
+        /// <summary>
+        /// Copies one directory entry read by EnumerateClusters. Kind 1 marks a long name in
+        /// UTF-16LE, Kind 0 a short 8.3 name in the program's code page. Always returns 0.
+        /// </summary>
+        public int LoadFromCacheBlock(ref CacheBlock st, uint offset)
+        {
+            if (st.Kind == 1)
+            {
+                this.Name = st.Owner.ToText(3U);
+            }
+            else
+            {
+                // A first byte of 0x05 stands for a name that really starts with 0xE5.
+                if (st.Owner.ByteLength > 0U && st.Payload[0] == 5)
+                {
+                    st.Payload[0] = 229;
+                }
+                this.Name = st.Owner.ToText();
+            }
+            this.Attributes = st.Flags;
+            this.Size = st.Serial;
+            this.Created = FatEntry.FromDosDateTime(st.Index, st.Count, st.Mode);
+            this.Modified = FatEntry.FromDosDateTime(st.Tag, st.Length, 0);
+            this.Accessed = FatEntry.FromDosDateTime(st.Limit, 0, 0);
+            // The first cluster becomes the child's ItemId in VolumeNode.GetEntry.
+            this.Flags = st.Timestamp;
+            this.Parent = null;
+            this.Index = offset;
+            int result = 0;
+            return result;
+        }
+        /// <summary>
+        /// Date and time as stored in a FAT entry; tenths is the 10 ms creation count (0..199).
+        /// A date that is zero or out of range gives DateTime.MinValue instead of throwing.
+        /// </summary>
+        public static DateTime FromDosDateTime(ushort date, ushort time, byte tenths)
+        {
+            int year = (int)App.Bytes.ByteSearch.ExtractDosYear(date) + 1980;
+            int month = (int)App.Bytes.ByteSearch.ExtractDosMonth(date);
+            int day = (int)App.Bytes.ByteSearch.ExtractDosDay(date);
+            int hour = (int)App.Bytes.ByteSearch.ExtractDosHour(time);
+            int minute = (int)App.Bytes.ByteSearch.ExtractDosMinute(time);
+            int second = (int)App.Bytes.ByteSearch.ExtractDosSecond(time) * 2 + (int)(tenths / 100);
+            if (month < 1 || month > 12 || day < 1 || day > DateTime.DaysInMonth(year, month) || hour > 23 || minute > 59 || second > 59)
+            {
+                return DateTime.MinValue;
+            }
+            return new DateTime(year, month, day, hour, minute, second, (int)(tenths % 100) * 10);
         }
         public byte Attributes;
         public string Name;
@@ -606,7 +655,7 @@ namespace Archives {
     internal class ZipEntry : ArchiveEntry
     {
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsDirectory()
+        public override bool IsDirectory()
         {
             bool result = ((this.Attributes & 16U) > 0U ? 1 : 0) != 0;
             return result;
@@ -624,7 +673,7 @@ namespace Archives {
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsVisible()
+        public override bool IsVisible()
         {
             bool result;
             if (checked(this.Name.Length == 1 && this.Name[0] == '.') || (checked(this.Name.Length == 2 && this.Name[0] == '.' && this.Name[1] == '.')))
@@ -639,23 +688,23 @@ namespace Archives {
             }
             return result;
         }
-        public virtual string GetName()
+        public override string GetName()
         {
             string result = this.Name;
             return result;
         }
-        public virtual ulong GetSize()
+        public override ulong GetSize()
         {
             ulong result = this.Size;
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsFile()
+        public override bool IsFile()
         {
             bool result = ((this.IsRegularFile()) ? 1 : 0) != 0;
             return result;
         }
-        public virtual string GetTypeLabel()
+        public override string GetTypeLabel()
         {
             string result;
             if (this.IsDirectory())
@@ -677,7 +726,7 @@ namespace Archives {
             DateTime result = this.Created;
             return result;
         }
-        public virtual DateTime GetModified()
+        public override DateTime GetModified()
         {
             DateTime result = this.Modified;
             return result;
@@ -697,7 +746,7 @@ namespace Archives {
             string result = String.Format("{0,8:X8}", this.Checksum);
             return result;
         }
-        public virtual IArchiveNode GetParent()
+        public override IArchiveNode GetParent()
         {
             IArchiveNode result = this.Parent;
             return result;
@@ -769,35 +818,35 @@ namespace Archives {
     internal class HfsEntry : ArchiveEntry
     {
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsDirectory()
+        public override bool IsDirectory()
         {
             bool result = this.IsDir;
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsVisible()
+        public override bool IsVisible()
         {
             // A null Name throws here.
             bool result = ((this.Name.Length > 0) ? 1 : 0) != 0;
             return result;
         }
-        public virtual string GetName()
+        public override string GetName()
         {
             string result = this.Name;
             return result;
         }
-        public virtual ulong GetSize()
+        public override ulong GetSize()
         {
             ulong result = this.Size;
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool IsFile()
+        public override bool IsFile()
         {
             bool result = ((!this.IsDirectory()) ? 1 : 0) != 0;
             return result;
         }
-        public virtual string GetTypeLabel()
+        public override string GetTypeLabel()
         {
             string result = null;
             if (this.IsDirectory())
@@ -811,7 +860,7 @@ namespace Archives {
             DateTime result = this.Created;
             return result;
         }
-        public virtual DateTime GetModified()
+        public override DateTime GetModified()
         {
             DateTime result = this.Modified;
             return result;
@@ -837,7 +886,7 @@ namespace Archives {
             uint result = this.Index;
             return result;
         }
-        public virtual IArchiveNode GetParent()
+        public override IArchiveNode GetParent()
         {
             IArchiveNode result = this.Parent;
             return result;

@@ -479,7 +479,7 @@ namespace Archives
 				{
 					ArchiveEntry dirNode = list[i];
 					// Only named directories get tree nodes. Files appear only in the file list.
-					if ((dirNode.IsDir()) && (dirNode.IsName()))
+					if ((dirNode.IsDirectory()) && (dirNode.IsVisible()))
 					{
 						// The index passed to GetEntry is the entry's position in the list, which
 						// is the same i used for ChildNodes.
@@ -895,51 +895,51 @@ namespace Archives
 			if (mi == null) return null;
 
 			uint num = 0;
-			for (uint da = 0; da < mi.PartNum; da++)
+			for (uint da = 0; da < mi.Count; da++)
 			{
 				IArchiveNode os = null;
 
 				// Checksum selects the file system reader as labelled in each branch. Values with
 				// no branch, and partitions that fail to mount, are skipped without any message.
-				if (mi.Parts[(int)da].Checksum == 0)
+				if (mi.Blocks[(int)da].Checksum == 0)
 				{
 					// NTFS
-					ArchiveFileItem ntfs = OpenNtfs(uio, BlockRecord.Clone(mi.Parts[(int)da]));
+					ArchiveFileItem ntfs = OpenNtfs(uio, BlockRecord.Clone(mi.Blocks[(int)da]));
 					if (ntfs == null) continue;
 					os = ntfs;
 				}
-				else if (mi.Parts[(int)da].Checksum == 1)
+				else if (mi.Blocks[(int)da].Checksum == 1)
 				{
 					// EXT2
-					PackedFileItem ext2 = OpenExt2(uio, BlockRecord.Clone(mi.Parts[(int)da]));
+					PackedFileItem ext2 = OpenExt2(uio, BlockRecord.Clone(mi.Blocks[(int)da]));
 					if (ext2 == null) continue;
 					os = ext2;
 				}
-				else if (mi.Parts[(int)da].Checksum == 3)
+				else if (mi.Blocks[(int)da].Checksum == 3)
 				{
 					// XFS
-					BlockFileItem xfs = OpenXfs(uio, BlockRecord.Clone(mi.Parts[(int)da]));
+					BlockFileItem xfs = OpenXfs(uio, BlockRecord.Clone(mi.Blocks[(int)da]));
 					if (xfs == null) continue;
 					os = xfs;
 				}
-				else if (mi.Parts[(int)da].Checksum == 2)
+				else if (mi.Blocks[(int)da].Checksum == 2)
 				{
 					// FAT*
-					VolumeNode fat = OpenFat(uio, BlockRecord.Clone(mi.Parts[(int)da]));
+					VolumeNode fat = OpenFat(uio, BlockRecord.Clone(mi.Blocks[(int)da]));
 					if (fat == null) continue;
 					os = fat;
 				}
-				else if (mi.Parts[(int)da].Checksum == 4)
+				else if (mi.Blocks[(int)da].Checksum == 4)
 				{
 					// exFAT
-					ExtendedVolumeNode exfat = OpenExFat(uio, BlockRecord.Clone(mi.Parts[(int)da]));
+					ExtendedVolumeNode exfat = OpenExFat(uio, BlockRecord.Clone(mi.Blocks[(int)da]));
 					if (exfat == null) continue;
 					os = exfat;
 				}
-				else if (mi.Parts[(int)da].Checksum == 6)
+				else if (mi.Blocks[(int)da].Checksum == 6)
 				{
 					// HFS*
-					PartitionNode hfs = OpenHfs(uio, BlockRecord.Clone(mi.Parts[(int)da]));
+					PartitionNode hfs = OpenHfs(uio, BlockRecord.Clone(mi.Blocks[(int)da]));
 					if (hfs == null) continue;
 					os = hfs;
 				}
@@ -1029,16 +1029,197 @@ namespace Archives
 				// Cancelling the dialog returns 1, not 0, and the image is not opened.
 				if (ic.ShowAddressDialog(this) != DialogResult.OK) return 1;
 
-				param.Cylinders = ic.SectorNumber;
-				param.TracksPerCylinder = ic.HeadNumber;
-				param.SectorPerTrack = ic.SectorIndex;
-				param.BytesPerSector = ic.BytesPerSector;
+				param.TotalSectors = ic.SectorNumber;
+				param.Heads = ic.HeadNumber;
+				param.SectorsPerTrack = ic.SectorIndex;
+				param.SectorSize = ic.BytesPerSector;
 				ret = ByteSearch.InvokeWithRef(uio, hf, 1, ic.OffsetValue, ref param);
 				if (ret != 0) return ret;
 
 				type = 0;
 				return 0;
 			}
+		}
+
+		/// <summary>
+		/// イメージファイルを開き、パーティションをツリーに表示します。
+		/// </summary>
+		/// <param name="fileName"></param>
+		private void OpenImageFile(string fileName)
+		{
+			// すでにあったら閉じる
+			this.CloseDisk();
+			this.treeView.Nodes.Clear();
+			this.listView.Items.Clear();
+			Text = "NORTARA";
+			this.diskStatusLabel.Text = "";
+
+			Buffers.Tag uio = ByteSearch.CreateDriver();
+			if (uio == null)
+			{
+				MessageBox.Show(ResourceLookup.GetText("NmMessage2"));
+				return;
+			}
+			ByteSearch.ResetDriver(uio);
+
+			// The openers take the path as terminated bytes in the platform's encoding. Mode 1
+			// opens read-only.
+			NativeString path = new NativeString(fileName, NativeString.EncodingKind);
+			BytePointer hf = path.Bytes;
+			byte type = 0;
+
+			// A VirtualBox settings file first; exist stays false when the file is not one.
+			bool exist = false;
+			int ret = ChainSelectionRunner.RunChainSelection(uio, hf, 1, ref exist, this);
+			if (!exist)
+			{
+				ByteSearch.ResetDriver(uio);
+				ret = ByteSearch.ExecuteDefault(uio, hf, 1);
+				if (ret == -210)
+				{
+					// 暗号化されたイメージは鍵を入力する
+					ret = this.OpenImageWithKey(uio, hf, fileName);
+				}
+				else if (ret == 0 && uio.Kind == 15)
+				{
+					// Parallels のスナップショットを選ぶ
+					ret = this.OpenImageSnapshot(uio, hf);
+				}
+
+				if (ret == -206)
+				{
+					// No format took the file: open it as a raw image.
+					ByteSearch.ResetDriver(uio);
+					ret = this.OpenImage(hf, uio, ref type);
+				}
+				else if (ret == 0)
+				{
+					// Floppy formats hold one volume and no partition table.
+					switch (uio.Kind)
+					{
+						case 26:
+						case 27:
+						case 28:
+						case 29:
+						case 30:
+						case 31:
+						case 33:
+							type = 1;
+							break;
+						default:
+							type = 0;
+							break;
+					}
+				}
+			}
+
+			switch (ret)
+			{
+				case 0:
+					// 成功した
+					break;
+				case 1:
+					// キャンセルされた
+					ByteSearch.CloseDriver(uio);
+					ByteSearch.ReleaseObject(uio);
+					return;
+				case -206:
+					MessageBox.Show(ResourceLookup.GetText("NmMessage3"));
+					ByteSearch.CloseDriver(uio);
+					ByteSearch.ReleaseObject(uio);
+					return;
+				case -216:
+					MessageBox.Show(ResourceLookup.GetText("SuMessage3"));
+					ByteSearch.CloseDriver(uio);
+					ByteSearch.ReleaseObject(uio);
+					return;
+				default:
+					MessageBox.Show(ResourceLookup.GetText("NmMessage2"));
+					ByteSearch.CloseDriver(uio);
+					ByteSearch.ReleaseObject(uio);
+					return;
+			}
+
+			// OpenPartitions shows its own message when nothing could be mounted.
+			Buffers.Cursor mi = this.OpenPartitions(uio, type);
+			if (mi == null)
+			{
+				ByteSearch.CloseDriver(uio);
+				ByteSearch.ReleaseObject(uio);
+				return;
+			}
+
+			this.diskHandle = uio;
+			this.diskInfo = mi;
+			Text = "NORTARA - " + Path.GetFileName(fileName);
+			this.diskStatusLabel.Text = fileName;
+		}
+
+		/// <summary>
+		/// 鍵を入力して暗号化されたイメージを開きます。
+		/// </summary>
+		/// <param name="uio"></param>
+		/// <param name="hf"></param>
+		/// <param name="fileName"></param>
+		/// <returns></returns>
+		private int OpenImageWithKey(Buffers.Tag uio, BytePointer hf, string fileName)
+		{
+			using (HexEditDialog dialog = new HexEditDialog())
+			{
+				dialog.Text = Path.GetFileName(fileName);
+				// Cancelling returns 1, and the image is not opened.
+				if (dialog.ShowHexDialog(this) != DialogResult.OK) return 1;
+
+				// Data holds the key padded with zeros to 16 bytes.
+				ByteSearch.ResetDriver(uio);
+				BytePointer key = BufferPointer.ToBytePointer(ref dialog.Data);
+				return ByteSearch.InvokeWithSpan(uio, hf, 1, key, 16);
+			}
+		}
+
+		/// <summary>
+		/// Parallels のディスク記述ファイルにスナップショットがあれば、開くものを選ばせます。
+		/// </summary>
+		/// <param name="uio"></param>
+		/// <param name="hf"></param>
+		/// <returns></returns>
+		private int OpenImageSnapshot(Buffers.Tag uio, BytePointer hf)
+		{
+			Node4 cache = new Node4();
+			ByteSearch.ResetCache(cache);
+			// With no snapshot beyond the base image, the image already opened stays open.
+			if (ByteSearch.ReadEntries(cache, hf) != 0 || cache.Size < 2)
+			{
+				ByteSearch.ReleaseCache(cache);
+				return 0;
+			}
+
+			int ret;
+			using (TreeSelectDialog dialog = new TreeSelectDialog())
+			{
+				// The base image's ParentGUID is the all-zero GUID, so the tree starts below it.
+				NativeString root = new NativeString("{00000000-0000-0000-0000-000000000000}", 2U);
+				ByteSearch.PopulateTreeNodes(cache, ref root, dialog.Tree.Nodes);
+				if (dialog.Tree.Nodes.Count == 0)
+				{
+					ByteSearch.ReleaseCache(cache);
+					return 0;
+				}
+				dialog.Tree.ExpandAll();
+				if (dialog.ShowDialog(this) != DialogResult.OK)
+				{
+					ByteSearch.ReleaseCache(cache);
+					return 1;
+				}
+
+				// The chosen GUID is a slice of the descriptor text; a terminated copy is passed on.
+				NativeString guid = new NativeString(dialog.Selection.ToText(2U), 2U);
+				ByteSearch.CloseDriver(uio);
+				ByteSearch.ResetDriver(uio);
+				ret = ByteSearch.InvokeSpan(uio, hf, 1, guid.Bytes);
+			}
+			ByteSearch.ReleaseCache(cache);
+			return ret;
 		}
 
 		/// <summary>
@@ -1202,6 +1383,11 @@ namespace Archives
 			}
 
 			TreeNode node = e.Node;
+			// The placeholder child of a folder that could not be read has no tag.
+			if (node.Tag == null)
+			{
+				return;
+			}
 			// This loads the folder on first selection, so GetChildren below is not null after a
 			// success.
 			int ret = this.BuildTree(node, false);
@@ -1223,29 +1409,29 @@ namespace Archives
 			for (int i = 0; i < dirEntry.GetChildren().Count; i++)
 			{
 				ArchiveEntry dirNode = dirEntry.GetChildren()[i];
-				if (!dirNode.IsName()) continue;
+				if (!dirNode.IsVisible()) continue;
 
 				string strSize;
 				// Entries without a numeric size show text from GetSizeStr instead. The size
 				// comparer still orders them by GetSize.
-				if (dirNode.IsSize())
+				if (dirNode.IsFile())
 				{
 					ulong uiSize = dirNode.GetSize();
 					strSize = uiSize.ToString(ResourceLookup.GetText("NmSizeFormat"));
 				}
 				else
 				{
-					strSize = dirNode.GetSizeStr();
+					strSize = dirNode.GetTypeLabel();
 				}
 
 				ListViewItem item = new ListViewItem(new string[] {
-				dirNode.GetDirName(),
+				dirNode.GetName(),
 				strSize,
-				dirNode.GetTime().ToString()
+				dirNode.GetModified().ToString()
 			}) { Tag = new ItemTag() { Entry = dirNode, Node = tag.ChildNodes[i] } };
 				// The image indexes follow the list image lists: 0 is the file icon and 1 is the
 				// closed folder icon.
-				item.ImageIndex = dirNode.IsDir() ? 1 : 0;
+				item.ImageIndex = dirNode.IsDirectory() ? 1 : 0;
 
 				this.listView.Items.Add(item);
 			}
@@ -1298,6 +1484,40 @@ namespace Archives
 			}
 		}
 
+		/// <summary>
+		/// フォームが持つ部品を解放します。
+		/// </summary>
+		private void ReleaseComponents()
+		{
+			// A form disposed without being closed still releases its disk.
+			if (this.treeView != null && this.listView != null)
+			{
+				this.CloseDisk();
+			}
+
+			// The image lists and the right-click menu are not child controls, so the form does
+			// not dispose them itself.
+			if (this.treeView != null && this.treeView.ImageList != null)
+			{
+				this.treeView.ImageList.Dispose();
+			}
+			if (this.listView != null)
+			{
+				if (this.listView.LargeImageList != null)
+				{
+					this.listView.LargeImageList.Dispose();
+				}
+				if (this.listView.SmallImageList != null)
+				{
+					this.listView.SmallImageList.Dispose();
+				}
+				if (this.listView.ContextMenuStrip != null)
+				{
+					this.listView.ContextMenuStrip.Dispose();
+				}
+			}
+		}
+
 		//---------------------------------------------------------------
 		// サイズ・日付・名前の比較用
 		//---------------------------------------------------------------
@@ -1316,17 +1536,17 @@ namespace Archives
 				int ret;
 				// Folders always sort before files. After that, names decide, using a
 				// culture-sensitive string.Compare.
-				if (node.IsDir() && !node2.IsDir())
+				if (node.IsDirectory() && !node2.IsDirectory())
 				{
 					ret = -1;
 				}
-				else if (!node.IsDir() && node2.IsDir())
+				else if (!node.IsDirectory() && node2.IsDirectory())
 				{
 					ret = 1;
 				}
 				else
 				{
-					ret = string.Compare(node.GetDirName(), node2.GetDirName());
+					ret = string.Compare(node.GetName(), node2.GetName());
 				}
 				return ret;
 			}
@@ -1359,19 +1579,19 @@ namespace Archives
 				ArchiveEntry node = ((ItemTag)item.Tag).Entry;
 				ArchiveEntry node2 = ((ItemTag)item2.Tag).Entry;
 				int ret;
-				if (node.IsDir() && !node2.IsDir())
+				if (node.IsDirectory() && !node2.IsDirectory())
 				{
 					ret = -1;
 				}
-				else if (!node.IsDir() && node2.IsDir())
+				else if (!node.IsDirectory() && node2.IsDirectory())
 				{
 					ret = 1;
 				}
-				else if (node.IsDir() && node2.IsDir())
+				else if (node.IsDirectory() && node2.IsDirectory())
 				{
 					// Folders have no meaningful size to compare, so two folders are ordered by
 					// name.
-					ret = string.Compare(node.GetDirName(), node2.GetDirName());
+					ret = string.Compare(node.GetName(), node2.GetName());
 				}
 				else
 				{
@@ -1389,7 +1609,7 @@ namespace Archives
 					{
 						// Entries of equal size fall back to name order, so ties have a stable
 						// order.
-						ret = string.Compare(node.GetDirName(), node2.GetDirName());
+						ret = string.Compare(node.GetName(), node2.GetName());
 					}
 				}
 				return ret;
@@ -1421,18 +1641,18 @@ namespace Archives
 				ArchiveEntry node = ((ItemTag)item.Tag).Entry;
 				ArchiveEntry node2 = ((ItemTag)item2.Tag).Entry;
 				int ret;
-				if (node.IsDir() && !node2.IsDir())
+				if (node.IsDirectory() && !node2.IsDirectory())
 				{
 					ret = -1;
 				}
-				else if (!node.IsDir() && node2.IsDir())
+				else if (!node.IsDirectory() && node2.IsDirectory())
 				{
 					ret = 1;
 				}
 				else
 				{
-					DateTime dtFir = node.GetTime();
-					DateTime dtSec = node2.GetTime();
+					DateTime dtFir = node.GetModified();
+					DateTime dtSec = node2.GetModified();
 					if (dtFir < dtSec)
 					{
 						ret = -1;
@@ -1444,7 +1664,7 @@ namespace Archives
 					else
 					{
 						// Entries with equal times fall back to name order.
-						ret = string.Compare(node.GetDirName(), node2.GetDirName());
+						ret = string.Compare(node.GetName(), node2.GetName());
 					}
 				}
 				return ret;

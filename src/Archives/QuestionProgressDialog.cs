@@ -22,6 +22,7 @@ namespace Archives
 
         private object pDoContinueParam;
         private volatile bool flgDoContinue;
+        private bool flgFinished;
 
         private delegate int WorkerFunc(QuestionProgressDialog pThis);
         private WorkerFunc pAsyncDelegate;
@@ -70,6 +71,7 @@ namespace Archives
             this.AcceptButton = pPdCancelButton;
 
             Load += new EventHandler(this.PrintVerifyDialog_Load);
+            FormClosing += new FormClosingEventHandler(this.PrintVerifyDialog_FormClosing);
         }
 
         /// <summary>
@@ -99,6 +101,19 @@ namespace Archives
 
             this.pAsyncDelegate = RunWorker;
             this.pAsyncDelegate.BeginInvoke(this, OnWorkerDone, this.pAsyncDelegate);
+        }
+
+        /// <summary>
+        /// Closing the window while the worker runs counts as Cancel. The window stays until the
+        /// worker has stopped, so its callbacks never reach a disposed form.
+        /// </summary>
+        private void PrintVerifyDialog_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (!this.flgFinished)
+            {
+                this.flgDoContinue = false;
+                e.Cancel = true;
+            }
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -247,6 +262,7 @@ namespace Archives
             }
             this.ResultCode = ic;
 
+            this.flgFinished = true;
             this.DialogResult = DialogResult.No;
         }
 

@@ -157,9 +157,9 @@ namespace Buffers
             }
             set
             {
-                // The setter does not replace the stored object; it calls Attach on the existing
+                // The setter does not replace the stored object; it calls CopyFrom on the existing
                 // Slot, so that slot must already be non-null.
-                Items[Offset + index].Attach(value);
+                Items[Offset + index].CopyFrom(value);
             }
         }
     }

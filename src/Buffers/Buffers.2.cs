@@ -495,6 +495,14 @@ namespace Buffers
 			BufferPointer.CopyFromBytes(ref bytes, ref this.Buffer, (int)EntryRecord4.RecordSize());
 			return this;
 		}
+
+		/// <summary>
+		/// 24 bytes: the last field, Timestamp, ends at byte 23.
+		/// </summary>
+		public static uint RecordSize()
+		{
+			return 24U;
+		}
 	}
 	internal struct BlockList3
 	{

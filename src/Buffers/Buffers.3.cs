@@ -300,6 +300,20 @@ namespace Buffers {
 			return @as;
 		}
 		
+		/// <summary>
+		/// Two lists are equal when both have no entry, or when their entries start at the same
+		/// buffer position; a missing entry stands for a null pointer.
+		/// </summary>
+		[SpecialName]
+		public static bool IsEqual(DirectoryEntryList @as, DirectoryEntryList by) {
+			BufferPointer left = (@as.Records == null) ? BufferPointer.FromValue(null) : DirectoryEntry.ToBuffer(@as.Records);
+			BufferPointer right = (by.Records == null) ? BufferPointer.FromValue(null) : DirectoryEntry.ToBuffer(by.Records);
+			if (@as.Records == null && by.Records == null) {
+				return true;
+			}
+			return BufferPointer.AreEqual(ref left, ref right);
+		}
+		
 		[SpecialName]
 		public static bool IsNotEqual(DirectoryEntryList @as, DirectoryEntryList by) {
 			int hn;
@@ -864,7 +878,13 @@ namespace Buffers {
 		
 		// Methods
 		[SpecialName]
-		public SectorInfo Attach(SectorInfo @as) {
+		public static SectorInfo Identity(SectorInfo @as) {
+			SectorInfo by = @as;
+			return by;
+		}
+		
+		[SpecialName]
+		public SectorInfo CopyFrom(SectorInfo @as) {
 			ByteSearch.CopyFieldValues(SectorInfo.Identity(@as), this);
 			SectorInfo by = this;
 			return by;
@@ -1000,16 +1020,15 @@ namespace Buffers {
 				ReleaseGeometry,
 				ReleaseController
 			};
-			// Positions 5 and 6 here hold TransferController and then TransferGeometry. The Read
-			// and Release tables list geometry before controller.
+			// Same order as the Read and Release tables: the index is the kind a probe found.
 			TransferTable = new TransferHandler[] {
 				TransferPartition,
 				TransferVolume,
 				TransferSession,
 				TransferFile,
 				TransferNode,
-				TransferController,
-				TransferGeometry
+				TransferGeometry,
+				TransferController
 			};
 		}
 

@@ -163,6 +163,16 @@ namespace Buffers
             return num1;
         }
 
+        /// <summary>
+        /// A memcmp: compares count bytes in order and returns -1, 0 or 1 at the first difference.
+        /// </summary>
+        public static int Compare(ref BytePointer str1, ref BytePointer str2, int count)
+        {
+            int num = str1.Buffer.CompareNibbles(str1.Offset, str2.Buffer, str2.Offset, count);
+            int num1 = num;
+            return num1;
+        }
+
         public static BytePointer Subtract(ref BytePointer str, int offset)
         {
             BytePointer pointer = new BytePointer(str.Buffer, str.Offset - offset);
@@ -220,6 +230,72 @@ namespace Buffers
             this.Bytes = pointer;
             // Example: a 5-char string gives ByteLength 10.
             this.ByteLength = (uint)(str.Length * 2);
+        }
+
+        /// <summary>
+        /// Encodes str with the given kind (0 Shift-JIS, 1 EUC-JP, 2 UTF-8, 3 UTF-16LE,
+        /// 4 UTF-16BE). ByteLength counts the encoded bytes; a zero terminator follows them.
+        /// </summary>
+        public NativeString(string str, uint encoding)
+        {
+            byte[] encoded = NativeString.GetEncoding(encoding).GetBytes(str);
+            uint terminator = (encoding == 3u || encoding == 4u) ? 2u : 1u;
+            byte[] numArray = new byte[encoded.Length + terminator];
+            System.Buffer.BlockCopy(encoded, 0, numArray, 0, encoded.Length);
+            this.Bytes = new BytePointer((NibbleSource)new ByteArrayMemory(numArray), 0);
+            this.ByteLength = (uint)encoded.Length;
+        }
+
+        /// <summary>
+        /// The .NET encoding for an encoding kind. A code page the runtime lacks falls back to
+        /// UTF-8.
+        /// </summary>
+        public static Encoding GetEncoding(uint encoding)
+        {
+            try
+            {
+                switch (encoding)
+                {
+                    case 0u:
+                        return Encoding.GetEncoding(932);
+                    case 1u:
+                        return Encoding.GetEncoding(51932);
+                    case 3u:
+                        return Encoding.Unicode;
+                    case 4u:
+                        return Encoding.BigEndianUnicode;
+                    default:
+                        return Encoding.UTF8;
+                }
+            }
+            catch (Exception)
+            {
+                return Encoding.UTF8;
+            }
+        }
+
+        public string ToText()
+        {
+            return this.ToText(EncodingKind);
+        }
+
+        /// <summary>
+        /// The text of the ByteLength bytes, decoded with the given kind. A string made by the
+        /// one-argument constructor holds UTF-16 chars and is read as such.
+        /// </summary>
+        public string ToText(uint encoding)
+        {
+            if (this.Bytes.Buffer is StringByteAccessor)
+            {
+                return this.ToString();
+            }
+            if (ReferenceEquals(this.Bytes.Buffer, null))
+            {
+                return string.Empty;
+            }
+            byte[] numArray = this.ToByteArray();
+            string str = NativeString.GetEncoding(encoding).GetString(numArray);
+            return str;
         }
 
         public override string ToString()
@@ -981,6 +1057,14 @@ namespace Buffers
         }
 
         /// <summary>
+        /// The fixed header is 32 bytes: eight little-endian words, the last one at 28.
+        /// </summary>
+        public static uint RecordSize()
+        {
+            return 32U;
+        }
+
+        /// <summary>
         /// Hands RecordSize() bytes of other to CopyFromBytes, with this header as the destination,
         /// and returns this.
         /// </summary>
@@ -1263,7 +1347,7 @@ namespace Buffers
 
         public static BytePointer ToBytePointer(PointerRange v1)
         {
-            BufferPointer data = HeaderRecord4.ToByteArray(v1.Source);
+            BufferPointer data = HeaderRecord4.ToSlice(v1.Source);
             BytePointer pointer = BufferPointer.ToBytePointer(ref data);
             return pointer;
         }
@@ -1280,8 +1364,8 @@ namespace Buffers
         /// </summary>
         public static bool AreEqual(PointerRange v1, PointerRange v2)
         {
-            BufferPointer right = HeaderRecord4.ToByteArray(v2.Source);
-            BufferPointer left = HeaderRecord4.ToByteArray(v1.Source);
+            BufferPointer right = HeaderRecord4.ToSlice(v2.Source);
+            BufferPointer left = HeaderRecord4.ToSlice(v1.Source);
             bool flag = BufferPointer.AreEqual(ref left, ref right);
             bool flag1 = flag;
             return flag1;
@@ -1342,7 +1426,7 @@ namespace Buffers
 
         public static BufferPointer ToBufferPointer(PointerArray v1)
         {
-            BufferPointer pointer = HeaderRecord4.ToByteArray(v1.head);
+            BufferPointer pointer = HeaderRecord4.ToSlice(v1.head);
             return pointer;
         }
 

@@ -35,7 +35,7 @@ internal struct ChunkArray
     
     [SpecialName()]
     public static BufferPointer ToBuffer(ChunkArray arg) {
-        BufferPointer temp2 = BufferRecord.cow(arg.chunk);
+        BufferPointer temp2 = BufferRecord.ToBufferPointer(arg.chunk);
         return temp2;
     }
     

@@ -55,7 +55,8 @@ internal struct ChunkReader
     
     [SpecialName()]
     public static BytePointer ToRaw(ChunkReader arg) {
-        BytePointer temp6 = BufferRecord.cow(arg.Chunks);
+        BufferPointer temp6Buffer = BufferRecord.ToBufferPointer(arg.Chunks);
+        BytePointer temp6 = BufferPointer.ToBytePointer(ref temp6Buffer);
         return temp6;
     }
     
@@ -68,8 +69,8 @@ internal struct ChunkReader
     [SpecialName()]
     [return: System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)]
     public static bool IsEqual(ChunkReader arg1, ChunkReader arg2) {
-        BufferPointer temp0 = BufferRecord.cow(arg2.Chunks);
-        BufferPointer temp1 = BufferRecord.cow(arg1.Chunks);
+        BufferPointer temp0 = BufferRecord.ToBufferPointer(arg2.Chunks);
+        BufferPointer temp1 = BufferRecord.ToBufferPointer(arg1.Chunks);
         bool _ = BufferPointer.AreEqual(ref temp1, ref temp0);
         return _;
     }

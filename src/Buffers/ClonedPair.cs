@@ -1135,6 +1135,14 @@ namespace Buffers
 			return result;
 		}
 
+		/// <summary>
+		/// The fields cover bytes 0 through 71, so one header is 72 bytes.
+		/// </summary>
+		public static uint HeaderSize()
+		{
+			return 72U;
+		}
+
 		public NativeHeader CopyFrom(NativeHeader source)
 		{
 			// Copies HeaderSize() bytes from source into this header's existing buffer. It keeps

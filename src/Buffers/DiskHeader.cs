@@ -3,7 +3,7 @@ namespace Buffers;
 /// <summary>
 /// Disk geometry and entry list; the fields have no defaults beyond zero and null.
 /// </summary>
-internal class DiskHeader
+internal struct DiskGeometry2
 {
 	public uint Cylinders;
 
@@ -11,15 +11,11 @@ internal class DiskHeader
 
 	public uint SectorsPerTrack;
 
-	public uint BytesPerSector;
+	public uint SectorSize;
 
 	public uint TotalSectors;
 
 	public uint Flags;
 
 	public FileEntry2[] Entries;
-
-	public DiskHeader()
-	{
-	}
 }

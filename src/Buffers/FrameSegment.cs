@@ -81,7 +81,7 @@ namespace Buffers {
             }
             set {
                 // Assigns into the existing Packer rather than replacing the array slot.
-                Items[Offset + index].Assign(value);
+                Items[Offset + index].CopyFrom(value);
             }
         }
     }

@@ -95,6 +95,11 @@ namespace Buffers
 			}
 		}
 
+		public static uint Size()
+		{
+			return 24U;
+		}
+
 		public Header4(Header4 source)
 		{
 			Buffer = source.Buffer;

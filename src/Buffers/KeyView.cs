@@ -43,7 +43,7 @@ namespace Buffers {
         }
 
         public static BytePointer Convert(KeyView view) {
-            BytePointer pointer = SmallRecord2.GetBuffer(view.Key);
+            BytePointer pointer = SmallRecord2.GetBytePointer(view.Key);
             return pointer;
         }
 

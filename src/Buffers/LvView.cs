@@ -59,7 +59,7 @@ namespace Buffers
         [SpecialName]
         public static BytePointer ToMemory(LvView view)
         {
-            BytePointer memory = Locator.ToPointer(view.Locator);
+            BytePointer memory = Locator.ToBytePointer(view.Locator);
             return memory;
         }
         [SpecialName]
@@ -67,6 +67,15 @@ namespace Buffers
         {
             Locator result = Locator;
             return result;
+        }
+        [SpecialName]
+        public static bool AreEqual(LvView left, LvView right)
+        {
+            // Equality compares the underlying pointers, not the Locator objects.
+            BufferPointer rightHandle = Locator.ToPointer(right.Locator);
+            BufferPointer leftHandle = Locator.ToPointer(left.Locator);
+            bool equal = BufferPointer.AreEqual(ref leftHandle, ref rightHandle);
+            return equal;
         }
         [SpecialName]
         public static bool AreNotEqual(LvView left, LvView right)

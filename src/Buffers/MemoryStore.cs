@@ -12,7 +12,7 @@ namespace Buffers
 		/// This copies count bytes from source into this store. It picks the copy direction so that
 		/// overlapping ranges in the same store are not overwritten before they are read.
 		/// </summary>
-		public virtual void CompareNibbles(int offset, NibbleSource source, int sourceOffset, int count)
+		public new virtual void CompareNibbles(int offset, NibbleSource source, int sourceOffset, int count)
 		{
 			// When the destination lies before the source, copying front to back reads each source
 			// byte before it is overwritten. Otherwise the copy runs back to front. For example,

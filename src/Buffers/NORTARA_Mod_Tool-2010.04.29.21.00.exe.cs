@@ -811,6 +811,7 @@ namespace Buffers
         public BufferPointer Buffer;
         public uint BlockSize;
         public uint BlockCount;
+        public uint SectorsPerBlock;
         public uint HeaderLength;
         public ulong DataOffset;
         public ulong DataLength;
@@ -928,6 +929,9 @@ namespace Buffers
         public ulong SecondaryOffset;
         public BufferCursor SecondaryTable;
         public uint SecondaryCount;
+        public ulong SecondarySize;
+        public ulong ClusterSize;
+        public ulong OffsetMask;
         public ulong DataOffset;
         public ulong DataSize;
         public ulong CachedIndex;
@@ -968,6 +972,7 @@ namespace Buffers
         public readonly ChannelConfig Channel;
         public UIntPointer Table;
         public uint Count;
+        public uint BlockStride;
         /// <summary>
         /// Points to another Decoder of the same type, which forms a chain of layers.
         /// </summary>
@@ -1097,11 +1102,67 @@ namespace Buffers
     internal struct Dispatcher
     {
         // Fields
-        public static FormatEntry[] Formats;
+        public static FormatEntry[] OpenHandlers;
         public static CloseEntry[] CloseHandlers;
         public static GeometryEntry[] GeometryHandlers;
         public static ReadEntry[] ReadHandlers;
-        public static DiskGeometry2[] Geometries;
+        public static DiskGeometry2[] KnownGeometries;
+
+        /// <summary>
+        /// Each format sits at the kind number its opener stores in Tag.Kind (0..34). Slots with
+        /// no format stay null; ExecuteAt skips them. KnownGeometries lists the raw floppy sizes
+        /// the floppy formats accept, in FindGeometry's search order.
+        /// </summary>
+        static Dispatcher()
+        {
+            OpenHandlers = new FormatEntry[35];
+            CloseHandlers = new CloseEntry[35];
+            GeometryHandlers = new GeometryEntry[35];
+            ReadHandlers = new ReadEntry[35];
+            Register(0, ByteSearch.OpenPrimary, CloseWriter, GetWriterGeometry, ReadFromWriter);
+            Register(9, ByteSearch.OpenSecondary, ClosePacker, GetPackerGeometry, ReadFromPacker);
+            Register(10, ByteSearch.OpenTertiary, CloseSlot, GetSlotGeometry, ReadFromSlot);
+            Register(14, ByteSearch.OpenQuaternary, CloseReader, GetReaderGeometry, ReadFromReader);
+            Register(15, ByteSearch.OpenQuinary, CloseScanner, GetScannerGeometry, ReadFromScanner);
+            Register(16, ByteSearch.OpenSenary, ClosePageWriter, GetPageWriterGeometry, ReadFromPageWriter);
+            Register(17, ByteSearch.OpenSeptenary, CloseTableWriter, GetTableWriterGeometry, ReadFromTableWriter);
+            Register(18, ByteSearch.OpenOctonary, CloseEncryptor, GetEncryptorGeometry, ReadFromEncryptor);
+            Register(19, ByteSearch.OpenNonary, CloseDecoder, GetDecoderGeometry, ReadFromDecoder);
+            Register(26, ByteSearch.OpenDenary, CloseFileHost, GetFileHostGeometry, ReadFromFileHost);
+            Register(27, ByteSearch.OpenUndenary, CloseIndexWriter, GetIndexWriterGeometry, ReadFromIndexWriter);
+            Register(28, ByteSearch.OpenDuodenary, CloseSplitter, GetSplitterGeometry, ReadFromSplitter);
+            Register(29, ByteSearch.OpenTredenary, CloseJoiner, GetJoinerGeometry, ReadFromJoiner);
+            Register(30, ByteSearch.OpenSession, CloseArchive, GetArchiveGeometry, ReadFromArchive);
+            Register(31, ByteSearch.OpenRecord, CloseLoader, GetLoaderGeometry, ReadFromLoader);
+            Register(33, ByteSearch.OpenBlock, CloseSaver, GetSaverGeometry, ReadFromSaver);
+            KnownGeometries = new DiskGeometry2[] {
+                Floppy(80, 8, 512),     // 640K 2DD
+                Floppy(80, 9, 512),     // 720K 2DD
+                Floppy(80, 15, 512),    // 1.2M 2HC
+                Floppy(77, 8, 1024),    // 1.25M 2HD
+                Floppy(80, 18, 512),    // 1.44M 2HD
+                Floppy(80, 36, 512)     // 2.88M 2ED
+            };
+        }
+
+        private static void Register(uint kind, FormatEntry open, CloseEntry close, GeometryEntry geometry, ReadEntry read)
+        {
+            OpenHandlers[kind] = open;
+            CloseHandlers[kind] = close;
+            GeometryHandlers[kind] = geometry;
+            ReadHandlers[kind] = read;
+        }
+
+        private static DiskGeometry2 Floppy(uint cylinders, uint sectorsPerTrack, uint sectorSize)
+        {
+            DiskGeometry2 geometry = new DiskGeometry2();
+            geometry.Cylinders = cylinders;
+            geometry.Heads = 2;
+            geometry.SectorsPerTrack = sectorsPerTrack;
+            geometry.SectorSize = sectorSize;
+            geometry.TotalSectors = cylinders * 2 * sectorsPerTrack;
+            return geometry;
+        }
 
         // Methods
         public static void CloseWriter(object @as)
@@ -1151,6 +1212,14 @@ namespace Buffers
         public static void CloseDecoder(object @as)
         {
             ByteSearch.DisposeLayeredState((Decoder) @as);
+        }
+
+        /// <summary>
+        /// ResetDiskState is the FDI call that closes the file (CloseDiskState only clears fields).
+        /// </summary>
+        public static void CloseFileHost(object @as)
+        {
+            ByteSearch.ResetDiskState((FileHost) @as);
         }
 
         public static void CloseIndexWriter(object @as)
@@ -1498,13 +1567,13 @@ namespace Buffers
     }
 
     /// <summary>
-    /// Position together with a block span. CopyFrom copies field values from another instance into
-    /// this one.
+    /// Partition list of an opened disk: Count volumes in Blocks. CopyFrom copies field values from
+    /// another instance into this one.
     /// </summary>
     internal class Cursor
     {
-        public uint Position;
-        public BlockSpan Span;
+        public uint Count;
+        public BlockSpan Blocks;
 
         // Methods
         [SpecialName]

@@ -128,7 +128,7 @@ namespace Buffers {
 		}
 		
 		public virtual
-		Array GetArray() {
+		Array ToArray() {
 			// Returns the live backing array, not a copy, so writes through it show up in this
 			// buffer.
 			return words;
@@ -996,6 +996,18 @@ namespace Buffers {
 		public Cell16
 		GetCell() {
 			return cell;
+		}
+		public static bool
+		IsEqual(Handle16 left,
+		Handle16 right) {
+			// A null cell counts as equal to a handle whose memory compares equal to an empty
+			// pointer.
+			if(left.cell == null && right.cell == null) {
+				return true;
+			}
+			BufferPointer rightMemory = (right.cell == null) ? BufferPointer.FromValue(null) : ToMemory(right);
+			BufferPointer leftMemory = (left.cell == null) ? BufferPointer.FromValue(null) : ToMemory(left);
+			return BufferPointer.AreEqual(ref leftMemory, ref rightMemory);
 		}
 		public static bool
 		IsNotEqual(Handle16 left,

@@ -44,7 +44,7 @@ namespace Buffers {
         }
 
         public static BytePointer Convert(NodeView2 view) {
-            BytePointer pointer = MediumRecord.GetBuffer(view.Node);
+            BytePointer pointer = MediumRecord.GetBytePointer(view.Node);
             return pointer;
         }
 

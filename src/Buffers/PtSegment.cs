@@ -53,6 +53,35 @@ namespace Buffers
             return result;
         }
         [SpecialName]
+        public static bool AreEqual(PtSegment left, PtSegment right)
+        {
+            bool result;
+            // A null address on either side is compared as a null BufferPointer.
+            if (left.address == null && right.address == null)
+            {
+                result = true;
+            }
+            else if (left.address == null)
+            {
+                BufferPointer rightHandle = ToHandle(right);
+                BufferPointer nullHandle = BufferPointer.FromValue(null);
+                result = BufferPointer.AreEqual(ref nullHandle, ref rightHandle);
+            }
+            else if (right.address == null)
+            {
+                BufferPointer nullHandle = BufferPointer.FromValue(null);
+                BufferPointer leftHandle = ToHandle(left);
+                result = BufferPointer.AreEqual(ref leftHandle, ref nullHandle);
+            }
+            else
+            {
+                BufferPointer rightHandle = ToHandle(right);
+                BufferPointer leftHandle = ToHandle(left);
+                result = BufferPointer.AreEqual(ref leftHandle, ref rightHandle);
+            }
+            return result;
+        }
+        [SpecialName]
         public static bool AreNotEqual(PtSegment left, PtSegment right)
         {
             bool differs;

@@ -61,7 +61,7 @@ namespace Buffers
         public static BytePointer ToMemory(PtView view)
         {
             // Converts the stored Address back to byte memory for byte-level callers.
-            BytePointer memory = Address.ToPointer(view.Pointer);
+            BytePointer memory = Address.ToBytePointer(view.Pointer);
             return memory;
         }
         [SpecialName]

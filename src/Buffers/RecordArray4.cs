@@ -51,11 +51,26 @@ internal partial struct RecordArray4
         return _;
     }
     
+    /// <summary>
+    /// Equal when both arrays have no record, or when both records start at the same buffer
+    /// position.
+    /// </summary>
+    [SpecialName()]
+    [return: System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)]
+    public static bool IsEqual(RecordArray4 left, RecordArray4 right) {
+        if (left.record == null && right.record == null) {
+            return true;
+        }
+        BufferPointer rightBuffer = (right.record == null) ? BufferPointer.FromValue(null) : ToBuffer(right);
+        BufferPointer leftBuffer = (left.record == null) ? BufferPointer.FromValue(null) : ToBuffer(left);
+        return BufferPointer.AreEqual(ref leftBuffer, ref rightBuffer);
+    }
+    
     [SpecialName()]
     [return: System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)]
     public static bool IsNotEqual(RecordArray4 left, RecordArray4 right) {
         int temp0;
-        if (!RecordArray4.isd(left, right)) {
+        if (!RecordArray4.IsEqual(left, right)) {
             temp0 = 1;
         }
         else {

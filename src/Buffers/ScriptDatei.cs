@@ -784,6 +784,20 @@ namespace Buffers
 			return copy;
 		}
 
+		/// <summary>
+		/// One slot is a single 16-bit value.
+		/// </summary>
+		public static uint SlotSize()
+		{
+			return 2u;
+		}
+
+		public static BufferPointer ToBuffer(Slot3 slot)
+		{
+			BufferPointer result = slot.data;
+			return result;
+		}
+
 		public static implicit operator BytePointer(Slot3 slot)
 		{
 			BytePointer bytes = BufferPointer.ToBytePointer(ref slot.data);
@@ -1358,7 +1372,7 @@ namespace Buffers
 		{
 			// Start position is taken through BufferView.GetBufferView rather than a direct field,
 			// unlike the other view types.
-			BytePointer bytes = BufferView.GetBufferView(view.target);
+			BytePointer bytes = BufferView.ToBytePointer(view.target);
 			return bytes;
 		}
 

@@ -57,6 +57,21 @@ namespace Buffers
 		}
 
 		/// <summary>
+		/// Two arrays without pairs are equal; otherwise the first ShortPair.Size() bytes of both
+		/// buffers are compared.
+		/// </summary>
+		public static bool ContentEquals(ShortPairArray left, ShortPairArray right)
+		{
+			if (left.Pairs == null || right.Pairs == null)
+			{
+				return left.Pairs == null && right.Pairs == null;
+			}
+			BytePointer leftBytes = ShortPair.GetBytes(left.Pairs);
+			BytePointer rightBytes = ShortPair.GetBytes(right.Pairs);
+			return BytePointer.Compare(ref leftBytes, ref rightBytes, (int)ShortPair.Size()) == 0;
+		}
+
+		/// <summary>
 		/// Negates ContentEquals, so two arrays are unequal exactly when their buffer contents
 		/// differ.
 		/// </summary>

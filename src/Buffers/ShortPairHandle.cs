@@ -48,6 +48,22 @@ namespace Buffers
 			ShortPairView result = view;
 			return result;
 		}
+		/// <summary>
+		/// Equal when both handles have no view, or when their views start at the same buffer
+		/// position.
+		/// </summary>
+		[System.Runtime.CompilerServices.SpecialName]
+		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public static bool Equal(ShortPairHandle left, ShortPairHandle right)
+		{
+			if (left.view == null && right.view == null)
+			{
+				return true;
+			}
+			BufferPointer rightBuffer = (right.view == null) ? BufferPointer.FromValue(null) : ToBuffer(right);
+			BufferPointer leftBuffer = (left.view == null) ? BufferPointer.FromValue(null) : ToBuffer(left);
+			return BufferPointer.AreEqual(ref leftBuffer, ref rightBuffer);
+		}
 		[System.Runtime.CompilerServices.SpecialName]
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		public static bool NotEqual(ShortPairHandle left, ShortPairHandle right)

@@ -35,7 +35,7 @@ internal struct SlotArray
     
     [SpecialName()]
     public static BufferPointer ToBuffer(SlotArray arg) {
-        BufferPointer temp2 = SmallRecord.cpt(arg.slot);
+        BufferPointer temp2 = SmallRecord.ToBufferPointer(arg.slot);
         return temp2;
     }
     

@@ -55,7 +55,8 @@ internal struct SlotReader
     
     [SpecialName()]
     public static BytePointer ToRaw(SlotReader arg) {
-        BytePointer temp6 = SmallRecord.cpt(arg.Slots);
+        BufferPointer temp6Buffer = SmallRecord.ToBufferPointer(arg.Slots);
+        BytePointer temp6 = BufferPointer.ToBytePointer(ref temp6Buffer);
         return temp6;
     }
     
@@ -68,8 +69,8 @@ internal struct SlotReader
     [SpecialName()]
     [return: System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)]
     public static bool IsEqual(SlotReader arg1, SlotReader arg2) {
-        BufferPointer temp0 = SmallRecord.cpt(arg2.Slots);
-        BufferPointer temp1 = SmallRecord.cpt(arg1.Slots);
+        BufferPointer temp0 = SmallRecord.ToBufferPointer(arg2.Slots);
+        BufferPointer temp1 = SmallRecord.ToBufferPointer(arg1.Slots);
         bool _ = BufferPointer.AreEqual(ref temp1, ref temp0);
         return _;
     }

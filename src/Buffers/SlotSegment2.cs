@@ -83,7 +83,7 @@ namespace Buffers {
             set {
                 // Copies into the existing element through Assign instead of replacing the array
                 // slot, so other holders of that element see the change.
-                Items[Offset + index].Assign(value);
+                Items[Offset + index].CopyFrom(value);
             }
         }
     }

@@ -74,7 +74,7 @@ namespace Buffers {
             set {
                 // Assigns into the existing Joiner, so the change is visible to every segment and
                 // holder that shares that element.
-                Items[Offset + index].Assign(value);
+                Items[Offset + index].CopyFrom(value);
             }
         }
     }

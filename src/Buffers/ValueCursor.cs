@@ -48,7 +48,7 @@ namespace Buffers {
         }
 
         public static BytePointer Convert(ValueCursor cursor) {
-            BytePointer pointer = LargeRecord2.GetBuffer(cursor.Ref);
+            BytePointer pointer = LargeRecord2.GetBytePointer(cursor.Ref);
             return pointer;
         }
 

@@ -48,7 +48,8 @@ namespace Buffers {
         [System.Runtime.CompilerServices.SpecialName()]
         public static BytePointer Unwrap(Handle handle) {
             // The reverse of Wrap(BytePointer): yields the buffer the target block was built on.
-            BytePointer pointer = HeaderBlock.ToBuffer(handle.Target);
+            BufferPointer buffer = HeaderBlock.ToBuffer(handle.Target);
+            BytePointer pointer = BufferPointer.ToBytePointer(ref buffer);
             return pointer;
         }
         [System.Runtime.CompilerServices.SpecialName()]
@@ -268,7 +269,7 @@ namespace Buffers {
             set {
                 // Assigns into the existing element at NodeOffset + index; the slot keeps its
                 // identity.
-                this.Nodes[(this.NodeOffset + index)].Assign(value);
+                this.Nodes[(this.NodeOffset + index)].CopyFrom(value);
             }
         }
     }
@@ -354,7 +355,7 @@ namespace Buffers {
             }
             set {
                 // Assigns into the existing element rather than storing value in the slot.
-                this.Tokens[(this.TokenOffset + index)].Assign(value);
+                this.Tokens[(this.TokenOffset + index)].CopyFrom(value);
             }
         }
     }
@@ -440,7 +441,7 @@ namespace Buffers {
             }
             set {
                 // Assigns into the element already at RecordOffset + index.
-                this.Records[(this.RecordOffset + index)].Assign(value);
+                this.Records[(this.RecordOffset + index)].CopyFrom(value);
             }
         }
     }
@@ -610,7 +611,7 @@ namespace Buffers {
             }
             set {
                 // Assigns into the existing element at ChunkOffset + index.
-                this.Chunks[(this.ChunkOffset + index)].Assign(value);
+                this.Chunks[(this.ChunkOffset + index)].CopyFrom(value);
             }
         }
     }
@@ -695,9 +696,8 @@ namespace Buffers {
                 return this.Packets[(this.PacketOffset + index)];
             }
             set {
-                // Uses Attach on the existing element, unlike the other slices, which use Assign
-                // or CopyFrom.
-                this.Packets[(this.PacketOffset + index)].Attach(value);
+                // Copies into the existing element, like the other slices.
+                this.Packets[(this.PacketOffset + index)].CopyFrom(value);
             }
         }
     }
@@ -783,7 +783,7 @@ namespace Buffers {
             }
             set {
                 // Assigns into the existing element at SegmentOffset + index.
-                this.Segments[(this.SegmentOffset + index)].Assign(value);
+                this.Segments[(this.SegmentOffset + index)].CopyFrom(value);
             }
         }
     }

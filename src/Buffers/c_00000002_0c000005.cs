@@ -191,6 +191,22 @@ namespace Buffers
 			Entry3 entry = EntryRef;
 			return entry;
 		}
+		/// <summary>
+		/// Equal when neither handle has an entry, or when both entries start at the same byte of
+		/// the same buffer.
+		/// </summary>
+		[SpecialName]
+		[return: MarshalAs(UnmanagedType.U1)]
+		public static bool EntryEquals(EntryHandle left, EntryHandle right)
+		{
+			if (left.EntryRef == null && right.EntryRef == null)
+			{
+				return true;
+			}
+			BytePointer rightSpan = (right.EntryRef == null) ? BytePointer.FromValue(null) : ToSpan(right);
+			BytePointer leftSpan = (left.EntryRef == null) ? BytePointer.FromValue(null) : ToSpan(left);
+			return BytePointer.AreEqual(ref leftSpan, ref rightSpan);
+		}
 		[SpecialName]
 		[return: MarshalAs(UnmanagedType.U1)]
 		public static bool EntryNotEquals(EntryHandle left, EntryHandle right)

@@ -176,6 +176,12 @@ namespace Buffers
 		public uint Offset;
 		public uint Length;
 		[SpecialName]
+		public static Segment3 CopyOf(Segment3 source)
+		{
+			Segment3 result = source;
+			return result;
+		}
+		[SpecialName]
 		public Segment3 Link(Segment3 source)
 		{
 			// This copies the field values of a copy of source into this instance and returns

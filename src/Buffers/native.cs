@@ -75,6 +75,24 @@ namespace Buffers
             return record;
         }
 
+        /// <summary>
+        /// Equal when both arrays have no record, or when both records start at the same buffer
+        /// position; a missing record stands for a null pointer.
+        /// </summary>
+        [System.Runtime.CompilerServices.SpecialName]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static bool IsEqual(Record64Array left, Record64Array right)
+        {
+            if (left.Record == null && right.Record == null)
+            {
+                return true;
+            }
+            BufferPointer rightBytes = (right.Record == null) ? BufferPointer.FromValue(null) : Record64.ToBytes(right.Record);
+            BufferPointer leftBytes = (left.Record == null) ? BufferPointer.FromValue(null) : Record64.ToBytes(left.Record);
+            bool result = BufferPointer.AreEqual(ref leftBytes, ref rightBytes);
+            return result;
+        }
+
         [System.Runtime.CompilerServices.SpecialName]
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool NotEquals(Record64Array left, Record64Array right)
@@ -1420,6 +1438,13 @@ namespace Buffers
             return bytes;
         }
 
+        public static uint GetRecordSize()
+        {
+            // Record44 stride and copy length. The last field, Segment40, ends at byte 44.
+            uint size = 44u;
+            return size;
+        }
+
         [System.Runtime.CompilerServices.SpecialName]
         public Record44 CopyFrom(Record44 source)
         {
@@ -1491,7 +1516,7 @@ namespace Buffers
         [System.Runtime.CompilerServices.SpecialName]
         public static BytePointer ToStorage(RecordArray2 array)
         {
-            BytePointer storage = PairView.ToBuffer(array.Record);
+            BytePointer storage = PairView.ToBytePointer(array.Record);
             return storage;
         }
 

@@ -38,7 +38,7 @@ namespace Buffers
             return result;
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public FileEntry Attach(FileEntry entry)
+        public FileEntry CopyFrom(FileEntry entry)
         {
             App.Bytes.ByteSearch.CopyFieldValues(Same(entry), this);
             FileEntry result = this;
@@ -195,7 +195,7 @@ namespace Buffers
             }
             set
             {
-                Items[Offset + index].Assign(value);
+                Items[Offset + index].CopyFrom(value);
             }
         }
     }
@@ -633,6 +633,13 @@ namespace Buffers
         {
             BufferPointer memory = new BufferPointer((MemoryStore)new ByteArrayMemory(new byte[(int)RecordSize()]), 0);
             Memory = memory;
+        }
+        /// <summary>
+        /// 48 bytes: the last field, Offset, ends at byte 47.
+        /// </summary>
+        public static uint RecordSize()
+        {
+            return 48U;
         }
         [System.Runtime.CompilerServices.SpecialName]
         public static HeaderRecord2 Identity(HeaderRecord2 record)

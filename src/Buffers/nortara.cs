@@ -723,12 +723,16 @@ namespace Buffers
 		}
 
 		/// <summary>
-		/// Allocates a zero-filled backing array of jpm bytes that this block alone references.
+		/// Allocates a zero-filled backing array of BlockSize() bytes that this block alone references.
 		/// </summary>
 		public WordBlock() {
 			BufferPointer pointer;
-			pointer = new BufferPointer((MemoryStore)new ByteArrayMemory(new byte[(int)jpm()]), 0);
+			pointer = new BufferPointer((MemoryStore)new ByteArrayMemory(new byte[(int)BlockSize()]), 0);
 			segment = pointer;
+		}
+
+		public static uint BlockSize() {
+			return 16u;
 		}
 
 		public static WordBlock Identity(WordBlock block) {
@@ -750,13 +754,13 @@ namespace Buffers
 		}
 
 		/// <summary>
-		/// Copies jpm bytes from the other block into this one and returns this.
+		/// Copies BlockSize() bytes from the other block into this one and returns this.
 		/// </summary>
 		public WordBlock CopyFrom(WordBlock other) {
 			BytePointer source;
 			WordBlock result;
 			source = BufferPointer.ToBytePointer(ref other.segment);
-			BufferPointer.CopyFromBytes(ref source, ref segment, (int)jpm());
+			BufferPointer.CopyFromBytes(ref source, ref segment, (int)BlockSize());
 			result = this;
 			return result;
 		}
@@ -847,18 +851,18 @@ namespace Buffers
 			get {
 				WordBlock entry;
 				WordBlock result;
-				// Record stride is jpm bytes per index. The getter returns a live view and the
+				// Record stride is BlockSize() bytes per index. The getter returns a live view and the
 				// setter copies bytes.
-				entry = new WordBlock(BufferPointer.Add(ref block.segment, (int)WordBlock.jpm() * index));
+				entry = new WordBlock(BufferPointer.Add(ref block.segment, (int)WordBlock.BlockSize() * index));
 				result = (WordBlock)ByteSearch.PassThrough(entry);
 				return result;
 			}
 			set {
 				BufferPointer target;
 				BytePointer source;
-				target = BufferPointer.Add(ref block.segment, (int)WordBlock.jpm() * index);
+				target = BufferPointer.Add(ref block.segment, (int)WordBlock.BlockSize() * index);
 				source = BufferPointer.ToBytePointer(ref value.segment);
-				BufferPointer.CopyFromBytes(ref source, ref target, (int)WordBlock.jpm());
+				BufferPointer.CopyFromBytes(ref source, ref target, (int)WordBlock.BlockSize());
 			}
 		}
 	}
@@ -949,7 +953,7 @@ namespace Buffers
 			get {
 				WordBlock entry;
 				WordBlock result;
-				entry = new WordBlock(BufferPointer.Add(ref buffer.segment, (int)WordBlock.jpm() * index));
+				entry = new WordBlock(BufferPointer.Add(ref buffer.segment, (int)WordBlock.BlockSize() * index));
 				result = (WordBlock)ByteSearch.PassThrough(entry);
 				return result;
 			}
@@ -1014,9 +1018,9 @@ namespace Buffers
 				return result;
 			}
 			set {
-				// The setter attaches value to the existing element instead of replacing the array
+				// The setter copies value into the existing element instead of replacing the array
 				// slot, so other references to that element see the change.
-				items[offset + index].Attach(value);
+				items[offset + index].CopyFrom(value);
 			}
 		}
 

@@ -285,7 +285,7 @@ internal class ArchiveFileItem : IArchiveNode {
 		state.Owner = this;
 		state.Children = entries;
 		state.Path = path;
-		QuestionProgressDialog dialog = new QuestionProgressDialog(new QuestionProgressDialog.WorkerStartFunc(IArchiveNode.ExtractWorker),state);
+		QuestionProgressDialog dialog = new QuestionProgressDialog(new QuestionProgressDialog.WorkerStartFunc(ArchiveExtractor.ExtractWorker),state);
 		dialog.ShowProgress(owner);
 		int result = dialog.ResultCode;
 		return result;
@@ -440,7 +440,7 @@ internal class PackedFileItem : IArchiveNode {
 		state.Owner = this;
 		state.Children = entries;
 		state.Path = path;
-		QuestionProgressDialog dialog = new QuestionProgressDialog(new QuestionProgressDialog.WorkerStartFunc(IArchiveNode.ExtractWorker),state);
+		QuestionProgressDialog dialog = new QuestionProgressDialog(new QuestionProgressDialog.WorkerStartFunc(ArchiveExtractor.ExtractWorker),state);
 		dialog.ShowProgress(owner);
 		int result = dialog.ResultCode;
 		return result;
@@ -588,7 +588,7 @@ internal class BlockFileItem : IArchiveNode {
 		state.Owner = this;
 		state.Children = entries;
 		state.Path = path;
-		QuestionProgressDialog dialog = new QuestionProgressDialog(new QuestionProgressDialog.WorkerStartFunc(IArchiveNode.ExtractWorker),state);
+		QuestionProgressDialog dialog = new QuestionProgressDialog(new QuestionProgressDialog.WorkerStartFunc(ArchiveExtractor.ExtractWorker),state);
 		dialog.ShowProgress(owner);
 		int result = dialog.ResultCode;
 		return result;

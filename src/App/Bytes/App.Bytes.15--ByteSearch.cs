@@ -17,6 +17,54 @@ namespace App.Bytes
             }
         }
 
+        /// <summary>
+        /// Opens an existing file. A nonzero mode opens it read-only; 0 opens it for reading and
+        /// writing. Returns 1 when opened, 0 otherwise.
+        /// </summary>
+        public static byte TryOpenFile(BytePointer path, byte mode, ref FileStream p)
+        {
+            try
+            {
+                string text = ToPathString(path);
+                if (text == null)
+                {
+                    return 0;
+                }
+
+                FileAccess access = mode != 0 ? FileAccess.Read : FileAccess.ReadWrite;
+                p = new FileStream(text, FileMode.Open, access, FileShare.ReadWrite);
+                return 1;
+            }
+            catch
+            {
+            }
+
+            return 0;
+        }
+
+        /// <summary>
+        /// Creates the file for writing, replacing any existing one.
+        /// </summary>
+        public static byte TryOpenFile(BytePointer path, ref FileStream p)
+        {
+            try
+            {
+                string text = ToPathString(path);
+                if (text == null)
+                {
+                    return 0;
+                }
+
+                p = new FileStream(text, FileMode.Create, FileAccess.Write, FileShare.Read);
+                return 1;
+            }
+            catch
+            {
+            }
+
+            return 0;
+        }
+
         public static byte TryGetLength(FileStream p, ref long length)
         {
             try
@@ -105,6 +153,27 @@ namespace App.Bytes
 
         public static void ReleaseObject(object p)
         {
+        }
+
+        /// <summary>
+        /// The NUL-terminated path as a .NET string, or null for a null pointer or an empty path.
+        /// </summary>
+        public static string ToPathString(BytePointer path)
+        {
+            if (BytePointer.AreEqual(path, null))
+            {
+                return null;
+            }
+
+            NativeString pathName = default(NativeString);
+            AssignBytes(ref pathName, path);
+            string text = pathName.ToText();
+            if (string.IsNullOrEmpty(text))
+            {
+                return null;
+            }
+
+            return text;
         }
 
         public static byte PathExists(BytePointer path)
@@ -226,10 +295,10 @@ namespace App.Bytes
             uint num = 0;
             while (num < dos.Size)
             {
-                NativeString fullName = dos.Secondary.Items[dos.Secondary.Start + (int)num];
+                NativeString fullName = dos.Secondary.Items[dos.Secondary.Index + (int)num];
                 if (CompareBuffers(ref fullName, ref baseName, uint.MaxValue, 1, 2u) == 0)
                 {
-                    NativeString relativeName = dos.Primary.Items[dos.Primary.Start + (int)num];
+                    NativeString relativeName = dos.Primary.Items[dos.Primary.Index + (int)num];
                     TreeNode treeNode = new TreeNode();
                     treeNode.Text = relativeName.ToText(2u);
                     treeNode.Tag = relativeName;
@@ -399,6 +468,33 @@ namespace App.Bytes
             return result;
         }
 
+        /// <summary>
+        /// Opens a raw image whose geometry is taken from its size (FindGeometry); a size that no
+        /// known geometry fits is a format error.
+        /// </summary>
+        public static int OpenFlatImagePlain(FileState sec, BytePointer path, byte openMode)
+        {
+            long length = 0L;
+            DiskGeometry2 header = default(DiskGeometry2);
+            if (PathExists(path) == 0)
+            {
+                return -201;
+            }
+
+            if (TryGetImageSize(path, ref length) == 0)
+            {
+                return -204;
+            }
+
+            if (FindGeometry(length, ref header) == 0)
+            {
+                return -206;
+            }
+
+            int result = OpenFlatImage(sec, path, openMode, 0u, ref header);
+            return result;
+        }
+
         public static void GetFlatGeometry(FileState sec, ref DiskGeometry2 hdr)
         {
             hdr = sec.Owner;
@@ -548,7 +644,7 @@ namespace App.Bytes
                 return -201;
             }
 
-            BufferPointer jVar = BlockRecord2.ToByteArray(BlockRecord2.Copy(sec.Entries));
+            BufferPointer jVar = BlockRecord2.ToSlice(BlockRecord2.Copy(sec.Entries));
             if (TryReadBlock(sec.Stream, 0L, BlockRecord2.BlockSize(), jVar) == 0)
             {
                 CloseRedoImage(sec);
@@ -701,13 +797,13 @@ namespace App.Bytes
             InitChunkCursor(ref ab, entry.Count, (ulong)offset, count);
             while (HasChunkRemaining(ref ab) != 0)
             {
-                int num2 = ReadRedoBlock(sec, num, ab.Index, ab.Offset, ab.Length, data);
+                int num2 = ReadRedoBlock(sec, num, ab.ChunkIndex, ab.ChunkOffset, ab.ChunkLength, data);
                 if (num2 != 0)
                 {
                     return num2;
                 }
 
-                data = BufferPointer.Add(ref data, (int)ab.Length);
+                data = BufferPointer.Add(ref data, (int)ab.ChunkLength);
                 AdvanceChunkCursor(ref ab);
             }
 
@@ -739,13 +835,13 @@ namespace App.Bytes
                 InitBitCursor(ref cursor, 512u, blkOffset, length);
                 while (HasBitsRemaining(ref cursor) != 0)
                 {
-                    int num = ReadRedoSector(sec, position2, index, cursor.Sector, cursor.Offset, cursor.Length, data);
+                    int num = ReadRedoSector(sec, position2, index, cursor.SectorIndex, cursor.SectorOffset, cursor.SectorLength, data);
                     if (num != 0)
                     {
                         return num;
                     }
 
-                    data = BufferPointer.Add(ref data, (int)cursor.Length);
+                    data = BufferPointer.Add(ref data, (int)cursor.SectorLength);
                     AdvanceBitCursor(ref cursor);
                 }
 
@@ -911,7 +1007,7 @@ namespace App.Bytes
                 return -201;
             }
 
-            BufferPointer jVar = TableRecord.ToByteArray(TableRecord.Copy(sec.Entries));
+            BufferPointer jVar = TableRecord.ToSlice(TableRecord.Copy(sec.Entries));
             if (TryReadBlock(sec.Stream, 0L, TableRecord.RecordSize(), jVar) == 0)
             {
                 CloseGrowingImage(sec);
@@ -1017,6 +1113,31 @@ namespace App.Bytes
             return 0;
         }
 
+        /// <summary>
+        /// Splits name into the part before its trailing decimal digits (stem) and those digits
+        /// (suffix). Both are slices of name; suffix is empty when name does not end in a digit.
+        /// </summary>
+        public static void SplitFileName(ref NativeString name, ref NativeString stem, ref NativeString suffix, uint encoding)
+        {
+            string text = name.ToText(encoding);
+            int digits = text.Length;
+            while (digits > 0 && text[digits - 1] >= '0' && text[digits - 1] <= '9')
+            {
+                digits -= 1;
+            }
+
+            uint stemLength = (uint)NativeString.GetEncoding(encoding).GetByteCount(text.Substring(0, digits));
+            if (stemLength > name.ByteLength)
+            {
+                stemLength = name.ByteLength;
+            }
+
+            stem.Bytes = name.Bytes;
+            stem.ByteLength = stemLength;
+            suffix.Bytes = BytePointer.Add(ref name.Bytes, (int)stemLength);
+            suffix.ByteLength = name.ByteLength - stemLength;
+        }
+
         public static int AttachGrowingCatalog(TableWriter sec, BytePointer path)
         {
             DiskGeometry2 o = default(DiskGeometry2);
@@ -1076,13 +1197,13 @@ namespace App.Bytes
             InitChunkCursor(ref ab, sec.Entries.Count, (ulong)offset, count);
             while (HasChunkRemaining(ref ab) != 0)
             {
-                int num = ReadGrowingBlock(sec, sec.Length, ab.Index, ab.Offset, ab.Length, data);
+                int num = ReadGrowingBlock(sec, sec.Length, ab.ChunkIndex, ab.ChunkOffset, ab.ChunkLength, data);
                 if (num != 0)
                 {
                     return num;
                 }
 
-                data = BufferPointer.Add(ref data, (int)ab.Length);
+                data = BufferPointer.Add(ref data, (int)ab.ChunkLength);
                 AdvanceChunkCursor(ref ab);
             }
 
@@ -1165,14 +1286,15 @@ namespace App.Bytes
             while (num2 < 32u && num3 < num)
             {
                 IndexRecord ai = new IndexRecord();
-                BufferPointer dest = IndexRecord.ToByteArray(IndexRecord.Copy(ai));
+                BufferPointer dest = IndexRecord.ToSlice(IndexRecord.Copy(ai));
                 if (TryReadBlock(sec.Stream, num3, IndexRecord.RecordSize(), dest) == 0)
                 {
                     CloseSnapshotImage(sec);
                     return -202;
                 }
 
-                sec.Buffer2[(int)num2] = (ulong)num3;
+                BufferCursor offsets = sec.Buffer2;
+                offsets[(int)num2] = (ulong)num3;
                 num3 += ai.Checksum;
                 num2 += 1u;
             }

@@ -622,6 +622,245 @@ internal partial class ByteSearch {
 		return r;
 	}
 
+	/* System.Text encoding for one of the names used here, with exceptions on bad input. */
+	public static System.Text.Encoding
+	GetStrictEncoding (string name)
+	{
+		System.Text.Encoding	e = null;
+		int[]	alt = name == "euc-jp" ? new int[] { 51932, 20932 } : new int[0];
+
+		try {
+			e = System.Text.Encoding.GetEncoding (name);
+		} catch (ArgumentException) {
+		} catch (NotSupportedException) {
+		}
+		for (int i = 0; e == null && i < alt.Length; i++) {
+			try {
+				e = System.Text.Encoding.GetEncoding (alt[i]);
+			} catch (ArgumentException) {
+			} catch (NotSupportedException) {
+			}
+		}
+		if (e == null)
+			return null;
+		return System.Text.Encoding.GetEncoding (e.CodePage, new System.Text.EncoderExceptionFallback (), new System.Text.DecoderExceptionFallback ());
+	}
+
+	/* Name of the System.Text encoding for an encoding kind. */
+	public static string
+	GetEncodingName (uint cset)
+	{
+		switch (cset) {
+		case 0:
+			return "shift_jis";
+		case 1:
+			return "euc-jp";
+		case 3:
+			return "utf-16";
+		case 4:
+			return "utf-16BE";
+		default:
+			return "utf-8";
+		}
+	}
+
+	/* Appends bytes to s. Returns the count, or uint.MaxValue when s has no room. */
+	public static uint
+	AppendConverted (byte[] bytes, ref Buffers.StringBuffer s)
+	{
+		if (s.Length + (uint)bytes.Length > s.Capacity)
+			return uint.MaxValue;
+		for (int i = 0; i < bytes.Length; i++)
+			s.Data[(int)s.Length + i] = bytes[i];
+		s.Length += (uint)bytes.Length;
+		return (uint)bytes.Length;
+	}
+
+	/* Converts sd from one encoding to another and appends it to s. Returns the bytes written, or
+	 * uint.MaxValue for bad input, an unknown encoding or a full buffer. */
+	public static uint
+	ConvertEncoding (ref Buffers.NativeString sd, string from, ref Buffers.StringBuffer s, string to)
+	{
+		System.Text.Encoding	src = GetStrictEncoding (from);
+		System.Text.Encoding	dst = GetStrictEncoding (to);
+		byte[]	b;
+
+		if (src == null || dst == null)
+			return uint.MaxValue;
+		try {
+			b = System.Text.Encoding.Convert (src, dst, sd.ToByteArray ());
+		} catch (ArgumentException) {
+			return uint.MaxValue;
+		}
+		return AppendConverted (b, ref s);
+	}
+
+	/* From the named encoding to UTF-16 (little endian when endian is nonzero). */
+	public static uint
+	MeasureLength (ref Buffers.NativeString sd, ref Buffers.StringBuffer s, byte endian, string name)
+	{
+		uint	r;
+
+		r = ConvertEncoding (ref sd, name, ref s, endian != 0 ? "utf-16" : "utf-16BE");
+		return r;
+	}
+	/* From UTF-16 (little endian when endian is nonzero) to the named encoding. */
+	public static uint
+	MeasureOffset (ref Buffers.NativeString sd, ref Buffers.StringBuffer s, byte endian, string name)
+	{
+		uint	r;
+
+		r = ConvertEncoding (ref sd, endian != 0 ? "utf-16" : "utf-16BE", ref s, name);
+		return r;
+	}
+	public static uint
+	Utf8Length (ref Buffers.NativeString sd, ref Buffers.StringBuffer s, byte endian)
+	{
+		uint	r;
+
+		r = MeasureLength (ref sd, ref s, endian, "utf-8");
+		return r;
+	}
+	public static uint
+	Utf8Offset (ref Buffers.NativeString sd, ref Buffers.StringBuffer s, byte endian)
+	{
+		uint	r;
+
+		r = MeasureOffset (ref sd, ref s, endian, "utf-8");
+		return r;
+	}
+
+	/* UTF-16 to UTF-16: sd is little endian when endian is nonzero, s gets little endian when
+	 * littleEndian is nonzero. Units are swapped when the orders differ. */
+	public static uint
+	Utf16Measure (ref Buffers.NativeString sd, byte littleEndian, ref Buffers.StringBuffer s, byte endian)
+	{
+		uint	n = sd.ByteLength & ~1u;
+		byte[]	b = new byte[n];
+		bool	swap = (littleEndian != 0) != (endian != 0);
+		uint	i;
+
+		for (i = 0; i < n; i += 2) {
+			b[i] = sd.Bytes[(int)(swap ? i + 1 : i)];
+			b[i + 1] = sd.Bytes[(int)(swap ? i : i + 1)];
+		}
+		return AppendConverted (b, ref s);
+	}
+
+	/* Appends the decimal digits of value, one byte each. */
+	public static uint
+	ResolveEntryDefault (uint value, ref Buffers.StringBuffer ep)
+	{
+		string	t = value.ToString (System.Globalization.CultureInfo.InvariantCulture);
+		byte[]	b = new byte[t.Length];
+		int	i;
+
+		for (i = 0; i < t.Length; i++)
+			b[i] = (byte)t[i];
+		return AppendConverted (b, ref ep);
+	}
+	/* Appends the decimal digits of value as UTF-16 units. */
+	public static uint
+	ResolveEntryOrdered (uint value, ref Buffers.StringBuffer ep, byte littleEndian)
+	{
+		string	t = value.ToString (System.Globalization.CultureInfo.InvariantCulture);
+		byte[]	b = new byte[t.Length * 2];
+		int	i;
+
+		for (i = 0; i < t.Length; i++) {
+			b[i * 2 + (littleEndian != 0 ? 0 : 1)] = (byte)t[i];
+			b[i * 2 + (littleEndian != 0 ? 1 : 0)] = 0;
+		}
+		return AppendConverted (b, ref ep);
+	}
+
+	/* Turns a printf format (%d %u %x %X %s %c %%, with flags, width and l/ll/h sizes) into a
+	 * composite format for string.Format. Native strings given for %s are decoded in place. */
+	public static string
+	ConvertFormat (string format, object[] arg)
+	{
+		System.Text.StringBuilder	sb = new System.Text.StringBuilder ();
+		int	i = 0, n = 0;
+
+		while (i < format.Length) {
+			char	c = format[i];
+
+			if (c != '%' || i + 1 >= format.Length) {
+				sb.Append (c);
+				i++;
+				continue;
+			}
+			i++;
+			if (format[i] == '%') {
+				sb.Append ('%');
+				i++;
+				continue;
+			}
+			bool	left = false, zero = false;
+			while (i < format.Length && (format[i] == '-' || format[i] == '0' || format[i] == '+' || format[i] == ' ' || format[i] == '#')) {
+				if (format[i] == '-')
+					left = true;
+				if (format[i] == '0')
+					zero = true;
+				i++;
+			}
+			int	width = 0;
+			while (i < format.Length && char.IsDigit (format[i]))
+				width = width * 10 + (format[i++] - '0');
+			while (i < format.Length && (format[i] == 'l' || format[i] == 'h' || format[i] == 'I' || format[i] == '6' || format[i] == '4'))
+				i++;
+			if (i >= format.Length)
+				break;
+			char	conv = format[i++];
+			string	spec = "";
+
+			switch (conv) {
+			case 'x':
+				spec = ":x" + (zero && width > 0 ? width.ToString () : "");
+				break;
+			case 'X':
+				spec = ":X" + (zero && width > 0 ? width.ToString () : "");
+				break;
+			case 'd':
+			case 'i':
+			case 'u':
+				spec = zero && width > 0 ? ":D" + width : "";
+				break;
+			case 's':
+				if (n < arg.Length && arg[n] is Buffers.NativeString) {
+					Buffers.NativeString	ns = (Buffers.NativeString)arg[n];
+					System.Text.Encoding	e = GetStrictEncoding (GetEncodingName (Buffers.NativeString.EncodingKind));
+					arg[n] = e == null ? "" : System.Text.Encoding.GetEncoding (e.CodePage).GetString (ns.ToByteArray ());
+				}
+				break;
+			}
+			string	align = (!zero && width > 0) ? "," + (left ? "-" : "") + width : "";
+			sb.Append ("{" + n + align + spec + "}");
+			n++;
+		}
+		return sb.ToString ();
+	}
+
+	/* Converts s from encoding cset into the native encoding, into sob limited to osz_max bytes.
+	 * Returns the bytes written, or uint.MaxValue on bad input or no room. */
+	public static uint
+	ConvertForOutput (ref Buffers.NativeString s, uint cset, ref Buffers.StringBuffer sob, uint osz_max)
+	{
+		Buffers.StringBuffer	t = sob;
+		uint	r;
+
+		if (osz_max < t.Capacity)
+			t.Capacity = osz_max;
+		t.Length = 0;
+		if (cset == Buffers.NativeString.EncodingKind)
+			r = AppendConverted (s.ToByteArray (), ref t);
+		else
+			r = ConvertEncoding (ref s, GetEncodingName (cset), ref t, GetEncodingName (Buffers.NativeString.EncodingKind));
+		if (r != uint.MaxValue)
+			sob.Length = t.Length;
+		return r;
+	}
+
 	public static Buffers.PartitionInfo
 	CreateVolumeState ()
 	{
@@ -680,7 +919,7 @@ internal partial class ByteSearch {
 			SetFromString (ref s, "NTFS    ", 0u);
 			sig = p_boot.FlagSegment;
 			bp = Buffers.BufferPointer.ToBytePointer (ref sig);
-			if (Buffers.BytePointer.CompareBytes (ref bp, ref s.Bytes, 8) != 0) {
+			if (Buffers.BytePointer.Compare (ref bp, ref s.Bytes, 8) != 0) {
 				r = -212;
 				break;
 			}
@@ -714,24 +953,24 @@ internal partial class ByteSearch {
 			SetFromString (ref s, "FILE", 0u);
 			sig = px.GetRecord ().Signature;
 			bp = Buffers.BufferPointer.ToBytePointer (ref sig);
-			if (Buffers.BytePointer.CompareBytes (ref bp, ref s.Bytes, 4) != 0) {
+			if (Buffers.BytePointer.Compare (ref bp, ref s.Bytes, 4) != 0) {
 				r = -213;
 				break;
 			}
-			if ((uint)(px.GetRecord ().FixupOffset + px.GetRecord ().FixupCount * 2) > 510u) {
+			if ((uint)(px.GetRecord ().UpdateSequenceOffset + px.GetRecord ().UpdateSequenceCount * 2) > 510u) {
 				r = -213;
 				break;
 			}
-			if (px.GetRecord ().FixupCount - 1 != (int)(byte0 / 512u)) {
+			if (px.GetRecord ().UpdateSequenceCount - 1 != (int)(byte0 / 512u)) {
 				r = -213;
 				break;
 			}
-			if (VerifyUpdateSequence (w, px.GetRecord ().FixupOffset, px.GetRecord ().FixupCount) == 0) {
+			if (VerifyUpdateSequence (w, px.GetRecord ().UpdateSequenceOffset, px.GetRecord ().UpdateSequenceCount) == 0) {
 				r = -213;
 				break;
 			}
 			bp = Buffers.BufferPointer.ToBytePointer (ref w);
-			ra_ = Buffers.SlotList.FromGraph (Buffers.BytePointer.Add (ref bp, px.GetRecord ().AttributeOffset));
+			ra_ = Buffers.SlotList.FromGraph (Buffers.BytePointer.Add (ref bp, px.GetRecord ().FirstAttributeOffset));
 			/* $STANDARD_INFORMATION */
 			if (ra_.GetSlot ().SequenceNumber != 0x10u) {
 				r = -213;
@@ -756,7 +995,7 @@ internal partial class ByteSearch {
 			i_ = Buffers.TableList3.FromGraph (Buffers.BytePointer.Add (ref at, (int)Buffers.PacketHeader.HeaderSize ()));
 			at = Buffers.SlotList.ToGraph (ra_);
 			ai_ = Buffers.NodeList2.FromGraph (Buffers.BytePointer.Add (ref at, i_.GetRow ().ValueOffset));
-			sig = ai_.GetNode ().Name;
+			sig = ai_.GetNode ().NameBuffer;
 			nofs.Bytes = Buffers.BufferPointer.ToBytePointer (ref sig);
 			nofs.ByteLength = ai_.GetNode ().NameLength * 2u;
 			SetFromString (ref s, "$MFT", 3u);
@@ -814,24 +1053,24 @@ internal partial class ByteSearch {
 			SetFromString (ref s, "FILE", 0u);
 			sig = px.GetRecord ().Signature;
 			bp = Buffers.BufferPointer.ToBytePointer (ref sig);
-			if (Buffers.BytePointer.CompareBytes (ref bp, ref s.Bytes, 4) != 0) {
+			if (Buffers.BytePointer.Compare (ref bp, ref s.Bytes, 4) != 0) {
 				r = -213;
 				break;
 			}
-			if ((uint)(px.GetRecord ().FixupOffset + px.GetRecord ().FixupCount * 2) > 510u) {
+			if ((uint)(px.GetRecord ().UpdateSequenceOffset + px.GetRecord ().UpdateSequenceCount * 2) > 510u) {
 				r = -213;
 				break;
 			}
-			if (px.GetRecord ().FixupCount - 1 != (int)(byte0 / 512u)) {
+			if (px.GetRecord ().UpdateSequenceCount - 1 != (int)(byte0 / 512u)) {
 				r = -213;
 				break;
 			}
-			if (VerifyUpdateSequence (bitmap_w, px.GetRecord ().FixupOffset, px.GetRecord ().FixupCount) == 0) {
+			if (VerifyUpdateSequence (bitmap_w, px.GetRecord ().UpdateSequenceOffset, px.GetRecord ().UpdateSequenceCount) == 0) {
 				r = -213;
 				break;
 			}
 			bp = Buffers.BufferPointer.ToBytePointer (ref bitmap_w);
-			ra_ = Buffers.SlotList.FromGraph (Buffers.BytePointer.Add (ref bp, px.GetRecord ().AttributeOffset));
+			ra_ = Buffers.SlotList.FromGraph (Buffers.BytePointer.Add (ref bp, px.GetRecord ().FirstAttributeOffset));
 			/* $STANDARD_INFORMATION */
 			if (ra_.GetSlot ().SequenceNumber != 0x10u) {
 				r = -213;
@@ -856,7 +1095,7 @@ internal partial class ByteSearch {
 			i_ = Buffers.TableList3.FromGraph (Buffers.BytePointer.Add (ref at, (int)Buffers.PacketHeader.HeaderSize ()));
 			at = Buffers.SlotList.ToGraph (ra_);
 			ai_ = Buffers.NodeList2.FromGraph (Buffers.BytePointer.Add (ref at, i_.GetRow ().ValueOffset));
-			sig = ai_.GetNode ().Name;
+			sig = ai_.GetNode ().NameBuffer;
 			nofs.Bytes = Buffers.BufferPointer.ToBytePointer (ref sig);
 			nofs.ByteLength = ai_.GetNode ().NameLength * 2u;
 			SetFromString (ref s, "$Bitmap", 3u);
@@ -938,12 +1177,14 @@ internal partial class ByteSearch {
 		Buffers.ShortCursor2	sig;
 		Buffers.ShortCursor	x;
 		Buffers.BufferPointer	at;
+		Buffers.BytePointer	bp;
 		ushort	mark;
 		uint	n;
 
 		at = Buffers.BufferPointer.Add (ref ds, head);
 		x = Buffers.ShortCursor.FromBuffer (ref at);
-		sig = Buffers.ShortCursor.ToBuffer (ref x);
+		bp = Buffers.BufferPointer.ToBytePointer (ref at);
+		sig = Buffers.ShortCursor2.FromRaw (ref bp);
 		mark = sig[0];
 
 		for (n = 0; n < (uint)(count - 1); n++) {

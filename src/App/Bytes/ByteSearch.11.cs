@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Buffers;
 
 namespace App.Bytes
@@ -61,13 +62,13 @@ namespace App.Bytes
 				}
 				if (ItemSpan.IsNotEqualBoxed(runs, null) && index > count)
 				{
-					clusterOffset += runs.Items[runs.Start + (int)(index - 1u)].ClusterOffset;
+					clusterOffset += runs.Items[runs.Start + (int)(index - 1u)].FirstBlock;
 				}
 				data = BytePointer.Add(ref data, (int)offsetSize);
 				if (ItemSpan.IsNotEqualBoxed(runs, null))
 				{
-					runs.Items[runs.Start + (int)index].ClusterOffset = clusterOffset;
-					runs.Items[runs.Start + (int)index].ClusterCount = clusterCount;
+					runs.Items[runs.Start + (int)index].FirstBlock = clusterOffset;
+					runs.Items[runs.Start + (int)index].BlockCount = clusterCount;
 				}
 				index += 1u;
 			}
@@ -80,7 +81,7 @@ namespace App.Bytes
 			uint total = 0u;
 			for (uint index = 0u; index < count; index += 1u)
 			{
-				total += runs.Items[runs.Start + (int)index].ClusterCount;
+				total += runs.Items[runs.Start + (int)index].BlockCount;
 			}
 			return total;
 		}
@@ -89,8 +90,8 @@ namespace App.Bytes
 		{
 			for (uint index = 0u; index < runCount; index += 1u)
 			{
-				uint length = sectorsPerCluster * 512u * runs.Items[runs.Start + (int)index].ClusterCount;
-				long offset = (startSector + sectorsPerCluster * runs.Items[runs.Start + (int)index].ClusterOffset) * 512L;
+				uint length = sectorsPerCluster * 512u * runs.Items[runs.Start + (int)index].BlockCount;
+				long offset = (startSector + sectorsPerCluster * runs.Items[runs.Start + (int)index].FirstBlock) * 512L;
 				int error = ReadFromDriver(tag, offset, length, buffer);
 				if (error != 0)
 				{
@@ -104,13 +105,13 @@ namespace App.Bytes
 		public static int ReadRunRange(Tag tag, uint startSector, uint sectorsPerCluster, ItemSpan runs, uint runCount, long offset, uint length, BufferPointer buffer)
 		{
 			uint index = 0u;
-			while (index >= runCount || (long)(sectorsPerCluster * 512ul * runs.Items[runs.Start + (int)index].ClusterCount) <= offset)
+			while (index >= runCount || (long)(sectorsPerCluster * 512ul * runs.Items[runs.Start + (int)index].BlockCount) <= offset)
 			{
 				if (index >= runCount)
 				{
 					return -207;
 				}
-				offset -= sectorsPerCluster * 512L * runs.Items[runs.Start + (int)index].ClusterCount;
+				offset -= sectorsPerCluster * 512L * runs.Items[runs.Start + (int)index].BlockCount;
 				index += 1u;
 			}
 			while (length > 0u)
@@ -120,7 +121,7 @@ namespace App.Bytes
 					return -207;
 				}
 				long skipBytes = offset;
-				long available = sectorsPerCluster * 512L * runs.Items[runs.Start + (int)index].ClusterCount - offset;
+				long available = sectorsPerCluster * 512L * runs.Items[runs.Start + (int)index].BlockCount - offset;
 				uint chunk;
 				if (available > (long)(ulong)length)
 				{
@@ -130,7 +131,7 @@ namespace App.Bytes
 				{
 					chunk = (uint)available;
 				}
-				int error = ReadFromDriver(tag, (startSector + sectorsPerCluster * runs.Items[runs.Start + (int)index].ClusterOffset) * 512L + skipBytes, chunk, buffer);
+				int error = ReadFromDriver(tag, (startSector + sectorsPerCluster * runs.Items[runs.Start + (int)index].FirstBlock) * 512L + skipBytes, chunk, buffer);
 				if (error != 0)
 				{
 					return error;
@@ -648,8 +649,7 @@ namespace App.Bytes
 								else
 								{
 									BytePointer runData = BufferPointer.ToBytePointer(ref indexData);
-									ParseRunList(EntryList2.FromBuffer(indexRoot), runData, blockSectors, segment, ref position);
-									result = 0;
+									result = CollectIndexEntries(EntryList2.FromBuffer(indexRoot), runData, blockSectors, segment, ref position);
 								}
 							}
 						}
@@ -847,6 +847,630 @@ namespace App.Bytes
 				}
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// Reads and checks MFT record recordNumber of the volume into record (PageSize bytes) and
+		/// applies its update sequence. Returns 0, a read error, or -213 for a bad record.
+		/// </summary>
+		public static int ReadMftRecord(TableDescriptor state, ulong recordNumber, BufferPointer record)
+		{
+			uint recordSize = state.PageSize;
+			int result = ReadRunRange(state.Schema, state.RowCount, state.ColumnCount, state.Layout, state.Revision, recordSize * (long)recordNumber, recordSize, record);
+			if (result != 0)
+			{
+				return result;
+			}
+			NativeString signature = new NativeString("FILE", 2u);
+			EntryList header = EntryList.FromGraph(BufferPointer.ToBytePointer(ref record));
+			BufferPointer recordSignature = header.GetRecord().Signature;
+			BytePointer signaturePointer = BufferPointer.ToBytePointer(ref recordSignature);
+			if (BytePointer.Compare(ref signaturePointer, ref signature.Bytes, (int)signature.ByteLength) != 0)
+			{
+				return -213;
+			}
+			if ((uint)(header.GetRecord().UpdateSequenceOffset + header.GetRecord().UpdateSequenceCount * 2) > 510u || header.GetRecord().UpdateSequenceCount - 1 != (int)(recordSize / 512u))
+			{
+				return -213;
+			}
+			if (VerifyUpdateSequence(record, header.GetRecord().UpdateSequenceOffset, header.GetRecord().UpdateSequenceCount) == 0)
+			{
+				return -213;
+			}
+			if (header.GetRecord().FirstAttributeOffset >= recordSize)
+			{
+				return -213;
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Finds the first attribute of the given type with no name in a record that has passed
+		/// ReadMftRecord. Returns null when there is none.
+		/// </summary>
+		public static SlotList FindUnnamedAttribute(BufferPointer record, uint recordSize, uint attributeType)
+		{
+			EntryList header = EntryList.FromGraph(BufferPointer.ToBytePointer(ref record));
+			BytePointer recordStart = BufferPointer.ToBytePointer(ref record);
+			SlotList attribute = SlotList.FromGraph(BytePointer.Add(ref recordStart, header.GetRecord().FirstAttributeOffset));
+			while (AttributeFits(recordStart, attribute, recordSize) && attribute.GetSlot().SequenceNumber != uint.MaxValue && attribute.GetSlot().Checksum != 0u)
+			{
+				if (attribute.GetSlot().SequenceNumber == attributeType && attribute.GetSlot().NameLength == 0)
+				{
+					return attribute;
+				}
+				BytePointer attributeStart = SlotList.ToGraph(attribute);
+				attribute = SlotList.FromGraph(BytePointer.Add(ref attributeStart, (int)attribute.GetSlot().Checksum));
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Adds one attribute extent to stream. A resident value is copied; a non-resident extent
+		/// adds its data runs, and the extent at VCN 0 also gives the sizes. Runs are decoded with
+		/// 64-bit lengths and signed offsets, and a run with no offset is sparse. Returns 0 or -213.
+		/// </summary>
+		public static int AddAttributeExtent(AttributeStream stream, SlotList attribute)
+		{
+			BytePointer attributeStart = SlotList.ToGraph(attribute);
+			uint attributeLength = attribute.GetSlot().Checksum;
+			if (attribute.GetSlot().Flags == 0)
+			{
+				TableList3 resident = TableList3.FromGraph(BytePointer.Add(ref attributeStart, (int)PacketHeader.HeaderSize()));
+				if (!ValueFits(attribute, resident))
+				{
+					return -213;
+				}
+				uint valueLength = resident.GetRow().ValueLength;
+				BufferPointer copy = new BufferPointer(valueLength + 1u);
+				BytePointer value = BytePointer.Add(ref attributeStart, resident.GetRow().ValueOffset);
+				BufferPointer.CopyFromBytes(ref value, ref copy, (int)valueLength);
+				stream.IsResident = 1;
+				stream.Resident = copy;
+				stream.DataSize = valueLength;
+				stream.InitializedSize = valueLength;
+				return 0;
+			}
+			BlockList nonresident = BlockList.FromGraph(BytePointer.Add(ref attributeStart, (int)PacketHeader.HeaderSize()));
+			if (nonresident.GetBlock().StartVcn == 0uL)
+			{
+				stream.DataSize = nonresident.GetBlock().DataSize;
+				stream.InitializedSize = nonresident.GetBlock().InitializedSize;
+			}
+			uint runOffset = nonresident.GetBlock().RunListOffset;
+			if (runOffset >= attributeLength)
+			{
+				return -213;
+			}
+			uint left = attributeLength - runOffset;
+			BytePointer data = BytePointer.Add(ref attributeStart, (int)runOffset);
+			ulong vcn = nonresident.GetBlock().StartVcn;
+			long lcn = 0L;
+			while (left > 0u)
+			{
+				byte header = data[0];
+				if (header == 0)
+				{
+					return 0;
+				}
+				uint lengthSize = (uint)(header & 15);
+				uint offsetSize = (uint)(header >> 4);
+				if (lengthSize == 0u || lengthSize > 8u || offsetSize > 8u || 1u + lengthSize + offsetSize > left)
+				{
+					return -213;
+				}
+				ulong count = 0uL;
+				for (uint i = 0u; i < lengthSize; i += 1u)
+				{
+					count |= (ulong)data[(int)(1u + i)] << (int)(8u * i);
+				}
+				long delta = 0L;
+				for (uint i = 0u; i < offsetSize; i += 1u)
+				{
+					delta |= (long)data[(int)(1u + lengthSize + i)] << (int)(8u * i);
+				}
+				if (offsetSize > 0u && offsetSize < 8u && (data[(int)(lengthSize + offsetSize)] & 128) != 0)
+				{
+					delta -= 1L << (int)(8u * offsetSize);
+				}
+				stream.RunVcn.Add(vcn);
+				stream.RunLength.Add(count);
+				if (offsetSize == 0u)
+				{
+					stream.RunLcn.Add(ulong.MaxValue);
+				}
+				else
+				{
+					lcn += delta;
+					if (lcn < 0L)
+					{
+						return -213;
+					}
+					stream.RunLcn.Add((ulong)lcn);
+				}
+				vcn += count;
+				data = BytePointer.Add(ref data, (int)(1u + lengthSize + offsetSize));
+				left -= 1u + lengthSize + offsetSize;
+			}
+			return -213;
+		}
+
+		/// <summary>
+		/// Reads length bytes of the value in stream at offset into buffer. Sparse runs and the
+		/// part past the initialized size read as zeros. Returns 0, a read error, or -207 when the
+		/// range is past the value or not covered by a run.
+		/// </summary>
+		public static int ReadStreamBytes(AttributeStream stream, ulong offset, uint length, BufferPointer buffer)
+		{
+			if (offset + length > stream.DataSize)
+			{
+				return -207;
+			}
+			if (stream.IsResident != 0)
+			{
+				BytePointer source = BufferPointer.ToBytePointer(ref stream.Resident);
+				source = BytePointer.Add(ref source, (int)offset);
+				BufferPointer.CopyFromBytes(ref source, ref buffer, (int)length);
+				return 0;
+			}
+			ulong clusterBytes = stream.ClusterBytes;
+			while (length > 0u)
+			{
+				ulong vcn = offset / clusterBytes;
+				int run = -1;
+				for (int i = 0; i < stream.RunVcn.Count; i++)
+				{
+					if (stream.RunVcn[i] <= vcn && vcn < stream.RunVcn[i] + stream.RunLength[i])
+					{
+						run = i;
+						break;
+					}
+				}
+				if (run < 0)
+				{
+					return -207;
+				}
+				ulong runEnd = (stream.RunVcn[run] + stream.RunLength[run]) * clusterBytes;
+				ulong chunk = runEnd - offset;
+				if (chunk > length)
+				{
+					chunk = length;
+				}
+				bool zero = stream.RunLcn[run] == ulong.MaxValue || offset >= stream.InitializedSize;
+				if (!zero && offset + chunk > stream.InitializedSize)
+				{
+					chunk = stream.InitializedSize - offset;
+				}
+				if (zero)
+				{
+					for (uint i = 0u; i < (uint)chunk; i += 1u)
+					{
+						buffer[(int)i] = 0;
+					}
+				}
+				else
+				{
+					ulong within = offset - stream.RunVcn[run] * clusterBytes;
+					long position = (long)stream.StartSector * 512L + (long)(stream.RunLcn[run] * clusterBytes + within);
+					int error = ReadFromDriver(stream.Device, position, (uint)chunk, buffer);
+					if (error != 0)
+					{
+						return error;
+					}
+				}
+				buffer = BufferPointer.Add(ref buffer, (int)chunk);
+				offset += chunk;
+				length -= (uint)chunk;
+			}
+			return 0;
+		}
+
+		private static AttributeStream NewAttributeStream(Tag tag, uint startSector, uint sectorsPerCluster)
+		{
+			AttributeStream stream = new AttributeStream();
+			stream.Device = tag;
+			stream.StartSector = startSector;
+			stream.ClusterBytes = sectorsPerCluster * 512u;
+			return stream;
+		}
+
+		/// <summary>
+		/// Reads the whole value of one attribute (resident or non-resident) into a new buffer.
+		/// Used for $BITMAP. The caller releases data.
+		/// </summary>
+		public static int ReadAttributeData(Tag tag, uint startSector, SlotList attribute, EntryList header, uint sectorsPerCluster, uint recordSize, ref BufferPointer data, ref uint length)
+		{
+			AttributeStream stream = NewAttributeStream(tag, startSector, sectorsPerCluster);
+			int result = AddAttributeExtent(stream, attribute);
+			if (result != 0)
+			{
+				return result;
+			}
+			if (stream.DataSize > 0x10000000uL)
+			{
+				return -213;
+			}
+			uint size = (uint)stream.DataSize;
+			BufferPointer value = CreateBuffer(size + 1u);
+			if (BufferPointer.AreEqual(value, null))
+			{
+				return -205;
+			}
+			result = ReadStreamBytes(stream, 0uL, size, value);
+			if (result != 0)
+			{
+				ReleaseBuffer(value);
+				return result;
+			}
+			if (BufferPointer.AreNotEqual(data, null))
+			{
+				ReleaseBuffer(data);
+			}
+			data = value;
+			length = size;
+			return 0;
+		}
+
+		/// <summary>
+		/// Reads one extent of a directory's $INDEX_ALLOCATION into indexData, which holds the
+		/// whole allocation (the first extent sizes it). Each INDX block read gets its update
+		/// sequence applied; a block that fails keeps a cleared signature so the walk rejects it.
+		/// blockCount is the number of index blocks.
+		/// </summary>
+		public static int ReadIndexAllocation(Tag tag, uint startSector, SlotList attribute, EntryList header, uint sectorsPerCluster, uint recordSize, uint clustersPerBlock, ref BufferPointer indexData, ref uint blockCount)
+		{
+			if (attribute.GetSlot().Flags == 0 || clustersPerBlock == 0u)
+			{
+				return -213;
+			}
+			AttributeStream stream = NewAttributeStream(tag, startSector, sectorsPerCluster);
+			int result = AddAttributeExtent(stream, attribute);
+			if (result != 0)
+			{
+				return result;
+			}
+			BytePointer attributeStart = SlotList.ToGraph(attribute);
+			BlockList nonresident = BlockList.FromGraph(BytePointer.Add(ref attributeStart, (int)PacketHeader.HeaderSize()));
+			uint blockBytes = clustersPerBlock * sectorsPerCluster * 512u;
+			if (nonresident.GetBlock().StartVcn == 0uL)
+			{
+				ulong allocated = nonresident.GetBlock().AllocatedSize;
+				if (allocated > 0x10000000uL)
+				{
+					return -213;
+				}
+				BufferPointer all = CreateBuffer((uint)allocated + 1u);
+				if (BufferPointer.AreEqual(all, null))
+				{
+					return -205;
+				}
+				if (BufferPointer.AreNotEqual(indexData, null))
+				{
+					ReleaseBuffer(indexData);
+				}
+				indexData = all;
+				blockCount = (uint)(nonresident.GetBlock().DataSize / blockBytes);
+				stream.DataSize = allocated;
+				stream.InitializedSize = allocated;
+			}
+			else
+			{
+				if (BufferPointer.AreEqual(indexData, null))
+				{
+					return -213;
+				}
+				stream.DataSize = (ulong)blockCount * blockBytes;
+				stream.InitializedSize = stream.DataSize;
+			}
+			ulong first = nonresident.GetBlock().StartVcn * stream.ClusterBytes;
+			ulong last = (nonresident.GetBlock().LastVcn + 1uL) * stream.ClusterBytes;
+			NativeString signature = new NativeString("INDX", 2u);
+			for (ulong offset = first; offset + blockBytes <= last && offset + blockBytes <= stream.DataSize; offset += blockBytes)
+			{
+				BufferPointer block = BufferPointer.Add(ref indexData, (int)offset);
+				result = ReadStreamBytes(stream, offset, blockBytes, block);
+				if (result != 0)
+				{
+					return result;
+				}
+				IndexBlockHeader blockHeader = IndexBlockHeader.FromGraph(BufferPointer.ToBytePointer(ref block));
+				BufferPointer blockSignature = blockHeader.Signature;
+				BytePointer signaturePointer = BufferPointer.ToBytePointer(ref blockSignature);
+				if (BytePointer.Compare(ref signaturePointer, ref signature.Bytes, (int)signature.ByteLength) != 0)
+				{
+					continue;
+				}
+				if ((uint)(blockHeader.UpdateSequenceOffset + blockHeader.UpdateSequenceCount * 2) > 510u || blockHeader.UpdateSequenceCount - 1 != (int)(blockBytes / 512u) || VerifyUpdateSequence(block, blockHeader.UpdateSequenceOffset, blockHeader.UpdateSequenceCount) == 0)
+				{
+					block[0] = 0;
+				}
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Lists the entries of a directory index. node is the node header in $INDEX_ROOT,
+		/// indexData the $INDEX_ALLOCATION blocks of blockSectors sectors each (null when the index
+		/// fits in the root). Sub-nodes are found by the VCN stored in each INDX block. With a null
+		/// segment only position is counted; otherwise each entry fills segment.Items.
+		/// </summary>
+		public static int CollectIndexEntries(EntryList2 node, BytePointer indexData, uint blockSectors, ElementSegment segment, ref ulong position)
+		{
+			Dictionary<ulong, BytePointer> blocks = new Dictionary<ulong, BytePointer>();
+			if (BytePointer.AreNotEqual(indexData, null) && blockSectors != 0u)
+			{
+				NativeString signature = new NativeString("INDX", 2u);
+				uint blockBytes = blockSectors * 512u;
+				ByteArrayMemory memory = indexData.Buffer as ByteArrayMemory;
+				uint available = memory == null ? 0u : (uint)(memory.Bytes.Length - indexData.Offset);
+				for (uint offset = 0u; offset + blockBytes <= available; offset += blockBytes)
+				{
+					BytePointer block = BytePointer.Add(ref indexData, (int)offset);
+					if (BytePointer.Compare(ref block, ref signature.Bytes, (int)signature.ByteLength) != 0)
+					{
+						continue;
+					}
+					IndexBlockHeader blockHeader = IndexBlockHeader.FromGraph(block);
+					blocks[blockHeader.BlockVcn] = BytePointer.Add(ref block, 24);
+				}
+			}
+			return CollectNodeEntries(node, blocks, blockSectors * 512u, segment, ref position, 0u);
+		}
+
+		private static int CollectNodeEntries(EntryList2 node, Dictionary<ulong, BytePointer> blocks, uint limit, ElementSegment segment, ref ulong position, uint depth)
+		{
+			if (depth > 32u)
+			{
+				return -213;
+			}
+			BytePointer nodeStart = EntryList2.ToPointer(node);
+			uint offset = node.GetEntries().EntriesOffset;
+			uint end = node.GetEntries().IndexLength;
+			if (limit != 0u && end > limit)
+			{
+				return -213;
+			}
+			while (offset + IndexEntry.RecordSize() <= end)
+			{
+				IndexEntry entry = IndexEntry.FromGraph(BytePointer.Add(ref nodeStart, (int)offset));
+				uint entryLength = entry.GetEntry().EntryLength;
+				uint flags = entry.GetEntry().EntryFlags;
+				if (entryLength < IndexEntry.RecordSize() || offset + entryLength > end)
+				{
+					return -213;
+				}
+				if ((flags & 1u) != 0u)
+				{
+					BytePointer entryStart = IndexEntry.ToGraph(entry);
+					BufferPointer vcnField = BufferPointer.FromBytePointer(ref entryStart);
+					vcnField = BufferPointer.Add(ref vcnField, (int)entryLength - 8);
+					BufferCursor cursor = BufferCursor.FromPointer(ref vcnField);
+					ulong vcn = BufferCursor.ToReader(ref cursor).ReadValue();
+					BytePointer child;
+					if (!blocks.TryGetValue(vcn, out child))
+					{
+						return -213;
+					}
+					int result = CollectNodeEntries(EntryList2.FromBuffer(child), blocks, limit, segment, ref position, depth + 1u);
+					if (result != 0)
+					{
+						return result;
+					}
+				}
+				if ((flags & 2u) != 0u)
+				{
+					break;
+				}
+				if (entry.GetEntry().KeyLength >= NodeList2.RecordSize())
+				{
+					BytePointer keyStart = BytePointer.Add(ref nodeStart, (int)(offset + IndexEntry.RecordSize()));
+					NodeList2 key = NodeList2.FromGraph(keyStart);
+					uint nameBytes = key.GetNode().NameLength * 2u;
+					if (NodeList2.RecordSize() + nameBytes > entry.GetEntry().KeyLength)
+					{
+						return -213;
+					}
+					if (ElementSegment.IsNotEqual(segment, null) && position < (ulong)(segment.Items.Length - segment.Offset))
+					{
+						ref Descriptor3 item = ref segment.Items[segment.Offset + (int)position];
+						BufferPointer nameCopy = new BufferPointer(nameBytes + 2u);
+						BufferPointer nameSource = key.GetNode().NameBuffer;
+						BytePointer nameBytesPointer = BufferPointer.ToBytePointer(ref nameSource);
+						BufferPointer.CopyFromBytes(ref nameBytesPointer, ref nameCopy, (int)nameBytes);
+						item.Owner.Bytes = BufferPointer.ToBytePointer(ref nameCopy);
+						item.Owner.ByteLength = nameBytes;
+						item.Count = key.GetNode().FileAttributes;
+						item.Mode = key.GetNode().Namespace;
+						item.Length = key.GetNode().DataSize;
+						item.Capacity = key.GetNode().CreationTime;
+						item.Cursor = key.GetNode().ModificationTime;
+						item.Checksum = key.GetNode().AccessTime;
+						item.Reserved = GetLow48Bits(entry.GetEntry().FileReference);
+						position += 1uL;
+					}
+					else if (ElementSegment.IsEqual(segment, null))
+					{
+						position += 1uL;
+					}
+				}
+				offset += entryLength;
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Lists directory recordNumber of the volume: first with a null segment to count, then
+		/// with a segment of count entries to fill. count is reset before each pass.
+		/// </summary>
+		public static int ReadFileData(TableDescriptor state, ulong recordNumber, ElementSegment segment, ref ulong count)
+		{
+			count = 0uL;
+			return ReadFileRecord(state.Schema, state.RowCount, state.ColumnCount, state.PageSize, state.Layout, state.Revision, recordNumber, segment, ref count);
+		}
+
+		/// <summary>
+		/// Checks that the unnamed $DATA of record recordNumber can be opened for reading.
+		/// </summary>
+		public static int ReadAttributeRange(TableDescriptor state, ulong recordNumber)
+		{
+			Metadata probe = CreateRunState();
+			InitRunState(state, probe);
+			int result = OpenAttributeStream(state, probe, recordNumber);
+			ReleaseRunState(state, probe);
+			return result;
+		}
+
+		public static Metadata CreateRunState()
+		{
+			return new Metadata();
+		}
+
+		public static void InitRunState(TableDescriptor state, Metadata run)
+		{
+			run.Stream = NewAttributeStream(state.Schema, state.RowCount, state.ColumnCount);
+		}
+
+		/// <summary>
+		/// Opens the unnamed $DATA of record recordNumber for sequential reads, following an
+		/// $ATTRIBUTE_LIST into other records. Compressed and encrypted data give -216.
+		/// </summary>
+		public static int OpenAttributeStream(TableDescriptor state, Metadata run, ulong recordNumber)
+		{
+			if (run.Stream == null)
+			{
+				InitRunState(state, run);
+			}
+			AttributeStream stream = run.Stream;
+			uint recordSize = state.PageSize;
+			BufferPointer record = CreateBuffer(recordSize);
+			if (BufferPointer.AreEqual(record, null))
+			{
+				return -205;
+			}
+			BufferPointer other = BufferPointer.FromValue(null);
+			BufferPointer list = BufferPointer.FromValue(null);
+			int result = ReadMftRecord(state, recordNumber, record);
+			try
+			{
+				if (result != 0)
+				{
+					return result;
+				}
+				EntryList header = EntryList.FromGraph(BufferPointer.ToBytePointer(ref record));
+				SlotList listAttribute = FindUnnamedAttribute(record, recordSize, 32u);
+				if (listAttribute == null)
+				{
+					SlotList data = FindUnnamedAttribute(record, recordSize, 128u);
+					if (data == null)
+					{
+						return -213;
+					}
+					if ((data.GetSlot().AttributeFlags & 0x4001) != 0)
+					{
+						return -216;
+					}
+					return AddAttributeExtent(stream, data);
+				}
+				uint listLength = 0u;
+				result = ReadAttributeData(state.Schema, state.RowCount, listAttribute, header, state.ColumnCount, recordSize, ref list, ref listLength);
+				if (result != 0)
+				{
+					return result;
+				}
+				other = CreateBuffer(recordSize);
+				if (BufferPointer.AreEqual(other, null))
+				{
+					return -205;
+				}
+				BytePointer listStart = BufferPointer.ToBytePointer(ref list);
+				uint offset = 0u;
+				byte found = 0;
+				while (offset + RecordList2.RecordSize() <= listLength)
+				{
+					RecordList2 entry = RecordList2.FromBuffer(BytePointer.Add(ref listStart, (int)offset));
+					uint entryLength = entry.GetRecords().RecordLength;
+					if (entryLength == 0u || offset + entryLength > listLength)
+					{
+						return -213;
+					}
+					if (entry.GetRecords().AttributeType == 128u && entry.GetRecords().NameLength == 0)
+					{
+						result = ReadMftRecord(state, GetLow48Bits(entry.GetRecords().FileReference), other);
+						if (result != 0)
+						{
+							return result;
+						}
+						EntryList otherHeader = EntryList.FromGraph(BufferPointer.ToBytePointer(ref other));
+						BytePointer otherStart = BufferPointer.ToBytePointer(ref other);
+						SlotList attribute = SlotList.FromGraph(BytePointer.Add(ref otherStart, otherHeader.GetRecord().FirstAttributeOffset));
+						byte matched = 0;
+						while (AttributeFits(otherStart, attribute, recordSize) && attribute.GetSlot().SequenceNumber != uint.MaxValue && attribute.GetSlot().Checksum != 0u)
+						{
+							if (attribute.GetSlot().SequenceNumber == 128u && attribute.GetSlot().NameLength == 0 && attribute.GetSlot().AttributeId == entry.GetRecords().AttributeId)
+							{
+								if ((attribute.GetSlot().AttributeFlags & 0x4001) != 0)
+								{
+									return -216;
+								}
+								result = AddAttributeExtent(stream, attribute);
+								if (result != 0)
+								{
+									return result;
+								}
+								matched = 1;
+								break;
+							}
+							BytePointer attributeStart = SlotList.ToGraph(attribute);
+							attribute = SlotList.FromGraph(BytePointer.Add(ref attributeStart, (int)attribute.GetSlot().Checksum));
+						}
+						if (matched == 0)
+						{
+							return -213;
+						}
+						found = 1;
+					}
+					offset += entryLength;
+				}
+				return found != 0 ? 0 : -213;
+			}
+			finally
+			{
+				ReleaseBuffer(record);
+				if (BufferPointer.AreNotEqual(other, null))
+				{
+					ReleaseBuffer(other);
+				}
+				if (BufferPointer.AreNotEqual(list, null))
+				{
+					ReleaseBuffer(list);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads the next length bytes of the opened stream into buffer and moves on.
+		/// </summary>
+		public static int ReadFromStream(TableDescriptor state, Metadata run, uint length, BufferPointer buffer)
+		{
+			if (run.Stream == null)
+			{
+				return -207;
+			}
+			int result = ReadStreamBytes(run.Stream, run.Stream.Position, length, buffer);
+			if (result == 0)
+			{
+				run.Stream.Position += length;
+			}
+			return result;
+		}
+
+		public static void ReleaseRunState(TableDescriptor state, Metadata run)
+		{
+			if (run.Stream != null && run.Stream.IsResident != 0 && BufferPointer.AreNotEqual(run.Stream.Resident, null))
+			{
+				ReleaseBuffer(run.Stream.Resident);
+			}
+			run.Stream = null;
 		}
 	}
 }

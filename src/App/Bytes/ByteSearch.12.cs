@@ -553,7 +553,7 @@ internal partial class ByteSearch
 	}
 	
 	static public void ResetState( FileContext state )  {
-		state.Source.Sectors = 0;
+		state.Source.TotalSectors = 0;
 		state.Source.Heads = 0;
 		state.Source.Cylinders = 0;
 		state.Source.SectorSize = 0;
@@ -694,7 +694,7 @@ internal partial class ByteSearch
 			ReleaseState( state );
 			return -206 ;
 		}
-		state.Source.Sectors = header.SixthSlot ;
+		state.Source.TotalSectors = header.SixthSlot ;
 		state.Source.Heads = header.SecondSlot ;
 		// Cylinders are the total sectors divided by ThirdSlot, then by heads; integer division
 		// drops any remainder.
@@ -716,29 +716,29 @@ internal partial class ByteSearch
 		ClusterRange  range = default(ClusterRange);
 		// Rejects any read that would run past the disk's total byte size, sectors times sector
 		// size.
-		if (position + (long)count > (long)((ulong)state.Source.Sectors * (ulong)state.Source.SectorSize))
+		if (position + (long)count > (long)((ulong)state.Source.TotalSectors * (ulong)state.Source.SectorSize))
 		{
 			return -207 ;
 		}
 		for ( InitChunkCursor(ref range, state.Position, (ulong)position, count); HasChunkRemaining(ref range) != 0; AdvanceChunkCursor(ref range ) )
 		{
 			// Unmapped blocks read as zeros instead of touching the file.
-			if (state.Cache[(int)range.Cluster] == 0)
+			if (state.Cache[(int)range.ChunkIndex] == 0)
 			{
-				BufferPointer.Fill(buffer, 0, (int)range.Length);
+				BufferPointer.Fill(buffer, 0, (int)range.ChunkLength);
 			}
 			else
 			{
 				// A map entry is a sector number; Reserved, the caller's offset, is added before
 				// scaling to bytes.
-				long  blockOffset = (state.Cache[(int)range.Cluster]+state.Reserved)*512L+(long)range.Offset;
-				if (TryReadBlock( state.File, blockOffset, range.Length, buffer ) == 0)
+				long  blockOffset = (state.Cache[(int)range.ChunkIndex]+state.Reserved)*512L+(long)range.ChunkOffset;
+				if (TryReadBlock( state.File, blockOffset, range.ChunkLength, buffer ) == 0)
 				{
 					return -202 ;
 				}
 			}
 			// The output pointer moves past each chunk, so chunks fill the buffer in order.
-			buffer = BufferPointer.Add(ref buffer, (int)range.Length);
+			buffer = BufferPointer.Add(ref buffer, (int)range.ChunkLength);
 		}
 		return 0 ;
 	}
@@ -798,7 +798,7 @@ internal partial class ByteSearch
 				else
 				{
 					uint  count = 0;
-					uint  total = GetCount(Segment3.Wrap(builder.Parent.Primary));
+					uint  total = GetCount(builder.Parent.Primary);
 					uint  index = 0;
 					while (index < total) 
 					{
@@ -806,7 +806,7 @@ internal partial class ByteSearch
 						NativeString parentGuid;
 						guid = default(NativeString);
 						parentGuid = default(NativeString);
-						Node3 entry = (Node3) GetItem(Segment3.Wrap(builder.Parent.Primary), index);
+						Node3 entry = (Node3) GetItem(builder.Parent.Primary, index);
 						BytePointer shotName = BytePointer.FromString("Shot");
 						// Entries that are not snapshots are skipped and leave no slot behind;
 						// count advances only for matched entries.
@@ -861,27 +861,27 @@ internal partial class ByteSearch
 	}
 	
 	static public void ResetCursor( Scanner scanner )  {
-		scanner.Geometry.Sectors = 0;
+		scanner.Geometry.TotalSectors = 0;
 		scanner.Geometry.Heads = 0;
 		scanner.Geometry.Cylinders = 0;
 		scanner.Geometry.SectorSize = 0;
-		scanner.ExtentCount = 0;
+		scanner.Count = 0;
 		VectorSlice extents = VectorSlice.FromValue(null);
-		scanner.Extents = extents;
-		scanner.Status = 0;
+		scanner.Vectors = extents;
+		scanner.Flag = 0;
 	}
 	
 	/// <summary>
 	/// Each extent set is closed before the array that holds them is freed.
 	/// </summary>
 	static public void ReleaseCursor( Scanner scanner )  {
-		if (VectorSlice.IsNotEqual(scanner.Extents, null))
+		if (VectorSlice.IsNotEqual(scanner.Vectors, null))
 		{
-			for (uint i = 0; i < scanner.ExtentCount; i++)
+			for (uint i = 0; i < scanner.Count; i++)
 			{
-				CloseExtentSet(Segment4.FromItem(scanner.Extents[(int)i]));
+				CloseExtentSet(Segment4.FromItem(scanner.Vectors[(int)i]));
 			}
-			ReleaseObject( scanner.Extents) ;
+			ReleaseObject( scanner.Vectors) ;
 		}
 		ResetCursor( scanner );
 	}
@@ -912,6 +912,607 @@ internal partial class ByteSearch
 			DisposeDirectoryTree(table.Root) ;
 		}
 		ResetBuilder( table );
+	}
+
+	/// <summary>
+	/// A new element with an empty name, no text and empty child and attribute lists.
+	/// </summary>
+	static public Node3 CreateDirectoryNode()  {
+		Node3 node = new Node3();
+		Reset(node.Primary);
+		Reset(node.Secondary);
+		node.Parent = null;
+		node.Flags = 0;
+		return node;
+	}
+
+	/// <summary>
+	/// Disposes every child element of node and drops its attributes and text; both lists are
+	/// left empty.
+	/// </summary>
+	static public void ReleaseNodeChildren( Node3 node )  {
+		uint count = GetCount(node.Primary);
+		for (uint index = 0; index < count; index++) {
+			Node3 child = (Node3) GetItem(node.Primary, index);
+			if (child != null) {
+				DisposeDirectoryTree(child);
+			}
+		}
+		Release(node.Primary);
+		Release(node.Secondary);
+		node.Text = default(NativeString);
+	}
+
+	static public void DisposeDirectoryTree( Node3 node )  {
+		ReleaseNodeChildren(node);
+		node.Parent = null;
+		node.Flags = 0;
+		node.First = default(NativeString);
+		ReleaseObject(node);
+	}
+
+	/// <summary>
+	/// The final check of a parse: every element below node was closed (Flags bit 2). Returns 1
+	/// when the tree is complete.
+	/// </summary>
+	static public byte CanRemoveNode( Node3 node )  {
+		uint count = GetCount(node.Primary);
+		for (uint index = 0; index < count; index++) {
+			Node3 child = (Node3) GetItem(node.Primary, index);
+			if ((child.Flags & 2u) == 0) {
+				return 0;
+			}
+			if (CanRemoveNode(child) == 0) {
+				return 0;
+			}
+		}
+		return 1;
+	}
+
+	/// <summary>
+	/// The TokenCallback that builds the tree (token kinds as in ScanMarkup). The context is a
+	/// Container whose Node is the open element. Returns 0 on a closing tag that does not match
+	/// the open element, on a close above the root, or when a list cannot grow.
+	/// </summary>
+	static public byte UpdateNodeState( int kind, BytePointer bytes, uint length, object context )  {
+		Container container = (Container) context;
+		Node3 node = container.Node;
+		if (node == null) {
+			return 0;
+		}
+		switch (kind) {
+		case 0:
+			// Only the first non-blank run of text is kept, without its surrounding whitespace.
+			while (length > 0 && IsWhitespace(bytes, 1) != 0) {
+				bytes = BytePointer.Add(ref bytes, 1);
+				length -= 1;
+			}
+			while (length > 0 && IsWhitespace(BytePointer.Add(ref bytes, (int)(length - 1)), 1) != 0) {
+				length -= 1;
+			}
+			if (length > 0 && node.Text.ByteLength == 0) {
+				node.Text.Bytes = bytes;
+				node.Text.ByteLength = length;
+			}
+			break;
+		case 1:
+			Node3 child = CreateDirectoryNode();
+			child.Parent = node;
+			child.First.Bytes = bytes;
+			child.First.ByteLength = length;
+			if (Append(node.Primary, child) == 0) {
+				DisposeDirectoryTree(child);
+				return 0;
+			}
+			container.Node = child;
+			break;
+		case 2:
+			node.Flags |= 1u;
+			break;
+		case 3:
+			if (node.Parent == null) {
+				return 0;
+			}
+			node.Flags |= 3u;
+			container.Node = node.Parent;
+			break;
+		case 4:
+			if (node.Parent == null || MatchesNameBytes(node, bytes, length) == 0) {
+				return 0;
+			}
+			node.Flags |= 2u;
+			container.Node = node.Parent;
+			break;
+		case 5:
+			Metadata attribute = new Metadata();
+			attribute.Name.Bytes = bytes;
+			attribute.Name.ByteLength = length;
+			if (Append(node.Secondary, attribute) == 0) {
+				return 0;
+			}
+			break;
+		case 6:
+			if (GetCount(node.Secondary) == 0) {
+				return 0;
+			}
+			Metadata last = (Metadata) PeekLast(node.Secondary);
+			last.Value.Bytes = bytes;
+			last.Value.ByteLength = length;
+			break;
+		default:
+			// processing instructions and comments are skipped
+			break;
+		}
+		container.Version = (uint)kind;
+		return 1;
+	}
+
+	/// <summary>
+	/// Returns 1 when the element's name is exactly the length bytes at name.
+	/// </summary>
+	static public byte MatchesNameBytes( Node3 entry, BytePointer name, uint length )  {
+		if (entry.First.ByteLength != length) {
+			return 0;
+		}
+		BytePointer own = entry.First.Bytes;
+		if (length != 0 && BytePointer.Compare(ref own, ref name, (int)length) != 0) {
+			return 0;
+		}
+		return 1;
+	}
+
+	/// <summary>
+	/// Returns 1 when the element's name equals the zero-terminated name.
+	/// </summary>
+	static public byte MatchesName( Node3 entry, BytePointer name )  {
+		uint length = 0;
+		BytePointer current = name;
+		while (BytePointer.ToHandle(ref current).ReadByte() != 0) {
+			length += 1;
+			current = BytePointer.Add(ref name, (int)length);
+		}
+		return MatchesNameBytes(entry, name, length);
+	}
+
+	/// <summary>
+	/// The first child element of entry named name (zero-terminated), or null.
+	/// </summary>
+	static public Node3 FindChildNode( Node3 entry, BytePointer name )  {
+		if (entry == null) {
+			return null;
+		}
+		uint count = GetCount(entry.Primary);
+		for (uint index = 0; index < count; index++) {
+			Node3 child = (Node3) GetItem(entry.Primary, index);
+			if (MatchesName(child, name) != 0) {
+				return child;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Sets value to the text of the first child element of entry named name. Returns 1 if there
+	/// is such a child, else 0 with value left as it was.
+	/// </summary>
+	static public byte FindChildReference( Node3 entry, BytePointer name, ref NativeString value )  {
+		Node3 child = FindChildNode(entry, name);
+		if (child == null) {
+			return 0;
+		}
+		value = child.Text;
+		return 1;
+	}
+
+	/// <summary>
+	/// Reads and parses a Parallels DiskDescriptor.xml. On success builder holds the file text
+	/// (Buffer), the tree (Root), the element that lists the snapshots (Parent, the document
+	/// element when there is no snapshot list) and the number of "Shot" entries (Count). The
+	/// scratch buffer is not needed for a descriptor named by its own path.
+	/// </summary>
+	static public int ReadDiskInfo( Table2 builder, BytePointer path, BufferPointer scratch )  {
+		System.IO.FileStream file = null;
+		long length = 0;
+		if (TryOpenFile(path, 1, ref file) == 0) {
+			return -201;
+		}
+		if (TryGetLength(file, ref length) == 0) {
+			CloseStream(file);
+			return -204;
+		}
+		// A descriptor is a few kilobytes; anything empty or above 16 MiB is not one.
+		if (length <= 0 || length > 16L * 1024L * 1024L) {
+			CloseStream(file);
+			return -206;
+		}
+		BufferPointer text = CreateBuffer((uint)length);
+		if (BufferPointer.AreEqual(text, null)) {
+			CloseStream(file);
+			return -205;
+		}
+		if (TryReadBlock(file, 0L, (uint)length, text) == 0) {
+			CloseStream(file);
+			ReleaseBuffer(text);
+			return -202;
+		}
+		CloseStream(file);
+		builder.Buffer = text;
+		builder.Root = ParseMarkup(BufferPointer.ToBytePointer(ref text), (uint)length);
+		if (builder.Root == null || GetCount(builder.Root.Primary) == 0) {
+			return -206;
+		}
+		Node3 document = (Node3) GetItem(builder.Root.Primary, 0);
+		Node3 snapshots = FindChildNode(document, BytePointer.FromString("Snapshots"));
+		builder.Parent = snapshots != null ? snapshots : document;
+		builder.Count = 0;
+		uint count = GetCount(builder.Parent.Primary);
+		for (uint index = 0; index < count; index++) {
+			if (MatchesName((Node3) GetItem(builder.Parent.Primary, index), BytePointer.FromString("Shot")) != 0) {
+				builder.Count += 1;
+			}
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// Returns 1 when both texts hold the same bytes, ignoring ASCII case (GUIDs may be written
+	/// either way).
+	/// </summary>
+	static public byte SameGuidText( ref NativeString left, ref NativeString right )  {
+		if (left.ByteLength != right.ByteLength) {
+			return 0;
+		}
+		for (uint index = 0; index < left.ByteLength; index++) {
+			BytePointer a = BytePointer.Add(ref left.Bytes, (int)index);
+			BytePointer b = BytePointer.Add(ref right.Bytes, (int)index);
+			int x = BytePointer.ToHandle(ref a).ReadByte();
+			int y = BytePointer.ToHandle(ref b).ReadByte();
+			if (x >= 0x41 && x <= 0x5A) x += 0x20;
+			if (y >= 0x41 && y <= 0x5A) y += 0x20;
+			if (x != y) {
+				return 0;
+			}
+		}
+		return 1;
+	}
+
+	/// <summary>
+	/// Returns 1 for an empty GUID or one made only of zeros, braces and dashes (no parent).
+	/// </summary>
+	static public byte IsNullGuid( ref NativeString guid )  {
+		for (uint index = 0; index < guid.ByteLength; index++) {
+			BytePointer a = BytePointer.Add(ref guid.Bytes, (int)index);
+			byte c = BytePointer.ToHandle(ref a).ReadByte();
+			if (c != 0x30 && c != 0x2D && c != 0x7B && c != 0x7D) {
+				return 0;
+			}
+		}
+		return 1;
+	}
+
+	/// <summary>
+	/// Opens a Parallels bundle from its DiskDescriptor.xml at path. snapshot (zero-terminated, or
+	/// null for the newest one) names the snapshot to show; its image and those of its parents,
+	/// found through "ParentGUID", are stacked in every storage extent, newest first. A bundle
+	/// with no snapshot list stacks its images in reverse document order. Returns 0, or -201 to
+	/// -207 as OpenStore does, -206 for a descriptor that does not describe a usable disk.
+	/// </summary>
+	static public int OpenImageChain( Scanner scanner, BytePointer path, byte mode, BytePointer snapshot )  {
+		Table2 builder = new Table2();
+		ResetBuilder(builder);
+		int result = OpenImageChainChecked(scanner, builder, path, mode, snapshot);
+		ReleaseBuilder(builder);
+		if (result != 0) {
+			ReleaseCursor(scanner);
+		}
+		return result;
+	}
+
+	static private int OpenImageChainChecked( Scanner scanner, Table2 builder, BytePointer path, byte mode, BytePointer snapshot )  {
+		int result = ReadDiskInfo(builder, path, new BufferPointer(260u));
+		if (result != 0) {
+			return result;
+		}
+		Node3 document = (Node3) GetItem(builder.Root.Primary, 0);
+		BytePointer guidName = BytePointer.FromString("GUID");
+		BytePointer parentGuidName = BytePointer.FromString("ParentGUID");
+		BytePointer shotName = BytePointer.FromString("Shot");
+
+		// The chain of snapshot GUIDs, newest first.
+		uint shots = GetCount(builder.Parent.Primary);
+		NativeString[] chain = new NativeString[(int)shots + 1];
+		uint chainLength = 0;
+		if (builder.Count != 0) {
+			NativeString current = default(NativeString);
+			if (BytePointer.AreNotEqual(snapshot, null)) {
+				AssignBytes(ref current, snapshot);
+			} else {
+				// The newest snapshot is the one that is no other snapshot's parent.
+				for (uint index = 0; index < shots && current.ByteLength == 0; index++) {
+					Node3 shot = (Node3) GetItem(builder.Parent.Primary, index);
+					NativeString guid = default(NativeString);
+					if (MatchesName(shot, shotName) == 0 || FindChildReference(shot, guidName, ref guid) == 0) {
+						continue;
+					}
+					byte isParent = 0;
+					for (uint other = 0; other < shots; other++) {
+						Node3 next = (Node3) GetItem(builder.Parent.Primary, other);
+						NativeString parentGuid = default(NativeString);
+						if (MatchesName(next, shotName) != 0 && FindChildReference(next, parentGuidName, ref parentGuid) != 0 && SameGuidText(ref parentGuid, ref guid) != 0) {
+							isParent = 1;
+						}
+					}
+					if (isParent == 0) {
+						current = guid;
+					}
+				}
+			}
+			while (current.ByteLength != 0 && IsNullGuid(ref current) == 0) {
+				if (chainLength > shots) {
+					return -206; // the parents form a loop
+				}
+				chain[(int)chainLength] = current;
+				chainLength += 1;
+				NativeString parentGuid = default(NativeString);
+				for (uint index = 0; index < shots; index++) {
+					Node3 shot = (Node3) GetItem(builder.Parent.Primary, index);
+					NativeString guid = default(NativeString);
+					if (MatchesName(shot, shotName) != 0 && FindChildReference(shot, guidName, ref guid) != 0 && SameGuidText(ref guid, ref current) != 0) {
+						FindChildReference(shot, parentGuidName, ref parentGuid);
+						break;
+					}
+				}
+				current = parentGuid;
+			}
+			if (chainLength == 0) {
+				return -206;
+			}
+		}
+
+		// Disk size and geometry.
+		Node3 parameters = FindChildNode(document, BytePointer.FromString("Disk_Parameters"));
+		Node3 storageData = FindChildNode(document, BytePointer.FromString("StorageData"));
+		if (parameters == null || storageData == null) {
+			return -206;
+		}
+		NativeString field = default(NativeString);
+		ulong diskSize = 0;
+		uint heads = 0, sectors = 0, cylinders = 0;
+		if (FindChildReference(parameters, BytePointer.FromString("Disk_size"), ref field) == 0 || TryReadULong(ref field, ref diskSize) == 0) {
+			return -206;
+		}
+		field = default(NativeString);
+		if (FindChildReference(parameters, BytePointer.FromString("Heads"), ref field) != 0) {
+			TryReadUInt(ref field, ref heads);
+		}
+		field = default(NativeString);
+		if (FindChildReference(parameters, BytePointer.FromString("Sectors"), ref field) != 0) {
+			TryReadUInt(ref field, ref sectors);
+		}
+		field = default(NativeString);
+		if (FindChildReference(parameters, BytePointer.FromString("Cylinders"), ref field) != 0) {
+			TryReadUInt(ref field, ref cylinders);
+		}
+		if (diskSize == 0 || diskSize > uint.MaxValue) {
+			return -206;
+		}
+
+		// One extent per "Storage" element.
+		BytePointer storageName = BytePointer.FromString("Storage");
+		uint storages = 0;
+		uint children = GetCount(storageData.Primary);
+		for (uint index = 0; index < children; index++) {
+			if (MatchesName((Node3) GetItem(storageData.Primary, index), storageName) != 0) {
+				storages += 1;
+			}
+		}
+		if (storages == 0) {
+			return -206;
+		}
+		VectorSlice extents = new VectorSlice(storages);
+		if (VectorSlice.IsEqual(extents, null)) {
+			return -205;
+		}
+		scanner.Vectors = extents;
+		scanner.Count = 0;
+
+		NativeString basePath = default(NativeString);
+		AssignBytes(ref basePath, path);
+		BufferPointer scratchStorage = new BufferPointer(1024u);
+		BufferPointer outputStorage = new BufferPointer(1024u);
+		for (uint index = 0; index < children; index++) {
+			Node3 storage = (Node3) GetItem(storageData.Primary, index);
+			if (MatchesName(storage, storageName) == 0) {
+				continue;
+			}
+			Range range = new Range();
+			ulong value = 0;
+			uint blockSize = 0;
+			field = default(NativeString);
+			if (FindChildReference(storage, BytePointer.FromString("Start"), ref field) == 0 || TryReadULong(ref field, ref value) == 0) {
+				return -206;
+			}
+			range.Start = value;
+			field = default(NativeString);
+			if (FindChildReference(storage, BytePointer.FromString("End"), ref field) == 0 || TryReadULong(ref field, ref value) == 0) {
+				return -206;
+			}
+			range.End = value;
+			field = default(NativeString);
+			if (FindChildReference(storage, BytePointer.FromString("Blocksize"), ref field) != 0) {
+				TryReadUInt(ref field, ref blockSize);
+			}
+			range.BlockSize = blockSize;
+			if (range.End <= range.Start || range.End > diskSize) {
+				return -206;
+			}
+
+			// The images of this extent, newest first.
+			BytePointer imageName = BytePointer.FromString("Image");
+			uint imageCount = GetCount(storage.Primary);
+			Node3[] images = new Node3[(int)imageCount];
+			uint layers = 0;
+			if (chainLength != 0) {
+				for (uint link = 0; link < chainLength; link++) {
+					for (uint item = 0; item < imageCount; item++) {
+						Node3 image = (Node3) GetItem(storage.Primary, item);
+						NativeString guid = default(NativeString);
+						if (MatchesName(image, imageName) != 0 && FindChildReference(image, guidName, ref guid) != 0 && SameGuidText(ref guid, ref chain[(int)link]) != 0) {
+							images[(int)layers] = image;
+							layers += 1;
+							break;
+						}
+					}
+				}
+				if (layers != chainLength) {
+					return -206; // a snapshot has no image in this extent
+				}
+			} else {
+				for (uint item = imageCount; item > 0; item--) {
+					Node3 image = (Node3) GetItem(storage.Primary, item - 1);
+					if (MatchesName(image, imageName) != 0) {
+						images[(int)layers] = image;
+						layers += 1;
+					}
+				}
+				if (layers == 0) {
+					return -206;
+				}
+			}
+
+			Segment4 extent = scanner.Vectors[(int)scanner.Count];
+			extent.Start = (uint)range.Start;
+			extent.End = (uint)range.End;
+			extent.Length = range.BlockSize;
+			extent.Items = new ArraySlice(layers);
+			extent.Count = 0;
+			scanner.Count += 1;
+			if (extent.Items.Items == null) {
+				return -205;
+			}
+			for (uint layer = 0; layer < layers; layer++) {
+				NativeString fileName = default(NativeString);
+				if (FindChildReference(images[(int)layer], BytePointer.FromString("File"), ref fileName) == 0 || fileName.ByteLength == 0) {
+					return -206;
+				}
+				StringBuffer scratch = default(StringBuffer);
+				StringBuffer output = default(StringBuffer);
+				InitBuffer(ref scratch, scratchStorage, 0u, 1024u);
+				InitBuffer(ref output, outputStorage, 0u, 1024u);
+				if (ResolveRelativePath(ref fileName, ref basePath, ref scratch, ref output) == 0 || TryAppendNul(ref output) == 0) {
+					return -206;
+				}
+				Workspace workspace = extent.Items[(int)layer];
+				FindChildReference(images[(int)layer], guidName, ref workspace.Guid);
+				workspace.Context = CreateState();
+				ResetState(workspace.Context);
+				result = OpenStore(workspace.Context, BufferPointer.ToBytePointer(ref outputStorage), mode, 0u, workspace, layer);
+				if (result != 0) {
+					workspace.Context = null;
+					return result;
+				}
+				extent.Count += 1;
+				// Every layer must cover the whole extent.
+				if ((ulong)workspace.Context.Source.TotalSectors < range.End - range.Start) {
+					return -206;
+				}
+			}
+		}
+
+		scanner.Geometry.TotalSectors = (uint)diskSize;
+		scanner.Geometry.Heads = heads;
+		scanner.Geometry.SectorsPerTrack = sectors;
+		scanner.Geometry.Cylinders = cylinders;
+		scanner.Geometry.SectorSize = 512u;
+		scanner.Flag = 1;
+		// The text the tree points into is no longer needed once the images are open.
+		return 0;
+	}
+
+	/// <summary>
+	/// Closes every image layer of one bundle extent and frees the layer array.
+	/// </summary>
+	static public void CloseExtentSet( Segment4 extent )  {
+		if (extent.Items.Items != null) {
+			for (uint index = 0; index < extent.Count; index++) {
+				Workspace workspace = extent.Items[(int)index];
+				if (workspace.Context != null) {
+					ReleaseState(workspace.Context);
+					workspace.Context = null;
+				}
+			}
+			ReleaseObject(extent.Items);
+		}
+		extent.Items = new ArraySlice(null, 0);
+		extent.Count = 0;
+		extent.Start = 0;
+		extent.End = 0;
+		extent.Length = 0;
+	}
+
+	static public void GetGeometry( Scanner scanner, ref DiskGeometry2 geometry )  {
+		geometry = scanner.Geometry;
+	}
+
+	/// <summary>
+	/// Reads count bytes at byte position of a bundle. Each piece is taken from the newest layer
+	/// of its extent that holds its block; blocks that no layer holds, and sectors outside every
+	/// extent, read as zeros.
+	/// </summary>
+	static public int ReadSectors( Scanner scanner, long position, uint count, BufferPointer buffer )  {
+		if (position < 0 || position + (long)count > (long)((ulong)scanner.Geometry.TotalSectors * (ulong)scanner.Geometry.SectorSize)) {
+			return -207;
+		}
+		while (count > 0) {
+			ulong sector = (ulong)position / 512ul;
+			uint piece = 512u - (uint)((ulong)position % 512ul);
+			Segment4 extent = null;
+			for (uint index = 0; index < scanner.Count; index++) {
+				Segment4 candidate = scanner.Vectors[(int)index];
+				if (sector >= candidate.Start && sector < candidate.End) {
+					extent = candidate;
+					break;
+				}
+			}
+			if (piece > count) {
+				piece = count;
+			}
+			if (extent == null) {
+				BufferPointer.Fill(buffer, 0, (int)piece);
+			} else {
+				long relative = position - (long)extent.Start * 512L;
+				long extentEnd = (long)extent.End * 512L - (long)extent.Start * 512L;
+				// One piece stays inside the extent and inside one block of every layer looked at,
+				// since a newer layer may hold the next block.
+				piece = count;
+				if ((long)piece > extentEnd - relative) {
+					piece = (uint)(extentEnd - relative);
+				}
+				byte found = 0;
+				for (uint layer = 0; layer < extent.Count && found == 0; layer++) {
+					FileContext context = extent.Items[(int)layer].Context;
+					uint block = (uint)(relative / (long)context.Position);
+					uint span = context.Position - (uint)(relative % (long)context.Position);
+					if (span < piece) {
+						piece = span;
+					}
+					if (context.Cache[(int)block] != 0) {
+						int result = ReadBytes(context, relative, piece, buffer);
+						if (result != 0) {
+							return result;
+						}
+						found = 1;
+					}
+				}
+				if (found == 0) {
+					BufferPointer.Fill(buffer, 0, (int)piece);
+				}
+			}
+			buffer = BufferPointer.Add(ref buffer, (int)piece);
+			position += piece;
+			count -= piece;
+		}
+		return 0;
 	}
 }
 }

@@ -5,7 +5,9 @@ using System.Security.Cryptography;
 
 namespace App.Bytes{
 internal partial class ByteSearch{
-public static int ScanBlockEntries(Buffers.Tag driver,uint sector,uint extendedBase,uint maxEntries,
+// Reads the partition table at sector (the MBR, or an EBR inside the extended partition that
+// starts at extendedBase; 0 while still in the MBR) and stores each entry with its absolute start.
+public static int ScanPartitionTable(Buffers.Tag driver,uint sector,uint extendedBase,uint maxEntries,
 ref uint entryCount,Buffers.EntrySpan entries){
 Buffers.FileHeader primary=default(Buffers.FileHeader); Buffers.FileHeader extended=default(Buffers.FileHeader);
 Buffers.FileHeader extendedLba=default(Buffers.FileHeader); Buffers.FileHeader link=default(Buffers.FileHeader);
@@ -31,7 +33,12 @@ isExtended=extendedLba.Byte4==133;
 }
 if(isExtended){
 block.ReadRecord(ref link,(int)index);
-status=ScanBlockEntries(driver,link.DWord8+extendedBase,extendedBase,maxEntries,ref entryCount,entries);
+// Links are relative to the start of the extended partition; a link that does not move forward
+// would loop.
+uint next=link.DWord8+extendedBase;
+if(next<=sector)
+continue;
+status=ScanPartitionTable(driver,next,extendedBase!=0?extendedBase:next,maxEntries,ref entryCount,entries);
 if(status!=0)
 return status;
 if(maxEntries==entryCount)
@@ -82,7 +89,7 @@ public static void ResetImageSession(Buffers.Binding session)
 session.Owner.TotalSectors=0u;
 session.Owner.Heads=0u;
 session.Owner.SectorsPerTrack=0u;
-session.Owner.BytesPerSector=0u;
+session.Owner.SectorSize=0u;
 session.Holder=null;
 session.Value=null;
 }
@@ -123,7 +130,7 @@ session.Owner=geometry;
 }
 public static int ReadSectors(Buffers.Binding session,long offset,
 uint length,Buffers.BufferPointer target){
-if(offset+(long)(ulong)length>(long)((ulong)session.Owner.TotalSectors*(ulong)session.Owner.BytesPerSector))
+if(offset+(long)(ulong)length>(long)((ulong)session.Owner.TotalSectors*(ulong)session.Owner.SectorSize))
 return -207;
 if(ReadNative(session.Holder,session.Value,offset,length,target)!=0)
 return 0;
@@ -131,7 +138,7 @@ return -202;
 }
 public static int WriteSectors(Buffers.Binding session,long offset,
 uint length,Buffers.BytePointer source){
-if(offset+(long)(ulong)length>(long)((ulong)session.Owner.TotalSectors*(ulong)session.Owner.BytesPerSector))
+if(offset+(long)(ulong)length>(long)((ulong)session.Owner.TotalSectors*(ulong)session.Owner.SectorSize))
 return -207;
 if(WriteNative(session.Holder,session.Value,offset,length,source)!=0)
 return 0;
@@ -260,7 +267,7 @@ uint[] values=(uint[])returned;
 geometry.TotalSectors=values[0];
 geometry.Heads=values[1];
 geometry.SectorsPerTrack=values[2];
-geometry.BytesPerSector=values[3];
+geometry.SectorSize=values[3];
 }
 public static void QueryDiskInfo(Buffers.TypeHolder holder,object handle,ref Buffers.DiskGeometry2 geometry)
 {
@@ -273,7 +280,7 @@ uint[] values=(uint[])returned;
 geometry.TotalSectors=values[0];
 geometry.Heads=values[1];
 geometry.SectorsPerTrack=values[2];
-geometry.BytesPerSector=values[3];
+geometry.SectorSize=values[3];
 }
 public static byte ReadNative(Buffers.TypeHolder holder,object handle,long offset,
 uint length,Buffers.BufferPointer target){
@@ -314,35 +321,35 @@ public static void ResetDiskContext(Buffers.Encryptor context)
 context.Geometry.TotalSectors=0u;
 context.Geometry.Heads=0u;
 context.Geometry.SectorsPerTrack=0u;
-context.Geometry.BytesPerSector=0u;
+context.Geometry.SectorSize=0u;
 context.Stream=null;
-context.Backing=null;
+context.TagInfo=null;
 Buffers.BufferCursor l1Table=Buffers.BufferCursor.Unbox(null);
-context.L1Table=l1Table;
+context.PrimaryTable=l1Table;
 Buffers.BufferCursor l2Table=Buffers.BufferCursor.Unbox(null);
-context.L2Table=l2Table;
+context.SecondaryTable=l2Table;
 Buffers.BufferPointer clusterBuffer=Buffers.BufferPointer.FromValue(null);
-context.ClusterBuffer=clusterBuffer;
+context.CacheBuffer=clusterBuffer;
 Buffers.BufferPointer compressedBuffer=Buffers.BufferPointer.FromValue(null);
-context.CompressedBuffer=compressedBuffer;
+context.ScratchBuffer=compressedBuffer;
 context.Cipher=null;
 }
 public static void DisposeDiskContext(Buffers.Encryptor context)
 {
 if(context.Stream!=null)
 CloseStream(context.Stream);
-if(context.Backing!=null){
-CloseDriver(context.Backing);
-ReleaseObject(context.Backing);
+if(context.TagInfo!=null){
+CloseDriver(context.TagInfo);
+ReleaseObject(context.TagInfo);
 }
-if(Buffers.BufferCursor.Differs(context.L1Table,null))
-ReleaseObject(context.L1Table);
-if(Buffers.BufferCursor.Differs(context.L2Table,null))
-ReleaseObject(context.L2Table);
-if(Buffers.BufferPointer.AreNotEqual(context.ClusterBuffer,null))
-ReleaseBuffer(context.ClusterBuffer);
-if(Buffers.BufferPointer.AreNotEqual(context.CompressedBuffer,null))
-ReleaseBuffer(context.CompressedBuffer);
+if(Buffers.BufferCursor.Differs(context.PrimaryTable,null))
+ReleaseObject(context.PrimaryTable);
+if(Buffers.BufferCursor.Differs(context.SecondaryTable,null))
+ReleaseObject(context.SecondaryTable);
+if(Buffers.BufferPointer.AreNotEqual(context.CacheBuffer,null))
+ReleaseBuffer(context.CacheBuffer);
+if(Buffers.BufferPointer.AreNotEqual(context.ScratchBuffer,null))
+ReleaseBuffer(context.ScratchBuffer);
 ResetDiskContext(context);
 }
 public static int OpenImage(Buffers.Encryptor context,Buffers.BytePointer path,byte mode)
@@ -358,7 +365,7 @@ Buffers.BufferPointer baseStorage=new Buffers.BufferPointer(260u);
 Buffers.BufferPointer backingStorage=new Buffers.BufferPointer(260u);
 int status;
 do{
-if(OpenFileStream(path,mode,ref context.Stream)==0){
+if(TryOpenFile(path,mode,ref context.Stream)==0){
 status=-201;break;
 }
 Buffers.BufferPointer header=Buffers.HeaderRecord2.GetBuffer(Buffers.HeaderRecord2.Identity(context.Header));
@@ -378,7 +385,7 @@ status=-206;break;
 if(context.Header.Mode<6u||context.Header.Mode>13u){
 status=-206;break;
 }
-context.Encrypted=0;
+context.Flags=0;
 uint method=SwapUInt32(context.Header.Count);
 if(method==1u){
 if(Buffers.BytePointer.AreEqual(key,null)){
@@ -387,7 +394,7 @@ status=-210;break;
 if(keyLength!=16){
 status=-211;break;
 }
-context.Encrypted=1;
+context.Flags=1;
 context.Cipher=new RijndaelManaged();
 byte[] keyBytes=new byte[16];
 for(int i=0;i<16;i++)
@@ -398,52 +405,52 @@ context.Cipher.Key=keyBytes;
 else if(method!=0u){
 status=-206;break;
 }
-context.L1Offset=SwapUInt64(context.Header.Offset);
-context.L2Coverage=1uL<<(int)(context.Header.Kind+context.Header.Mode);
-if(imageSize/context.L2Coverage>=(ulong)(int.MaxValue/8)){
+context.PrimaryOffset=SwapUInt64(context.Header.Offset);
+context.TableSize=1uL<<(int)(context.Header.Kind+context.Header.Mode);
+if(imageSize/context.TableSize>=(ulong)(int.MaxValue/8)){
 status=-206;break;
 }
-context.L1Count=(uint)DivideRoundUpInt64((long)SwapUInt64(context.Header.Size),(long)context.L2Coverage);
-context.L1Bytes=(ulong)context.L1Count*8uL;
-Buffers.BufferPointer l1Storage=CreateBuffer((uint)context.L1Bytes);
+context.PrimaryCount=(uint)DivideRoundUpInt64((long)SwapUInt64(context.Header.Size),(long)context.TableSize);
+context.PrimarySize=(ulong)context.PrimaryCount*8uL;
+Buffers.BufferPointer l1Storage=CreateBuffer((uint)context.PrimarySize);
 Buffers.BufferCursor l1Table=Buffers.BufferCursor.FromPointer(ref l1Storage);
-context.L1Table=l1Table;
-if(Buffers.BufferCursor.IsSameCursor(context.L1Table,null)){
+context.PrimaryTable=l1Table;
+if(Buffers.BufferCursor.IsSameCursor(context.PrimaryTable,null)){
 status=-205;break;
 }
 context.ClusterSize=1uL<<(int)context.Header.Kind;
-context.L2Count=(uint)DivideRoundUpInt64((long)context.L2Coverage,(long)context.ClusterSize);
-context.L2Bytes=(ulong)context.L2Count*8uL;
-Buffers.BufferPointer l2Storage=CreateBuffer((uint)context.L2Bytes);
+context.SecondaryCount=(uint)DivideRoundUpInt64((long)context.TableSize,(long)context.ClusterSize);
+context.SecondarySize=(ulong)context.SecondaryCount*8uL;
+Buffers.BufferPointer l2Storage=CreateBuffer((uint)context.SecondarySize);
 Buffers.BufferCursor l2Table=Buffers.BufferCursor.FromPointer(ref l2Storage);
-context.L2Table=l2Table;
-if(Buffers.BufferCursor.IsSameCursor(context.L2Table,null)){
+context.SecondaryTable=l2Table;
+if(Buffers.BufferCursor.IsSameCursor(context.SecondaryTable,null)){
 status=-205;break;
 }
-context.CachedL2Index=uint.MaxValue;
+context.CachedIndex=uint.MaxValue;
 long fileLength=0;
 if(TryGetLength(context.Stream,ref fileLength)==0){
 status=-204;break;
 }
-context.DataStart=(ulong)DivideRoundUpInt64(Buffers.HeaderRecord2.RecordSize()+context.L1Count*8u,1L<<(int)context.Header.Kind)*(1uL<<(int)context.Header.Kind);
-context.FileLength=(ulong)fileLength;
-Buffers.BufferPointer l1Buffer=Buffers.BufferCursor.ToInterval(ref context.L1Table);
-if(TryReadBlock(context.Stream,(long)context.L1Offset,(uint)context.L1Bytes,l1Buffer)==0){
+context.DataOffset=(ulong)DivideRoundUpInt64(Buffers.HeaderRecord2.RecordSize()+context.PrimaryCount*8u,1L<<(int)context.Header.Kind)*(1uL<<(int)context.Header.Kind);
+context.DataSize=(ulong)fileLength;
+Buffers.BufferPointer l1Buffer=Buffers.BufferCursor.ToPointer(ref context.PrimaryTable);
+if(TryReadBlock(context.Stream,(long)context.PrimaryOffset,(uint)context.PrimarySize,l1Buffer)==0){
 status=-202;break;
 }
 context.Geometry.TotalSectors=(uint)(SwapUInt64(context.Header.Size)/0x200uL);
 context.Geometry.Heads=0x10u;
 context.Geometry.SectorsPerTrack=0x3fu;
-context.Geometry.BytesPerSector=0x200u;
+context.Geometry.SectorSize=0x200u;
 Buffers.BufferPointer compressedBuffer=CreateBuffer((uint)context.ClusterSize+0x10u);
-context.CompressedBuffer=compressedBuffer;
-if(Buffers.BufferPointer.AreEqual(context.CompressedBuffer,null)){
+context.ScratchBuffer=compressedBuffer;
+if(Buffers.BufferPointer.AreEqual(context.ScratchBuffer,null)){
 status=-205;break;
 }
-context.CachedCluster=0uL;
+context.CachedBlock=0uL;
 Buffers.BufferPointer clusterBuffer=CreateBuffer((uint)context.ClusterSize+0x10u);
-context.ClusterBuffer=clusterBuffer;
-if(Buffers.BufferPointer.AreEqual(context.ClusterBuffer,null)){
+context.CacheBuffer=clusterBuffer;
+if(Buffers.BufferPointer.AreEqual(context.CacheBuffer,null)){
 status=-205;break;
 }
 context.OffsetMask=(1uL<<63-(int)context.Header.Kind)-1uL;
@@ -473,7 +480,7 @@ status=-206;break;
 AssignBytes(ref imagePath,path);
 InitBuffer(ref baseBuffer,baseStorage,0u,260u);
 InitBuffer(ref backingBuffer,backingStorage,0u,260u);
-if(ResolveBackingPath(ref backingName,ref imagePath,ref baseBuffer,ref backingBuffer)==0){
+if(ResolveRelativePath(ref backingName,ref imagePath,ref baseBuffer,ref backingBuffer)==0){
 status=-206;break;
 }
 if(TryAppendNul(ref backingBuffer)==0){
@@ -493,7 +500,7 @@ public static int OpenPlainImage(Buffers.Encryptor context,Buffers.BytePointer p
 {
 Buffers.DiskGeometry2 geometry=default(Buffers.DiskGeometry2);
 geometry.TotalSectors=0u;geometry.Heads=0u;
-geometry.SectorsPerTrack=0u;geometry.BytesPerSector=0u;
+geometry.SectorsPerTrack=0u;geometry.SectorSize=0u;
 Buffers.Tag driver=CreateDriver();
 if(driver==null)
 return -205;
@@ -506,12 +513,12 @@ return status;
 }
 }
 QueryGeometry(driver,ref geometry);
-if(context.Geometry.BytesPerSector!=geometry.BytesPerSector
+if(context.Geometry.SectorSize!=geometry.SectorSize
 ||context.Geometry.TotalSectors!=geometry.TotalSectors){
 CloseDriver(driver);ReleaseObject(driver);
 return -206;
 }
-context.Backing=driver;
+context.TagInfo=driver;
 return 0;
 }
 public static void GetImageGeometry(Buffers.Encryptor context,ref Buffers.DiskGeometry2 geometry)
@@ -520,86 +527,86 @@ geometry=context.Geometry;
 }
 public static int ReadImageBytes(Buffers.Encryptor context,long offset,
 uint length,Buffers.BufferPointer target){
-if(offset+(long)(ulong)length>(long)((ulong)context.Geometry.TotalSectors*(ulong)context.Geometry.BytesPerSector))
+if(offset+(long)(ulong)length>(long)((ulong)context.Geometry.TotalSectors*(ulong)context.Geometry.SectorSize))
 return -207;
 Buffers.ClusterRange range=default(Buffers.ClusterRange);
-InitChunkCursor(ref range,(uint)context.L2Coverage,(ulong)offset,length);
+InitChunkCursor(ref range,(uint)context.TableSize,(ulong)offset,length);
 while(HasChunkRemaining(ref range)!=0){
-int status=ReadSectorBlock(context,range.Index,range.Offset,
-range.Length,target);
+int status=ReadSectorBlock(context,range.ChunkIndex,range.ChunkOffset,
+range.ChunkLength,target);
 if(status!=0)
 return status;
-target=Buffers.BufferPointer.Add(ref target,(int)range.Length);
+target=Buffers.BufferPointer.Add(ref target,(int)range.ChunkLength);
 AdvanceChunkCursor(ref range);
 }
 return 0;
 }
 public static int ReadSectorBlock(Buffers.Encryptor context,uint l1Index,uint offset,
 uint length,Buffers.BufferPointer target){
-if(SwapUInt64(context.L1Table[(int)l1Index])==0){
-if(context.Backing==null){
+if(SwapUInt64(context.PrimaryTable[(int)l1Index])==0){
+if(context.TagInfo==null){
 Buffers.BufferPointer.Fill(target,0,(int)length);
 return 0;
 }
 long backingOffset;
-backingOffset=(long)l1Index*(long)context.L2Coverage+(long)offset;
-return ReadFromDriver(context.Backing,backingOffset,length,target);
+backingOffset=(long)l1Index*(long)context.TableSize+(long)offset;
+return ReadFromDriver(context.TagInfo,backingOffset,length,target);
 }
 Buffers.BitCursor cursor=default(Buffers.BitCursor);
 InitBitCursor(ref cursor,(uint)context.ClusterSize,offset,length);
 while(HasBitsRemaining(ref cursor)!=0){
-int status=ReadEncryptedSector(context,l1Index,cursor.Index,
-cursor.Offset,cursor.Length,target);
+int status=ReadEncryptedSector(context,l1Index,cursor.SectorIndex,
+cursor.SectorOffset,cursor.SectorLength,target);
 if(status!=0)
 return status;
-target=Buffers.BufferPointer.Add(ref target,(int)cursor.Length);
+target=Buffers.BufferPointer.Add(ref target,(int)cursor.SectorLength);
 AdvanceBitCursor(ref cursor);
 }
 return 0;
 }
 public static int ReadEncryptedSector(Buffers.Encryptor context,uint l1Index,uint l2Index,uint offset,
 uint length,Buffers.BufferPointer target){
-if(l1Index!=context.CachedL2Index){
-Buffers.BufferPointer l2Buffer=Buffers.BufferCursor.ToInterval(ref context.L2Table);
-if(TryReadBlock(context.Stream,(long)SwapUInt64(context.L1Table[(int)l1Index]),
-(uint)context.L2Bytes,l2Buffer)==0){
-context.CachedL2Index=uint.MaxValue;
+if(l1Index!=context.CachedIndex){
+Buffers.BufferPointer l2Buffer=Buffers.BufferCursor.ToPointer(ref context.SecondaryTable);
+if(TryReadBlock(context.Stream,(long)SwapUInt64(context.PrimaryTable[(int)l1Index]),
+(uint)context.SecondarySize,l2Buffer)==0){
+context.CachedIndex=uint.MaxValue;
 return -202;
 }
-context.CachedL2Index=l1Index;
+context.CachedIndex=l1Index;
 }
 ulong clusterOffset;
-clusterOffset=SwapUInt64(context.L2Table[(int)l2Index]);
+clusterOffset=SwapUInt64(context.SecondaryTable[(int)l2Index]);
 if(clusterOffset==0uL){
-if(context.Backing==null){
+if(context.TagInfo==null){
 Buffers.BufferPointer.Fill(target,0,(int)length);
 return 0;
 }
 long backingOffset;
-backingOffset=(long)l1Index*(long)context.L2Coverage+(long)l2Index*(long)context.ClusterSize+(long)offset;
-return ReadFromDriver(context.Backing,backingOffset,length,target);
+backingOffset=(long)l1Index*(long)context.TableSize+(long)l2Index*(long)context.ClusterSize+(long)offset;
+return ReadFromDriver(context.TagInfo,backingOffset,length,target);
 }
 if(0uL!=(clusterOffset&0x8000000000000000)){
-if(clusterOffset!=context.CachedCluster){
+if(clusterOffset!=context.CachedBlock){
 int status;
 status=LoadKeyBlock(context,clusterOffset);
 if(status!=0)
 return status;
 }
-Buffers.BufferPointer source=Buffers.BufferPointer.Add(ref context.ClusterBuffer,(int)offset);
+Buffers.BufferPointer source=Buffers.BufferPointer.Add(ref context.CacheBuffer,(int)offset);
 Buffers.BytePointer sourceBytes=Buffers.BufferPointer.ToBytePointer(ref source);
 Buffers.BufferPointer.CopyFromBytes(ref sourceBytes,ref target,(int)length);
 return 0;
 }
-if(context.Encrypted!=0){
+if(context.Flags!=0){
 int status;
-if(clusterOffset!=context.CachedCluster){
+if(clusterOffset!=context.CachedBlock){
 status=DecryptSectorRun(context,clusterOffset,l1Index,l2Index);
 if(status!=0)
 return status;
-context.CachedCluster=clusterOffset;
+context.CachedBlock=clusterOffset;
 }
-Buffers.BytePointer clusterBytes=Buffers.BufferPointer.ToBytePointer(ref context.ClusterBuffer);
+Buffers.BytePointer clusterBytes=Buffers.BufferPointer.ToBytePointer(ref context.CacheBuffer);
 Buffers.BytePointer sourceBytes=Buffers.BytePointer.Add(ref clusterBytes,(int)offset);
 Buffers.BufferPointer.CopyFromBytes(ref sourceBytes,ref target,(int)length);
 return 0;
@@ -612,39 +619,39 @@ public static int LoadKeyBlock(Buffers.Encryptor context,ulong descriptor)
 {
 ulong fileOffset=descriptor&context.OffsetMask;
 uint compressedLength=(uint)(descriptor>>(63-(int)context.Header.Kind)&(context.ClusterSize-1uL));
-if(TryReadBlock(context.Stream,(long)fileOffset,compressedLength,context.CompressedBuffer)==0)
+if(TryReadBlock(context.Stream,(long)fileOffset,compressedLength,context.ScratchBuffer)==0)
 return -202;
-Buffers.ByteArrayMemory inputMemory=context.CompressedBuffer.Storage as Buffers.ByteArrayMemory;
+Buffers.ByteArrayMemory inputMemory=context.ScratchBuffer.Storage as Buffers.ByteArrayMemory;
 byte[] input=inputMemory.ToArray() as byte[];
-context.Inflater.NextIn=input;
-context.Inflater.NextInIndex=context.CompressedBuffer.Offset;
-context.Inflater.AvailIn=(int)compressedLength;
-Buffers.ByteArrayMemory outputMemory=context.ClusterBuffer.Storage as Buffers.ByteArrayMemory;
+context.Decompressor.NextIn=input;
+context.Decompressor.NextInIndex=context.ScratchBuffer.Offset;
+context.Decompressor.AvailIn=(int)compressedLength;
+Buffers.ByteArrayMemory outputMemory=context.CacheBuffer.Storage as Buffers.ByteArrayMemory;
 byte[] output=outputMemory.ToArray() as byte[];
-context.Inflater.NextOut=output;
-context.Inflater.NextOutIndex=context.ClusterBuffer.Offset;
-context.Inflater.AvailOut=(int)context.ClusterSize;
-int result=context.Inflater.InflateInit(-12);
+context.Decompressor.NextOut=output;
+context.Decompressor.NextOutIndex=context.CacheBuffer.Offset;
+context.Decompressor.AvailOut=(int)context.ClusterSize;
+int result=context.Decompressor.InitializeInflate(-12);
 if(result!=0)
 return -202;
-result=context.Inflater.Inflate(4);
-uint produced=(uint)context.ClusterSize-(uint)context.Inflater.AvailOut;
+result=context.Decompressor.Inflate(4);
+uint produced=(uint)context.ClusterSize-(uint)context.Decompressor.AvailOut;
 if((result!=1&&result!=-5)||produced!=context.ClusterSize){
-context.Inflater.InflateEnd();
+context.Decompressor.EndInflate();
 return -202;
 }
-context.Inflater.InflateEnd();
-context.CachedCluster=descriptor;
+context.Decompressor.EndInflate();
+context.CachedBlock=descriptor;
 return 0;
 }
 public static int DecryptSectorRun(Buffers.Encryptor context,ulong clusterOffset,uint l1Index,uint l2Index)
 {
 ulong fileOffset=clusterOffset&context.OffsetMask;
-if(TryReadBlock(context.Stream,(long)fileOffset,(uint)context.ClusterSize,context.CompressedBuffer)==0)
+if(TryReadBlock(context.Stream,(long)fileOffset,(uint)context.ClusterSize,context.ScratchBuffer)==0)
 return -202;
 for(uint position=0;position<context.ClusterSize;position+=0x200){
 byte[] iv=new byte[16];
-ulong sectorNumber=(((ulong)l1Index*context.L2Coverage)+((ulong)l2Index*context.ClusterSize)+(ulong)position)/0x200uL;
+ulong sectorNumber=(((ulong)l1Index*context.TableSize)+((ulong)l2Index*context.ClusterSize)+(ulong)position)/0x200uL;
 sectorNumber=WriteUInt64LittleEndian(sectorNumber);
 iv[0x00]=GetUInt64Bits0To7(sectorNumber);
 iv[0x01]=GetUInt64Bits8To15(sectorNumber);
@@ -658,12 +665,12 @@ for(int i=0x08;i<0x10;i++)
 iv[i]=0x00;
 context.Cipher.IV=iv;
 ICryptoTransform decryptor=context.Cipher.CreateDecryptor();
-Buffers.ByteArrayMemory sourceMemory=context.CompressedBuffer.Storage as Buffers.ByteArrayMemory;
+Buffers.ByteArrayMemory sourceMemory=context.ScratchBuffer.Storage as Buffers.ByteArrayMemory;
 byte[] source=sourceMemory.ToArray() as byte[];
-Buffers.ByteArrayMemory targetMemory=context.ClusterBuffer.Storage as Buffers.ByteArrayMemory;
+Buffers.ByteArrayMemory targetMemory=context.CacheBuffer.Storage as Buffers.ByteArrayMemory;
 byte[] target=targetMemory.ToArray() as byte[];
-decryptor.TransformBlock(source,context.CompressedBuffer.Offset+(int)position,0x210,
-target,context.ClusterBuffer.Offset+(int)position);
+decryptor.TransformBlock(source,context.ScratchBuffer.Offset+(int)position,0x210,
+target,context.CacheBuffer.Offset+(int)position);
 }
 return 0;
 }
@@ -706,11 +713,11 @@ return new Buffers.Splitter();
 }
 public static void CloseFileHandle(Buffers.Splitter context)
 {
-ResetFlatImage(Buffers.FileState.Identity(context.File));
+ResetFlatImage(Buffers.FileState.Identity(context.State));
 }
 public static void CloseFileStream(Buffers.Splitter context)
 {
-FileStream stream=GetFlatStream(Buffers.FileState.Identity(context.File));
+FileStream stream=GetFlatStream(Buffers.FileState.Identity(context.State));
 if(stream!=null)
 CloseStream(stream);
 CloseFileHandle(context);
@@ -723,7 +730,7 @@ Buffers.DiskGeometry2 geometry=default(Buffers.DiskGeometry2);
 long fileLength=0;
 int status;
 do{
-if(OpenFileStream(path,mode,ref stream)==0){
+if(TryOpenFile(path,mode,ref stream)==0){
 status=-201;break;
 }
 view=Buffers.RecordView4.WrapBuffer(CreateBuffer(Buffers.LargeRecord2.RecordSize()));
@@ -751,38 +758,38 @@ fileLength-=view.TakeState().Count;
 if(fileLength==655360){
 geometry.TotalSectors=0x500;
 geometry.SectorsPerTrack=8;
-geometry.BytesPerSector=0x200;
+geometry.SectorSize=0x200;
 }
 else if(fileLength==737280){
 geometry.TotalSectors=0x5a0;
 geometry.SectorsPerTrack=9;
-geometry.BytesPerSector=0x200;
+geometry.SectorSize=0x200;
 }
 else if(fileLength==1228800){
 geometry.TotalSectors=0x960;
 geometry.SectorsPerTrack=15;
-geometry.BytesPerSector=0x200;
+geometry.SectorSize=0x200;
 }
 else if(fileLength==1261568){
 geometry.TotalSectors=0x4d0;
 geometry.SectorsPerTrack=8;
-geometry.BytesPerSector=0x400;
+geometry.SectorSize=0x400;
 }
 else if(fileLength==1474560){
 geometry.TotalSectors=0xb40;
 geometry.SectorsPerTrack=18;
-geometry.BytesPerSector=0x200;
+geometry.SectorSize=0x200;
 }
 else if(fileLength==2949120){
 geometry.TotalSectors=0x1680;
 geometry.SectorsPerTrack=36;
-geometry.BytesPerSector=0x200;
+geometry.SectorSize=0x200;
 }
 else{
 status=-206;break;
 }
 geometry.Heads=2;
-AttachFlatStream(Buffers.FileState.Identity(context.File),stream,view.TakeState().Count,ref geometry);
+AttachFlatStream(Buffers.FileState.Identity(context.State),stream,view.TakeState().Count,ref geometry);
 ReleaseObject(view);
 return 0;
 }while(false);
@@ -796,11 +803,11 @@ return status;
 }
 public static void GetFileGeometry(Buffers.Splitter context,ref Buffers.DiskGeometry2 geometry)
 {
-GetFlatGeometry(Buffers.FileState.Identity(context.File),ref geometry);
+GetFlatGeometry(Buffers.FileState.Identity(context.State),ref geometry);
 }
 public static int ReadFileSectors(Buffers.Splitter context,long offset,uint length,Buffers.BufferPointer target)
 {
-return ReadFlatBlock(Buffers.FileState.Identity(context.File),offset,length,target);
+return ReadFlatBlock(Buffers.FileState.Identity(context.State),offset,length,target);
 }
 public static Buffers.Joiner CreateFileCursor2()
 {

@@ -44,7 +44,7 @@ namespace App.Bytes
             MediumRecord r = new MediumRecord();
             DiskGeometry2 info = default(DiskGeometry2);
 
-            if (OpenStream(filepath, mode, ref fm) == 0)
+            if (TryOpenFile(filepath, mode, ref fm) == 0)
             {
                 return -201;
             }
@@ -58,7 +58,7 @@ namespace App.Bytes
             BytePointer fat16DiskInfo = BytePointer.FromString("T98FDDIMAGE.R1\0");
             BufferPointer header = r.Header;
             BytePointer headerBytes = BufferPointer.ToBytePointer(ref header);
-            if (BytePointer.CompareBytes(ref headerBytes, ref fat16DiskInfo, 15) != 0)
+            if (BytePointer.Compare(ref headerBytes, ref fat16DiskInfo, 15) != 0)
             {
                 return -206;
             }
@@ -177,7 +177,7 @@ namespace App.Bytes
             SmallRecord2 x = new SmallRecord2();
             BytePointer signature = BytePointer.FromString("WithoutFreeSpace");
 
-            if (OpenStream(filepath, mode, ref state.Stream) == 0)
+            if (TryOpenFile(filepath, mode, ref state.Stream) == 0)
             {
                 return -201;
             }
@@ -245,7 +245,7 @@ namespace App.Bytes
             state.Geometry.SectorsPerTrack = x.Value3;
             state.Geometry.SectorSize = 512u;
             state.BlockSize = x.Value3 * 512u;
-            state.SectorsPerBlock = x.Value3;
+            state.Count = x.Value4;
             return 0;
         }
 
@@ -265,18 +265,18 @@ namespace App.Bytes
 
             for (InitChunkCursor(ref r, state.BlockSize, (ulong)off, size); HasChunkRemaining(ref r) != 0; AdvanceChunkCursor(ref r))
             {
-                if (state.Table[(int)r.Index] == 0u)
+                if (state.Table[(int)r.ChunkIndex] == 0u)
                 {
-                    for (uint i = 0u; i < r.Length; i++)
+                    for (uint i = 0u; i < r.ChunkLength; i++)
                     {
                         buf[(int)i] = 0;
                     }
                 }
-                else if (TryReadBlock(state.Stream, state.Table[(int)r.Index] * 512L + r.Offset, r.Length, buf) == 0)
+                else if (TryReadBlock(state.Stream, state.Table[(int)r.ChunkIndex] * 512L + r.ChunkOffset, r.ChunkLength, buf) == 0)
                 {
                     return -202;
                 }
-                buf = BufferPointer.Add(ref buf, (int)r.Length);
+                buf = BufferPointer.Add(ref buf, (int)r.ChunkLength);
             }
             return 0;
         }
@@ -319,7 +319,7 @@ namespace App.Bytes
 
         public static int OpenLayeredImage(Decoder state, BytePointer filepath, byte mode)
         {
-            ElementSpan parentPaths = ElementSpan.FromValue(null);
+            ElementSpan parentPaths = ElementSpan.Unbox(null);
             return OpenImageLayer(state, filepath, mode, 0u, parentPaths);
         }
 
@@ -339,7 +339,7 @@ namespace App.Bytes
             DmaDescriptor entry = default(DmaDescriptor);
             int ret;
 
-            if (OpenStream(filepath, mode, ref state.Stream) == 0)
+            if (TryOpenFile(filepath, mode, ref state.Stream) == 0)
             {
                 return -201;
             }
@@ -354,63 +354,63 @@ namespace App.Bytes
                 return -206;
             }
 
-            BufferPointer.Fill(ChannelConfig.GetBytes(ChannelConfig.Wrap(state.Header)), 0, (int)ChannelConfig.ByteSize());
-            BufferPointer temp = ChannelConfig.GetBytes(ChannelConfig.Wrap(state.Header));
+            BufferPointer.Fill(ChannelConfig.GetBytes(ChannelConfig.Wrap(state.Channel)), 0, (int)ChannelConfig.ByteSize());
+            BufferPointer temp = ChannelConfig.GetBytes(ChannelConfig.Wrap(state.Channel));
 
             if (TryReadBlock(state.Stream, 0L, ChannelConfig.ByteSize(), temp) == 0)
             {
                 return -202;
             }
 
-            if (state.Header.Mode != 0xBEDA107Fu)
+            if (state.Channel.Mode != 0xBEDA107Fu)
             {
                 return -206;
             }
-            if (state.Header.Threshold != 0x00010001u)
+            if (state.Channel.Threshold != 0x00010001u)
             {
                 return -206;
             }
-            if (state.Header.Limit != 0x180u && state.Header.Limit != 0x190u)
+            if (state.Channel.Limit != 0x180u && state.Channel.Limit != 0x190u)
             {
                 return -206;
             }
 
             if (number == 0u)
             {
-                if (state.Header.Window != 1u && state.Header.Window != 2u)
+                if (state.Channel.Window != 1u && state.Channel.Window != 2u)
                 {
                     return -206;
                 }
             }
             else
             {
-                if (state.Header.Window != 1u && state.Header.Window != 4u)
+                if (state.Channel.Window != 1u && state.Channel.Window != 4u)
                 {
                     return -206;
                 }
             }
 
-            if (state.Header.Retry < ChannelConfig.ByteSize())
+            if (state.Channel.Retry < ChannelConfig.ByteSize())
             {
                 return -206;
             }
 
-            if (state.Header.Gain > uint.MaxValue / 4u)
+            if (state.Channel.Gain > uint.MaxValue / 4u)
             {
                 return -206;
             }
 
-            if ((ulong)state.Header.Timeout < (ulong)state.Header.Retry + (ulong)state.Header.Gain * 4ul)
+            if ((ulong)state.Channel.Timeout < (ulong)state.Channel.Retry + (ulong)state.Channel.Gain * 4ul)
             {
                 return -206;
             }
 
-            if ((ulong)state.Header.Retry + (ulong)state.Header.Gain * 4ul > (ulong)filesize)
+            if ((ulong)state.Channel.Retry + (ulong)state.Channel.Gain * 4ul > (ulong)filesize)
             {
                 return -206;
             }
 
-            BufferPointer table = CreateBuffer(state.Header.Gain * 4u);
+            BufferPointer table = CreateBuffer(state.Channel.Gain * 4u);
             state.Table = UIntPointer.FromBufferPointer(ref table);
             if (UIntPointer.AreEqual(state.Table, null))
             {
@@ -418,14 +418,14 @@ namespace App.Bytes
             }
 
             BufferPointer tableBytes = UIntPointer.ToBufferPointer(ref state.Table);
-            if (TryReadBlock(state.Stream, state.Header.Retry, state.Header.Gain * 4u, tableBytes) == 0)
+            if (TryReadBlock(state.Stream, state.Channel.Retry, state.Channel.Gain * 4u, tableBytes) == 0)
             {
                 return -202;
             }
 
-            state.Geometry.TotalSectors = (uint)DivideRoundUpInt64((long)state.Header.Token, 512L);
+            state.Geometry.TotalSectors = (uint)DivideRoundUpInt64((long)state.Channel.Token, 512L);
 
-            state.Header.ReadEntry(ref entry);
+            state.Channel.ReadEntry(ref entry);
             if (entry.Size == 0u)
             {
                 state.Geometry.Heads = 16u;
@@ -435,7 +435,7 @@ namespace App.Bytes
                 state.Geometry.Heads = entry.Size;
             }
 
-            state.Header.ReadEntry(ref entry);
+            state.Channel.ReadEntry(ref entry);
             if (entry.SourceAddress == 0u)
             {
                 state.Geometry.SectorsPerTrack = 63u;
@@ -447,8 +447,8 @@ namespace App.Bytes
 
             state.Geometry.SectorSize = 512u;
 
-            state.BlockStride = state.Header.Weight + state.Header.Depth;
-            if ((long)(state.Header.Timeout + (ulong)state.BlockStride * (ulong)state.Header.Bias) != filesize)
+            state.BlockStride = state.Channel.Weight + state.Channel.Depth;
+            if ((long)(state.Channel.Timeout + (ulong)state.BlockStride * (ulong)state.Channel.Bias) != filesize)
             {
                 return -206;
             }
@@ -491,14 +491,14 @@ namespace App.Bytes
                 return -207;
             }
 
-            for (InitChunkCursor(ref r, state.Header.Weight, (ulong)off, size); HasChunkRemaining(ref r) != 0; AdvanceChunkCursor(ref r))
+            for (InitChunkCursor(ref r, state.Channel.Weight, (ulong)off, size); HasChunkRemaining(ref r) != 0; AdvanceChunkCursor(ref r))
             {
-                int ret = ReadLayerBlock(state, r.Index, r.Offset, r.Length, buf);
+                int ret = ReadLayerBlock(state, r.ChunkIndex, r.ChunkOffset, r.ChunkLength, buf);
                 if (ret != 0)
                 {
                     return ret;
                 }
-                buf = BufferPointer.Add(ref buf, (int)r.Length);
+                buf = BufferPointer.Add(ref buf, (int)r.ChunkLength);
             }
             return 0;
         }
@@ -513,7 +513,7 @@ namespace App.Bytes
                 }
                 else
                 {
-                    long parentOffset = (long)state.BlockStride * block + offset;
+                    long parentOffset = (long)state.Channel.Weight * block + offset;
                     int ret = ReadLayerBytes(state.Parent, parentOffset, length, buf);
                     if (ret != 0)
                     {
@@ -523,7 +523,7 @@ namespace App.Bytes
             }
             else
             {
-                long position = state.Header.Timeout + (long)state.BlockStride * state.Table[(int)block] + state.Header.Depth + offset;
+                long position = state.Channel.Timeout + (long)state.BlockStride * state.Table[(int)block] + state.Channel.Depth + offset;
                 if (TryReadBlock(state.Stream, position, length, buf) == 0)
                 {
                     return -202;
@@ -616,18 +616,18 @@ namespace App.Bytes
             state.Stream = null;
             UIntPointer emptyTable = UIntPointer.FromValue(null);
             state.Table = emptyTable;
-            state.CachedBlock = 0u;
+            state.CurrentBlock = 0u;
             BufferPointer emptyCache = BufferPointer.FromValue(null);
-            state.Cache = emptyCache;
+            state.Buffer = emptyCache;
             state.BlockSize = 0u;
             state.SectorsPerBlock = 0u;
             state.BlockCount = 0u;
-            state.TableOffset = 0ul;
-            state.FooterOffset = 0ul;
-            state.FooterSize = 0u;
-            state.CacheSize = 0u;
-            state.ReadMode = 0;
-            state.Parent = null;
+            state.DataOffset = 0ul;
+            state.DataLength = 0ul;
+            state.Reserved = 0u;
+            state.HeaderLength = 0u;
+            state.Flag = 0;
+            state.TagInfo = null;
         }
 
         public static void DisposeExtendedState(Packer state)
@@ -640,14 +640,14 @@ namespace App.Bytes
             {
                 ReleaseObject(state.Table);
             }
-            if (BufferPointer.AreNotEqual(state.Cache, null))
+            if (BufferPointer.AreNotEqual(state.Buffer, null))
             {
-                ReleaseBuffer(state.Cache);
+                ReleaseBuffer(state.Buffer);
             }
-            if (state.Parent != null)
+            if (state.TagInfo != null)
             {
-                CloseDriver(state.Parent);
-                ReleaseObject(state.Parent);
+                CloseDriver(state.TagInfo);
+                ReleaseObject(state.TagInfo);
             }
             ResetExtendedState(state);
         }
@@ -684,7 +684,7 @@ namespace App.Bytes
             ExtendedBlock dynamicHeader = new ExtendedBlock();
             int ret;
 
-            if (OpenStream(filepath, mode, ref state.Stream) == 0)
+            if (TryOpenFile(filepath, mode, ref state.Stream) == 0)
             {
                 return -201;
             }
@@ -709,8 +709,8 @@ namespace App.Bytes
                 return -206;
             }
 
-            BufferPointer.Fill(ControlBlock4.GetBytes(ControlBlock4.Wrap(state.Footer)), 0, (int)ControlBlock4.ByteSize());
-            BufferPointer footerBytes = ControlBlock4.GetBytes(ControlBlock4.Wrap(state.Footer));
+            BufferPointer.Fill(ControlBlock4.GetBytes(ControlBlock4.Wrap(state.Control)), 0, (int)ControlBlock4.ByteSize());
+            BufferPointer footerBytes = ControlBlock4.GetBytes(ControlBlock4.Wrap(state.Control));
             if (TryReadBlock(state.Stream, filesize - footerSize, footerSize, footerBytes) == 0)
             {
                 return -202;
@@ -724,56 +724,56 @@ namespace App.Bytes
             }
 
             BytePointer copyData = ControlBlock4.GetBytes(ControlBlock4.Wrap(headerCopy));
-            BytePointer footerData = ControlBlock4.GetBytes(ControlBlock4.Wrap(state.Footer));
-            if (BytePointer.CompareBytes(ref footerData, ref copyData, 64) != 0)
+            BytePointer footerData = ControlBlock4.GetBytes(ControlBlock4.Wrap(state.Control));
+            if (BytePointer.Compare(ref footerData, ref copyData, 64) != 0)
             {
                 return -206;
             }
 
-            uint checksum = SumBytes(ControlBlock4.GetBytes(ControlBlock4.Wrap(state.Footer)), footerSize);
-            state.Footer.ReadRegister(ref reg);
+            uint checksum = SumBytes(ControlBlock4.GetBytes(ControlBlock4.Wrap(state.Control)), footerSize);
+            state.Control.ReadRegister(ref reg);
             UIntPointer checksumField = RegisterWord.GetRegister(reg);
-            BufferCursor2 checksumCursor = UIntPointer.ToBufferPointer(ref checksumField);
+            BufferCursor2 checksumCursor = UIntPointer.ToSegment(ref checksumField);
             BytePointer checksumBytes = BufferCursor2.ToSpan(ref checksumCursor);
             checksum = checksum - SumBytes(checksumBytes, 4u);
             checksum = ~checksum;
-            CopyHeader(ControlBlock4.Wrap(state.Footer), ControlBlock4.Wrap(state.Footer));
+            CopyHeader(ControlBlock4.Wrap(state.Control), ControlBlock4.Wrap(state.Control));
 
-            state.Footer.ReadRegister(ref reg);
+            state.Control.ReadRegister(ref reg);
             if (RegisterWord.GetValue(reg) != 0u)
             {
-                state.Footer.ReadRegister(ref reg);
+                state.Control.ReadRegister(ref reg);
                 if (checksum != RegisterWord.GetValue(reg))
                 {
                     return -206;
                 }
             }
 
-            if (state.Footer.Size != 0x00010000u)
+            if (state.Control.Size != 0x00010000u)
             {
                 return -206;
             }
-            if (state.Footer.Crc == 2u)
+            if (state.Control.Crc == 2u)
             {
                 return -206;
             }
-            if (state.Footer.Crc != 3u && state.Footer.Crc != 4u)
+            if (state.Control.Crc != 3u && state.Control.Crc != 4u)
             {
                 return -206;
             }
-            if (state.Footer.Timestamp == ulong.MaxValue)
+            if (state.Control.Timestamp == ulong.MaxValue)
             {
                 return -206;
             }
 
-            BufferPointer footerReserved = state.Footer.Footer;
+            BufferPointer footerReserved = state.Control.Footer;
             if (IsRangeZero(BufferPointer.ToBytePointer(ref footerReserved), 427u) == 0)
             {
                 return -206;
             }
 
             BufferPointer dynamicBytes = ExtendedBlock.GetBytes(ExtendedBlock.Wrap(dynamicHeader));
-            if (TryReadBlock(state.Stream, (long)state.Footer.Timestamp, ExtendedBlock.ByteSize(), dynamicBytes) == 0)
+            if (TryReadBlock(state.Stream, (long)state.Control.Timestamp, ExtendedBlock.ByteSize(), dynamicBytes) == 0)
             {
                 return -202;
             }
@@ -781,11 +781,11 @@ namespace App.Bytes
             checksum = SumBytes(ExtendedBlock.GetBytes(ExtendedBlock.Wrap(dynamicHeader)), ExtendedBlock.ByteSize());
             dynamicHeader.ReadRegister(ref reg);
             UIntPointer dynamicChecksumField = RegisterWord.GetRegister(reg);
-            BufferCursor2 dynamicChecksumCursor = UIntPointer.ToBufferPointer(ref dynamicChecksumField);
+            BufferCursor2 dynamicChecksumCursor = UIntPointer.ToSegment(ref dynamicChecksumField);
             BytePointer dynamicChecksumBytes = BufferCursor2.ToSpan(ref dynamicChecksumCursor);
             checksum = checksum - SumBytes(dynamicChecksumBytes, 4u);
             checksum = ~checksum;
-            CopyExtendedHeader(ExtendedBlock.Wrap(dynamicHeader), ExtendedBlock.Wrap(dynamicHeader));
+            CopyHeaderFlags(ExtendedBlock.Wrap(dynamicHeader), ExtendedBlock.Wrap(dynamicHeader));
 
             dynamicHeader.ReadRegister(ref reg);
             if (checksum != RegisterWord.GetValue(reg))
@@ -796,7 +796,7 @@ namespace App.Bytes
             BytePointer cookie = BytePointer.FromString("cxsparse");
             BufferPointer preamble = dynamicHeader.Preamble;
             BytePointer preambleBytes = BufferPointer.ToBytePointer(ref preamble);
-            if (BytePointer.CompareBytes(ref preambleBytes, ref cookie, 8) != 0)
+            if (BytePointer.Compare(ref preambleBytes, ref cookie, 8) != 0)
             {
                 return -206;
             }
@@ -821,7 +821,7 @@ namespace App.Bytes
                 return -206;
             }
 
-            if (state.Footer.Crc == 4u && parentMode != 2u)
+            if (state.Control.Crc == 4u && parentMode != 2u)
             {
                 for (uint i = 0u; i < 8u; i++)
                 {
@@ -853,15 +853,15 @@ namespace App.Bytes
                 return -206;
             }
 
-            state.Geometry.TotalSectors = (uint)state.Footer.Port * (uint)state.Footer.Code * state.Footer.Kind;
-            state.Geometry.Heads = state.Footer.Code;
-            state.Geometry.SectorsPerTrack = state.Footer.Kind;
+            state.Geometry.TotalSectors = (uint)state.Control.Port * (uint)state.Control.Code * state.Control.Kind;
+            state.Geometry.Heads = state.Control.Code;
+            state.Geometry.SectorsPerTrack = state.Control.Kind;
             state.Geometry.SectorSize = 512u;
             state.BlockSize = dynamicHeader.Index;
             state.SectorsPerBlock = state.BlockSize / 512u;
-            if (state.Footer.Nonce > 136899993600ul)
+            if (state.Control.Nonce > 136899993600ul)
             {
-                state.Geometry.TotalSectors = (uint)(state.Footer.Nonce / 512ul);
+                state.Geometry.TotalSectors = (uint)(state.Control.Nonce / 512ul);
             }
 
             state.BlockCount = (uint)DivideRoundUpInt64((long)state.Geometry.TotalSectors * (long)state.Geometry.SectorSize, state.BlockSize);
@@ -880,9 +880,9 @@ namespace App.Bytes
                 return -206;
             }
 
-            state.TableOffset = dynamicHeader.Marker;
-            state.FooterOffset = (ulong)filesize - footerSize;
-            state.FooterSize = footerSize;
+            state.DataOffset = dynamicHeader.Marker;
+            state.DataLength = (ulong)filesize - footerSize;
+            state.Reserved = footerSize;
 
             BufferPointer table = CreateBuffer(state.BlockCount * 4u);
             state.Table = UIntPointer.FromBufferPointer(ref table);
@@ -907,7 +907,7 @@ namespace App.Bytes
                 parentPathOut[0] = 0;
             }
 
-            if (state.Footer.Crc == 4u && parentMode != 2u)
+            if (state.Control.Crc == 4u && parentMode != 2u)
             {
                 ret = ValidateImageHeader(state.Stream, filepath, ExtendedBlock.Wrap(dynamicHeader), parentPath, 260u);
                 if (ret != 0)
@@ -919,19 +919,19 @@ namespace App.Bytes
                     return ret;
                 }
 
-                state.Parent = CreateDriver();
-                if (state.Parent == null)
+                state.TagInfo = CreateDriver();
+                if (state.TagInfo == null)
                 {
                     return -205;
                 }
-                ResetDriver(state.Parent);
+                ResetDriver(state.TagInfo);
 
                 BytePointer parentName = BufferPointer.ToBytePointer(ref parentPath);
-                ret = ExecuteDefault(state.Parent, parentName, 1);
+                ret = ExecuteDefault(state.TagInfo, parentName, 1);
                 if (ret != 0)
                 {
-                    ReleaseObject(state.Parent);
-                    state.Parent = null;
+                    ReleaseObject(state.TagInfo);
+                    state.TagInfo = null;
                     if (parentMode != 1u)
                     {
                         return ret;
@@ -947,38 +947,38 @@ namespace App.Bytes
                     InitBuffer(ref output, parentPathOut, 0u, parentPathCapacity);
                     if (TryAppendSlice(ref output, ref parentText) == 0 || TryAppendNul(ref output) == 0)
                     {
-                        if (state.Parent != null)
+                        if (state.TagInfo != null)
                         {
-                            CloseDriver(state.Parent);
-                            ReleaseObject(state.Parent);
-                            state.Parent = null;
+                            CloseDriver(state.TagInfo);
+                            ReleaseObject(state.TagInfo);
+                            state.TagInfo = null;
                         }
                         return -207;
                     }
                 }
             }
 
-            state.CacheSize = DivideRoundUpUInt32(state.SectorsPerBlock, 4096u);
-            state.CacheSize = DivideRoundUpUInt32(state.CacheSize, 512u) * 512u;
-            BufferPointer cache = CreateBuffer(state.CacheSize);
-            state.Cache = cache;
-            if (BufferPointer.AreEqual(state.Cache, null))
+            state.HeaderLength = DivideRoundUpUInt32(state.SectorsPerBlock, 8u);
+            state.HeaderLength = DivideRoundUpUInt32(state.HeaderLength, 512u) * 512u;
+            BufferPointer cache = CreateBuffer(state.HeaderLength);
+            state.Buffer = cache;
+            if (BufferPointer.AreEqual(state.Buffer, null))
             {
                 return -205;
             }
 
-            state.CachedBlock = uint.MaxValue;
-            if (state.Footer.Crc == 3u)
+            state.CurrentBlock = uint.MaxValue;
+            if (state.Control.Crc == 3u)
             {
-                state.ReadMode = 0;
+                state.Flag = 0;
             }
-            else if (state.Parent == null)
+            else if (state.TagInfo == null)
             {
-                state.ReadMode = 1;
+                state.Flag = 1;
             }
             else
             {
-                state.ReadMode = 0;
+                state.Flag = 0;
             }
             return 0;
         }
@@ -1050,7 +1050,7 @@ namespace App.Bytes
             {
                 return -206;
             }
-            if (ResolveParentPath(ref relative, ref source, ref name, ref output) == 0)
+            if (ResolveRelativePath(ref relative, ref source, ref name, ref output) == 0)
             {
                 return -206;
             }

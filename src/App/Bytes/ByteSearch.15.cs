@@ -125,12 +125,12 @@ namespace App.Bytes
             // block. target moves forward by each piece's Count.
             for (InitChunkCursor(ref range, packer.BlockSize, (ulong)offset, length); HasChunkRemaining(ref range) != 0; AdvanceChunkCursor(ref range))
             {
-                int status = ReadBlock(packer, range.Block, range.Offset, range.Count, target);
+                int status = ReadBlock(packer, range.ChunkIndex, range.ChunkOffset, range.ChunkLength, target);
                 if (status != 0)
                 {
                     return status;
                 }
-                target = BufferPointer.Add(ref target, (int)range.Count);
+                target = BufferPointer.Add(ref target, (int)range.ChunkLength);
             }
             return 0;
         }
@@ -141,9 +141,9 @@ namespace App.Bytes
             int status;
             // An offset of uint.MaxValue marks a block with no storage in this image. Its bytes
             // come from the parent if there is one, otherwise they read as zeros.
-            if (packer.BlockOffsets[(int)block] == uint.MaxValue)
+            if (packer.Table[(int)block] == uint.MaxValue)
             {
-                if (packer.Parent == null)
+                if (packer.TagInfo == null)
                 {
                     BufferPointer.Fill(target, 0, (int)length);
                 }
@@ -151,7 +151,7 @@ namespace App.Bytes
                 {
                     // The parent is addressed by the same linear byte offset: block * BlockSize +
                     // offset within the block.
-                    status = ReadFromDriver(packer.Parent, (long)packer.BlockSize * (long)block + offset, length, target);
+                    status = ReadFromDriver(packer.TagInfo, (long)packer.BlockSize * (long)block + offset, length, target);
                     if (status != 0)
                     {
                         return status;
@@ -162,37 +162,37 @@ namespace App.Bytes
             // Only one block's sector bitmap is cached. Reading another block replaces it, and
             // CachedBlock is set only after a successful read, so a failed read never leaves a
             // wrong block marked as cached.
-            if (block != packer.CachedBlock)
+            if (block != packer.CurrentBlock)
             {
                 // Block offsets count 512-byte sectors. The bitmap sits at the start of the block,
                 // and sector data follows it. For example, offset 3 puts the bitmap at byte 1536.
-                if (TryReadBlock(packer.Stream, packer.BlockOffsets[(int)block] * 512L, packer.BitmapSize, packer.Bitmap) == 0)
+                if (TryReadBlock(packer.Stream, packer.Table[(int)block] * 512L, packer.HeaderLength, packer.Buffer) == 0)
                 {
                     return -202;
                 }
-                packer.CachedBlock = block;
+                packer.CurrentBlock = block;
             }
             // The request is split at 512-byte sector edges, because each sector may come from a
             // different source depending on its bitmap bit.
             for (InitBitCursor(ref cursor, 512u, offset, length); HasBitsRemaining(ref cursor) != 0; AdvanceBitCursor(ref cursor))
             {
-                BytePointer bitmap = BufferPointer.ToBytePointer(ref packer.Bitmap);
-                if (TestBit2(cursor.Sector, bitmap) != 0)
+                BytePointer bitmap = BufferPointer.ToBytePointer(ref packer.Buffer);
+                if (TestBit2(cursor.SectorIndex, bitmap) != 0)
                 {
                     // A sector present in this image is read from: block start + BitmapSize +
                     // sector * 512 + offset within the sector.
-                    if (TryReadBlock(packer.Stream, packer.BlockOffsets[(int)block] * 512L + packer.BitmapSize + cursor.Sector * 512u + cursor.Offset, cursor.Count, target) == 0)
+                    if (TryReadBlock(packer.Stream, packer.Table[(int)block] * 512L + packer.HeaderLength + cursor.SectorIndex * 512u + cursor.SectorOffset, cursor.SectorLength, target) == 0)
                     {
                         return -202;
                     }
                 }
-                else if (packer.Parent == null)
+                else if (packer.TagInfo == null)
                 {
-                    BufferPointer.Fill(target, 0, (int)cursor.Count);
+                    BufferPointer.Fill(target, 0, (int)cursor.SectorLength);
                 }
                 else
                 {
-                    status = ReadFromDriver(packer.Parent, (long)packer.BlockSize * (long)block + cursor.Sector * 512u + cursor.Offset, cursor.Count, target);
+                    status = ReadFromDriver(packer.TagInfo, (long)packer.BlockSize * (long)block + cursor.SectorIndex * 512u + cursor.SectorOffset, cursor.SectorLength, target);
                     if (status != 0)
                     {
                         return status;
@@ -200,7 +200,7 @@ namespace App.Bytes
                 }
                 // Advance the output position by exactly what this piece wrote, so the pieces land
                 // next to each other in the target buffer.
-                target = BufferPointer.Add(ref target, (int)cursor.Count);
+                target = BufferPointer.Add(ref target, (int)cursor.SectorLength);
             }
             return 0;
         }
@@ -295,7 +295,7 @@ namespace App.Bytes
                 uint checksum = SumBytes(ControlBlock4.GetBuffer(ControlBlock4.Wrap(footer)), footerSize);
                 footer.ReadRegister(ref checksumRegister);
                 UIntPointer checksumPointer = RegisterWord.GetRegister(checksumRegister);
-                BufferCursor2 checksumCursor = UIntPointer.ToBufferPointer(ref checksumPointer);
+                BufferCursor2 checksumCursor = UIntPointer.ToSegment(ref checksumPointer);
                 BytePointer checksumBytes = BufferCursor2.ToSpan(ref checksumCursor);
                 checksum = checksum - SumBytes(checksumBytes, 4u);
                 checksum = ~checksum;
@@ -433,6 +433,35 @@ namespace App.Bytes
         public static void CopyHeaderFlags(ExtendedBlock source, ExtendedBlock target)
         {
             SwapHeaderFlags(source, target);
+        }
+
+        /// <summary>
+        /// Converts the big-endian dynamic header fields to host order, in place when source and
+        /// target are the same object, and the eight parent locator entries with them. The
+        /// parent's unicode name is left as stored.
+        /// </summary>
+        public static void SwapHeaderFlags(ExtendedBlock source, ExtendedBlock target)
+        {
+            if (!object.ReferenceEquals(source, target)) target.CopyFrom(source);
+            target.Counter = SwapUInt64(source.Counter);
+            target.Marker = SwapUInt64(source.Marker);
+            target.Version = SwapUInt32(source.Version);
+            target.Revision = SwapUInt32(source.Revision);
+            target.Index = SwapUInt32(source.Index);
+            // The checksum is swapped through the target's own copy of the word.
+            RegisterWord register = default(RegisterWord);
+            target.ReadRegister(ref register);
+            RegisterWord.SetValue(ref register, SwapUInt32(RegisterWord.GetValue(register)));
+            target.Timestamp = SwapUInt32(source.Timestamp);
+            target.Status = SwapUInt32(source.Status);
+            HeaderRecord3 sourceBank = null;
+            HeaderRecord3 targetBank = null;
+            for (int index = 0; index < 8; index++)
+            {
+                source.ReadBank(ref sourceBank, index);
+                target.ReadBank(ref targetBank, index);
+                CopyHeaderFields(sourceBank, targetBank);
+            }
         }
 
         /// <summary>
@@ -800,14 +829,14 @@ namespace App.Bytes
             writer.Geometry.Heads = 0u;
             writer.Geometry.SectorsPerTrack = 0u;
             writer.Geometry.SectorSize = 0u;
-            writer.ExtentCount = 0u;
-            writer.FlatMode = 0u;
+            writer.Position = 0u;
+            writer.Reserved = 0u;
             ItemSlice files = ItemSlice.Convert(null);
-            writer.Files = files;
+            writer.Items = files;
             SectorList streams = SectorList.Convert(null);
-            writer.Streams = streams;
-            writer.GeometryGuessed = 0;
-            writer.Parent = null;
+            writer.Sectors = streams;
+            writer.Flag = 0;
+            writer.TagInfo = null;
         }
 
         /// <summary>
@@ -816,31 +845,31 @@ namespace App.Bytes
         /// </summary>
         public static void DisposeLoader(Writer writer)
         {
-            if (writer.FlatMode == 0u)
+            if (writer.Reserved == 0u)
             {
-                if (ItemSlice.NotEqual(writer.Files, null))
+                if (ItemSlice.NotEqual(writer.Items, null))
                 {
-                    for (uint index = 0u; index < writer.ExtentCount; index++)
+                    for (uint index = 0u; index < writer.Position; index++)
                     {
-                        ReleaseState(FileHandle.FromItem(writer.Files[(int)index]));
+                        ReleaseState(FileHandle.FromItem(writer.Items[(int)index]));
                     }
-                    ReleaseObject(writer.Files);
+                    ReleaseObject(writer.Items);
                 }
             }
-            else if (SectorList.NotEqual(writer.Streams, null))
+            else if (SectorList.NotEqual(writer.Sectors, null))
             {
-                for (uint index = 0u; index < writer.ExtentCount; index++)
+                for (uint index = 0u; index < writer.Position; index++)
                 {
-                    CloseStream(StreamState.Duplicate(writer.Streams[(int)index]));
+                    CloseStream(StreamState.Duplicate(writer.Sectors[(int)index]));
                 }
-                ReleaseObject(writer.Streams);
+                ReleaseObject(writer.Sectors);
             }
-            if (writer.Parent != null)
+            if (writer.TagInfo != null)
             {
                 // The parent may be a wrapping driver built in LoadVolume. It is closed here and
                 // released with the writer.
-                CloseDriver(writer.Parent);
-                ReleaseObject(writer.Parent);
+                CloseDriver(writer.TagInfo);
+                ReleaseObject(writer.TagInfo);
             }
             ResetLoader(writer);
         }
@@ -914,7 +943,7 @@ namespace App.Bytes
                 uint total;
                 if (header.Pitch == 0u || mode == 2u)
                 {
-                    writer.Parent = null;
+                    writer.TagInfo = null;
                 }
                 else
                 {
@@ -941,19 +970,19 @@ namespace App.Bytes
                     }
                     try
                     {
-                        writer.Parent = new Tag();
+                        writer.TagInfo = new Tag();
                     }
                     catch
                     {
-                        writer.Parent = null;
+                        writer.TagInfo = null;
                     }
-                    if (writer.Parent == null)
+                    if (writer.TagInfo == null)
                     {
                         return -205;
                     }
-                    ResetDriver(writer.Parent);
+                    ResetDriver(writer.TagInfo);
                     BytePointer parentName = BufferPointer.ToBytePointer(ref fullPath.Data);
-                    status = ExecuteDefault(writer.Parent, parentName, 1);
+                    status = ExecuteDefault(writer.TagInfo, parentName, 1);
                     if (status != 0)
                     {
                         // Only mode 1 tolerates a parent that fails to open. The disk is then read
@@ -962,10 +991,10 @@ namespace App.Bytes
                         {
                             return status;
                         }
-                        ReleaseObject(writer.Parent);
-                        writer.Parent = null;
+                        ReleaseObject(writer.TagInfo);
+                        writer.TagInfo = null;
                     }
-                    if (writer.Parent != null)
+                    if (writer.TagInfo != null)
                     {
                         DiskGeometry2 parentGeometry = default(DiskGeometry2);
                         total = 0u;
@@ -976,7 +1005,7 @@ namespace App.Bytes
                         {
                             total += header.Items[(int)index].Sectors;
                         }
-                        QueryGeometry(writer.Parent, ref parentGeometry);
+                        QueryGeometry(writer.TagInfo, ref parentGeometry);
                         if (parentGeometry.TotalSectors != total)
                         {
                             Tag striped = CreateDriver();
@@ -984,65 +1013,65 @@ namespace App.Bytes
                             {
                                 return -205;
                             }
-                            status = InvokeDriver(striped, writer.Parent, 1, total);
+                            status = InvokeDriver(striped, writer.TagInfo, 1, total);
                             if (status != 0)
                             {
                                 return -206;
                             }
-                            writer.Parent = striped;
+                            writer.TagInfo = striped;
                         }
                     }
                 }
                 // FlatMode picks which array is used, Files or Streams, and DisposeLoader and
                 // FindPageIndex rely on the same choice.
-                writer.ExtentCount = header.Depth;
-                writer.FlatMode = header.Height;
-                if (writer.FlatMode == 0u)
+                writer.Position = header.Depth;
+                writer.Reserved = header.Height;
+                if (writer.Reserved == 0u)
                 {
                     try
                     {
-                        ItemSlice files = new ItemSlice(writer.ExtentCount);
-                        writer.Files = files;
+                        ItemSlice files = new ItemSlice(writer.Position);
+                        writer.Items = files;
                     }
                     catch
                     {
                         ItemSlice files = ItemSlice.Convert(null);
-                        writer.Files = files;
+                        writer.Items = files;
                     }
-                    if (ItemSlice.IsEqual(writer.Files, null))
+                    if (ItemSlice.IsEqual(writer.Items, null))
                     {
                         return -205;
                     }
-                    for (uint index = 0u; index < writer.ExtentCount; index++)
+                    for (uint index = 0u; index < writer.Position; index++)
                     {
-                        ResetState(FileHandle.FromItem(writer.Files[(int)index]));
+                        ResetState(FileHandle.FromItem(writer.Items[(int)index]));
                     }
                 }
                 else
                 {
                     try
                     {
-                        SectorList streams = new SectorList(writer.ExtentCount);
-                        writer.Streams = streams;
+                        SectorList streams = new SectorList(writer.Position);
+                        writer.Sectors = streams;
                     }
                     catch
                     {
                         SectorList streams = SectorList.Convert(null);
-                        writer.Streams = streams;
+                        writer.Sectors = streams;
                     }
-                    if (SectorList.IsEqual(writer.Streams, null))
+                    if (SectorList.IsEqual(writer.Sectors, null))
                     {
                         return -205;
                     }
-                    for (uint index = 0u; index < writer.ExtentCount; index++)
+                    for (uint index = 0u; index < writer.Position; index++)
                     {
-                        ResetStream(StreamState.Duplicate(writer.Streams[(int)index]));
+                        ResetStream(StreamState.Duplicate(writer.Sectors[(int)index]));
                     }
                 }
                 // total is the running first sector of each extent. It gives each extent its start
                 // and becomes the disk's size.
                 total = 0u;
-                for (uint index = 0u; index < writer.ExtentCount; index++)
+                for (uint index = 0u; index < writer.Position; index++)
                 {
                     // Without explicit names and with Width and Height both zero, the extent is
                     // the image file itself. Explicit names, when given, replace the paths in the
@@ -1080,36 +1109,36 @@ namespace App.Bytes
                     {
                         return -206;
                     }
-                    if (writer.FlatMode == 0u)
+                    if (writer.Reserved == 0u)
                     {
-                        CompressionStream decompressor = writer.Decompressor;
+                        CompressionStream decompressor = writer.Compressor;
                         BytePointer extentName = BufferPointer.ToBytePointer(ref fullPath.Data);
-                        status = LoadFileTable(FileHandle.FromItem(writer.Files[(int)index]), extentName, access, header.Width, writer.Parent, decompressor, total, header.Items[(int)index].Sectors);
+                        status = LoadFileTable(FileHandle.FromItem(writer.Items[(int)index]), extentName, access, header.Width, writer.TagInfo, decompressor, total, header.Items[(int)index].Sectors);
                         if (status != 0)
                         {
                             return status;
                         }
                         // An extent whose real sector count differs from the descriptor is
                         // rejected, so starts stay consistent for FindPageIndex.
-                        if (writer.Files[(int)index].SectorCount != header.Items[(int)index].Sectors)
+                        if (writer.Items[(int)index].SectorCount != header.Items[(int)index].Sectors)
                         {
                             return -206;
                         }
-                        total += writer.Files[(int)index].SectorCount;
+                        total += writer.Items[(int)index].SectorCount;
                     }
                     else
                     {
                         BytePointer extentName = BufferPointer.ToBytePointer(ref fullPath.Data);
-                        status = SetStreamRange(StreamState.Duplicate(writer.Streams[(int)index]), extentName, access, header.Items[(int)index].Offset * 512ul, total, header.Items[(int)index].Sectors);
+                        status = SetStreamRange(StreamState.Duplicate(writer.Sectors[(int)index]), extentName, access, header.Items[(int)index].Offset * 512ul, total, header.Items[(int)index].Sectors);
                         if (status != 0)
                         {
                             return status;
                         }
-                        if (writer.Streams[(int)index].Flags != header.Items[(int)index].Sectors)
+                        if (writer.Sectors[(int)index].Flags != header.Items[(int)index].Sectors)
                         {
                             return -206;
                         }
-                        total += writer.Streams[(int)index].Flags;
+                        total += writer.Sectors[(int)index].Flags;
                     }
                 }
                 // With no parent field, the geometry comes from the descriptor. With a parent
@@ -1122,24 +1151,24 @@ namespace App.Bytes
                     writer.Geometry.Heads = header.Start;
                     writer.Geometry.SectorsPerTrack = header.End;
                     writer.Geometry.SectorSize = 512u;
-                    writer.GeometryGuessed = 0;
+                    writer.Flag = 0;
                 }
-                else if (writer.Parent == null)
+                else if (writer.TagInfo == null)
                 {
                     writer.Geometry.TotalSectors = total;
                     writer.Geometry.Heads = 0u;
                     writer.Geometry.SectorsPerTrack = 0u;
                     writer.Geometry.SectorSize = 512u;
-                    writer.GeometryGuessed = 1;
+                    writer.Flag = 1;
                 }
                 else
                 {
-                    QueryGeometry(writer.Parent, ref writer.Geometry);
+                    QueryGeometry(writer.TagInfo, ref writer.Geometry);
                     if (writer.Geometry.TotalSectors != total)
                     {
                         return -206;
                     }
-                    writer.GeometryGuessed = 0;
+                    writer.Flag = 0;
                 }
                 loaded = true;
                 return 0;
@@ -1167,25 +1196,25 @@ namespace App.Bytes
         public static uint FindPageIndex(Writer writer, uint sector)
         {
             uint result;
-            if (writer.ExtentCount == 0u)
+            if (writer.Position == 0u)
             {
                 result = uint.MaxValue;
             }
             else
             {
                 uint low = 0u;
-                uint high = writer.ExtentCount - 1u;
+                uint high = writer.Position - 1u;
                 while (low < high)
                 {
                     uint middle = (low + high) / 2u;
                     uint start;
-                    if (writer.FlatMode == 0u)
+                    if (writer.Reserved == 0u)
                     {
-                        start = writer.Files[(int)middle].StartSector;
+                        start = writer.Items[(int)middle].StartSector;
                     }
                     else
                     {
-                        start = writer.Streams[(int)middle].Capacity;
+                        start = writer.Sectors[(int)middle].Capacity;
                     }
                     if (start < sector)
                     {
@@ -1202,13 +1231,13 @@ namespace App.Bytes
                     }
                 }
                 uint found;
-                if (writer.FlatMode == 0u)
+                if (writer.Reserved == 0u)
                 {
-                    found = writer.Files[(int)low].StartSector;
+                    found = writer.Items[(int)low].StartSector;
                 }
                 else
                 {
-                    found = writer.Streams[(int)low].Capacity;
+                    found = writer.Sectors[(int)low].Capacity;
                 }
                 if (sector < found)
                 {

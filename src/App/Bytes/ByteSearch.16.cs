@@ -14,7 +14,7 @@ namespace App.Bytes
 			int result;
 			// The request must end within the disk, TotalSectors times BytesPerSector bytes;
 			// otherwise it fails with -207 before any extent is touched.
-			bool flag = offset + (long)(ulong)count > (long)((ulong)writer.Geometry.TotalSectors * (ulong)writer.Geometry.BytesPerSector);
+			bool flag = offset + (long)(ulong)count > (long)((ulong)writer.Geometry.TotalSectors * (ulong)writer.Geometry.SectorSize);
 			if (flag)
 			{
 				result = -207;
@@ -24,14 +24,14 @@ namespace App.Bytes
 				// The starting extent or stream is found from the 512-byte sector that holds the
 				// first requested byte.
 				index = ByteSearch.FindPageIndex(writer, (uint)(offset / 512L));
-				long start = (writer.Kind == 0u) ? writer.Extents[(int)index].StartSector : writer.Streams[(int)index].Capacity;
+				long start = (writer.Reserved == 0u) ? writer.Items[(int)index].StartSector : writer.Sectors[(int)index].Capacity;
 				// From here on, offset is relative to the start of the current extent, not to the
 				// whole disk.
 				offset -= start * 512L;
 				while (count > 0u)
 				{
 					long position = offset;
-					ulong length = (writer.Kind == 0u) ? writer.Extents[(int)index].SectorCount : writer.Streams[(int)index].Flags;
+					ulong length = (writer.Reserved == 0u) ? writer.Items[(int)index].SectorCount : writer.Sectors[(int)index].Flags;
 					// This is how many bytes are left in the current extent after offset, so one
 					// read never crosses into the next extent.
 					long remaining = (long)length * 512L - offset;
@@ -45,18 +45,18 @@ namespace App.Bytes
 					{
 						chunk = (uint)remaining;
 					}
-					bool flag3 = writer.Kind == 0u;
+					bool flag3 = writer.Reserved == 0u;
 					int status;
 					if (flag3)
 					{
 						// Each piece goes to a duplicate of the extent or stream. Any state the
 						// read changes, such as the loaded table or cached grain, lands on the
 						// copy.
-						status = ByteSearch.ReadExtent(FileHandle.Duplicate(writer.Extents[(int)index]), position, chunk, target);
+						status = ByteSearch.ReadExtent(FileHandle.Duplicate(writer.Items[(int)index]), position, chunk, target);
 					}
 					else
 					{
-						status = ByteSearch.ReadStreamSegment(StreamState.Duplicate(writer.Streams[(int)index]), position, chunk, target);
+						status = ByteSearch.ReadStreamSegment(StreamState.Duplicate(writer.Sectors[(int)index]), position, chunk, target);
 					}
 					bool flag4 = status != 0;
 					if (flag4)
@@ -554,16 +554,16 @@ namespace App.Bytes
 			int result;
 			while (ByteSearch.HasChunkRemaining(ref range) != 0)
 			{
-				// The first sector covered by table range.Index is tableSectors * range.Index.
+				// The first sector covered by table range.ChunkIndex is tableSectors * range.ChunkIndex.
 				// ReadCluster uses it for the parent offset and for the compressed sector check.
-				status = ByteSearch.ReadCluster(handle, tableSectors * range.Index, range.Index, range.Offset, range.Length, target);
+				status = ByteSearch.ReadCluster(handle, tableSectors * range.ChunkIndex, range.ChunkIndex, range.ChunkOffset, range.ChunkLength, target);
 				bool flag = status != 0;
 				if (flag)
 				{
 					result = status;
 					return result;
 				}
-				target = BufferPointer.Add(ref target, (int)range.Length);
+				target = BufferPointer.Add(ref target, (int)range.ChunkLength);
 				ByteSearch.AdvanceChunkCursor(ref range);
 			}
 			result = 0;
@@ -623,14 +623,14 @@ namespace App.Bytes
 				{
 					// The sector passed on is the absolute sector of this grain, which compressed
 					// grains check against their block header.
-					int status = ByteSearch.ReadSegment(handle, sector + grainSectors * cursor.Index, cursor.Index, cursor.Offset, cursor.Length, target);
+					int status = ByteSearch.ReadSegment(handle, sector + grainSectors * cursor.SectorIndex, cursor.SectorIndex, cursor.SectorOffset, cursor.SectorLength, target);
 					bool flag5 = status != 0;
 					if (flag5)
 					{
 						result = status;
 						return result;
 					}
-					target = BufferPointer.Add(ref target, (int)cursor.Length);
+					target = BufferPointer.Add(ref target, (int)cursor.SectorLength);
 					ByteSearch.AdvanceBitCursor(ref cursor);
 				}
 				result = 0;
@@ -935,6 +935,326 @@ namespace App.Bytes
 			return result;
 		}
 
+		/// <summary>
+		/// Parses a VMDK text descriptor into header, which InitializeState has reset. Lines are
+		/// "key = value" settings or extent lines 'ACCESS SECTORS TYPE "FILE" [OFFSET]'; comment and
+		/// blank lines are skipped. Text fields and extent paths point into text. Returns 1 for a
+		/// usable descriptor and 0 otherwise: no extents, more than 1000, flat and sparse extents
+		/// mixed, an extent type that cannot be read (ZERO, VMFSRDM, ...), a bad number, or a
+		/// parent CID without a parent file name.
+		/// </summary>
+		public static byte ParseDescriptor(ref FileHeader2 header, ref NativeString text)
+		{
+			uint flatExtents = 0u;
+			uint sparseExtents = 0u;
+			uint position = 0u;
+			while (position < text.ByteLength)
+			{
+				uint end = position;
+				while (end < text.ByteLength && text.Bytes[(int)end] != 10)
+				{
+					end += 1u;
+				}
+				NativeString line = default(NativeString);
+				line.Bytes = BytePointer.Add(ref text.Bytes, (int)position);
+				line.ByteLength = end - position;
+				position = end + 1u;
+				ByteSearch.TrimDescriptorText(ref line);
+				if (line.ByteLength == 0u || ByteSearch.IsCommentLine(ref line) != 0 || line.Bytes[0] == 35)
+				{
+					continue;
+				}
+				NativeString access = default(NativeString);
+				NativeString rest = line;
+				ByteSearch.TakeDescriptorToken(ref rest, ref access);
+				bool writable = ByteSearch.IsDescriptorWord(ref access, "RW");
+				if (writable || ByteSearch.IsDescriptorWord(ref access, "RDONLY") || ByteSearch.IsDescriptorWord(ref access, "NOACCESS"))
+				{
+					NativeString sizeText = default(NativeString);
+					NativeString typeText = default(NativeString);
+					NativeString fileText = default(NativeString);
+					NativeString offsetText = default(NativeString);
+					ulong sectors = 0uL;
+					ulong offset = 0uL;
+					if (header.Depth >= 1000u)
+					{
+						return 0;
+					}
+					ByteSearch.TakeDescriptorToken(ref rest, ref sizeText);
+					ByteSearch.TakeDescriptorToken(ref rest, ref typeText);
+					ByteSearch.TakeDescriptorToken(ref rest, ref fileText);
+					ByteSearch.TakeDescriptorToken(ref rest, ref offsetText);
+					if (!ByteSearch.ParseDescriptorNumber(ref sizeText, 10u, ref sectors) || sectors == 0uL || sectors > uint.MaxValue)
+					{
+						return 0;
+					}
+					if (offsetText.ByteLength != 0u && !ByteSearch.ParseDescriptorNumber(ref offsetText, 10u, ref offset))
+					{
+						return 0;
+					}
+					if (ByteSearch.IsDescriptorWord(ref typeText, "FLAT") || ByteSearch.IsDescriptorWord(ref typeText, "VMFS"))
+					{
+						flatExtents += 1u;
+					}
+					else if (ByteSearch.IsDescriptorWord(ref typeText, "SPARSE") || ByteSearch.IsDescriptorWord(ref typeText, "VMFSSPARSE"))
+					{
+						sparseExtents += 1u;
+					}
+					else
+					{
+						return 0;
+					}
+					if (fileText.ByteLength == 0u)
+					{
+						return 0;
+					}
+					if (!writable)
+					{
+						header.Kind = 0u;
+					}
+					header.Items[(int)header.Depth].Sectors = (uint)sectors;
+					header.Items[(int)header.Depth].Offset = offset;
+					header.Items[(int)header.Depth].Path = fileText;
+					header.Depth += 1u;
+					continue;
+				}
+				// A setting: the key up to '=', the value after it without its quotes.
+				uint equals = 0u;
+				while (equals < line.ByteLength && line.Bytes[(int)equals] != 61)
+				{
+					equals += 1u;
+				}
+				if (equals == line.ByteLength)
+				{
+					continue;
+				}
+				NativeString key = line;
+				key.ByteLength = equals;
+				ByteSearch.TrimDescriptorText(ref key);
+				NativeString value = default(NativeString);
+				value.Bytes = BytePointer.Add(ref line.Bytes, (int)equals + 1);
+				value.ByteLength = line.ByteLength - equals - 1u;
+				ByteSearch.TrimDescriptorText(ref value);
+				if (value.ByteLength >= 2u && value.Bytes[0] == 34 && value.Bytes[(int)value.ByteLength - 1] == 34)
+				{
+					value.Bytes = BytePointer.Add(ref value.Bytes, 1);
+					value.ByteLength -= 2u;
+				}
+				ulong number = 0uL;
+				if (ByteSearch.IsDescriptorWord(ref key, "version"))
+				{
+					if (!ByteSearch.ParseDescriptorNumber(ref value, 10u, ref number))
+					{
+						return 0;
+					}
+					header.Mode = (uint)number;
+				}
+				else if (ByteSearch.IsDescriptorWord(ref key, "CID"))
+				{
+					if (!ByteSearch.ParseDescriptorNumber(ref value, 16u, ref number))
+					{
+						return 0;
+					}
+					header.Limit = (uint)number;
+				}
+				else if (ByteSearch.IsDescriptorWord(ref key, "parentCID"))
+				{
+					if (!ByteSearch.ParseDescriptorNumber(ref value, 16u, ref number))
+					{
+						return 0;
+					}
+					header.Marks = (uint)number;
+				}
+				else if (ByteSearch.IsDescriptorWord(ref key, "createType"))
+				{
+					header.Primary = value;
+				}
+				else if (ByteSearch.IsDescriptorWord(ref key, "parentFileNameHint"))
+				{
+					header.Quaternary = value;
+				}
+				else if (ByteSearch.IsDescriptorWord(ref key, "ddb.adapterType"))
+				{
+					header.Secondary = value;
+				}
+				else if (ByteSearch.IsDescriptorWord(ref key, "ddb.virtualHWVersion"))
+				{
+					header.Extra = value;
+				}
+				else if (ByteSearch.IsDescriptorWord(ref key, "ddb.uuid"))
+				{
+					header.Tertiary = value;
+				}
+				else if (ByteSearch.IsDescriptorWord(ref key, "ddb.longContentID"))
+				{
+					header.Quinary = value;
+				}
+				else if (ByteSearch.IsDescriptorWord(ref key, "ddb.geometry.cylinders") || ByteSearch.IsDescriptorWord(ref key, "ddb.geometry.heads") || ByteSearch.IsDescriptorWord(ref key, "ddb.geometry.sectors"))
+				{
+					if (!ByteSearch.ParseDescriptorNumber(ref value, 10u, ref number) || number > uint.MaxValue)
+					{
+						return 0;
+					}
+					if (ByteSearch.IsDescriptorWord(ref key, "ddb.geometry.cylinders"))
+					{
+						header.Total = (uint)number;
+					}
+					else if (ByteSearch.IsDescriptorWord(ref key, "ddb.geometry.heads"))
+					{
+						header.Start = (uint)number;
+					}
+					else
+					{
+						header.End = (uint)number;
+					}
+				}
+			}
+			if (header.Depth == 0u || (flatExtents != 0u && sparseExtents != 0u))
+			{
+				return 0;
+			}
+			header.Height = (flatExtents != 0u) ? 1u : 0u;
+			// Only the single-file sparse types carry their descriptor inside the extent.
+			NativeString createType = header.Primary;
+			if (flatExtents == 0u && (ByteSearch.IsDescriptorWord(ref createType, "monolithicSparse") || ByteSearch.IsDescriptorWord(ref createType, "streamOptimized")))
+			{
+				if (header.Depth != 1u)
+				{
+					return 0;
+				}
+				header.Width = 0u;
+			}
+			else
+			{
+				header.Width = 1u;
+			}
+			if (header.Marks != uint.MaxValue)
+			{
+				if (header.Quaternary.ByteLength == 0u)
+				{
+					return 0;
+				}
+				header.Pitch = 1u;
+			}
+			return 1;
+		}
+
+		/// <summary>
+		/// Drops spaces, tabs and carriage returns from both ends of text.
+		/// </summary>
+		private static void TrimDescriptorText(ref NativeString text)
+		{
+			while (text.ByteLength != 0u && (text.Bytes[0] == 32 || text.Bytes[0] == 9 || text.Bytes[0] == 13))
+			{
+				text.Bytes = BytePointer.Add(ref text.Bytes, 1);
+				text.ByteLength -= 1u;
+			}
+			while (text.ByteLength != 0u && (text.Bytes[(int)text.ByteLength - 1] == 32 || text.Bytes[(int)text.ByteLength - 1] == 9 || text.Bytes[(int)text.ByteLength - 1] == 13))
+			{
+				text.ByteLength -= 1u;
+			}
+		}
+
+		/// <summary>
+		/// Moves the next blank-separated token of rest into token, leaving rest after it. A token
+		/// that starts with a double quote runs to the closing quote, which is not part of it.
+		/// </summary>
+		private static void TakeDescriptorToken(ref NativeString rest, ref NativeString token)
+		{
+			ByteSearch.TrimDescriptorText(ref rest);
+			uint start = 0u;
+			uint end;
+			uint next;
+			if (rest.ByteLength != 0u && rest.Bytes[0] == 34)
+			{
+				start = 1u;
+				end = 1u;
+				while (end < rest.ByteLength && rest.Bytes[(int)end] != 34)
+				{
+					end += 1u;
+				}
+				next = (end < rest.ByteLength) ? end + 1u : end;
+			}
+			else
+			{
+				end = 0u;
+				while (end < rest.ByteLength && rest.Bytes[(int)end] != 32 && rest.Bytes[(int)end] != 9)
+				{
+					end += 1u;
+				}
+				next = end;
+			}
+			token.Bytes = BytePointer.Add(ref rest.Bytes, (int)start);
+			token.ByteLength = end - start;
+			rest.Bytes = BytePointer.Add(ref rest.Bytes, (int)next);
+			rest.ByteLength -= next;
+		}
+
+		/// <summary>
+		/// True when text is exactly word (ASCII, case-sensitive).
+		/// </summary>
+		private static bool IsDescriptorWord(ref NativeString text, string word)
+		{
+			if (text.ByteLength != (uint)word.Length)
+			{
+				return false;
+			}
+			for (int index = 0; index < word.Length; index++)
+			{
+				if (text.Bytes[index] != (byte)word[index])
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Reads text as an unsigned number in radix 10 or 16 (an "0x" prefix is allowed in radix
+		/// 16). False for empty text, any other character, or a value above 64 bits.
+		/// </summary>
+		private static bool ParseDescriptorNumber(ref NativeString text, uint radix, ref ulong value)
+		{
+			uint index = 0u;
+			if (radix == 16u && text.ByteLength > 2u && text.Bytes[0] == 48 && (text.Bytes[1] == 120 || text.Bytes[1] == 88))
+			{
+				index = 2u;
+			}
+			if (index >= text.ByteLength)
+			{
+				return false;
+			}
+			ulong result = 0uL;
+			for (; index < text.ByteLength; index += 1u)
+			{
+				byte ch = text.Bytes[(int)index];
+				uint digit;
+				if (ch >= 48 && ch <= 57)
+				{
+					digit = (uint)(ch - 48);
+				}
+				else if (ch >= 97 && ch <= 102)
+				{
+					digit = (uint)(ch - 87);
+				}
+				else if (ch >= 65 && ch <= 70)
+				{
+					digit = (uint)(ch - 55);
+				}
+				else
+				{
+					return false;
+				}
+				if (digit >= radix || result > (ulong.MaxValue - digit) / radix)
+				{
+					return false;
+				}
+				result = result * radix + digit;
+			}
+			value = result;
+			return true;
+		}
+
 		public static Saver CreateContext2()
 		{
 			Saver saver = new Saver();
@@ -947,11 +1267,11 @@ namespace App.Bytes
 			saver.Geometry.TotalSectors = 0u;
 			saver.Geometry.Heads = 0u;
 			saver.Geometry.SectorsPerTrack = 0u;
-			saver.Geometry.BytesPerSector = 0u;
-			saver.ReadOnly = 0;
+			saver.Geometry.SectorSize = 0u;
+			saver.Flag = 0;
 			BufferPointer data = BufferPointer.FromValue(null);
-			saver.Data = data;
-			saver.Modified = 0;
+			saver.Buffer = data;
+			saver.Mode = 0;
 		}
 
 		/// <summary>
@@ -974,24 +1294,24 @@ namespace App.Bytes
 				geometries[0].TotalSectors = 1440u;
 				geometries[0].Heads = 2u;
 				geometries[0].SectorsPerTrack = 9u;
-				geometries[0].BytesPerSector = 512u;
+				geometries[0].SectorSize = 512u;
 				geometries[1].TotalSectors = 2400u;
 				geometries[1].Heads = 2u;
 				geometries[1].SectorsPerTrack = 15u;
-				geometries[1].BytesPerSector = 512u;
+				geometries[1].SectorSize = 512u;
 				geometries[2].TotalSectors = 2880u;
 				geometries[2].Heads = 2u;
 				geometries[2].SectorsPerTrack = 18u;
-				geometries[2].BytesPerSector = 512u;
+				geometries[2].SectorSize = 512u;
 				geometries[3].TotalSectors = 5760u;
 				geometries[3].Heads = 2u;
 				geometries[3].SectorsPerTrack = 36u;
-				geometries[3].BytesPerSector = 512u;
+				geometries[3].SectorSize = 512u;
 				NativeString name = default(NativeString);
 				BufferPointer data = BufferPointer.FromValue(null);
 				ByteSearch.AssignBytes(ref name, path);
 				FileAccess access = (readOnly != 0) ? FileAccess.Read : FileAccess.ReadWrite;
-				a.ImageStream image = new a.ImageStream(name.Decode(NativeString.EncodingKind), access);
+				a.ImageStream image = new a.ImageStream(name.ToText(NativeString.EncodingKind), access);
 				// Only images with exactly one section are accepted.
 				bool flag = image.SectionCount != 1;
 				int result;
@@ -1009,7 +1329,7 @@ namespace App.Bytes
 					uint match = (uint)geometries.Length;
 					for (uint index = 0u; index < (uint)geometries.Length; index += 1u)
 					{
-						bool flag2 = (long)(ulong)(geometries[(int)index].TotalSectors * geometries[(int)index].BytesPerSector) == section.Length;
+						bool flag2 = (long)(ulong)(geometries[(int)index].TotalSectors * geometries[(int)index].SectorSize) == section.Length;
 						if (flag2)
 						{
 							match = index;
@@ -1040,9 +1360,9 @@ namespace App.Bytes
 							input.Close();
 							saver.Image = image;
 							saver.Geometry = geometries[(int)match];
-							saver.ReadOnly = readOnly;
-							saver.Data = data;
-							saver.Modified = 0;
+							saver.Flag = readOnly;
+							saver.Buffer = data;
+							saver.Mode = 0;
 							result = 0;
 						}
 					}
@@ -1066,10 +1386,10 @@ namespace App.Bytes
 			{
 				saver.Image.Close();
 			}
-			bool flag2 = BufferPointer.AreNotEqual(saver.Data, null);
+			bool flag2 = BufferPointer.AreNotEqual(saver.Buffer, null);
 			if (flag2)
 			{
-				ByteSearch.ReleaseBuffer(saver.Data);
+				ByteSearch.ReleaseBuffer(saver.Buffer);
 			}
 			ByteSearch.ResetContext(saver);
 		}
@@ -1085,7 +1405,7 @@ namespace App.Bytes
 		/// </summary>
 		public static int ReadFromContext(Saver saver, long offset, uint count, BufferPointer target)
 		{
-			bool flag = offset + (long)(ulong)count > (long)((ulong)saver.Geometry.TotalSectors * (ulong)saver.Geometry.BytesPerSector);
+			bool flag = offset + (long)(ulong)count > (long)((ulong)saver.Geometry.TotalSectors * (ulong)saver.Geometry.SectorSize);
 			int result;
 			if (flag)
 			{
@@ -1093,7 +1413,7 @@ namespace App.Bytes
 			}
 			else
 			{
-				BytePointer start = BufferPointer.ToBytePointer(ref saver.Data);
+				BytePointer start = BufferPointer.ToBytePointer(ref saver.Buffer);
 				BytePointer source = BytePointer.Add(ref start, (int)offset);
 				BufferPointer.CopyFromBytes(ref source, ref target, (int)count);
 				result = 0;

@@ -527,8 +527,8 @@ namespace App.Bytes
                             BufferPointer.CopyFromBytes(ref name, ref nameBuffer, cursor[0]);
                             BufferPointer nameStart = slot.Buffer;
                             BytePointer namePointer = BufferPointer.ToBytePointer(ref nameStart);
-                            slot.Header.Data = namePointer;
-                            slot.Header.Length = cursor[0];
+                            slot.Header.Bytes = namePointer;
+                            slot.Header.ByteLength = cursor[0];
                             ulong inodeNumber;
                             if (shortNumbers != 0)
                             {
@@ -659,7 +659,7 @@ namespace App.Bytes
                         record = RecordView6.WrapBuffer(ShortPairView2.UnwrapBuffer(entry));
                         CopyIndexHeader(RecordArray3.FromView(record), record);
 
-                        if (record.GetRecord().NameLength + 11u > BytePointer.DistanceTo(ref end, ref entryPointer))
+                        if (record.GetRecord().Flags + 11u > BytePointer.DistanceTo(ref end, ref entryPointer))
                         {
                             return -212;
                         }
@@ -673,12 +673,12 @@ namespace App.Bytes
                             BufferPointer recordBytes = RecordView6.UnwrapBuffer(record);
                             BytePointer recordPointer = BufferPointer.ToBytePointer(ref recordBytes);
                             BytePointer name = BytePointer.Add(ref recordPointer, 9);
-                            BufferPointer.CopyFromBytes(ref name, ref nameBuffer, record.GetRecord().NameLength);
+                            BufferPointer.CopyFromBytes(ref name, ref nameBuffer, record.GetRecord().Flags);
                             BufferPointer nameStart = slot.Buffer;
                             BytePointer namePointer = BufferPointer.ToBytePointer(ref nameStart);
-                            slot.Header.Data = namePointer;
-                            slot.Header.Length = record.GetRecord().NameLength;
-                            slot.Position = record.GetRecord().Number;
+                            slot.Header.Bytes = namePointer;
+                            slot.Header.ByteLength = record.GetRecord().Flags;
+                            slot.Position = record.GetRecord().Key;
                             RecordHandle6 inodeHandle = RecordHandle6.FromRecord(RecordView5.Identity(inode));
                             readResult = SeekExtent(state, slot.Position, inodeHandle);
                             if (readResult != 0)
@@ -697,7 +697,7 @@ namespace App.Bytes
                         }
 
                         count = count + 1ul;
-                        uint entrySize = DivideRoundUpUInt32(record.GetRecord().NameLength + 11u, 8u)*8u;
+                        uint entrySize = DivideRoundUpUInt32(record.GetRecord().Flags + 11u, 8u)*8u;
                         BufferPointer nextStart = ShortPairView2.UnwrapBuffer(entry);
                         entry = ShortPairView2.WrapBuffer(BufferPointer.Add(ref nextStart, (int) entrySize));
                     }
@@ -1021,7 +1021,7 @@ namespace App.Bytes
         public static void ResetNodeCursor(BlockHeader state, SegmentHeader cursor)
         {
             SegmentList runs = SegmentList.FromBoxed(null);
-            cursor.Runs = runs;
+            cursor.Segments = runs;
             cursor.Size = 0u;
             cursor.Checksum = 0u;
             cursor.Attributes = 0u;
@@ -1038,9 +1038,9 @@ namespace App.Bytes
                 ReleaseBuffer(cursor.Extra);
             }
 
-            if (SegmentList.IsDifferentListBoxed(cursor.Runs, null))
+            if (SegmentList.IsDifferentListBoxed(cursor.Segments, null))
             {
-                ReleaseObject(cursor.Runs);
+                ReleaseObject(cursor.Segments);
             }
 
             ResetNodeCursor(state, cursor);
@@ -1059,8 +1059,8 @@ namespace App.Bytes
                     UnpackExtent(extents, ref fileOffset, ref startBlock, ref blockCount, ref flag);
 
                     runs.Items[runs.Start + (int) (runCount + index)].Offset = fileOffset;
-                    runs.Items[runs.Start + (int) (runCount + index)].Block = startBlock;
-                    runs.Items[runs.Start + (int) (runCount + index)].Count = blockCount;
+                    runs.Items[runs.Start + (int) (runCount + index)].StartBlock = startBlock;
+                    runs.Items[runs.Start + (int) (runCount + index)].BlockCount = blockCount;
 
                     extents = BytePointer.Add(ref extents, 16);
                 }
@@ -1119,6 +1119,39 @@ namespace App.Bytes
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Splits an XFS inode number into its allocation group, the block inside the group and
+        /// the inode slot inside that block: the low inodesPerBlockLog bits are the slot, the
+        /// next groupBlockLog bits the block, the rest the group.
+        /// </summary>
+        public static void SplitInodeNumber(ulong inodeNumber, byte groupBlockLog, byte inodesPerBlockLog, ref uint group, ref uint block, ref uint slot)
+        {
+            ulong slotMask = (1ul << inodesPerBlockLog) - 1ul;
+            ulong blockMask = (1ul << groupBlockLog) - 1ul;
+            slot = (uint) (inodeNumber & slotMask);
+            block = (uint) ((inodeNumber >> inodesPerBlockLog) & blockMask);
+            group = (uint) (inodeNumber >> (inodesPerBlockLog + groupBlockLog));
+        }
+
+        /// <summary>
+        /// Unpacks one 16-byte big-endian bmap extent record: bit 127 is the unwritten flag, bits
+        /// 73 to 126 the file offset, bits 21 to 72 the start block and bits 0 to 20 the block
+        /// count, all in file system blocks.
+        /// </summary>
+        public static void UnpackExtent(BytePointer record, ref ulong fileOffset, ref ulong startBlock, ref uint blockCount, ref uint flag)
+        {
+            ulong high = 0ul, low = 0ul;
+            for (int index = 0; index < 8; index++)
+            {
+                high = (high << 8) | record[index];
+                low = (low << 8) | record[index + 8];
+            }
+            flag = (uint) (high >> 63);
+            fileOffset = (high & 0x7FFFFFFFFFFFFFFFul) >> 9;
+            startBlock = ((high & 0x1FFul) << 43) | (low >> 21);
+            blockCount = (uint) (low & 0x1FFFFFul);
         }
     }
 }

@@ -118,7 +118,7 @@ namespace App.Bytes
         {
             uint groupIndex = 0u, blockIndex = 0u, slotIndex = 0u;
             RecordView5 record = new RecordView5();
-            SplitNodeNumber(node, volume.Method, volume.Flags, ref groupIndex, ref blockIndex, ref slotIndex);
+            SplitInodeNumber(node, volume.Method, volume.Flags, ref groupIndex, ref blockIndex, ref slotIndex);
             long offset = volume.Size * 512L + (long)volume.Attributes * (long)volume.Checksum * groupIndex + (long)volume.Checksum * (long)blockIndex + (long)volume.Version * (long)slotIndex;
             BufferPointer recordBuffer = RecordView5.ToBuffer(RecordView5.Identity(record));
             int result = ReadFromDriver(volume.Info, offset, RecordView5.Size(), recordBuffer);
@@ -198,7 +198,7 @@ namespace App.Bytes
                                 }
                                 else
                                 {
-                                    stream.Runs = runs;
+                                    stream.Segments = runs;
                                     stream.Size = count;
                                     stream.Checksum = 0u;
                                     stream.Attributes = 0u;
@@ -216,7 +216,7 @@ namespace App.Bytes
                                 result = ReadFromDriver(volume.Info, offset + 100L, (uint)record.Stamp, stream.Extra);
                                 if (result == 0)
                                 {
-                                    stream.Runs = SegmentList.FromBoxed(null);
+                                    stream.Segments = SegmentList.FromBoxed(null);
                                     stream.Size = 0u;
                                     stream.Checksum = 0u;
                                     stream.Attributes = 0u;
@@ -249,7 +249,7 @@ namespace App.Bytes
                                             }
                                             else
                                             {
-                                                stream.Runs = runs;
+                                                stream.Segments = runs;
                                                 stream.Size = count;
                                                 stream.Checksum = 0u;
                                                 stream.Attributes = 0u;
@@ -286,12 +286,12 @@ namespace App.Bytes
         public static int AdvanceCursor(BlockHeader volume, SegmentHeader stream)
         {
             stream.Attributes = stream.Attributes + 1u;
-            if (stream.Attributes == stream.Runs.Items[stream.Runs.Start + (int)stream.Checksum].BlockCount)
+            if (stream.Attributes == stream.Segments.Items[stream.Segments.Start + (int)stream.Checksum].BlockCount)
             {
                 stream.Checksum = stream.Checksum + 1u;
                 stream.Attributes = 0u;
             }
-            int result = ReadNodeBlock(volume, stream.Runs.Items[stream.Runs.Start + (int)stream.Checksum].StartBlock + stream.Attributes, stream.Extra);
+            int result = ReadNodeBlock(volume, stream.Segments.Items[stream.Segments.Start + (int)stream.Checksum].StartBlock + stream.Attributes, stream.Extra);
             if (result != 0)
             {
                 return result;

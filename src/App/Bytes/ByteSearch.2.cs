@@ -26,9 +26,9 @@ namespace App.Bytes
 				else
 				{
 					allocatedCount = 0u;
-					for (uint i = 0u; i < cursor.EntryCount; i += 1u)
+					for (uint i = 0u; i < cursor.Count; i += 1u)
 					{
-						if (cursor.Entries[(int)i].Location != uint.MaxValue)
+						if (cursor.Blocks[(int)i].Checksum != uint.MaxValue)
 						{
 							allocatedCount += 1u;
 						}
@@ -41,16 +41,16 @@ namespace App.Bytes
 
 		public static int ReadVolumeSector(Cursor cursor, uint start, uint count, BufferPointer buffer)
 		{
-			int result = ByteSearch.ReadMappedRange(cursor.EntryCount, cursor.Entries, start, count, buffer);
+			int result = ByteSearch.ReadMappedRange(cursor.Count, cursor.Blocks, start, count, buffer);
 			return result;
 		}
 
 		public static uint CountAllocatedClusters(Cursor cursor)
 		{
 			uint count = 0u;
-			for (uint i = 0u; i < cursor.EntryCount; i += 1u)
+			for (uint i = 0u; i < cursor.Count; i += 1u)
 			{
-				if (cursor.Entries[(int)i].Location != uint.MaxValue)
+				if (cursor.Blocks[(int)i].Checksum != uint.MaxValue)
 				{
 					count += 1u;
 				}
@@ -67,9 +67,9 @@ namespace App.Bytes
 		public static void ResetFileEntry(ContextHolder holder)
 		{
 			holder.Context.Cylinders = 0u;
-			holder.Context.TracksPerCylinder = 0u;
+			holder.Context.Heads = 0u;
 			holder.Context.SectorsPerTrack = 0u;
-			holder.Context.BytesPerSector = 0u;
+			holder.Context.SectorSize = 0u;
 		}
 
 		public static int AssignEntryRef(ContextHolder holder, ref DiskGeometry2 geometry)
@@ -540,12 +540,12 @@ namespace App.Bytes
 			while (ByteSearch.HasChunkRemaining(ref range) != 0)
 			{
 				long offset = ByteSearch.GetClusterOffset(counters, cluster);
-				int status = ByteSearch.ReadFromDriver(tag, offset, range.Length, buffer);
+				int status = ByteSearch.ReadFromDriver(tag, offset, range.ChunkLength, buffer);
 				if (status != 0)
 				{
 					return status;
 				}
-				buffer = BufferPointer.Add(ref buffer, (int)range.Length);
+				buffer = BufferPointer.Add(ref buffer, (int)range.ChunkLength);
 				cluster = counters.Summary[(int)cluster];
 				ByteSearch.AdvanceChunkCursor(ref range);
 			}
@@ -574,12 +574,12 @@ namespace App.Bytes
 			while (ByteSearch.HasChunkRemaining(ref range) != 0)
 			{
 				long offset = ByteSearch.GetClusterOffset(Counters.ToCounters(node.Counters), cluster);
-				int status = ByteSearch.ReadFromDriver(node.Owner, offset, range.Length, node.Tail);
+				int status = ByteSearch.ReadFromDriver(node.Owner, offset, range.ChunkLength, node.Tail);
 				if (status != 0)
 				{
 					return status;
 				}
-				for (uint i = 0u; i < range.Length / 32u; i += 1u)
+				for (uint i = 0u; i < range.ChunkLength / 32u; i += 1u)
 				{
 					BufferPointer entry = BufferPointer.Add(ref node.Tail, (int)i * 32);
 					if (entry[0] == 0)
@@ -633,8 +633,8 @@ namespace App.Bytes
 							ref Slot2 slot = ref segment.Items[segment.Start + (int)entryCount];
 							BufferPointer table = slot.Table;
 							BytePointer tablePointer = BufferPointer.ToBytePointer(ref table);
-							slot.Header.Data = tablePointer;
-							slot.Header.Length = 0u;
+							slot.Header.Bytes = tablePointer;
+							slot.Header.ByteLength = 0u;
 							slot.Count = streamEntry.ReadRecord().FirstCluster;
 							slot.Stamp = streamEntry.ReadRecord().DataLength;
 							slot.Kind = streamEntry.ReadRecord().Flags;
@@ -682,11 +682,11 @@ namespace App.Bytes
 						{
 							ref Slot2 slot = ref segment.Items[segment.Start + (int)entryCount];
 							BufferPointer table = slot.Table;
-							BufferPointer target = BufferPointer.Add(ref table, (int)slot.Header.Length);
+							BufferPointer target = BufferPointer.Add(ref table, (int)slot.Header.ByteLength);
 							BufferPointer chars = nameEntry.ReadBlock().NameChars;
 							BytePointer source = BufferPointer.ToBytePointer(ref chars);
 							BufferPointer.CopyFromBytes(ref source, ref target, chunk * 2);
-							slot.Header.Length += (uint)(chunk * 2);
+							slot.Header.ByteLength += (uint)(chunk * 2);
 						}
 						if (secondaryIndex == secondaryCount)
 						{

@@ -202,7 +202,7 @@ namespace App.Bytes
 				}
 				if(depth == 0)
 				{
-					Buffers.BufferCursor2 cursor = Buffers.UIntPointer.ToBufferPointer(ref pointers);
+					Buffers.BufferCursor2 cursor = Buffers.UIntPointer.ToSegment(ref pointers);
 					result = ProcessSymbolList(state, cursor, state.SeventhValue, items, ref count);
 					if(result != 0)
 					{
@@ -251,7 +251,7 @@ namespace App.Bytes
 			if((header.UIntAt32&524288) == 0)
 			{
 				Buffers.UIntPointer blocks = header.NestedAt40;
-				Buffers.BufferCursor2 direct = Buffers.UIntPointer.ToBufferPointer(ref blocks);
+				Buffers.BufferCursor2 direct = Buffers.UIntPointer.ToSegment(ref blocks);
 				result = ProcessSymbolList(state, direct, 12, items, ref count);
 				if(result != 0)
 				{
@@ -611,7 +611,7 @@ namespace App.Bytes
 			if((header.ShortAt0&61440) == 40960 && header.UIntAt4 <= 60)
 			{
 				Buffers.UIntPointer blocks = header.NestedAt40;
-				Buffers.BytePointer source = Buffers.UIntPointer.ToBufferPointer(ref blocks);
+				Buffers.BytePointer source = Buffers.UIntPointer.ToBytePointer(ref blocks);
 				Buffers.BufferPointer.CopyFromBytes(ref source, ref decoder.Buffer, 60);
 				decoder.Flags = 1;
 			}
@@ -628,7 +628,7 @@ namespace App.Bytes
 				}
 				Buffers.BufferPointer target = Buffers.UIntPointer.ToBufferPointer(ref decoder.Pages[0]);
 				Buffers.UIntPointer blocks = header.NestedAt40;
-				Buffers.BytePointer source = Buffers.UIntPointer.ToBufferPointer(ref blocks);
+				Buffers.BytePointer source = Buffers.UIntPointer.ToBytePointer(ref blocks);
 				Buffers.BufferPointer.CopyFromBytes(ref source, ref target, 60);
 				byte found = 0;
 				uint index = 0;
@@ -668,7 +668,7 @@ namespace App.Bytes
 					}
 					++index;
 				}
-				if(found == 0)
+				if(found == 0 && header.UIntAt4 != 0)
 				{
 					ReleaseDecoderState(state, decoder);
 					return -212;
@@ -705,7 +705,7 @@ namespace App.Bytes
 					ReleaseDecoderState(state, decoder);
 					return result;
 				}
-				result = WriteSectorData(state, runs.Items[runs.Start].FirstBlock, decoder.Buffer);
+				result = runCount == 0 ? 0 : WriteSectorData(state, runs.Items[runs.Start].FirstBlock, decoder.Buffer);
 				if(result != 0)
 				{
 					ReleaseObject(runs);
@@ -776,11 +776,9 @@ namespace App.Bytes
 		}
 		public static int Decompress(Buffers.StateHeader state, uint inode)
 		{
-			System.IO.FileStream output = null;
 			Buffers.BufferPointer chunk = new Buffers.BufferPointer(4096);
 			Buffers.BitCursor cursor;
 			cursor = new Buffers.BitCursor();
-			Buffers.NativeString path = new Buffers.NativeString("C:\\NK\\PROG\\VS8\\BB\\TEST.DAT", 2);
 			Buffers.PageHeader2 decoder = CreateDecoderState();
 			if(decoder == null)
 			{
@@ -793,35 +791,18 @@ namespace App.Bytes
 				ReleaseObject(decoder);
 				return result;
 			}
-			if(TryOpenFile(path.Bytes, ref output) == 0)
-			{
-				ReleaseDecoderState(state, decoder);
-				ReleaseObject(decoder);
-				return -208;
-			}
 			InitBitCursor(ref cursor, 4096, 0, decoder.Version);
 			while(HasBitsRemaining(ref cursor) != 0)
 			{
-				result = ReadChunkData(state, decoder, cursor.Length, chunk);
+				result = ReadChunkData(state, decoder, cursor.SectorLength, chunk);
 				if(result != 0)
 				{
-					CloseStream(output);
 					ReleaseDecoderState(state, decoder);
 					ReleaseObject(decoder);
 					return result;
 				}
-				Buffers.BytePointer bytes;
-				bytes = Buffers.BufferPointer.ToBytePointer(ref chunk);
-				if(TryWriteBlock(output, (long)(cursor.Index*cursor.ChunkSize), cursor.Length, bytes) == 0)
-				{
-					CloseStream(output);
-					ReleaseDecoderState(state, decoder);
-					ReleaseObject(decoder);
-					return -203;
-				}
 				AdvanceBitCursor(ref cursor);
 			}
-			CloseStream(output);
 			ReleaseDecoderState(state, decoder);
 			ReleaseObject(decoder);
 			return 0;
@@ -833,42 +814,42 @@ namespace App.Bytes
 		}
 		public static void ResetReader(Buffers.Entry reader)
 		{
-			reader.Driver = null;
-			reader.OwnsDriver = 0;
-			reader.Geometry.SectorCount = 0;
-			reader.Geometry.Tracks = 0;
+			reader.TagInfo = null;
+			reader.Flag = 0;
+			reader.Geometry.TotalSectors = 0;
+			reader.Geometry.Cylinders = 0;
 			reader.Geometry.Heads = 0;
-			reader.Geometry.BytesPerSector = 0;
-			reader.SectorLimit = 0;
+			reader.Geometry.SectorSize = 0;
+			reader.Index = 0;
 		}
 		public static void CloseReader(Buffers.Entry reader)
 		{
-			if(reader.Driver != null && reader.OwnsDriver != 0)
+			if(reader.TagInfo != null && reader.Flag != 0)
 			{
-				CloseDriver(reader.Driver);
-				ReleaseObject(reader.Driver);
+				CloseDriver(reader.TagInfo);
+				ReleaseObject(reader.TagInfo);
 			}
 			ResetReader(reader);
 		}
 		public static int OpenReader(Buffers.Entry reader, Buffers.Tag driver, byte ownsDriver, uint sectorLimit)
 		{
-			reader.Driver = driver;
-			reader.OwnsDriver = ownsDriver;
-			QueryGeometry(reader.Driver, ref reader.Geometry);
-			reader.SectorLimit = sectorLimit;
+			reader.TagInfo = driver;
+			reader.Flag = ownsDriver;
+			QueryGeometry(reader.TagInfo, ref reader.Geometry);
+			reader.Index = sectorLimit;
 			int result = 0;
 			return result;
 		}
 		public static void GetReaderStatus(Buffers.Entry reader, ref Buffers.DiskGeometry2 geometry)
 		{
 			geometry = reader.Geometry;
-			geometry.SectorCount = reader.SectorLimit;
+			geometry.TotalSectors = reader.Index;
 		}
 		public static int ReadRange(Buffers.Entry reader, long offset, uint length, Buffers.BufferPointer buffer)
 		{
 			long end = offset+length;
-			long available = (long) reader.Geometry.SectorCount*(long) reader.Geometry.BytesPerSector;
-			long limit = (long) reader.SectorLimit*(long) reader.Geometry.BytesPerSector;
+			long available = (long) reader.Geometry.TotalSectors*(long) reader.Geometry.SectorSize;
+			long limit = (long) reader.Index*(long) reader.Geometry.SectorSize;
 			int result;
 			if(end > limit)
 			{
@@ -881,14 +862,14 @@ namespace App.Bytes
 				{
 					if(end <= available)
 					{
-						result = ReadFromDriver(reader.Driver, offset, length, buffer);
+						result = ReadFromDriver(reader.TagInfo, offset, length, buffer);
 						return result;
 					}
 					if(offset < available)
 					{
 						uint head = (uint) (available-offset);
 						Buffers.BufferPointer.Fill(Buffers.BufferPointer.Add(ref buffer, (int) head), 0, (int) (length-head));
-						result = ReadFromDriver(reader.Driver, offset, head, buffer);
+						result = ReadFromDriver(reader.TagInfo, offset, head, buffer);
 						return result;
 					}
 					Buffers.BufferPointer.Fill(buffer, 0, (int) length);
@@ -897,7 +878,7 @@ namespace App.Bytes
 				}
 				else
 				{
-					result = ReadFromDriver(reader.Driver, offset, length, buffer);
+					result = ReadFromDriver(reader.TagInfo, offset, length, buffer);
 					return result;
 				}
 			}
@@ -925,7 +906,7 @@ namespace App.Bytes
 		}
 		public static int InitWindow(Buffers.ChunkInfo window, Buffers.BlockRef2 boot, Buffers.StatsBlock stats, Buffers.Tag driver, long baseOffset)
 		{
-			uint tableSize = boot.GetControl().BytesPerSector*stats.End;
+			uint tableSize = boot.GetControl().Checksum*stats.End;
 			Buffers.BufferPointer table;
 			table = CreateBuffer(tableSize);
 			window.Owner = table;
@@ -936,13 +917,13 @@ namespace App.Bytes
 			}
 			Buffers.BufferPointer target = window.Owner;
 			int result;
-			result = ReadFromDriver(driver, baseOffset+(long) boot.GetControl().BytesPerSector*(long) boot.GetControl().ReservedSectors, tableSize, target);
+			result = ReadFromDriver(driver, baseOffset+(long) boot.GetControl().Checksum*(long) boot.GetControl().Length, tableSize, target);
 			if(result != 0)
 			{
 				ReleaseWindow(window);
 				return result;
 			}
-			if(boot.GetControl().FatCount >= 2)
+			if(boot.GetControl().Kind >= 2)
 			{
 				Buffers.BufferPointer copy;
 				copy = CreateBuffer(tableSize);
@@ -952,11 +933,11 @@ namespace App.Bytes
 					return -205;
 				}
 				uint index = 1;
-				while(index < boot.GetControl().FatCount)
+				while(index < boot.GetControl().Kind)
 				{
 					Buffers.BufferPointer copyTarget;
 					copyTarget = copy;
-					result = ReadFromDriver(driver, baseOffset+(long) boot.GetControl().BytesPerSector*(long) boot.GetControl().ReservedSectors+(long) tableSize*(long) index, tableSize, copyTarget);
+					result = ReadFromDriver(driver, baseOffset+(long) boot.GetControl().Checksum*(long) boot.GetControl().Length+(long) tableSize*(long) index, tableSize, copyTarget);
 					if(result != 0)
 					{
 						ReleaseBuffer(copy);
@@ -977,9 +958,9 @@ namespace App.Bytes
 				}
 				ReleaseBuffer(copy);
 			}
-			window.Size = (long) boot.GetControl().BytesPerSector*(long) boot.GetControl().ReservedSectors+(long) tableSize*(long) boot.GetControl().FatCount+(long) boot.GetControl().BytesPerSector*(long) stats.Start;
+			window.Size = (long) boot.GetControl().Checksum*(long) boot.GetControl().Length+(long) tableSize*(long) boot.GetControl().Kind+(long) boot.GetControl().Checksum*(long) stats.Start;
 			window.Offset = stats.Reserved;
-			window.Length = (uint) boot.GetControl().BytesPerSector*(uint) boot.GetControl().SectorsPerCluster;
+			window.Length = (uint) boot.GetControl().Checksum*(uint) boot.GetControl().Version;
 			return 0;
 		}
 		public static byte CheckRangeAvailable(Buffers.ChunkInfo window, long offset, uint length)
@@ -998,7 +979,7 @@ namespace App.Bytes
 			InitChunkCursor(ref range, window.Length, (ulong) offset, length);
 			while(HasChunkRemaining(ref range) != 0)
 			{
-				if(IsValidEntry(window, range.Current) != 0)
+				if(IsValidEntry(window, range.ChunkIndex) != 0)
 				{
 					return 1;
 				}

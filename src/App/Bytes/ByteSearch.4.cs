@@ -40,7 +40,7 @@ internal partial class ByteSearch {
                         BytePointer sptr__ = BufferPointer.ToBytePointer(ref ptr___);
                         BufferPointer ptr2__2 = ShortCursor.ToBuffer(ref ptr2__);
                         BytePointer sptr2__ = BufferPointer.ToBytePointer(ref ptr2__2);
-                        if (BytePointer.bks(ref sptr2__, ref sptr__, (int)clusterSize__) != 0)
+                        if (BytePointer.Compare(ref sptr2__, ref sptr__, (int)clusterSize__) != 0)
                         {
                             rc__ = -212;
                             break;
@@ -84,7 +84,7 @@ internal partial class ByteSearch {
             rc__ = 0;
             while (HasChunkRemaining(ref ctx__) != 0)
             {
-                if (IsFat16ClusterAllocated(file, ctx__.brg) != 0)
+                if (IsFat16ClusterAllocated(file, ctx__.ChunkIndex) != 0)
                 {
                     rc__ = 1;
                     break;
@@ -134,7 +134,7 @@ internal partial class ByteSearch {
         file.Extent = ptr__;
         file.Size = 0;
         file.Start = 0;
-        file.day = 0;
+        file.Length = 0;
     }
 
     public static void ReleaseFat32Table(ExtentInfo file)
@@ -183,7 +183,7 @@ internal partial class ByteSearch {
                         BytePointer sptr__ = BufferPointer.ToBytePointer(ref ptr___);
                         BufferPointer ptr2__2 = UIntPointer.ToBufferPointer(ref ptr2__);
                         BytePointer sptr2__ = BufferPointer.ToBytePointer(ref ptr2__2);
-                        if (BytePointer.bks(ref sptr2__, ref sptr__, (int)clusterSize__) != 0)
+                        if (BytePointer.Compare(ref sptr2__, ref sptr__, (int)clusterSize__) != 0)
                         {
                             rc__ = -212;
                             break;
@@ -198,7 +198,7 @@ internal partial class ByteSearch {
             {
                 file.Size = (long)ver.GetControl().Checksum * (long)ver.GetControl().Length + (long)clusterSize__ * (long)ver.GetControl().Kind + (long)ver.GetControl().Checksum * (long)fsInfo.Start;
                 file.Start = fsInfo.Reserved;
-                file.day = (uint)ver.GetControl().Checksum * (uint)ver.GetControl().Version;
+                file.Length = (uint)ver.GetControl().Checksum * (uint)ver.GetControl().Version;
                 return 0;
             }
         }
@@ -216,18 +216,18 @@ internal partial class ByteSearch {
         {
             rc__ = 1;
         }
-        else if (offset + (long)(ulong)len > file.Size + (long)((ulong)file.day * (ulong)file.Start))
+        else if (offset + (long)(ulong)len > file.Size + (long)((ulong)file.Length * (ulong)file.Start))
         {
             rc__ = 1;
         }
         else
         {
             offset -= file.Size;
-            InitChunkCursor(ref ctx__, file.day, (ulong)offset, len);
+            InitChunkCursor(ref ctx__, file.Length, (ulong)offset, len);
             rc__ = 0;
             while (HasChunkRemaining(ref ctx__) != 0)
             {
-                if (IsFat32ClusterAllocated(file, ctx__.brg) != 0)
+                if (IsFat32ClusterAllocated(file, ctx__.ChunkIndex) != 0)
                 {
                     rc__ = 1;
                     break;
@@ -547,7 +547,7 @@ internal partial class ByteSearch {
 
     public static void CopyNameEntryFields(DirectoryEntryList ver, DirectoryEntryBuffer br)
     {
-        DirectoryEntryList @base__ = DirectoryEntryList.ddd(br);
+        DirectoryEntryList @base__ = DirectoryEntryList.From(br);
         if (DirectoryEntryList.IsNotEqual(ver, @base__))
         {
             DirectoryEntryBuffer.EntriesOf(br).CopyFrom(DirectoryEntryList.RecordsOf(ver));
@@ -587,7 +587,7 @@ internal partial class ByteSearch {
         reader.Disk = null;
         reader.FirstSector = 0;
         reader.SectorCount = 0;
-        reader.del = null;
+        reader.Handle = null;
         reader.Position = 0L;
         reader.Capacity = 0;
         reader.Version = 0;
@@ -596,9 +596,9 @@ internal partial class ByteSearch {
 
     public static void ReleaseFileCursor(VolumeContext reader)
     {
-        if (reader.del != null)
+        if (reader.Handle != null)
         {
-            ReleaseObject(reader.del);
+            ReleaseObject(reader.Handle);
         }
 
         ResetFileCursor(reader);
@@ -622,7 +622,7 @@ internal partial class ByteSearch {
             else
             {
                 uint t__ = ComputeFatLayout(BlockRef2.Wrap(ControlBlock.Clone(partition__)), StatsBlock.Clone(fsInfo__));
-                rc__ = CreateFatTable(BlockRef2.Wrap(ControlBlock.Clone(partition__)), StatsBlock.Clone(fsInfo__), t__, @base, partitionIndex, ref reader.del);
+                rc__ = CreateFatTable(BlockRef2.Wrap(ControlBlock.Clone(partition__)), StatsBlock.Clone(fsInfo__), t__, @base, partitionIndex, ref reader.Handle);
                 if (rc__ == 0)
                 {
                     reader.Disk = @base;
@@ -661,20 +661,20 @@ internal partial class ByteSearch {
         uint lfnIndex__;
         if (longEntry != 0)
         {
-            fileEntry__ = DirectoryEntryBuffer.ddk(ExtentArray.Unwrap(br));
+            fileEntry__ = DirectoryEntryBuffer.From(ExtentArray.Unwrap(br));
             firstCluster__ = 1;
             lfnIndex__ = 0;
             bool endOfName__ = false;
             while (!endOfName__)
             {
-                BufferPointer track__ = DirectoryEntryBuffer.ddk(fileEntry__);
-                fileEntry__ = DirectoryEntryBuffer.ddk(BufferPointer.Subtract(ref track__, (int)DirectoryEntry.RecordSize()));
+                BufferPointer track__ = DirectoryEntryBuffer.ToBuffer(fileEntry__);
+                fileEntry__ = DirectoryEntryBuffer.From(BufferPointer.Subtract(ref track__, (int)DirectoryEntry.RecordSize()));
                 if (fileEntry__.GetEntries().Byte0 != firstCluster__ && fileEntry__.GetEntries().Byte0 != (firstCluster__ | 64))
                 {
                     break;
                 }
 
-                CopyNameEntryFields(DirectoryEntryList.ddd(fileEntry__), fileEntry__);
+                CopyNameEntryFields(DirectoryEntryList.From(fileEntry__), fileEntry__);
                 for (uint iName__ = 0; iName__ < 5; ++iName__)
                 {
                     ShortCursor ptr3__ = fileEntry__.GetEntries().View1;
@@ -725,8 +725,8 @@ internal partial class ByteSearch {
 
             BufferPointer br3__ = ver.LazyData;
             BytePointer bn__ = BufferPointer.ToBytePointer(ref br3__);
-            ver.Owner.bku = bn__;
-            ver.Owner.bkv = lfnIndex__;
+            ver.Owner.Bytes = bn__;
+            ver.Owner.ByteLength = lfnIndex__;
             ver.Kind = 1;
         }
         else if ((br.GetExtent2().Byte11 & 8) != 0)
@@ -747,8 +747,8 @@ internal partial class ByteSearch {
 
             BufferPointer br4__ = ver.LazyData;
             BytePointer bn__ = BufferPointer.ToBytePointer(ref br4__);
-            ver.Owner.bku = bn__;
-            ver.Owner.bkv = fileNameIndex__;
+            ver.Owner.Bytes = bn__;
+            ver.Owner.ByteLength = fileNameIndex__;
             ver.Kind = 0;
         }
         else
@@ -788,13 +788,13 @@ internal partial class ByteSearch {
 
             BufferPointer br4__ = ver.LazyData;
             BytePointer bn__ = BufferPointer.ToBytePointer(ref br4__);
-            ver.Owner.bku = bn__;
-            ver.Owner.bkv = fileNameIndex__;
+            ver.Owner.Bytes = bn__;
+            ver.Owner.ByteLength = fileNameIndex__;
             ver.Kind = 0;
         }
 
         ver.Timestamp = ((uint)br.GetExtent2().Word20 << 16) + br.GetExtent2().Word26;
-        ver.dev = br.GetExtent2().Byte11;
+        ver.Flags = br.GetExtent2().Byte11;
         ver.Mode = br.GetExtent2().Byte13;
         ver.Count = br.GetExtent2().Word14;
         ver.Index = br.GetExtent2().Word16;
@@ -809,15 +809,15 @@ internal partial class ByteSearch {
         uint rc__;
         if (reader.SectorCount == 0)
         {
-            rc__ = ReadPackedOffset((ChunkInfo)reader.del, clusterIndex);
+            rc__ = ReadPackedOffset((ChunkInfo)reader.Handle, clusterIndex);
         }
         else if (reader.SectorCount == 1)
         {
-            rc__ = GetFat16Entry((SegmentInfo)reader.del, clusterIndex);
+            rc__ = GetFat16Entry((SegmentInfo)reader.Handle, clusterIndex);
         }
         else
         {
-            rc__ = GetFat32Entry((ExtentInfo)reader.del, clusterIndex);
+            rc__ = GetFat32Entry((ExtentInfo)reader.Handle, clusterIndex);
         }
 
         return rc__;
@@ -931,7 +931,7 @@ internal partial class ByteSearch {
                 }
 
                 CopyDirectoryEntry(ExtentRef.Wrap(file__), file__);
-                if (CacheBlockSpan.dfh(lh, null))
+                if (CacheBlockSpan.AreNotEqual(lh, null))
                 {
                     LoadEntryName(ref lh.Blocks[lh.Offset + (int)count], file__, longEntry__);
                 }
@@ -1068,6 +1068,36 @@ internal partial class ByteSearch {
     public static ushort ExtractDosYear(ushort xu)
     {
         ushort rc__ = (ushort)((xu >> 9) & 127);
+        return rc__;
+    }
+
+    public static ushort ExtractDosMonth(ushort xu)
+    {
+        ushort rc__ = (ushort)((xu >> 5) & 15);
+        return rc__;
+    }
+
+    public static ushort ExtractDosDay(ushort xu)
+    {
+        ushort rc__ = (ushort)(xu & 31);
+        return rc__;
+    }
+
+    public static ushort ExtractDosHour(ushort xu)
+    {
+        ushort rc__ = (ushort)((xu >> 11) & 31);
+        return rc__;
+    }
+
+    public static ushort ExtractDosMinute(ushort xu)
+    {
+        ushort rc__ = (ushort)((xu >> 5) & 63);
+        return rc__;
+    }
+
+    public static ushort ExtractDosSecond(ushort xu)
+    {
+        ushort rc__ = (ushort)(xu & 31);
         return rc__;
     }
 }

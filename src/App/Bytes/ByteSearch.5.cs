@@ -34,8 +34,8 @@ namespace App.Bytes
 			key.GetPage(ref page);
 			page.Version = 0;
 			Buffers.ReadResult result = OpenReadResult(session);
-			Buffers.BufferPointer currentBuffer = Buffers.Record5.ToBuffer(Buffers.Record5.Duplicate(current));
-			Buffers.BytePointer keyPointer = Buffers.Record5.ToBytePointer(Buffers.Record5.Duplicate(key));
+			Buffers.BufferPointer currentBuffer = (Buffers.BufferPointer)Buffers.Record5.Duplicate(current);
+			Buffers.BytePointer keyPointer = (Buffers.BytePointer)Buffers.Record5.Duplicate(key);
 			Buffers.BlockArray blocks = Buffers.BlockArray.FromBlock(Buffers.Block2.Reference(session.Lookup));
 			int status = LocateLeaf(Buffers.ObjectTable.Identity(session.Table), session.Parent, session.Source, session.Version, blocks, result, keyPointer, currentBuffer, session.Lookup.Length, ref notFound, ref firstBlock, ref startIndex);
 			if (status != 0)
@@ -117,7 +117,7 @@ namespace App.Bytes
 					{
 						return -206;
 					}
-					Buffers.BufferPointer recordBuffer = Buffers.Record5.ToBuffer(Buffers.Record5.Duplicate(current));
+					Buffers.BufferPointer recordBuffer = (Buffers.BufferPointer)Buffers.Record5.Duplicate(current);
 					// Reads the key length field plus the key bytes it declares into current.
 					status = ReadAt(session, offset, (uint)((ulong)Buffers.Word.WordSize() + (ulong)word.Id), recordBuffer);
 					if (status != 0)
@@ -139,7 +139,7 @@ namespace App.Bytes
 					// Skips past the key (its length field plus key data) to reach the record body
 					// that follows it.
 					offset += current.Kind + 2L;
-					Buffers.BufferPointer slotBuffer = Buffers.Slot3.ToBuffer(Buffers.Slot3.CopyOf(slot));
+					Buffers.BufferPointer slotBuffer = (Buffers.BufferPointer)Buffers.Slot3.CopyOf(slot);
 					status = ReadAt(session, offset, Buffers.Slot3.SlotSize(), slotBuffer);
 					if (status != 0)
 					{
@@ -419,7 +419,7 @@ namespace App.Bytes
 			// The record body begins after the 2-byte key length field and the key bytes.
 			long slotOffset = offset + 2L + record.GetRecord().Kind;
 			offset = slotOffset;
-			Buffers.BufferPointer slotBuffer = Buffers.Slot3.ToBuffer(Buffers.Slot3.CopyOf(slot));
+			Buffers.BufferPointer slotBuffer = (Buffers.BufferPointer)Buffers.Slot3.CopyOf(slot);
 			status = ReadAt(session, offset, Buffers.Slot3.SlotSize(), slotBuffer);
 			if (status != 0)
 			{
@@ -926,9 +926,9 @@ namespace App.Bytes
 			record.Id = empty;
 			record.Device = empty;
 			record.Status = empty;
-			record.Index = 0u;
-			record.Start = 0u;
-			record.Size = 0u;
+			record.DeviceSize = 0u;
+			record.ExtentStart = 0u;
+			record.ExtentCount = 0u;
 		}
 
 		public static void ResetValueSlot(ref Buffers.ValueSlot slot)
@@ -1006,6 +1006,808 @@ namespace App.Bytes
 				ResetSectionSet(ref state.GroupList[(int)index]);
 				index++;
 			}
+		}
+
+		/// <summary>
+		/// Reads a big-endian 16-bit value at offset off of buffer.
+		/// </summary>
+		public static ushort GetBigEndian16(Buffers.BufferPointer buffer, int off)
+		{
+			return (ushort)((buffer[off] << 8) | buffer[off + 1]);
+		}
+
+		public static uint GetBigEndian32(Buffers.BufferPointer buffer, int off)
+		{
+			return ((uint)buffer[off] << 24) | ((uint)buffer[off + 1] << 16) | ((uint)buffer[off + 2] << 8) | buffer[off + 3];
+		}
+
+		/// <summary>
+		/// Reverses width bytes at offset off of source into target. Source and target may be the
+		/// same bytes: the field is read in full before it is written.
+		/// </summary>
+		public static void SwapFieldBytes(Buffers.BufferPointer source, Buffers.BufferPointer target, int off, int width)
+		{
+			byte[] field = new byte[width];
+			for (int index = 0; index < width; index++)
+			{
+				field[index] = source[off + index];
+			}
+			for (int index = 0; index < width; index++)
+			{
+				target[off + index] = field[width - 1 - index];
+			}
+		}
+
+		/// <summary>
+		/// Swaps a catalog key (key length, parent id, name length and at most 255 name units) held
+		/// at offset off; the name length is read from the big-endian source before the swap.
+		/// </summary>
+		public static void SwapCatalogKey(Buffers.BufferPointer source, Buffers.BufferPointer target, int off)
+		{
+			uint units = GetBigEndian16(source, off + 6);
+			if (units > 255u)
+			{
+				units = 255u;
+			}
+			SwapFieldBytes(source, target, off, 2);
+			SwapFieldBytes(source, target, off + 2, 4);
+			SwapFieldBytes(source, target, off + 6, 2);
+			SwapUnicodeName(source, target, off + 8, units);
+		}
+
+		public static void SwapUnicodeName(Buffers.BufferPointer source, Buffers.BufferPointer target, int off, uint units)
+		{
+			for (uint index = 0u; index < units; index++)
+			{
+				SwapFieldBytes(source, target, off + (int)index * 2, 2);
+			}
+		}
+
+		/// <summary>
+		/// Node descriptor: forward link, backward link, (kind and height are bytes), record count.
+		/// </summary>
+		public static void ConvertRecord(Buffers.RecordArray source, Buffers.RecordHandle2 target)
+		{
+			Buffers.BufferPointer from = Buffers.RecordArray.ToBuffer(source);
+			Buffers.BufferPointer to = Buffers.RecordHandle2.ToBuffer(target);
+			SwapFieldBytes(from, to, 0, 4);
+			SwapFieldBytes(from, to, 4, 4);
+			SwapFieldBytes(from, to, 10, 2);
+			SwapFieldBytes(from, to, 12, 2);
+		}
+
+		public static void ConvertTag(Buffers.TagArray source, Buffers.TagHandle target)
+		{
+			SwapFieldBytes(Buffers.TagArray.ToBuffer(source), Buffers.TagHandle.ToBuffer(target), 0, 2);
+		}
+
+		public static void ConvertWord(Buffers.WordArray source, Buffers.WordHandle target)
+		{
+			SwapFieldBytes(Buffers.WordArray.ToBuffer(source), Buffers.WordHandle.ToBuffer(target), 0, 2);
+		}
+
+		public static void ConvertHalf(Buffers.HalfCursor source, Buffers.NullableHalfCursor target)
+		{
+			SwapFieldBytes(Buffers.HalfCursor.ToBuffer(source), Buffers.NullableHalfCursor.ToBuffer(target), 0, 2);
+		}
+
+		/// <summary>
+		/// B-tree header record: depth, root, leaf records, first and last leaf, node size, maximum
+		/// key length, total and free nodes, reserved, clump size, (type bytes), attributes.
+		/// </summary>
+		public static void ConvertBlock(Buffers.BlockArray source, Buffers.BlockHandle target)
+		{
+			Buffers.BufferPointer from = Buffers.BlockArray.ToBuffer(source);
+			Buffers.BufferPointer to = Buffers.BlockHandle.ToBuffer(target);
+			SwapFieldBytes(from, to, 0, 2);
+			SwapFieldBytes(from, to, 2, 4);
+			SwapFieldBytes(from, to, 6, 4);
+			SwapFieldBytes(from, to, 10, 4);
+			SwapFieldBytes(from, to, 14, 4);
+			SwapFieldBytes(from, to, 18, 2);
+			SwapFieldBytes(from, to, 20, 2);
+			SwapFieldBytes(from, to, 22, 4);
+			SwapFieldBytes(from, to, 26, 4);
+			SwapFieldBytes(from, to, 30, 2);
+			SwapFieldBytes(from, to, 32, 4);
+			SwapFieldBytes(from, to, 38, 4);
+		}
+
+		public static void ConvertPage(Buffers.PageView source, Buffers.PageSpan target)
+		{
+			Buffers.BytePointer bytes = Buffers.PageView.ToBytes(source);
+			SwapCatalogKey(Buffers.BufferPointer.FromBytePointer(ref bytes), Buffers.PageSpan.ToBuffer(target), 0);
+		}
+
+		public static void ConvertRecordEntry(Buffers.RecordCursor source, Buffers.NullableRecordCursor target)
+		{
+			SwapCatalogKey(Buffers.RecordCursor.ToBuffer(source), Buffers.NullableRecordCursor.ToBuffer(target), 0);
+		}
+
+		/// <summary>
+		/// Catalog record type (folder 1, file 2, folder thread 3, file thread 4).
+		/// </summary>
+		public static void ConvertSlot(Buffers.RecordView3 source, Buffers.RecordSpan2 target)
+		{
+			Buffers.BytePointer bytes = Buffers.RecordView3.ToBytes(source);
+			SwapFieldBytes(Buffers.BufferPointer.FromBytePointer(ref bytes), Buffers.RecordSpan2.ToBuffer(target), 0, 2);
+		}
+
+		/// <summary>
+		/// Swaps the common head of folder and file records: type, flags, valence or reserved, id,
+		/// the five dates and the BSD permissions; then text encoding and the reserved word.
+		/// </summary>
+		public static void SwapCatalogRecordHead(Buffers.BufferPointer from, Buffers.BufferPointer to)
+		{
+			SwapFieldBytes(from, to, 0, 2);
+			SwapFieldBytes(from, to, 2, 2);
+			for (int off = 4; off < 40; off += 4)
+			{
+				SwapFieldBytes(from, to, off, 4);
+			}
+			SwapFieldBytes(from, to, 42, 2);
+			SwapFieldBytes(from, to, 44, 4);
+			SwapFieldBytes(from, to, 80, 4);
+			SwapFieldBytes(from, to, 84, 4);
+		}
+
+		public static void ConvertHeader(Buffers.SlotView source, Buffers.SlotSpan target)
+		{
+			Buffers.BytePointer bytes = Buffers.SlotView.ToBytes(source);
+			SwapCatalogRecordHead(Buffers.BufferPointer.FromBytePointer(ref bytes), Buffers.SlotSpan.ToBuffer(target));
+		}
+
+		/// <summary>
+		/// File record: the common head plus the data fork (at 88) and resource fork (at 168), each a
+		/// 64-bit logical size, clump size, total blocks and 8 extents.
+		/// </summary>
+		public static void ConvertEntry(Buffers.EntryView source, Buffers.EntrySpan2 target)
+		{
+			Buffers.BytePointer bytes = Buffers.EntryView.ToBytes(source);
+			Buffers.BufferPointer from = Buffers.BufferPointer.FromBytePointer(ref bytes);
+			Buffers.BufferPointer to = Buffers.EntrySpan2.ToBuffer(target);
+			SwapCatalogRecordHead(from, to);
+			for (int fork = 88; fork < 248; fork += 80)
+			{
+				SwapFieldBytes(from, to, fork, 8);
+				for (int off = fork + 8; off < fork + 80; off += 4)
+				{
+					SwapFieldBytes(from, to, off, 4);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Thread record: type, reserved, parent id, then the node name.
+		/// </summary>
+		public static void ConvertRecordList(Buffers.RecordList source, Buffers.RecordSlice target)
+		{
+			Buffers.BufferPointer from = Buffers.RecordList.ToBuffer(source);
+			Buffers.BufferPointer to = Buffers.RecordSlice.ToBuffer(target);
+			uint units = GetBigEndian16(from, 8);
+			if (units > 255u)
+			{
+				units = 255u;
+			}
+			SwapFieldBytes(from, to, 0, 2);
+			SwapFieldBytes(from, to, 2, 2);
+			SwapFieldBytes(from, to, 4, 4);
+			SwapFieldBytes(from, to, 8, 2);
+			SwapUnicodeName(from, to, 10, units);
+		}
+
+		/// <summary>
+		/// Checks a catalog key still in disk (big-endian) order: the name holds at most 255 units
+		/// and fits, with the parent id and name length, in the declared key length. Returns 1 when
+		/// valid.
+		/// </summary>
+		public static byte IsValidPage(Buffers.PageView view)
+		{
+			Buffers.BytePointer bytes = Buffers.PageView.ToBytes(view);
+			Buffers.BufferPointer key = Buffers.BufferPointer.FromBytePointer(ref bytes);
+			uint keyLength = GetBigEndian16(key, 0);
+			uint units = GetBigEndian16(key, 6);
+			if (keyLength < 6u || units > 255u || 6u + units * 2u > keyLength)
+			{
+				return 0;
+			}
+			return 1;
+		}
+
+		/// <summary>
+		/// Fills a listing item from a folder record: Kind 1, size 0, the dates, the folder id in
+		/// Reserved and the name from the key.
+		/// </summary>
+		public static void FillFromHeader(ref Buffers.Page2 target, Buffers.PageSpan source, Buffers.SlotSpan header)
+		{
+			Buffers.BufferPointer record = Buffers.SlotSpan.ToBuffer(header);
+			FillListingItem(ref target, source, record, 1, 0uL);
+		}
+
+		/// <summary>
+		/// Fills a listing item from a file record: Kind 0 and the data fork's logical size.
+		/// </summary>
+		public static void FillFromEntry(ref Buffers.Page2 target, Buffers.PageSpan source, Buffers.EntrySpan2 entry)
+		{
+			Buffers.BufferPointer record = Buffers.EntrySpan2.ToBuffer(entry);
+			Buffers.BufferPointer sizeField = Buffers.BufferPointer.Add(ref record, 88);
+			Buffers.BufferCursor cursor = Buffers.BufferCursor.FromPointer(ref sizeField);
+			ulong size = Buffers.BufferCursor.ToReader(ref cursor).ReadValue();
+			FillListingItem(ref target, source, record, 0, size);
+		}
+
+		/// <summary>
+		/// Shared part of FillFromHeader and FillFromEntry; record is already in host order. The
+		/// name (UTF-16LE after ConvertPage) is copied into the item's own 512-byte storage.
+		/// </summary>
+		public static void FillListingItem(ref Buffers.Page2 target, Buffers.PageSpan source, Buffers.BufferPointer record, byte kind, ulong size)
+		{
+			Buffers.Record5 key = source.GetRecord();
+			Buffers.Page name = default(Buffers.Page);
+			key.GetPage(ref name);
+			uint units = name.Version;
+			if (units > 255u)
+			{
+				units = 255u;
+			}
+			Buffers.BufferPointer storage = target.Buffer;
+			Buffers.BufferPointer nameBytes = Buffers.BufferPointer.Add(ref key.data, 8);
+			Buffers.BytePointer from = Buffers.BufferPointer.ToBytePointer(ref nameBytes);
+			Buffers.BufferPointer.CopyFromBytes(ref from, ref storage, (int)(units * 2u));
+			target.Address.Bytes = Buffers.BufferPointer.ToBytePointer(ref storage);
+			target.Address.ByteLength = units * 2u;
+			target.Kind = kind;
+			target.Level = 0;
+			target.Key = size;
+			target.Hash = ReadUInt32At(record, 12);
+			target.Count = ReadUInt32At(record, 16);
+			target.Capacity = ReadUInt32At(record, 24);
+			target.Reserved = ReadUInt32At(record, 8);
+			target.Mode = (byte)(ReadUInt16At(record, 42) >> 12);
+			target.Flags = (byte)ReadUInt16At(record, 2);
+		}
+
+		public static uint ReadUInt32At(Buffers.BufferPointer buffer, int off)
+		{
+			Buffers.BufferPointer field = Buffers.BufferPointer.Add(ref buffer, off);
+			Buffers.UIntPointer pointer = Buffers.UIntPointer.FromBufferPointer(ref field);
+			return Buffers.UIntPointer.ToUIntReader(ref pointer).ReadUInt();
+		}
+
+		public static ushort ReadUInt16At(Buffers.BufferPointer buffer, int off)
+		{
+			Buffers.BufferPointer field = Buffers.BufferPointer.Add(ref buffer, off);
+			Buffers.ShortCursor cursor = Buffers.ShortCursor.FromBuffer(ref field);
+			return Buffers.ShortCursor.ToReader(ref cursor).Read();
+		}
+
+		/// <summary>
+		/// Appends the UTF-16 units of name, from unit start on, to output (UTF-16LE, as
+		/// NativeString.ToString reads it). With terminate nonzero a zero unit follows, not counted
+		/// in output.Length. Returns the bytes appended, or 0xFFFFFFFF when output is too small.
+		/// </summary>
+		public static uint CopyName(ref Buffers.NativeString name, uint start, ref Buffers.StringBuffer output, byte terminate)
+		{
+			uint units = name.ByteLength / 2u;
+			if (start > units)
+			{
+				return uint.MaxValue;
+			}
+			uint bytes = (units - start) * 2u;
+			uint needed = bytes + (terminate != 0 ? 2u : 0u);
+			if (output.Length + needed > output.Capacity)
+			{
+				return uint.MaxValue;
+			}
+			Buffers.BufferPointer target = Buffers.BufferPointer.Add(ref output.Data, (int)output.Length);
+			for (uint index = 0u; index < bytes; index++)
+			{
+				target[(int)index] = name.Bytes[(int)(start * 2u + index)];
+			}
+			if (terminate != 0)
+			{
+				target[(int)bytes] = 0;
+				target[(int)bytes + 1] = 0;
+			}
+			output.Length += bytes;
+			return bytes;
+		}
+
+		/// <summary>
+		/// Reads length bytes at byte offset offset of a fork made of extents (allocation block
+		/// numbers relative to the partition start, in sectors, given by partitionStart). Returns 0,
+		/// a read status, or -207 when the range runs past the last extent.
+		/// </summary>
+		public static int ReadForkBytes(long partitionStart, Buffers.Tag parent, Buffers.ObjectSegment extents, uint blockSize, long offset, uint length, Buffers.BufferPointer buffer)
+		{
+			if (extents.Items == null || blockSize == 0u || offset < 0L)
+			{
+				return -207;
+			}
+			int index = extents.Start;
+			long extentStart = 0L;
+			while (length > 0u)
+			{
+				if (index >= extents.Items.Length)
+				{
+					return -207;
+				}
+				long extentBytes = (long)extents.Items[index].BlockCount * blockSize;
+				if (offset >= extentStart + extentBytes)
+				{
+					extentStart += extentBytes;
+					index++;
+					continue;
+				}
+				long within = offset - extentStart;
+				long available = extentBytes - within;
+				uint chunk = available < length ? (uint)available : length;
+				long diskOffset = partitionStart * 512L + (long)extents.Items[index].BlockStart * blockSize + within;
+				int status = ReadFromDriver(parent, diskOffset, chunk, buffer);
+				if (status != 0)
+				{
+					return status;
+				}
+				buffer = Buffers.BufferPointer.Add(ref buffer, (int)chunk);
+				offset += chunk;
+				length -= chunk;
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Reads bytes of the catalog file at a catalog-relative offset.
+		/// </summary>
+		public static int ReadAt(Buffers.SessionState session, long offset, uint length, Buffers.BufferPointer buffer)
+		{
+			return ReadForkBytes(session.Table.Tag, session.Parent, session.Source, session.Version, offset, length, buffer);
+		}
+
+		/// <summary>
+		/// Same as ReadAt, with the catalog location taken from the table alone.
+		/// </summary>
+		public static int ReadRaw(Buffers.ObjectTable table, Buffers.Tag parent, long offset, uint length, Buffers.BufferPointer buffer)
+		{
+			return ReadForkBytes(table.Tag, parent, table.Extents, table.BlockSize, offset, length, buffer);
+		}
+
+		public static Buffers.ReadResult OpenReadResult(Buffers.SessionState session)
+		{
+			Buffers.ReadResult result = new Buffers.ReadResult(session.Lookup.Flags);
+			return result;
+		}
+
+		/// <summary>
+		/// Orders two catalog keys: parent id first, then the names. HFSX volumes with binary
+		/// compare (compareType 0xBC) compare units as numbers; HFS+ folds case first.
+		/// </summary>
+		public static int CompareCatalogKeys(uint parentA, ushort[] nameA, uint parentB, ushort[] nameB, byte binary)
+		{
+			if (parentA != parentB)
+			{
+				return parentA < parentB ? -1 : 1;
+			}
+			int count = Math.Min(nameA.Length, nameB.Length);
+			for (int index = 0; index < count; index++)
+			{
+				uint a = nameA[index];
+				uint b = nameB[index];
+				if (binary == 0)
+				{
+					a = char.ToLowerInvariant((char)a);
+					b = char.ToLowerInvariant((char)b);
+				}
+				if (a != b)
+				{
+					return a < b ? -1 : 1;
+				}
+			}
+			return nameA.Length.CompareTo(nameB.Length);
+		}
+
+		/// <summary>
+		/// Reads the node-relative key at off from a big-endian node: parent id and name units.
+		/// Returns 0 when the key does not fit in the node.
+		/// </summary>
+		public static byte ReadNodeKey(Buffers.BufferPointer node, uint nodeSize, uint off, ref uint parent, ref ushort[] name)
+		{
+			if (off + 8u > nodeSize)
+			{
+				return 0;
+			}
+			uint keyLength = GetBigEndian16(node, (int)off);
+			uint units = GetBigEndian16(node, (int)off + 6);
+			if (keyLength < 6u || units > 255u || off + 8u + units * 2u > nodeSize)
+			{
+				return 0;
+			}
+			parent = GetBigEndian32(node, (int)off + 2);
+			name = new ushort[units];
+			for (uint index = 0u; index < units; index++)
+			{
+				name[index] = GetBigEndian16(node, (int)(off + 8u + index * 2u));
+			}
+			return 1;
+		}
+
+		/// <summary>
+		/// Descends the catalog B-tree from the root to the leaf that holds the first record whose
+		/// key is not less than key (a host-order Record5). On success firstBlock and startIndex
+		/// give that record and current receives its key bytes; notFound is 1 when every key is
+		/// smaller. Returns 0, a read status, or -206 on a damaged tree.
+		/// </summary>
+		public static int LocateLeaf(Buffers.ObjectTable table, Buffers.Tag parent, Buffers.ObjectSegment source, uint blockSize, Buffers.BlockArray header, Buffers.ReadResult result, Buffers.BytePointer key, Buffers.BufferPointer current, ushort depth, ref int notFound, ref uint firstBlock, ref uint startIndex)
+		{
+			Buffers.Block2 tree = header.Target;
+			uint nodeSize = tree.Flags;
+			byte binary = (byte)(tree.CompareType == 0xBC ? 1 : 0);
+			Buffers.BufferPointer searchKey = Buffers.BufferPointer.FromBytePointer(ref key);
+			Buffers.Record5 search = new Buffers.Record5(searchKey);
+			Buffers.Page searchName = default(Buffers.Page);
+			search.GetPage(ref searchName);
+			uint searchUnits = searchName.Version;
+			if (searchUnits > 255u)
+			{
+				return -206;
+			}
+			ushort[] wanted = new ushort[searchUnits];
+			Buffers.ShortCursor wantedChars = searchName.Payload;
+			for (uint index = 0u; index < searchUnits; index++)
+			{
+				wanted[index] = wantedChars[(int)index];
+			}
+			if (result == null || result.NodeSize != nodeSize || nodeSize < 512u)
+			{
+				return -206;
+			}
+			notFound = 0;
+			uint node = tree.Signature;
+			uint level = 0u;
+			Buffers.BufferPointer buffer = result.Node;
+			while (true)
+			{
+				if (node == 0u || node >= tree.Position || level > depth)
+				{
+					return -206;
+				}
+				int status = ReadForkBytes(table.Tag, parent, source, blockSize, (long)node * nodeSize, nodeSize, buffer);
+				if (status != 0)
+				{
+					return status;
+				}
+				sbyte kind = (sbyte)buffer[8];
+				uint records = GetBigEndian16(buffer, 10);
+				if (records == 0u || 14u + records * 2u > nodeSize)
+				{
+					return -206;
+				}
+				if (kind == 0)
+				{
+					// Index node: follow the last record whose key is not greater than the search
+					// key, or the first record when all are greater.
+					uint child = 0u;
+					for (uint index = 0u; index < records; index++)
+					{
+						uint off = GetBigEndian16(buffer, (int)(nodeSize - (index + 1u) * 2u));
+						uint recordParent = 0u;
+						ushort[] recordName = null;
+						if (ReadNodeKey(buffer, nodeSize, off, ref recordParent, ref recordName) == 0)
+						{
+							return -206;
+						}
+						// Without variable-length index keys (attribute bit 2) every index key
+						// takes the maximum key length.
+						uint pointerAt = off + 2u + ((tree.Attributes & 4u) != 0u ? GetBigEndian16(buffer, (int)off) : (uint)tree.Version);
+						if (pointerAt + 4u > nodeSize)
+						{
+							return -206;
+						}
+						if (index > 0u && CompareCatalogKeys(recordParent, recordName, search.Length, wanted, binary) > 0)
+						{
+							break;
+						}
+						child = GetBigEndian32(buffer, (int)pointerAt);
+					}
+					node = child;
+					level++;
+					continue;
+				}
+				if (kind != -1)
+				{
+					return -206;
+				}
+				// Leaf: the first record not smaller than the key; past the end of this node the
+				// answer is the first record of the next leaf.
+				for (uint index = 0u; index < records; index++)
+				{
+					uint off = GetBigEndian16(buffer, (int)(nodeSize - (index + 1u) * 2u));
+					uint recordParent = 0u;
+					ushort[] recordName = null;
+					if (ReadNodeKey(buffer, nodeSize, off, ref recordParent, ref recordName) == 0)
+					{
+						return -206;
+					}
+					if (CompareCatalogKeys(recordParent, recordName, search.Length, wanted, binary) >= 0)
+					{
+						uint keyBytes = 2u + GetBigEndian16(buffer, (int)off);
+						if (keyBytes > Buffers.Record5.RecordSize())
+						{
+							keyBytes = Buffers.Record5.RecordSize();
+						}
+						Buffers.BufferPointer keyAt = Buffers.BufferPointer.Add(ref buffer, (int)off);
+						Buffers.BytePointer keySource = Buffers.BufferPointer.ToBytePointer(ref keyAt);
+						Buffers.BufferPointer.CopyFromBytes(ref keySource, ref current, (int)keyBytes);
+						firstBlock = node;
+						startIndex = index;
+						return 0;
+					}
+				}
+				uint next = GetBigEndian32(buffer, 0);
+				if (next == 0u)
+				{
+					notFound = 1;
+					return 0;
+				}
+				firstBlock = next;
+				startIndex = 0u;
+				return 0;
+			}
+		}
+
+		public static Buffers.SessionState CreateHfsState()
+		{
+			Buffers.SessionState result = new Buffers.SessionState();
+			return result;
+		}
+
+		/// <summary>
+		/// Clears the mount fields; the catalog extents are dropped, not released.
+		/// </summary>
+		public static void ResetHfsState(Buffers.SessionState session)
+		{
+			session.Length = 0u;
+			session.Parent = null;
+			session.Source = Buffers.ObjectSegment.FromValue((ValueType)null);
+			session.Version = 0u;
+			session.Table.Tag = 0L;
+			session.Table.BlockSize = 0u;
+			session.Table.Extents = Buffers.ObjectSegment.FromValue((ValueType)null);
+			Buffers.BufferPointer.Fill(Buffers.Block2.ToBytes(session.Lookup), 0, (int)Buffers.Block2.BlockSize());
+		}
+
+		/// <summary>
+		/// Mounts the HFS+ (or HFSX) volume of the partition at start (sectors) holding length
+		/// sectors: reads the volume header at byte 1024 (following an HFS wrapper to its embedded
+		/// volume), takes the catalog file's extents and reads the catalog B-tree header. Returns 0,
+		/// a read status, -206 when this is not HFS+, or -216 when the catalog needs the extents
+		/// overflow file.
+		/// </summary>
+		public static int OpenHfsVolume(Buffers.SessionState session, Buffers.Tag parent, uint start, uint length)
+		{
+			Buffers.BufferPointer header = new Buffers.BufferPointer(512u);
+			long partitionStart = start;
+			int status = ReadFromDriver(parent, partitionStart * 512L + 1024L, 512u, header);
+			if (status != 0)
+			{
+				return status;
+			}
+			ushort signature = GetBigEndian16(header, 0);
+			if (signature == 0x4244 && GetBigEndian16(header, 124) == 0x482B)
+			{
+				// HFS wrapper: the embedded volume starts at the first allocation block
+				// (drAlBlSt, in sectors) plus the embedded extent's start times drAlBlkSiz.
+				uint wrapperBlockSize = GetBigEndian32(header, 20);
+				long embedded = (long)GetBigEndian16(header, 28) * 512L + (long)GetBigEndian16(header, 126) * wrapperBlockSize;
+				if (wrapperBlockSize == 0u || wrapperBlockSize % 512u != 0u)
+				{
+					return -206;
+				}
+				partitionStart += embedded / 512L;
+				status = ReadFromDriver(parent, partitionStart * 512L + 1024L, 512u, header);
+				if (status != 0)
+				{
+					return status;
+				}
+				signature = GetBigEndian16(header, 0);
+			}
+			if (signature != 0x482B && signature != 0x4858)
+			{
+				return -206;
+			}
+			uint blockSize = GetBigEndian32(header, 40);
+			uint totalBlocks = GetBigEndian32(header, 44);
+			if (blockSize < 512u || (blockSize & (blockSize - 1u)) != 0u || totalBlocks == 0u)
+			{
+				return -206;
+			}
+			if (length != 0u && (ulong)blockSize * totalBlocks > ((ulong)length - (ulong)(partitionStart - start)) * 512uL)
+			{
+				return -206;
+			}
+			// The catalog file's fork data sits at 272: logical size, clump size, total blocks
+			// and 8 extents.
+			uint catalogBlocks = GetBigEndian32(header, 284);
+			Buffers.ObjectSegment extents = new Buffers.ObjectSegment(8u);
+			if (extents.Items == null)
+			{
+				return -205;
+			}
+			uint mapped = 0u;
+			for (int index = 0; index < 8; index++)
+			{
+				extents.Items[index].BlockStart = GetBigEndian32(header, 288 + index * 8);
+				extents.Items[index].BlockCount = GetBigEndian32(header, 292 + index * 8);
+				mapped += extents.Items[index].BlockCount;
+			}
+			if (catalogBlocks == 0u)
+			{
+				return -206;
+			}
+			if (mapped < catalogBlocks)
+			{
+				return -216;
+			}
+			session.Parent = parent;
+			session.Length = blockSize / 512u;
+			session.Version = blockSize;
+			session.Source = extents;
+			session.Table.Tag = partitionStart;
+			session.Table.BlockSize = blockSize;
+			session.Table.Extents = extents;
+			Buffers.Record3 node = new Buffers.Record3();
+			status = ReadAt(session, 0L, Buffers.Record3.RecordSize(), Buffers.Record3.ToBytes(node));
+			if (status != 0)
+			{
+				return status;
+			}
+			ConvertRecord(Buffers.RecordArray.FromRecord(node), Buffers.RecordHandle2.FromRecord(node));
+			if ((sbyte)node.Kind != 1)
+			{
+				return -206;
+			}
+			status = ReadAt(session, Buffers.Record3.RecordSize(), Buffers.Block2.BlockSize(), Buffers.Block2.ToBytes(session.Lookup));
+			if (status != 0)
+			{
+				return status;
+			}
+			ConvertBlock(Buffers.BlockArray.FromBlock(session.Lookup), Buffers.BlockHandle.FromBlock(session.Lookup));
+			uint nodeSize = session.Lookup.Flags;
+			if (nodeSize < 512u || nodeSize > 32768u || (nodeSize & (nodeSize - 1u)) != 0u)
+			{
+				return -206;
+			}
+			if (session.Lookup.Version < 6u || session.Lookup.Version + 2u > Buffers.Record5.RecordSize())
+			{
+				return -206;
+			}
+			if (session.Lookup.Length == 0 || session.Lookup.Signature == 0u || session.Lookup.Position == 0u)
+			{
+				return -206;
+			}
+			return 0;
+		}
+
+		public static void CloseHfsVolume(Buffers.SessionState session)
+		{
+			if (Buffers.ObjectSegment.IsNotEqual(session.Source, (ValueType)null))
+			{
+				ReleaseObject(session.Source);
+			}
+			ResetHfsState(session);
+		}
+
+		/// <summary>
+		/// Opens the data fork of the file with id fileId for CopyDataBlocks: finds its file
+		/// thread, then the file record under the thread's parent and name, and puts the fork's
+		/// extents into frame. Returns 0, a read status, -206 when the id is no file, or -216 when
+		/// the fork continues in the extents overflow file.
+		/// </summary>
+		public static int OpenHfsFork(Buffers.SessionState session, Buffers.Frame frame, uint fileId)
+		{
+			Buffers.Record5 key = new Buffers.Record5();
+			Buffers.Record5 found = new Buffers.Record5();
+			Buffers.BufferPointer output = new Buffers.BufferPointer(520u);
+			int notFound = 0;
+			uint block = 0u;
+			uint index = 0u;
+			Buffers.Page name = default(Buffers.Page);
+			key.Kind = 6;
+			key.Length = fileId;
+			key.GetPage(ref name);
+			name.Version = 0;
+			Buffers.ReadResult result = OpenReadResult(session);
+			Buffers.BlockArray blocks = Buffers.BlockArray.FromBlock(session.Lookup);
+			int status = LocateLeaf(session.Table, session.Parent, session.Source, session.Version, blocks, result, key, found, session.Lookup.Length, ref notFound, ref block, ref index);
+			if (status != 0)
+			{
+				return status;
+			}
+			if (notFound != 0)
+			{
+				return -206;
+			}
+			Buffers.PageSpan record = Buffers.PageSpan.FromRecord(found);
+			status = DecodeMatchAt(session, block, index, 4, output, record);
+			if (status != 0)
+			{
+				return status == 1 ? -206 : status;
+			}
+			if (found.Length != fileId)
+			{
+				return -206;
+			}
+			// The thread gives the file's parent and name: the key of its file record.
+			Buffers.RecordSlice thread = Buffers.RecordSlice.FromBuffer(output);
+			uint units = thread.NameLength;
+			key.Length = thread.ParentId;
+			key.Kind = (ushort)(6u + units * 2u);
+			name.Version = (ushort)units;
+			Buffers.BufferPointer nameTarget = Buffers.BufferPointer.Add(ref key.data, 8);
+			Buffers.BufferPointer nameSource = thread.Name;
+			Buffers.BytePointer nameBytes = Buffers.BufferPointer.ToBytePointer(ref nameSource);
+			Buffers.BufferPointer.CopyFromBytes(ref nameBytes, ref nameTarget, (int)(units * 2u));
+			status = LocateLeaf(session.Table, session.Parent, session.Source, session.Version, blocks, result, key, found, session.Lookup.Length, ref notFound, ref block, ref index);
+			if (status != 0)
+			{
+				return status;
+			}
+			if (notFound != 0)
+			{
+				return -206;
+			}
+			status = DecodeMatchAt(session, block, index, 2, output, record);
+			if (status != 0)
+			{
+				return status == 1 ? -206 : status;
+			}
+			// The record found must carry exactly the thread's parent and name.
+			Buffers.Page foundName = default(Buffers.Page);
+			found.GetPage(ref foundName);
+			if (found.Length != thread.ParentId || foundName.Version != units)
+			{
+				return -206;
+			}
+			Buffers.BufferPointer foundBytes = Buffers.BufferPointer.Add(ref found.data, 8);
+			for (uint unit = 0u; unit < units * 2u; unit++)
+			{
+				if (foundBytes[(int)unit] != nameTarget[(int)unit])
+				{
+					return -206;
+				}
+			}
+			// Data fork at 88: logical size, clump size, total blocks, then 8 extents.
+			ulong logicalSize = ((ulong)ReadUInt32At(output, 92) << 32) | ReadUInt32At(output, 88);
+			uint totalBlocks = ReadUInt32At(output, 100);
+			Buffers.ObjectSegment extents = new Buffers.ObjectSegment(8u);
+			if (extents.Items == null)
+			{
+				return -205;
+			}
+			ulong mapped = 0uL;
+			uint count = 0u;
+			for (int extent = 0; extent < 8; extent++)
+			{
+				extents.Items[extent].BlockStart = ReadUInt32At(output, 104 + extent * 8);
+				extents.Items[extent].BlockCount = ReadUInt32At(output, 108 + extent * 8);
+				mapped += extents.Items[extent].BlockCount;
+				if (extents.Items[extent].BlockCount != 0u)
+				{
+					count++;
+				}
+			}
+			if (mapped < totalBlocks || mapped * session.Version < logicalSize)
+			{
+				return -216;
+			}
+			if (Buffers.ObjectSegment.IsNotEqual(frame.Owner, (ValueType)null))
+			{
+				ReleaseObject(frame.Owner);
+			}
+			frame.Owner = extents;
+			frame.Width = count;
+			frame.Height = 0u;
+			frame.Depth = 0u;
+			return 0;
 		}
 	}
 }

@@ -1048,9 +1048,9 @@ namespace App.Bytes
             // Each field is read from the source rather than the target, so converting does not
             // depend on the bulk copy having happened. This also holds when source and target are
             // the same place.
-            target.GetCellRef().Offset = ReadUInt64LittleEndian(source.GetCell().Offset);
-            target.GetCellRef().Length = ReadUInt32LittleEndian(source.GetCell().Length);
-            target.GetCellRef().Kind = ReadUInt32LittleEndian(source.GetCell().Kind);
+            target.GetCellRef().Stamp = ReadUInt64LittleEndian(source.GetCell().Stamp);
+            target.GetCellRef().Flags = ReadUInt32LittleEndian(source.GetCell().Flags);
+            target.GetCellRef().Extra = ReadUInt32LittleEndian(source.GetCell().Extra);
         }
         /// <summary>
         /// Copies the entry and converts its two 64-bit fields from little-endian, with the same
@@ -1063,8 +1063,8 @@ namespace App.Bytes
             {
                 Handle16.CellOf(target).CopyFrom(Cursor16.CellOf(source));
             }
-            target.GetCellRef().End = ReadUInt64LittleEndian(source.GetCell().End);
-            target.GetCellRef().Start = ReadUInt64LittleEndian(source.GetCell().Start);
+            target.GetCellRef().Mark = ReadUInt64LittleEndian(source.GetCell().Mark);
+            target.GetCellRef().Stamp = ReadUInt64LittleEndian(source.GetCell().Stamp);
         }
         /// <summary>
         /// Copies the entry and converts its single 64-bit value from little-endian, after the bulk
@@ -1077,7 +1077,7 @@ namespace App.Bytes
             {
                 Handle40.CellOf(target).CopyFrom(Cursor40.CellOf(source));
             }
-            target.GetCellRef().Value = ReadUInt64LittleEndian(source.GetCell().Value);
+            target.GetCellRef().Stamp = ReadUInt64LittleEndian(source.GetCell().Stamp);
         }
         /// <summary>
         /// Copies the record, then converts its two 64-bit offsets and two 32-bit counts from
@@ -1090,10 +1090,10 @@ namespace App.Bytes
             {
                 RecordPointer.RecordOf(target).CopyFrom(RecordHandle3.RecordOf(source));
             }
-            target.GetRecordCopy().FirstOffset = ReadUInt64LittleEndian(source.GetRecord().FirstOffset);
-            target.GetRecordCopy().SecondOffset = ReadUInt64LittleEndian(source.GetRecord().SecondOffset);
-            target.GetRecordCopy().FirstCount = ReadUInt32LittleEndian(source.GetRecord().FirstCount);
-            target.GetRecordCopy().SecondCount = ReadUInt32LittleEndian(source.GetRecord().SecondCount);
+            target.GetRecordCopy().Key = ReadUInt64LittleEndian(source.GetRecord().Key);
+            target.GetRecordCopy().Stamp = ReadUInt64LittleEndian(source.GetRecord().Stamp);
+            target.GetRecordCopy().Size = ReadUInt32LittleEndian(source.GetRecord().Size);
+            target.GetRecordCopy().Weight = ReadUInt32LittleEndian(source.GetRecord().Weight);
         }
         /// <summary>
         /// Copies the entry, then converts flags and mode as 32-bit values and the two times as
@@ -1106,10 +1106,30 @@ namespace App.Bytes
             {
                 EntryPointer.EntryOf(target).CopyFrom(EntryHandle.EntryOf(source));
             }
-            target.GetEntry().Flags = ReadUInt32LittleEndian(source.GetEntry().Flags);
-            target.GetEntry().Mode = ReadUInt32LittleEndian(source.GetEntry().Mode);
-            target.GetEntry().CreatedTime = ReadUInt64LittleEndian(source.GetEntry().CreatedTime);
-            target.GetEntry().ModifiedTime = ReadUInt64LittleEndian(source.GetEntry().ModifiedTime);
+            target.GetEntry().Tag = ReadUInt32LittleEndian(source.GetEntry().Tag);
+            target.GetEntry().Count = ReadUInt32LittleEndian(source.GetEntry().Count);
+            target.GetEntry().Ticks = ReadUInt64LittleEndian(source.GetEntry().Ticks);
+            target.GetEntry().Hash = ReadUInt64LittleEndian(source.GetEntry().Hash);
+        }
+        /// <summary>
+        /// Takes the key or section name at the start of text: every byte up to a blank, comment,
+        /// '=', brace, bracket, comma or quote. name is empty when text starts with one of those.
+        /// text is left just past the name.
+        /// </summary>
+        public static void ReadKeyName(ref NativeString text, ref NativeString name, uint length)
+        {
+            BufferPointer stopStorage = new BufferPointer(32);
+            NativeString stopChars = default(NativeString);
+            stopChars.Bytes = BufferPointer.ToBytePointer(ref stopStorage);
+            SetFromString(ref stopChars, " \t\r\n#={}[],\"", length);
+            uint count = CountMatchesLimit(ref text, ref stopChars, length);
+            if (count == uint.MaxValue)
+            {
+                count = text.ByteLength;
+            }
+            name.Bytes = text.Bytes;
+            name.ByteLength = count;
+            Advance(ref text, count);
         }
     }
 }

@@ -37,14 +37,14 @@ namespace App.Bytes
             {
                 result = 0;
             }
-            else if (region.SectionList[0].eho != 1u)
+            else if (region.SectionList[0].Extent != 1u)
             {
                 result = 0;
             }
             else
             {
-                ref PhysicalVolumeRecord volume = ref region.SectionList[0].kpx[0];
-                ref NativeString volumeId = ref volume.egv;
+                ref PhysicalVolumeRecord volume = ref region.SectionList[0].NodeList[0];
+                ref NativeString volumeId = ref volume.Id;
                 if (volumeId.ByteLength != 38u)
                 {
                     result = 0;
@@ -62,27 +62,27 @@ namespace App.Bytes
                             textIndex += 1u;
                         }
                     }
-                    for (uint index = 0u; index < region.SectionList[0].ehq; index += 1u)
+                    for (uint index = 0u; index < region.SectionList[0].Total; index += 1u)
                     {
-                        ref Chunk chunk = ref region.SectionList[0].kpw[(int) index];
+                        ref Chunk chunk = ref region.SectionList[0].GroupList[(int) index];
                         if (chunk.Count != 1u)
                         {
                             return 0;
                         }
-                        if (chunk.Blocks[0].egm != 0u)
+                        if (chunk.Blocks[0].Low != 0u)
                         {
                             return 0;
                         }
                         SetFromString(ref segmentType, "striped", NativeString.EncodingKind);
-                        if (CompareStringBuffers(ref chunk.Blocks[0].ego, ref segmentType, uint.MaxValue, 0) != 0)
+                        if (CompareStringBuffers(ref chunk.Blocks[0].Tail, ref segmentType, uint.MaxValue, 0) != 0)
                         {
                             return 0;
                         }
-                        if (chunk.Blocks[0].egp != 1u)
+                        if (chunk.Blocks[0].Capacity != 1u)
                         {
                             return 0;
                         }
-                        if (CompareStringBuffers(ref chunk.Blocks[0].kpu[0].egs, ref volume.egu, uint.MaxValue, 0) != 0)
+                        if (CompareStringBuffers(ref chunk.Blocks[0].Slots[0].Text, ref volume.Name, uint.MaxValue, 0) != 0)
                         {
                             return 0;
                         }
@@ -96,15 +96,17 @@ namespace App.Bytes
 
         public static void FillSegmentTable(ref Region region, uint startSector, uint capacity, ref uint index, EntrySpan entries)
         {
-            for (uint segment = 0u; segment < region.SectionList[0].ehq; segment += 1u)
+            for (uint segment = 0u; segment < region.SectionList[0].Total; segment += 1u)
             {
                 if (EntrySpan.AreNotEqual(entries, null) && index < capacity)
                 {
-                    ref Chunk chunk = ref region.SectionList[0].kpw[(int) segment];
-                    ref PhysicalVolumeRecord volume = ref region.SectionList[0].kpx[0];
-                    entries[(int) index].kjq = 0;
-                    entries[(int) index].kjo = (startSector + volume.egz) + (chunk.Blocks[0].kpu[0].egt * region.SectionList[0].ehl);
-                    entries[(int) index].kjn = chunk.Blocks[0].egn * region.SectionList[0].ehl;
+                    ref Chunk chunk = ref region.SectionList[0].GroupList[(int) segment];
+                    ref PhysicalVolumeRecord volume = ref region.SectionList[0].NodeList[0];
+                    FileHeader entry = entries[(int) index];
+                    entry.Byte0 = 0;
+                    entry.DWord8 = (startSector + volume.ExtentStart) + (chunk.Blocks[0].Slots[0].Number * region.SectionList[0].Span);
+                    entry.DWord12 = chunk.Blocks[0].Mid * region.SectionList[0].Span;
+                    entries[(int) index] = entry;
                 }
                 index += 1u;
                 if (capacity == index)
@@ -147,7 +149,7 @@ namespace App.Bytes
                     BytePointer labelId = BytePointer.FromString("LABELONE");
                     BufferPointer head = label.GetCellRef().Head;
                     BytePointer headBytes = BufferPointer.ToBytePointer(ref head);
-                    if (BytePointer.bks(ref headBytes, ref labelId, 8) != 0)
+                    if (BytePointer.Compare(ref headBytes, ref labelId, 8) != 0)
                     {
                         continue;
                     }
@@ -167,7 +169,7 @@ namespace App.Bytes
                     BytePointer labelType = BytePointer.FromString("LVM2 001");
                     BufferPointer tail = label.GetCellRef().Tail;
                     BytePointer tailBytes = BufferPointer.ToBytePointer(ref tail);
-                    if (BytePointer.bks(ref tailBytes, ref labelType, 8) != 0)
+                    if (BytePointer.Compare(ref tailBytes, ref labelType, 8) != 0)
                     {
                         continue;
                     }
@@ -182,7 +184,7 @@ namespace App.Bytes
                     var headerMemory = Handle32.ToMemory(label);
                     header = Handle40.FromMemory(BufferPointer.Add(ref headerMemory, (int) label.GetCellRef().Extra));
                     CopyEntryFlags(Cursor40.FromHandle(header), header);
-                    header.GetCellRef().eks(ref area0, 0);
+                    header.GetCellRef().ViewCell(ref area0, 0);
                     area = Handle16.FromCell(Cell16.Clone(area0));
                     CopyEntryCounts(Cursor16.FromHandle(area), area);
                     if (area.GetCellRef().Stamp == 0ul)
@@ -191,7 +193,7 @@ namespace App.Bytes
                     }
                     else
                     {
-                        header.GetCellRef().eks(ref area1, 1);
+                        header.GetCellRef().ViewCell(ref area1, 1);
                         area = Handle16.FromCell(Cell16.Clone(area1));
                         CopyEntryCounts(Cursor16.FromHandle(area), area);
                         if (area.GetCellRef().Stamp != 0ul)
@@ -200,7 +202,7 @@ namespace App.Bytes
                         }
                         else
                         {
-                            header.GetCellRef().eks(ref area2, 2);
+                            header.GetCellRef().ViewCell(ref area2, 2);
                             area = Handle16.FromCell(Cell16.Clone(area2));
                             CopyEntryCounts(Cursor16.FromHandle(area), area);
                             if (area.GetCellRef().Stamp == 0ul || area.GetCellRef().Mark == 0ul)
@@ -211,7 +213,7 @@ namespace App.Bytes
                             {
                                 ulong metadataOffset = area.GetCellRef().Stamp;
                                 ulong metadataSize = area.GetCellRef().Mark;
-                                header.GetCellRef().eks(ref area3, 3);
+                                header.GetCellRef().ViewCell(ref area3, 3);
                                 area = Handle16.FromCell(Cell16.Clone(area3));
                                 CopyEntryCounts(Cursor16.FromHandle(area), area);
                                 if (area.GetCellRef().Stamp != 0ul)
@@ -220,7 +222,7 @@ namespace App.Bytes
                                 }
                                 else
                                 {
-                                    BufferPointer uuidField = header.GetCellRef().kqo;
+                                    BufferPointer uuidField = header.GetCellRef().Head;
                                     BytePointer uuidBytes = BufferPointer.ToBytePointer(ref uuidField);
                                     BufferPointer.CopyFromBytes(ref uuidBytes, ref uuidBuffer, 32);
                                     offset += (long) metadataOffset;
@@ -236,35 +238,35 @@ namespace App.Bytes
                                         var checksumStart = BufferPointer.Add(ref sectorBuffer, 4);
                                         BytePointer checksumBytes = BufferPointer.ToBytePointer(ref checksumStart);
                                         uint checksum = ComputeCrc32(4120356559u, checksumBytes, 508u);
-                                        if (checksum != ReadUInt32LittleEndian(mdaHeader.GetEntry().krc))
+                                        if (checksum != ReadUInt32LittleEndian(mdaHeader.GetEntry().Tag))
                                         {
                                             result = -212;
                                         }
                                         else
                                         {
                                             CopyEntryStats(EntryHandle.FromPointer(mdaHeader), mdaHeader);
-                                            BytePointer magic = BytePointer.FromString("");
-                                            BufferPointer magicField = mdaHeader.GetEntry().krb;
+                                            BytePointer magic = BytePointer.FromString(" LVM2 x[5A%r0N*>");
+                                            BufferPointer magicField = mdaHeader.GetEntry().Body;
                                             BytePointer magicBytes = BufferPointer.ToBytePointer(ref magicField);
-                                            if (BytePointer.bks(ref magicBytes, ref magic, 16) != 0)
+                                            if (BytePointer.Compare(ref magicBytes, ref magic, 16) != 0)
                                             {
                                                 result = -212;
                                             }
-                                            else if (mdaHeader.GetEntry().kra != 1u)
+                                            else if (mdaHeader.GetEntry().Count != 1u)
                                             {
                                                 result = -212;
                                             }
-                                            else if (mdaHeader.GetEntry().kqz != metadataOffset)
+                                            else if (mdaHeader.GetEntry().Ticks != metadataOffset)
                                             {
                                                 result = -212;
                                             }
-                                            else if (mdaHeader.GetEntry().kqy != metadataSize)
+                                            else if (mdaHeader.GetEntry().Hash != metadataSize)
                                             {
                                                 result = -212;
                                             }
                                             else
                                             {
-                                                mdaHeader.GetEntry().emw(ref locationRecord, 0);
+                                                mdaHeader.GetEntry().Locate(ref locationRecord, 0);
                                                 location = RecordPointer.FromRecord(Record6.Copy(locationRecord));
                                                 CopyEntryTimes(RecordHandle3.FromPointer(location), location);
                                                 if (location.GetRecordCopy().Key == 0ul)
@@ -345,44 +347,44 @@ namespace App.Bytes
 
         public static void ResetReaderState(Loader loader)
         {
-            loader.bzn = null;
-            loader.bzo = null;
-            loader.bzp.bmz = 0u;
-            loader.bzp.bna = 0u;
-            loader.bzp.bnb = 0u;
-            loader.bzp.bnc = 0u;
-            loader._ = 0u;
-            loader.bzq = 0u;
+            loader.SourceStream = null;
+            loader.TargetStream = null;
+            loader.Geometry.TotalSectors = 0u;
+            loader.Geometry.Heads = 0u;
+            loader.Geometry.SectorsPerTrack = 0u;
+            loader.Geometry.SectorSize = 0u;
+            loader.Count = 0u;
+            loader.BlockSize = 0u;
             var pairs = PairHandle.FromPair(null);
-            loader.bzr = pairs;
+            loader.Handles = pairs;
             var sectorOffsets = UIntPointer.FromValue(null);
-            loader.bzs = sectorOffsets;
+            loader.FirstTable = sectorOffsets;
             var headerPositions = UIntPointer.FromValue(null);
-            loader.bzt = headerPositions;
+            loader.SecondTable = headerPositions;
         }
 
         public static void ReleaseReaderState(Loader loader)
         {
-            if (loader.bzn != null)
+            if (loader.SourceStream != null)
             {
-                CloseStream(loader.bzn);
+                CloseStream(loader.SourceStream);
             }
-            if (loader.bzo != null)
+            if (loader.TargetStream != null)
             {
-                CloseStream(loader.bzo);
+                CloseStream(loader.TargetStream);
             }
             var empty = PairHandle.FromPair(null);
-            if (PairHandle.DataNotEquals(loader.bzr, empty))
+            if (PairHandle.DataNotEquals(loader.Handles, empty))
             {
-                ReleaseObject(loader.bzr);
+                ReleaseObject(loader.Handles);
             }
-            if (UIntPointer.AreNotEqual(loader.bzs, null))
+            if (UIntPointer.AreNotEqual(loader.FirstTable, null))
             {
-                ReleaseObject(loader.bzs);
+                ReleaseObject(loader.FirstTable);
             }
-            if (UIntPointer.AreNotEqual(loader.bzt, null))
+            if (UIntPointer.AreNotEqual(loader.SecondTable, null))
             {
-                ReleaseObject(loader.bzt);
+                ReleaseObject(loader.SecondTable);
             }
             ResetReaderState(loader);
         }
@@ -403,11 +405,11 @@ namespace App.Bytes
             var dataPath = default(StringBuffer);
             SetFromString(ref extension, ".DAT", NativeString.EncodingKind);
             int status;
-            if (xt(imagePath, mode, ref loader.bzn) == 0)
+            if (TryOpenFile(imagePath, mode, ref loader.SourceStream) == 0)
             {
                 status = -201;
             }
-            else if (TryGetLength(loader.bzn, ref fileLength) == 0)
+            else if (TryGetLength(loader.SourceStream, ref fileLength) == 0)
             {
                 status = -204;
             }
@@ -418,7 +420,7 @@ namespace App.Bytes
             else
             {
                 var headerMemory = Frame2.ToMemory(Frame2.Copy(header));
-                if (TryReadBlock(loader.bzn, 0L, Frame2.FrameSize(), headerMemory) == 0)
+                if (TryReadBlock(loader.SourceStream, 0L, Frame2.FrameSize(), headerMemory) == 0)
                 {
                     status = -202;
                 }
@@ -427,20 +429,20 @@ namespace App.Bytes
                     var signature = BytePointer.FromString("ver 1.10  ");
                     var head = header.Head;
                     var headBytes = BufferPointer.ToBytePointer(ref head);
-                    bool known = BytePointer.bks(ref headBytes, ref signature, 10) == 0;
+                    bool known = BytePointer.Compare(ref headBytes, ref signature, 10) == 0;
                     if (!known)
                     {
                         var signature2 = BytePointer.FromString("2DD ver1.0");
                         var head2 = header.Head;
                         var headBytes2 = BufferPointer.ToBytePointer(ref head2);
-                        known = BytePointer.bks(ref headBytes2, ref signature2, 10) == 0;
+                        known = BytePointer.Compare(ref headBytes2, ref signature2, 10) == 0;
                     }
                     if (!known)
                     {
                         var signature3 = BytePointer.FromString("");
                         var head3 = header.Head;
                         var headBytes3 = BufferPointer.ToBytePointer(ref head3);
-                        known = BytePointer.bks(ref headBytes3, ref signature3, 10) == 0;
+                        known = BytePointer.Compare(ref headBytes3, ref signature3, 10) == 0;
                     }
                     if (!known)
                     {
@@ -455,12 +457,12 @@ namespace App.Bytes
                         }
                         else
                         {
-                            loader.bzp.bna = 2u;
-                            loader.bzp.bnb = 0u;
-                            loader.bzp.bnc = 0u;
+                            loader.Geometry.Heads = 2u;
+                            loader.Geometry.SectorsPerTrack = 0u;
+                            loader.Geometry.SectorSize = 0u;
                             long position = Frame2.FrameSize();
-                            loader._ = 0u;
-                            loader.bzq = 0u;
+                            loader.Count = 0u;
+                            loader.BlockSize = 0u;
                             byte sizeCode = 255;
                             uint sectorIndex = 0u;
                             uint storedCount = 0u;
@@ -474,50 +476,50 @@ namespace App.Bytes
                                     break;
                                 }
                                 var trackMemory = FlagPair.ToMemory(FlagPair.Copy(trackHeader));
-                                if (TryReadBlock(loader.bzn, position, FlagPair.FlagSize(), trackMemory) == 0)
+                                if (TryReadBlock(loader.SourceStream, position, FlagPair.FlagSize(), trackMemory) == 0)
                                 {
                                     status = -202;
                                     break;
                                 }
                                 position += FlagPair.FlagSize();
-                                if (loader.bzp.bnb == 0u)
+                                if (loader.Geometry.SectorsPerTrack == 0u)
                                 {
-                                    loader.bzp.bnb = trackHeader.First;
-                                    if (loader.bzp.bnb == 0u)
+                                    loader.Geometry.SectorsPerTrack = trackHeader.First;
+                                    if (loader.Geometry.SectorsPerTrack == 0u)
                                     {
                                         status = -206;
                                         break;
                                     }
-                                    ulong totalSectors = (ulong) loader.bzp.bnb*trackCount;
+                                    ulong totalSectors = (ulong) loader.Geometry.SectorsPerTrack*trackCount;
                                     if (totalSectors > (ulong) (fileLength/ByteBlock.BlockSize()) || totalSectors > uint.MaxValue/4u)
                                     {
                                         status = -206;
                                         break;
                                     }
-                                    loader.bzp.bmz = loader.bzp.bnb*trackCount;
-                                    loader.bzr = PairHandle.FromMemory(CreateBuffer(BytePair.PairSize()*loader.bzp.bmz));
+                                    loader.Geometry.TotalSectors = loader.Geometry.SectorsPerTrack*trackCount;
+                                    loader.Handles = PairHandle.FromMemory(CreateBuffer(BytePair.PairSize()*loader.Geometry.TotalSectors));
                                     var empty = PairHandle.FromPair(null);
-                                    if (PairHandle.DataEquals(loader.bzr, empty))
+                                    if (PairHandle.DataEquals(loader.Handles, empty))
                                     {
                                         status = -205;
                                         break;
                                     }
-                                    var offsetBuffer = CreateBuffer(loader.bzp.bmz*4u);
-                                    loader.bzs = UIntPointer.FromBufferPointer(ref offsetBuffer);
-                                    if (UIntPointer.AreEqual(loader.bzs, null))
+                                    var offsetBuffer = CreateBuffer(loader.Geometry.TotalSectors*4u);
+                                    loader.FirstTable = UIntPointer.FromBufferPointer(ref offsetBuffer);
+                                    if (UIntPointer.AreEqual(loader.FirstTable, null))
                                     {
                                         status = -205;
                                         break;
                                     }
-                                    var positionBuffer = CreateBuffer(loader.bzp.bmz*4u);
-                                    loader.bzt = UIntPointer.FromBufferPointer(ref positionBuffer);
-                                    if (UIntPointer.AreEqual(loader.bzt, null))
+                                    var positionBuffer = CreateBuffer(loader.Geometry.TotalSectors*4u);
+                                    loader.SecondTable = UIntPointer.FromBufferPointer(ref positionBuffer);
+                                    if (UIntPointer.AreEqual(loader.SecondTable, null))
                                     {
                                         status = -205;
                                         break;
                                     }
                                 }
-                                else if (trackHeader.First != loader.bzp.bnb)
+                                else if (trackHeader.First != loader.Geometry.SectorsPerTrack)
                                 {
                                     status = -206;
                                     break;
@@ -535,33 +537,33 @@ namespace App.Bytes
                                         status = -206;
                                         break;
                                     }
-                                    loader.bzt[(int) sectorIndex] = (uint) position;
+                                    loader.SecondTable[(int) sectorIndex] = (uint) position;
                                     var sectorMemory = ByteBlock.ToMemory(ByteBlock.Copy(sectorHeader));
-                                    if (TryReadBlock(loader.bzn, position, ByteBlock.BlockSize(), sectorMemory) == 0)
+                                    if (TryReadBlock(loader.SourceStream, position, ByteBlock.BlockSize(), sectorMemory) == 0)
                                     {
                                         status = -202;
                                         break;
                                     }
                                     position += ByteBlock.BlockSize();
-                                    if (loader.bzp.bnc == 0u)
+                                    if (loader.Geometry.SectorSize == 0u)
                                     {
                                         sizeCode = sectorHeader.Flag5;
                                         switch (sectorHeader.Flag5)
                                         {
                                             case 0:
-                                                loader.bzp.bnc = 128u;
+                                                loader.Geometry.SectorSize = 128u;
                                                 break;
                                             case 1:
-                                                loader.bzp.bnc = 256u;
+                                                loader.Geometry.SectorSize = 256u;
                                                 break;
                                             case 2:
-                                                loader.bzp.bnc = 512u;
+                                                loader.Geometry.SectorSize = 512u;
                                                 break;
                                             case 3:
-                                                loader.bzp.bnc = 1024u;
+                                                loader.Geometry.SectorSize = 1024u;
                                                 break;
                                             case 4:
-                                                loader.bzp.bnc = 2048u;
+                                                loader.Geometry.SectorSize = 2048u;
                                                 break;
                                             default:
                                                 status = -206;
@@ -577,16 +579,16 @@ namespace App.Bytes
                                         status = -206;
                                         break;
                                     }
-                                    loader.bzr[(int) sectorIndex].First = sectorHeader.Flag0;
-                                    loader.bzr[(int) sectorIndex].Second = sectorHeader.Flag1;
-                                    loader.bzs[(int) sectorIndex] = storedCount;
-                                    if (loader.bzr[(int) sectorIndex].First == 0)
+                                    loader.Handles[(int) sectorIndex].First = sectorHeader.Flag0;
+                                    loader.Handles[(int) sectorIndex].Second = sectorHeader.Flag1;
+                                    loader.FirstTable[(int) sectorIndex] = storedCount;
+                                    if (loader.Handles[(int) sectorIndex].First == 0)
                                     {
-                                        loader._ = sectorIndex;
-                                        loader.bzq += 1u;
+                                        loader.Count = sectorIndex;
+                                        loader.BlockSize += 1u;
                                         storedCount += 1u;
                                     }
-                                    else if (loader.bzr[(int) sectorIndex].First != 1)
+                                    else if (loader.Handles[(int) sectorIndex].First != 1)
                                     {
                                         status = -206;
                                         break;
@@ -607,15 +609,15 @@ namespace App.Bytes
                                 TryAppendSlice(ref dataPath, ref name);
                                 TryAppendSlice(ref dataPath, ref extension);
                                 TryAppendNul(ref dataPath);
-                                if (xt(BufferPointer.ToBytePointer(ref pathBuffer), mode, ref loader.bzo) == 0)
+                                if (TryOpenFile(BufferPointer.ToBytePointer(ref pathBuffer), mode, ref loader.TargetStream) == 0)
                                 {
                                     status = -201;
                                 }
-                                else if (TryGetLength(loader.bzo, ref fileLength) == 0)
+                                else if (TryGetLength(loader.TargetStream, ref fileLength) == 0)
                                 {
                                     status = -204;
                                 }
-                                else if ((long) ((ulong) storedCount*loader.bzp.bnc) != fileLength)
+                                else if ((long) ((ulong) storedCount*loader.Geometry.SectorSize) != fileLength)
                                 {
                                     status = -206;
                                 }
@@ -634,25 +636,25 @@ namespace App.Bytes
 
         public static void GetReaderParams(Loader loader, ref DiskGeometry2 geometry)
         {
-            geometry = loader.bzp;
+            geometry = loader.Geometry;
         }
 
         public static int ReadRangeInto(Loader loader, long offset, uint length, BufferPointer destination)
         {
-            if (offset < 0L || offset + (long)(ulong)length > (long) ((ulong) loader.bzp.bmz*loader.bzp.bnc))
+            if (offset < 0L || offset + (long)(ulong)length > (long) ((ulong) loader.Geometry.TotalSectors*loader.Geometry.SectorSize))
             {
                 return -207;
             }
             var range = default(ClusterRange);
-            InitChunkCursor(ref range, loader.bzp.bnc, (ulong)offset, length);
+            InitChunkCursor(ref range, loader.Geometry.SectorSize, (ulong)offset, length);
             while (HasChunkRemaining(ref range) != 0)
             {
-                int status = ReadChunkInto(loader, range.brg, range.brh, range.bri, destination);
+                int status = ReadChunkInto(loader, range.ChunkIndex, range.ChunkOffset, range.ChunkLength, destination);
                 if (status != 0)
                 {
                     return status;
                 }
-                destination = BufferPointer.Add(ref destination, (int) range.bri);
+                destination = BufferPointer.Add(ref destination, (int) range.ChunkLength);
                 AdvanceChunkCursor(ref range);
             }
             return 0;
@@ -661,9 +663,9 @@ namespace App.Bytes
         public static int ReadChunkInto(Loader loader, uint chunk, uint offset, uint length, BufferPointer destination)
         {
             int result;
-            if (loader.bzr[(int)chunk].First == 0)
+            if (loader.Handles[(int)chunk].First == 0)
             {
-                if (TryReadBlock(loader.bzo, (long) loader.bzs[(int)chunk]*loader.bzp.bnc + offset, length, destination) == 0)
+                if (TryReadBlock(loader.TargetStream, (long) loader.FirstTable[(int)chunk]*loader.Geometry.SectorSize + offset, length, destination) == 0)
                 {
                     result = -202;
                     return result;
@@ -671,7 +673,7 @@ namespace App.Bytes
             }
             else
             {
-                BufferPointer.Fill(destination, loader.bzr[(int)chunk].Second, (int) length);
+                BufferPointer.Fill(destination, loader.Handles[(int)chunk].Second, (int) length);
             }
             result = 0;
             return result;
@@ -679,23 +681,23 @@ namespace App.Bytes
 
         public static void InitChunkCursor(ref ClusterRange range, uint chunkSize, ulong offset, ulong length)
         {
-            range.brj = chunkSize;
-            range.brk = offset;
-            range.brl = length;
-            range.brg = (uint) (range.brk/(ulong) range.brj);
-            range.brh = (uint) (range.brk%(ulong) range.brj);
-            range.bri = range.brj - range.brh;
-            if (range.bri > range.brl)
+            range.ChunkSize = chunkSize;
+            range.StartOffset = offset;
+            range.TotalLength = length;
+            range.ChunkIndex = (uint) (range.StartOffset/(ulong) range.ChunkSize);
+            range.ChunkOffset = (uint) (range.StartOffset%(ulong) range.ChunkSize);
+            range.ChunkLength = range.ChunkSize - range.ChunkOffset;
+            if (range.ChunkLength > range.TotalLength)
             {
-                range.bri = (uint) range.brl;
+                range.ChunkLength = (uint) range.TotalLength;
             }
-            range.brm = range.brl;
+            range.Remaining = range.TotalLength;
         }
 
         public static byte HasChunkRemaining(ref ClusterRange range)
         {
             byte result;
-            if (range.brm > 0ul)
+            if (range.Remaining > 0ul)
             {
                 result = 1;
             }
@@ -709,43 +711,43 @@ namespace App.Bytes
 
         public static void AdvanceChunkCursor(ref ClusterRange range)
         {
-            range.brm -= (ulong) range.bri;
-            range.brg += 1u;
-            range.brh = 0u;
-            if (range.brm > range.brj)
+            range.Remaining -= (ulong) range.ChunkLength;
+            range.ChunkIndex += 1u;
+            range.ChunkOffset = 0u;
+            if (range.Remaining > range.ChunkSize)
             {
-                range.bri = range.brj;
+                range.ChunkLength = range.ChunkSize;
             }
             else
             {
-                range.bri = (uint) range.brm;
+                range.ChunkLength = (uint) range.Remaining;
             }
         }
 
         public static ulong GetChunkOffset(ref ClusterRange range)
         {
-            return ((ulong) range.brj*range.brg + range.brh);
+            return ((ulong) range.ChunkSize*range.ChunkIndex + range.ChunkOffset);
         }
 
         public static void InitBitCursor(ref BitCursor cursor, uint unitSize, uint offset, uint length)
         {
-            cursor.brq = unitSize;
-            cursor.brr = offset;
-            cursor.brs = length;
-            cursor.brn = cursor.brr/cursor.brq;
-            cursor.bro = cursor.brr%cursor.brq;
-            cursor.brp = cursor.brq - cursor.bro;
-            if (cursor.brp > cursor.brs)
+            cursor.UnitSize = unitSize;
+            cursor.StartOffset = offset;
+            cursor.TotalLength = length;
+            cursor.SectorIndex = cursor.StartOffset/cursor.UnitSize;
+            cursor.SectorOffset = cursor.StartOffset%cursor.UnitSize;
+            cursor.SectorLength = cursor.UnitSize - cursor.SectorOffset;
+            if (cursor.SectorLength > cursor.TotalLength)
             {
-                cursor.brp = cursor.brs;
+                cursor.SectorLength = cursor.TotalLength;
             }
-            cursor.brt = cursor.brs;
+            cursor.Remaining = cursor.TotalLength;
         }
 
         public static byte HasBitsRemaining(ref BitCursor cursor)
         {
             byte result;
-            if (cursor.brt > 0u)
+            if (cursor.Remaining > 0u)
             {
                 result = 1;
             }
@@ -759,22 +761,22 @@ namespace App.Bytes
 
         public static void AdvanceBitCursor(ref BitCursor cursor)
         {
-            cursor.brt -= cursor.brp;
-            cursor.brn += 1u;
-            cursor.bro = 0u;
-            if (cursor.brt > cursor.brq)
+            cursor.Remaining -= cursor.SectorLength;
+            cursor.SectorIndex += 1u;
+            cursor.SectorOffset = 0u;
+            if (cursor.Remaining > cursor.UnitSize)
             {
-                cursor.brp = cursor.brq;
+                cursor.SectorLength = cursor.UnitSize;
             }
             else
             {
-                cursor.brp = cursor.brt;
+                cursor.SectorLength = cursor.Remaining;
             }
         }
 
         public static uint GetBitCursorPosition(ref BitCursor cursor)
         {
-            return (cursor.brq*cursor.brn + cursor.bro);
+            return (cursor.UnitSize*cursor.SectorIndex + cursor.SectorOffset);
         }
 
         public static byte TestBit(uint bitIndex, BytePointer bits)

@@ -22,9 +22,40 @@ namespace App.Bytes {
 			InitBuffer(ref t1, output, 0, encoding);
 			InitBuffer(ref t2, buffer, 0, encoding);
 			byte ret;
-			ret = avp(ref d1, ref d2, ref t2, ref t1);
+			ret = ResolveRelativePath(ref d1, ref d2, ref t2, ref t1);
 			ReleaseBuffer(buffer);
 			return ret;
+		}
+
+		/// <summary>
+		/// Resolves relative against the folder of baseFile (a file path) into output, with "." and
+		/// ".." segments tidied. An absolute relative is only tidied. scratch holds the joined path.
+		/// Returns 1 on success and 0 when a buffer is too small or a ".." climbs above a drive.
+		/// </summary>
+		public static byte ResolveRelativePath(ref NativeString relative, ref NativeString baseFile, ref StringBuffer scratch, ref StringBuffer output) {
+			uint encoding = NativeString.EncodingKind;
+			NativeString joined = default;
+
+			scratch.Length = 0;
+			output.Length = 0;
+
+			if (CheckByMode(ref relative) == 0) {
+				BytePointer separator = GetTrailBytes(encoding);
+				uint cut = FindLastOf(ref baseFile, separator, encoding);
+
+				if (cut != uint.MaxValue) {
+					// keep the folder part with its separator
+					if (TryAppendCount(ref scratch, ref baseFile, cut + CountCharsWith(separator, encoding)) == 0)
+						return 0;
+				}
+			}
+
+			if (TryAppendSlice(ref scratch, ref relative) == 0)
+				return 0;
+
+			GetBufferSlice(ref scratch, ref joined);
+
+			return ReplaceAllInto(ref joined, ref output);
 		}
 
 		public static void Reset(Segment3 segment) {
@@ -140,95 +171,95 @@ namespace App.Bytes {
 		/// IndexOutOfRange.
 		/// </summary>
 		public static CharLengthFunc GetCharLengthFunc(uint encoding) {
-			return CodecTables.epp[(int)encoding];
+			return CodecTables.CharLength[(int)encoding];
 		}
 
 		public static ByteCountFunc GetByteCountFunc(uint encoding) {
-			return CodecTables.epq[(int)encoding];
+			return CodecTables.ByteCount[(int)encoding];
 		}
 
 		public static CompareFunc GetCompareFunc(uint encoding) {
-			return CodecTables.epr[(int)encoding];
+			return CodecTables.Compare[(int)encoding];
 		}
 
 		public static DecodeFunc GetDecodeFunc(uint encoding) {
-			return CodecTables.eps[(int)encoding];
+			return CodecTables.Digit[(int)encoding];
 		}
 
 		public static EncodeFunc GetEncodeFunc(uint encoding) {
-			return CodecTables.ept[(int)encoding];
+			return CodecTables.Letter[(int)encoding];
 		}
 
 		public static BytePointer GetLeadBytes(uint encoding) {
-			return CodecTables.epu[(int)encoding];
+			return CodecTables.Terminator[(int)encoding];
 		}
 
 		public static BytePointer GetTrailBytes(uint encoding) {
-			return CodecTables.epv[(int)encoding];
+			return CodecTables.PathSeparator[(int)encoding];
 		}
 
 		public static BytePointer GetDefaultBytes(uint encoding) {
-			return CodecTables.epw[(int)encoding];
+			return CodecTables.AltSeparator[(int)encoding];
 		}
 
 		public static BytePointer GetMaskBytes(uint encoding) {
-			return CodecTables.epx[(int)encoding];
+			return CodecTables.DriveMarker[(int)encoding];
 		}
 
 		public static ref NativeString GetPrimaryBuffer(uint encoding) {
-			return ref CodecTables.eqc[(int)encoding];
+			return ref CodecTables.LineBreaks[(int)encoding];
 		}
 
 		public static ref NativeString GetSecondaryBuffer(uint encoding) {
-			return ref CodecTables.eqd[(int)encoding];
+			return ref CodecTables.CarriageReturn[(int)encoding];
 		}
 
 		public static ref NativeString GetTertiaryBuffer(uint encoding) {
-			return ref CodecTables._[(int)encoding];
+			return ref CodecTables.LineFeed[(int)encoding];
 		}
 
 		public static ref NativeString GetBuffer4(uint encoding) {
-			return ref CodecTables.eqe[(int)encoding];
+			return ref CodecTables.Blanks[(int)encoding];
 		}
 
 		public static ref NativeString GetBuffer5(uint encoding) {
-			return ref CodecTables.eqf[(int)encoding];
+			return ref CodecTables.SeparatorText[(int)encoding];
 		}
 
 		public static ref NativeString GetBuffer6(uint encoding) {
-			return ref CodecTables.eqg[(int)encoding];
+			return ref CodecTables.ParentSegment[(int)encoding];
 		}
 
 		public static ref NativeString GetBuffer7(uint encoding) {
-			return ref CodecTables.eqh[(int)encoding];
+			return ref CodecTables.CurrentSegment[(int)encoding];
 		}
 
 		public static ref NativeString GetBuffer8(uint encoding) {
-			return ref CodecTables.eqi[(int)encoding];
+			return ref CodecTables.Colon[(int)encoding];
 		}
 
 		public static ref NativeString GetBuffer9(uint encoding) {
-			return ref CodecTables.eqj[(int)encoding];
+			return ref CodecTables.Backslash[(int)encoding];
 		}
 
 		public static ref NativeString GetBuffer10(uint encoding) {
-			return ref CodecTables.eqk[(int)encoding];
+			return ref CodecTables.Slash[(int)encoding];
 		}
 
 		public static ref NativeString GetBuffer11(uint encoding) {
-			return ref CodecTables.eql[(int)encoding];
+			return ref CodecTables.WindowsInvalid[(int)encoding];
 		}
 
 		public static ref NativeString GetBuffer12(uint encoding) {
-			return ref CodecTables.eqm[(int)encoding];
+			return ref CodecTables.UnixInvalid[(int)encoding];
 		}
 
 		public static ref NativeString GetBuffer13(uint encoding) {
-			return ref CodecTables.eqn[(int)encoding];
+			return ref CodecTables.WindowsDoubleSeparator[(int)encoding];
 		}
 
 		public static ref NativeString GetBuffer14(uint encoding) {
-			return ref CodecTables.eqo[(int)encoding];
+			return ref CodecTables.UnixDoubleSeparator[(int)encoding];
 		}
 
 		/// <summary>

@@ -1438,5 +1438,206 @@ namespace App.Bytes
 
             return result;
         }
+        /// <summary>
+        /// Returns 1 when the character at bytes is in set (match != 0) or not in set (match == 0).
+        /// </summary>
+        public static byte CharMatchesSet(BytePointer bytes, uint width, ref NativeString set, byte match, uint encoding)
+        {
+            byte inSet = StartsWithAt(bytes, width, ref set, encoding);
+
+            return (byte)((inSet != 0) == (match != 0) ? 1 : 0);
+        }
+
+        public static UInt32 FindSpanCore(BytePointer bytes, uint length, ref NativeString open, byte openMatch, ref NativeString close, byte closeMatch, uint encoding)
+        {
+            UInt32 lastIndex = 0u;
+
+            return FindSpanCoreRange(bytes, length, ref open, openMatch, ref close, closeMatch, ref lastIndex, encoding);
+        }
+
+        /// <summary>
+        /// Returns the byte offset of the first character that matches open, skipping any part
+        /// enclosed by two characters that match close (quotes). With no match the result is
+        /// uint.MaxValue, and lastIndex tells why: uint.MaxValue when the end was reached, or the
+        /// offset of a quote that is never closed.
+        /// </summary>
+        public static UInt32 FindSpanCoreRange(BytePointer bytes, uint length, ref NativeString open, byte openMatch, ref NativeString close, byte closeMatch, ref UInt32 lastIndex, uint encoding)
+        {
+            uint offset = 0u;
+
+            while (offset < length)
+            {
+                BytePointer current = BytePointer.Add(ref bytes, (int)offset);
+                uint width = CountCharsWith(current, encoding);
+
+                if (width == 0u || offset + width > length)
+                {
+                    break;
+                }
+
+                if (CharMatchesSet(current, width, ref open, openMatch, encoding) != 0)
+                {
+                    lastIndex = offset;
+                    return offset;
+                }
+
+                if (CharMatchesSet(current, width, ref close, closeMatch, encoding) != 0)
+                {
+                    uint quoteStart = offset;
+                    uint inner = offset + width;
+                    byte closed = 0;
+
+                    while (inner < length)
+                    {
+                        BytePointer innerChar = BytePointer.Add(ref bytes, (int)inner);
+                        uint innerWidth = CountCharsWith(innerChar, encoding);
+
+                        if (innerWidth == 0u || inner + innerWidth > length)
+                        {
+                            break;
+                        }
+
+                        inner = inner + innerWidth;
+
+                        if (CompareStrings(innerChar, innerWidth, current, width, 0, encoding) == 0)
+                        {
+                            closed = 1;
+                            break;
+                        }
+                    }
+
+                    if (closed == 0)
+                    {
+                        lastIndex = quoteStart;
+                        return uint.MaxValue;
+                    }
+
+                    offset = inner;
+                    continue;
+                }
+
+                offset = offset + width;
+            }
+
+            lastIndex = uint.MaxValue;
+            return uint.MaxValue;
+        }
+
+        /// <summary>
+        /// Returns the byte offset of the last character that is in set (match != 0) or not in
+        /// set (match == 0), or uint.MaxValue when there is none.
+        /// </summary>
+        public static UInt32 FindLastCore(ref NativeString text, ref NativeString set, byte match, uint encoding)
+        {
+            uint offset = 0u;
+            uint found = uint.MaxValue;
+
+            while (offset < text.ByteLength)
+            {
+                BytePointer current = BytePointer.Add(ref text.Bytes, (int)offset);
+                uint width = CountCharsWith(current, encoding);
+
+                if (width == 0u)
+                {
+                    width = 1u;
+                }
+
+                if (CharMatchesSet(current, width, ref set, match, encoding) != 0)
+                {
+                    found = offset;
+                }
+
+                offset = offset + width;
+            }
+
+            return found;
+        }
+
+        /// <summary>
+        /// One byte '0' to '9' gives its value.
+        /// </summary>
+        public static byte TryParseDigitCore(BytePointer bytes, uint length, ref uint value)
+        {
+            if (length != 1u)
+            {
+                return 0;
+            }
+
+            byte digit = bytes[0];
+
+            if (digit < 0x30 || digit > 0x39)
+            {
+                return 0;
+            }
+
+            value = (uint)(digit - 0x30);
+
+            return 1;
+        }
+
+        /// <summary>
+        /// One UTF-16 unit '0' to '9' gives its value. littleEndian picks the byte that has to be
+        /// zero, as in IsTwoLetterWordAt.
+        /// </summary>
+        public static byte TryParseDigitWide(BytePointer bytes, uint length, ref uint value, byte littleEndian)
+        {
+            if (length != 2u)
+            {
+                return 0;
+            }
+
+            byte zero = bytes[(littleEndian == 0) ? 0 : 1];
+            byte digit = bytes[(littleEndian == 0) ? 1 : 0];
+
+            if (zero != 0 || digit < 0x30 || digit > 0x39)
+            {
+                return 0;
+            }
+
+            value = (uint)(digit - 0x30);
+
+            return 1;
+        }
+
+        /// <summary>
+        /// Splits path after its last separator: directory keeps the separator, name is the rest.
+        /// With no separator, directory is empty and name is the whole path.
+        /// </summary>
+        public static void JoinCore(ref NativeString path, ref NativeString directory, ref NativeString name, BytePointer separator, uint encoding)
+        {
+            NativeString text = path;
+            uint index = FindLastOf(ref text, separator, encoding);
+            uint cut = (index == uint.MaxValue) ? 0u : index + CountCharsWith(separator, encoding);
+
+            directory.Bytes = text.Bytes;
+            directory.ByteLength = cut;
+
+            name.Bytes = BytePointer.Add(ref text.Bytes, (int)cut);
+            name.ByteLength = text.ByteLength - cut;
+        }
+
+        /// <summary>
+        /// Splits path into directory (with its separator), base name and suffix. The suffix
+        /// starts at the last '.' of the file name and is empty when there is none.
+        /// </summary>
+        public static void ReplaceCore(ref NativeString path, ref NativeString directory, ref NativeString name, ref NativeString suffix, BytePointer separator, uint encoding)
+        {
+            NativeString fileName = default(NativeString);
+
+            JoinCore(ref path, ref directory, ref fileName, separator, encoding);
+
+            uint dot = FindLastOf(ref fileName, GetBuffer7(encoding).Bytes, encoding);
+
+            if (dot == uint.MaxValue)
+            {
+                dot = fileName.ByteLength;
+            }
+
+            name.Bytes = fileName.Bytes;
+            name.ByteLength = dot;
+
+            suffix.Bytes = BytePointer.Add(ref fileName.Bytes, (int)dot);
+            suffix.ByteLength = fileName.ByteLength - dot;
+        }
     }
 }

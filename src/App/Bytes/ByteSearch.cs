@@ -86,7 +86,7 @@ namespace App.Bytes
             while (index < writer.Length)
             {
                 Buffers.IndexRecord record = new Buffers.IndexRecord();
-                Buffers.BufferPointer recordBytes = Buffers.IndexRecord.ToByteArray(Buffers.IndexRecord.Copy(record));
+                Buffers.BufferPointer recordBytes = Buffers.IndexRecord.ToSlice(Buffers.IndexRecord.Copy(record));
                 Buffers.BufferCursor offsets = writer.Buffer2;
                 // Reads each image's record only so that its header bytes can be copied into the
                 // line.
@@ -133,7 +133,7 @@ namespace App.Bytes
             {
                 return -207;
             }
-            Buffers.BufferPointer headerBytes = Buffers.IndexRecord.ToByteArray(Buffers.IndexRecord.Copy(writer.Entries));
+            Buffers.BufferPointer headerBytes = Buffers.IndexRecord.ToSlice(Buffers.IndexRecord.Copy(writer.Entries));
             Buffers.BufferCursor offsets = writer.Buffer2;
             // Loads the index record of the chosen image into writer.Entries, which the track scan
             // below reads.
@@ -977,12 +977,34 @@ namespace App.Bytes
             return result;
         }
         /// <summary>
-        /// format is used directly as an index into OpenHandlers. Values of 35 or more are refused
-        /// before the lookup.
+        /// Tries the formats from index first upward, going on while a format answers -206 (not
+        /// this format). Any other result, success or error, ends the search. Returns -206 when no
+        /// format takes the file.
+        /// </summary>
+        public static int ExecuteAt(Buffers.Tag tag, Buffers.BytePointer path, byte mode, uint first)
+        {
+            int result = -206;
+            for (uint format = first; format < 35; format = format + 1)
+            {
+                if (Buffers.Dispatcher.OpenHandlers[format] == null)
+                {
+                    continue;
+                }
+                result = Dispatch(tag, path, mode, format);
+                if (result != -206)
+                {
+                    break;
+                }
+            }
+            return result;
+        }
+        /// <summary>
+        /// format is used directly as an index into OpenHandlers. Values of 35 or more, and
+        /// indexes with no format, are refused before the call.
         /// </summary>
         public static int Dispatch(Buffers.Tag tag, Buffers.BytePointer path, byte mode, uint format)
         {
-            if (format >= 35)
+            if (format >= 35 || Buffers.Dispatcher.OpenHandlers[format] == null)
             {
                 return -207;
             }
@@ -1312,7 +1334,7 @@ namespace App.Bytes
             Buffers.EntrySpan entries = Buffers.EntrySpan.FromValue(null);
             // Scans sectors 0 to 256 for partition entries. An empty table leaves status 0 and the
             // cursor untouched.
-            int status = ScanPartitionTable(driver, 0u, 256u, ref entryCount, entries);
+            int status = ScanPartitionTable(driver, 0u, 0u, 256u, ref entryCount, entries);
             if (status == 0 && entryCount != 0)
             {
                 Buffers.EntrySpan allocated = new Buffers.EntrySpan(entryCount);
@@ -1321,7 +1343,7 @@ namespace App.Bytes
                 {
                     // The second scan uses the count from the first one. Both scans must see the
                     // same image.
-                    status = ScanPartitionTable(driver, 0u, 256u, ref entryCount, entries);
+                    status = ScanPartitionTable(driver, 0u, 0u, 256u, ref entryCount, entries);
                     if (status == 0)
                     {
                         // Entries are sorted before blocks are collected.
@@ -1388,6 +1410,330 @@ namespace App.Bytes
                 ReleaseObject(blocks);
             }
             return status;
+        }
+        /// <summary>
+        /// Builds one block per partition entry with a nonzero length, in entry order. With no
+        /// block array it only counts; otherwise each block is probed by InitBlock.
+        /// </summary>
+        public static int CollectBlocks(uint entryCount, Buffers.EntrySpan entries, Buffers.Tag driver, ref uint blockCount, Buffers.BlockSpan blocks)
+        {
+            uint count = 0;
+            for (uint index = 0; index < entryCount; index = index + 1)
+            {
+                Buffers.FileHeader entry = entries[(int)index];
+                if (entry.DWord12 == 0)
+                {
+                    continue;
+                }
+                if (Buffers.BlockSpan.AreNotEqual((System.ValueType)blocks, (System.ValueType)null))
+                {
+                    int status = InitBlock(Buffers.BlockRecord.Clone(blocks[(int)count]), driver, entry.DWord8, entry.DWord12);
+                    if (status != 0)
+                    {
+                        ReleaseBlocks(count, blocks);
+                        return status;
+                    }
+                }
+                count = count + 1;
+            }
+            blockCount = count;
+            return 0;
+        }
+        /// <summary>
+        /// Records the sector range and tries each file-system probe of IoDispatch.ReadTable in
+        /// order. The first probe that succeeds gives the file-system code (its table index) and
+        /// leaves its used-sector state in the block. A volume that no probe recognises keeps the
+        /// code uint.MaxValue; only an allocation failure is returned as an error.
+        /// </summary>
+        public static int InitBlock(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
+        {
+            block.Id = first;
+            block.Length = count;
+            block.Checksum = uint.MaxValue;
+            block.State = null;
+            for (uint kind = 0; kind < Buffers.IoDispatch.ReadTable.Length; kind = kind + 1)
+            {
+                int status = Buffers.IoDispatch.ReadTable[kind](block, driver, first, count);
+                if (status == 0)
+                {
+                    block.Checksum = kind;
+                    return 0;
+                }
+                block.State = null;
+                if (status == -205)
+                {
+                    return status;
+                }
+            }
+            return 0;
+        }
+        /// <summary>
+        /// Releases the probe state of each block and marks it unrecognised.
+        /// </summary>
+        public static void ReleaseBlocks(uint count, Buffers.BlockSpan blocks)
+        {
+            for (uint index = 0; index < count; index = index + 1)
+            {
+                Buffers.BlockRecord block = blocks[(int)index];
+                if (block.State != null && block.Checksum < Buffers.IoDispatch.ReleaseTable.Length)
+                {
+                    Buffers.IoDispatch.ReleaseTable[block.Checksum](block.State);
+                    ReleaseObject(block.State);
+                }
+                block.State = null;
+                block.Checksum = uint.MaxValue;
+            }
+        }
+        /// <summary>
+        /// Fills bits with one bit per sector from start to start+count (bit 0 of byte 0 first),
+        /// 1 for a used sector. Sectors outside every recognised volume count as used; the others
+        /// come from the volume's used-sector map through IoDispatch.TransferTable.
+        /// </summary>
+        public static int ReadMappedRange(uint blockCount, Buffers.BlockSpan blocks, uint start, uint count, Buffers.BufferPointer bits)
+        {
+            for (uint index = 0; index < count; index = index + 1)
+            {
+                SetBit(index, bits, 1);
+            }
+            ulong end = (ulong)start + count;
+            for (uint index = 0; index < blockCount; index = index + 1)
+            {
+                Buffers.BlockRecord block = blocks[(int)index];
+                if (block.State == null || block.Checksum >= Buffers.IoDispatch.TransferTable.Length)
+                {
+                    continue;
+                }
+                ulong from = System.Math.Max((ulong)start, (ulong)block.Id);
+                ulong to = System.Math.Min(end, (ulong)block.Id + block.Length);
+                if (from >= to)
+                {
+                    continue;
+                }
+                int status = Buffers.IoDispatch.TransferTable[block.Checksum](block.State, (uint)(from - block.Id), (uint)(to - from), bits, (uint)(from - start));
+                if (status != 0)
+                {
+                    return status;
+                }
+            }
+            return 0;
+        }
+        /// <summary>
+        /// IoDispatch probes. Each creates its file system's used-sector state, loads it from the
+        /// volume at first (count sectors long) and, on success, leaves it in block.State.
+        /// </summary>
+        public static int ReadPartitionSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
+        {
+            Buffers.PartitionInfo state = CreateVolumeState();
+            if (state == null)
+            {
+                return -205;
+            }
+            ResetVolumeState(state);
+            int status = RecoverNtfsFile(state, driver, first, count);
+            if (status != 0)
+            {
+                ReleaseVolumeState(state);
+                ReleaseObject(state);
+                return status;
+            }
+            block.State = state;
+            return 0;
+        }
+        public static int ReadVolumeSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
+        {
+            Buffers.Meta state = CreateBitmapState();
+            if (state == null)
+            {
+                return -205;
+            }
+            ResetBitmapState(state);
+            int status = LoadUpcaseTable(state, driver, first, count);
+            if (status != 0)
+            {
+                ReleaseBitmapState(state);
+                ReleaseObject(state);
+                return status;
+            }
+            block.State = state;
+            return 0;
+        }
+        public static int ReadSessionSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
+        {
+            Buffers.TagInfo state = CreateChainHandle();
+            if (state == null)
+            {
+                return -205;
+            }
+            ResetChainHandle(state);
+            int status = OpenChainHandle(state, driver, first, count);
+            if (status != 0)
+            {
+                ReleaseChainHandle(state);
+                ReleaseObject(state);
+                return status;
+            }
+            block.State = state;
+            return 0;
+        }
+        /// <summary>
+        /// XFS probe. Shares its name with the NFD-r0 sector reader, which takes a Splitter.
+        /// </summary>
+        public static int ReadFileSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
+        {
+            Buffers.SectorInfo state = CreateChainState2();
+            if (state == null)
+            {
+                return -205;
+            }
+            ResetChainState(state);
+            int status = LoadChain(state, driver, first, count);
+            if (status != 0)
+            {
+                ReleaseChainState(state);
+                ReleaseObject(state);
+                return status;
+            }
+            block.State = state;
+            return 0;
+        }
+        public static int ReadNodeSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
+        {
+            Buffers.Descriptor state = CreateChainState();
+            if (state == null)
+            {
+                return -205;
+            }
+            ResetChainState(state);
+            int status = ExtendChain(state, driver, first, count);
+            if (status != 0)
+            {
+                ReleaseChainState(state);
+                ReleaseObject(state);
+                return status;
+            }
+            block.State = state;
+            return 0;
+        }
+        /// <summary>
+        /// The DiskGeometry kind is not supported: BeginUpdate always refuses it with -216.
+        /// </summary>
+        public static int ReadGeometrySectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
+        {
+            Buffers.DiskGeometry state = CreateSession2();
+            if (state == null)
+            {
+                return -205;
+            }
+            PrepareSession(state);
+            int status = BeginUpdate(state, driver, first, count);
+            if (status != 0)
+            {
+                FinishSession(state);
+                ReleaseObject(state);
+                return status;
+            }
+            block.State = state;
+            return 0;
+        }
+        /// <summary>
+        /// HFS+ probe (file-system code 6). Checks the volume header signature 'H+' or 'HX' at byte
+        /// 1024 and loads the allocation bitmap from the allocation file's first eight extents.
+        /// Generation keeps the sectors per allocation block; blocks the bitmap does not cover
+        /// stay marked as used.
+        /// </summary>
+        public static int ReadControllerSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
+        {
+            Buffers.BufferPointer header = new Buffers.BufferPointer(512u);
+            long volume = first * 512L;
+            int status = ReadFromDriver(driver, volume + 1024L, 512u, header);
+            if (status != 0)
+            {
+                return status;
+            }
+            uint signature = ((uint)header[0] << 8) | header[1];
+            if (signature != 0x482B && signature != 0x4858)
+            {
+                return -212;
+            }
+            uint blockSize = ReadBigEndianAt(header, 40);
+            uint totalBlocks = ReadBigEndianAt(header, 44);
+            if (blockSize < 512 || IsPowerOfTwo(blockSize) == 0 || totalBlocks == 0)
+            {
+                return -212;
+            }
+            uint sectorsPerBlock = blockSize / 512;
+            ulong blocks = ((ulong)count + sectorsPerBlock - 1) / sectorsPerBlock;
+            if (blocks < totalBlocks)
+            {
+                blocks = totalBlocks;
+            }
+            uint bytes = (uint)((blocks + 7) / 8);
+            Buffers.ControllerState state = new Buffers.ControllerState();
+            state.Generation = sectorsPerBlock;
+            try
+            {
+                state.Data = new Buffers.BufferPointer(bytes);
+            }
+            catch (System.Exception)
+            {
+                return -205;
+            }
+            Buffers.BufferPointer.Fill(state.Data, 0xFF, (int)bytes);
+            // Allocation file fork: logical size at 112, extents (start block, block count) at 128.
+            ulong remaining = ((ulong)ReadBigEndianAt(header, 112) << 32) | ReadBigEndianAt(header, 116);
+            if (remaining > bytes)
+            {
+                remaining = bytes;
+            }
+            uint position = 0;
+            for (int extent = 0; extent < 8 && remaining > 0; extent++)
+            {
+                uint startBlock = ReadBigEndianAt(header, 128 + extent * 8);
+                uint blockCount = ReadBigEndianAt(header, 132 + extent * 8);
+                if (blockCount == 0)
+                {
+                    break;
+                }
+                uint chunk = (uint)System.Math.Min((ulong)blockCount * blockSize, remaining);
+                Buffers.BufferPointer target = Buffers.BufferPointer.Add(ref state.Data, (int)position);
+                status = ReadFromDriver(driver, volume + (long)startBlock * blockSize, chunk, target);
+                if (status != 0)
+                {
+                    ReleaseControllerState(state);
+                    return status;
+                }
+                position = position + chunk;
+                remaining = remaining - chunk;
+            }
+            block.State = state;
+            return 0;
+        }
+        public static void ReleaseControllerState(Buffers.ControllerState state)
+        {
+            if (Buffers.BufferPointer.AreNotEqual(state.Data, null))
+            {
+                ReleaseBuffer(state.Data);
+            }
+            state.Data = Buffers.BufferPointer.FromValue(null);
+            state.Generation = 0;
+        }
+        /// <summary>
+        /// Used-sector bits for count sectors from sector first of an HFS+ volume, written from bit
+        /// bitOffset. The HFS+ bitmap is most significant bit first, one bit per allocation block.
+        /// </summary>
+        public static int TransferControllerRange(Buffers.ControllerState state, uint first, uint count, Buffers.BufferPointer bits, uint bitOffset)
+        {
+            Buffers.BytePointer map = Buffers.BufferPointer.ToBytePointer(ref state.Data);
+            for (uint index = 0; index < count; index = index + 1)
+            {
+                uint allocationBlock = (first + index) / state.Generation;
+                SetBit(bitOffset + index, bits, TestBitReversed(allocationBlock, map));
+            }
+            return 0;
+        }
+        private static uint ReadBigEndianAt(Buffers.BufferPointer data, int offset)
+        {
+            return ((uint)data[offset] << 24) | ((uint)data[offset + 1] << 16) | ((uint)data[offset + 2] << 8) | data[offset + 3];
         }
     }
 }

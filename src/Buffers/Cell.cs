@@ -1,0 +1,9 @@
+namespace Buffers
+{
+    /// <summary>
+    /// Element of NodeCursor; it carries no data of its own.
+    /// </summary>
+    internal struct Cell
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Buffers
+{
+    /// <summary>
+    /// Element of ChunkCursor2; it carries no data of its own.
+    /// </summary>
+    internal struct Chunk2
+    {
+    }
+}

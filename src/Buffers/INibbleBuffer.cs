@@ -1,0 +1,10 @@
+namespace Buffers
+{
+    /// <summary>
+    /// A byte store that can hand out its backing array for block copies.
+    /// </summary>
+    internal interface INibbleBuffer
+    {
+        System.Array ToArray();
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using App.Bytes;
+
+namespace Buffers
+{
+    /// <summary>
+    /// Where a volume's B-tree file lies: the partition start (Tag, in 512-byte sectors), the
+    /// allocation block size in bytes and the file's extents.
+    /// </summary>
+    internal class ObjectTable
+    {
+        public long Tag;
+        public uint BlockSize;
+        public ObjectSegment Extents;
+
+        public static ObjectTable Identity(ObjectTable table)
+        {
+            return table;
+        }
+    }
+}

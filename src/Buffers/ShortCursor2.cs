@@ -1,0 +1,33 @@
+namespace Buffers
+{
+    /// <summary>
+    /// Read-only pointer to 16-bit little-endian values in a NibbleSource. Offset is in bytes;
+    /// element i sits at Offset + 2*i.
+    /// </summary>
+    internal struct ShortCursor2
+    {
+        public NibbleSource Source;
+        public int Offset;
+
+        public ShortCursor2(NibbleSource source, int offset)
+        {
+            this.Source = source;
+            this.Offset = offset;
+        }
+
+        public static ShortCursor2 FromRaw(ref BytePointer pointer)
+        {
+            ShortCursor2 cursor = new ShortCursor2(pointer.Buffer, pointer.Offset);
+            return cursor;
+        }
+
+        public ushort this[int index]
+        {
+            get
+            {
+                ushort num = this.Source.GetByte(this.Offset + index * 2);
+                return num;
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace Buffers
+{
+    /// <summary>
+    /// Read-only twin of BufferCursor3: a byte position in a NibbleSource plus the row stride.
+    /// </summary>
+    internal struct StridedView
+    {
+        public NibbleSource Origin;
+        public int Offset;
+        public int Stride;
+
+        public StridedView(NibbleSource origin, int offset, int stride)
+        {
+            this.Origin = origin;
+            this.Offset = offset;
+            this.Stride = stride;
+        }
+    }
+}

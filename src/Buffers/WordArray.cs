@@ -1,0 +1,28 @@
+using System;
+using App.Bytes;
+
+namespace Buffers
+{
+    /// <summary>
+    /// Source view over a Word for the big-endian Convert* helpers in ByteSearch.5.cs.
+    /// </summary>
+    internal struct WordArray
+    {
+        public Word Target;
+
+        public WordArray(Word target)
+        {
+            this.Target = target;
+        }
+
+        public static WordArray FromWord(Word target)
+        {
+            return new WordArray(target);
+        }
+
+        public static BufferPointer ToBuffer(WordArray view)
+        {
+            return view.Target.Buffer;
+        }
+    }
+}
