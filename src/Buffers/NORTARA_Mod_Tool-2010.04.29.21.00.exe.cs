@@ -1186,7 +1186,7 @@ namespace Buffers
 
         public static void CloseReader(object @as)
         {
-            ByteSearch.DisposeImageState((Reader) @as);
+            ByteSearch.ReleaseState((FileContext) @as);
         }
 
         public static void CloseScanner(object @as)
@@ -1272,7 +1272,7 @@ namespace Buffers
 
         public static void GetReaderGeometry(object @as, ref DiskGeometry2 by)
         {
-            ByteSearch.GetStateGeometry((Reader) @as, ref by);
+            ByteSearch.GetHeader((FileContext) @as, ref by);
         }
 
         public static void GetScannerGeometry(object @as, ref DiskGeometry2 by)
@@ -1359,7 +1359,7 @@ namespace Buffers
 
         public static int ReadFromReader(object @as, long by, uint @do, BufferPointer hn)
         {
-            int @if = ByteSearch.ReadStateBytes((Reader) @as, by, @do, hn);
+            int @if = ByteSearch.ReadBytes((FileContext) @as, by, @do, hn);
             return @if;
         }
 

@@ -697,7 +697,7 @@ namespace App.Bytes
             }
 
             sec.Entries.ReadHeader(ref header);
-            if (header.Flags != 65536u)
+            if (header.Flags != 0x00020000u && header.Flags != 0x00010000u)
             {
                 CloseRedoImage(sec);
                 return -206;
@@ -709,8 +709,8 @@ namespace App.Bytes
             sec.Length = DivideRoundUpUInt32(entry.Kind, 512u);
             sec.Entries.ReadEntry(ref entry);
             ulong num = (ulong)sec.Capacity * (ulong)entry.Id * 512uL;
-            sec.Entries.ReadEntry(ref entry);
-            if (entry.Timestamp > num || num / 2uL >= entry.Timestamp)
+            ulong diskSize = GetRedoDiskSize(sec);
+            if (diskSize > num || num / 2uL >= diskSize)
             {
                 CloseRedoImage(sec);
                 return -206;
@@ -768,11 +768,28 @@ namespace App.Bytes
 
             sec.Reserved = uint.MaxValue;
             sec.Header.SectorSize = 512u;
-            sec.Entries.ReadEntry(ref entry);
-            sec.Header.TotalSectors = (uint)(entry.Timestamp / 512uL);
+            sec.Header.TotalSectors = (uint)(GetRedoDiskSize(sec) / 512uL);
             sec.Header.Heads = 16u;
             sec.Header.SectorsPerTrack = 63u;
             return 0;
+        }
+
+        /// <summary>
+        /// Disk size in bytes. Header version 2 has a 32-bit timestamp before the 64-bit size
+        /// (at 0x58); version 1 has the size right after the extent size (at 0x54).
+        /// </summary>
+        public static ulong GetRedoDiskSize(PageWriter sec)
+        {
+            HeaderRecord4 header = default(HeaderRecord4);
+            EntryRecord4 entry = default(EntryRecord4);
+            sec.Entries.ReadHeader(ref header);
+            sec.Entries.ReadEntry(ref entry);
+            if (header.Flags == 0x00010000u)
+            {
+                return (ulong)entry.Size | ((ulong)(uint)entry.Timestamp << 32);
+            }
+
+            return entry.Timestamp;
         }
 
         public static void GetRedoGeometry(PageWriter sec, ref DiskGeometry2 hdr)
@@ -1022,7 +1039,8 @@ namespace App.Bytes
                 return -206;
             }
 
-            if (sec.Entries.Kind != 1u)
+            // Version 1 headers give the size as pages; version 2 adds the disk size at byte 16.
+            if (sec.Entries.Kind != 1u && sec.Entries.Kind != 2u)
             {
                 CloseGrowingImage(sec);
                 return -206;
@@ -1080,6 +1098,19 @@ namespace App.Bytes
             }
 
             sec.Header.TotalSectors = sec.Entries.Count / 512u * sec.Entries.Size;
+            if (sec.Entries.Kind == 2u)
+            {
+                UIntPointer disk = sec.Entries.Payload;
+                ulong diskSize = (ulong)disk[0] | ((ulong)disk[1] << 32);
+                if (diskSize / 512uL > sec.Header.TotalSectors)
+                {
+                    CloseGrowingImage(sec);
+                    return -206;
+                }
+
+                sec.Header.TotalSectors = (uint)(diskSize / 512uL);
+            }
+
             sec.Header.Heads = 16u;
             sec.Header.SectorsPerTrack = 63u;
             sec.Header.SectorSize = 512u;

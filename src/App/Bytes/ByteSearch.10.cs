@@ -687,6 +687,11 @@ internal partial class ByteSearch {
 
 		if (src == null || dst == null)
 			return uint.MaxValue;
+		/* Mono's CJK decoders do not always report bad bytes, so check them first. */
+		for (uint k = 0; k < 5; k++) {
+			if (GetEncodingName (k) == from && ValidateSequence (sd.Bytes, sd.ByteLength, k) == 0)
+				return uint.MaxValue;
+		}
 		try {
 			b = System.Text.Encoding.Convert (src, dst, sd.ToByteArray ());
 		} catch (ArgumentException) {

@@ -502,7 +502,7 @@ namespace App.Bytes
 						}
 						if (result == 0)
 						{
-							uint clustersPerBlock = 0u;
+							uint sectorsPerBlock = 0u;
 							uint indexFlags = 0u;
 							uint blockCount = 0u;
 							uint bitmapLength = 0u;
@@ -546,7 +546,7 @@ namespace App.Bytes
 											}
 											if (attribute.GetSlot().SequenceNumber == 144u)
 											{
-												result = ReadIndexRoot(attribute, header, recordSize, ref indexFlags, ref indexRoot, ref clustersPerBlock);
+												result = ReadIndexRoot(attribute, header, recordSize, ref indexFlags, ref indexRoot, ref sectorsPerBlock);
 												if (result != 0)
 												{
 													break;
@@ -554,7 +554,7 @@ namespace App.Bytes
 											}
 											else if (attribute.GetSlot().SequenceNumber == 160u)
 											{
-												result = ReadIndexAllocation(tag, startSector, attribute, header, sectorsPerCluster, recordSize, clustersPerBlock, ref indexData, ref blockCount);
+												result = ReadIndexAllocation(tag, startSector, attribute, header, sectorsPerCluster, recordSize, sectorsPerBlock, ref indexData, ref blockCount);
 												if (result != 0)
 												{
 													break;
@@ -576,7 +576,7 @@ namespace App.Bytes
 									}
 									else
 									{
-										result = ReadAttributeFromRecord(tag, startSector, sectorsPerCluster, recordSize, runs, runCount, reference, listEntry.GetRecords().AttributeType, ref indexFlags, ref indexRoot, ref clustersPerBlock, clustersPerBlock, ref indexData, ref blockCount, ref bitmap, ref bitmapLength);
+										result = ReadAttributeFromRecord(tag, startSector, sectorsPerCluster, recordSize, runs, runCount, reference, listEntry.GetRecords().AttributeType, ref indexFlags, ref indexRoot, ref sectorsPerBlock, sectorsPerBlock, ref indexData, ref blockCount, ref bitmap, ref bitmapLength);
 										if (result != 0)
 										{
 											break;
@@ -596,7 +596,7 @@ namespace App.Bytes
 									{
 										if (attribute.GetSlot().SequenceNumber == 144u)
 										{
-											result = ReadIndexRoot(attribute, header, recordSize, ref indexFlags, ref indexRoot, ref clustersPerBlock);
+											result = ReadIndexRoot(attribute, header, recordSize, ref indexFlags, ref indexRoot, ref sectorsPerBlock);
 											if (result != 0)
 											{
 												break;
@@ -604,7 +604,7 @@ namespace App.Bytes
 										}
 										else if (attribute.GetSlot().SequenceNumber == 160u)
 										{
-											result = ReadIndexAllocation(tag, startSector, attribute, header, sectorsPerCluster, recordSize, clustersPerBlock, ref indexData, ref blockCount);
+											result = ReadIndexAllocation(tag, startSector, attribute, header, sectorsPerCluster, recordSize, sectorsPerBlock, ref indexData, ref blockCount);
 											if (result != 0)
 											{
 												break;
@@ -632,7 +632,7 @@ namespace App.Bytes
 								uint blockSectors;
 								if (indexFlags == 1u)
 								{
-									blockSectors = sectorsPerCluster * clustersPerBlock;
+									blockSectors = sectorsPerBlock;
 								}
 								else
 								{
@@ -672,7 +672,7 @@ namespace App.Bytes
 			return result;
 		}
 
-		public static int ReadAttributeFromRecord(Tag tag, uint startSector, uint sectorsPerCluster, uint recordSize, ItemSpan runs, uint runCount, ulong recordNumber, uint attributeType, ref uint indexFlags, ref BytePointer indexRoot, ref uint clustersPerBlock, uint blockClusters, ref BufferPointer indexData, ref uint blockCount, ref BufferPointer bitmap, ref uint bitmapLength)
+		public static int ReadAttributeFromRecord(Tag tag, uint startSector, uint sectorsPerCluster, uint recordSize, ItemSpan runs, uint runCount, ulong recordNumber, uint attributeType, ref uint indexFlags, ref BytePointer indexRoot, ref uint sectorsPerBlock, uint blockSectorCount, ref BufferPointer indexData, ref uint blockCount, ref BufferPointer bitmap, ref uint bitmapLength)
 		{
 			BufferPointer record = BufferPointer.FromValue(null);
 			EntryList header = default(EntryList);
@@ -719,11 +719,11 @@ namespace App.Bytes
 							{
 								if (attribute.GetSlot().SequenceNumber == 144u)
 								{
-									result = ReadIndexRoot(attribute, header, recordSize, ref indexFlags, ref indexRoot, ref clustersPerBlock);
+									result = ReadIndexRoot(attribute, header, recordSize, ref indexFlags, ref indexRoot, ref sectorsPerBlock);
 								}
 								else if (attribute.GetSlot().SequenceNumber == 160u)
 								{
-									result = ReadIndexAllocation(tag, startSector, attribute, header, sectorsPerCluster, recordSize, blockClusters, ref indexData, ref blockCount);
+									result = ReadIndexAllocation(tag, startSector, attribute, header, sectorsPerCluster, recordSize, blockSectorCount, ref indexData, ref blockCount);
 								}
 								else if (attribute.GetSlot().SequenceNumber == 176u)
 								{
@@ -803,7 +803,7 @@ namespace App.Bytes
 			return result;
 		}
 
-		public static int ReadIndexRoot(SlotList attribute, EntryList header, uint recordSize, ref uint indexFlags, ref BytePointer indexRoot, ref uint clustersPerBlock)
+		public static int ReadIndexRoot(SlotList attribute, EntryList header, uint recordSize, ref uint indexFlags, ref BytePointer indexRoot, ref uint sectorsPerBlock)
 		{
 			uint runCount = 0u;
 			int result;
@@ -825,7 +825,7 @@ namespace App.Bytes
 				indexFlags = entries.GetEntries().IndexFlags;
 				BytePointer entriesStart = EntryList2.ToPointer(entries);
 				indexRoot = entriesStart;
-				clustersPerBlock = rootHeader.GetBlock().Flags;
+				sectorsPerBlock = rootHeader.GetBlock().IndexBlockSize / 512u;
 				result = 0;
 			}
 			else
@@ -1117,9 +1117,9 @@ namespace App.Bytes
 		/// sequence applied; a block that fails keeps a cleared signature so the walk rejects it.
 		/// blockCount is the number of index blocks.
 		/// </summary>
-		public static int ReadIndexAllocation(Tag tag, uint startSector, SlotList attribute, EntryList header, uint sectorsPerCluster, uint recordSize, uint clustersPerBlock, ref BufferPointer indexData, ref uint blockCount)
+		public static int ReadIndexAllocation(Tag tag, uint startSector, SlotList attribute, EntryList header, uint sectorsPerCluster, uint recordSize, uint sectorsPerBlock, ref BufferPointer indexData, ref uint blockCount)
 		{
-			if (attribute.GetSlot().Flags == 0 || clustersPerBlock == 0u)
+			if (attribute.GetSlot().Flags == 0 || sectorsPerBlock == 0u)
 			{
 				return -213;
 			}
@@ -1131,7 +1131,7 @@ namespace App.Bytes
 			}
 			BytePointer attributeStart = SlotList.ToGraph(attribute);
 			BlockList nonresident = BlockList.FromGraph(BytePointer.Add(ref attributeStart, (int)PacketHeader.HeaderSize()));
-			uint blockBytes = clustersPerBlock * sectorsPerCluster * 512u;
+			uint blockBytes = sectorsPerBlock * 512u;
 			if (nonresident.GetBlock().StartVcn == 0uL)
 			{
 				ulong allocated = nonresident.GetBlock().AllocatedSize;
@@ -1305,7 +1305,28 @@ namespace App.Bytes
 		public static int ReadFileData(TableDescriptor state, ulong recordNumber, ElementSegment segment, ref ulong count)
 		{
 			count = 0uL;
-			return ReadFileRecord(state.Schema, state.RowCount, state.ColumnCount, state.PageSize, state.Layout, state.Revision, recordNumber, segment, ref count);
+			int result = ReadFileRecord(state.Schema, state.RowCount, state.ColumnCount, state.PageSize, state.Layout, state.Revision, recordNumber, segment, ref count);
+			if (result != 0 || ElementSegment.IsEqual(segment, null))
+			{
+				return result;
+			}
+			// The size in an index entry can be stale, so files take it from their own $DATA.
+			Metadata probe = CreateRunState();
+			for (ulong index = 0uL; index < count; index += 1uL)
+			{
+				ref Descriptor3 item = ref segment.Items[segment.Offset + (int)index];
+				if ((item.Count & 0x10000000u) != 0u)
+				{
+					continue;
+				}
+				InitRunState(state, probe);
+				if (OpenAttributeStream(state, probe, item.Reserved) == 0)
+				{
+					item.Length = probe.Stream.DataSize;
+				}
+				ReleaseRunState(state, probe);
+			}
+			return 0;
 		}
 
 		/// <summary>

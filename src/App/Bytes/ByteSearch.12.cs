@@ -591,6 +591,9 @@ internal partial class ByteSearch
 		long fileLength = 0;
 		LargeRecord header = new LargeRecord();
 		BytePointer  signature = BytePointer.FromString("WithoutFreeSpace");
+		BytePointer  signatureExt = BytePointer.FromString("WithouFreSpacExt");
+		// Map entries count sectors, or whole blocks with the newer signature.
+		byte  blockEntries = 0;
 		if (TryOpenFile( path, mode, ref state.File ) == 0)
 		{
 			ReleaseState( state );
@@ -607,8 +610,12 @@ internal partial class ByteSearch
 		// The first 16 bytes of the header must equal the signature string.
 		if (BytePointer.Compare( ref magicBytes, ref signature, 16 ) != 0)
 		{
-			ReleaseState( state );
-			return -206 ;
+			if (BytePointer.Compare( ref magicBytes, ref signatureExt, 16 ) != 0)
+			{
+				ReleaseState( state );
+				return -206 ;
+			}
+			blockEntries = 1;
 		}
 		// A zero sector count, heads, or third slot would give an empty disk or a division by zero
 		// in the cylinder calculation below.
@@ -681,6 +688,15 @@ internal partial class ByteSearch
 			if (state.Cache[(int)index] != 0)
 			{
 				usedBlocks += 1;
+				if (blockEntries != 0)
+				{
+					if ((ulong)state.Cache[(int)index] * (ulong)header.FourthSlot > (ulong)uint.MaxValue)
+					{
+						ReleaseState( state );
+						return -206 ;
+					}
+					state.Cache[(int)index] = state.Cache[(int)index] * header.FourthSlot;
+				}
 			}
 			index += 1;
 		}

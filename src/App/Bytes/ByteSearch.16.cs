@@ -267,8 +267,10 @@ namespace App.Bytes
 					}
 					else
 					{
-						// Extent kind 0 must carry an embedded descriptor (offset 1); every other
-						// kind must have none (offset 0).
+						// Extent kind 0 must carry an embedded descriptor (offset 1). Other kinds
+						// take their descriptor from its own file: their extents usually have
+						// none (offset 0), but one that only reserves the area (qemu-img writes
+						// offset 1 into every sparse extent) is read the same way.
 						bool flag4 = extentKind == 0u;
 						if (flag4)
 						{
@@ -280,7 +282,7 @@ namespace App.Bytes
 						}
 						else
 						{
-							bool flag6 = handle.Header.DescriptorOffset != 0u;
+							bool flag6 = handle.Header.DescriptorOffset != 0u && handle.Header.DescriptorOffset != 1u;
 							if (flag6)
 							{
 								return ByteSearch.FailLoad(handle, backupTable, -206);
@@ -906,8 +908,10 @@ namespace App.Bytes
 								bool flag10 = ByteSearch.ParseDescriptor(ref header, ref text) == 0;
 								if (flag10)
 								{
+									// Text that is no usable descriptor means the file is not a
+									// VMDK, so the format search goes on (-206, not -202).
 									ByteSearch.ReleaseBuffer(data);
-									result = -202;
+									result = -206;
 								}
 								else
 								{
@@ -1479,34 +1483,34 @@ namespace App.Bytes
 			{
 				Record64Span.ExtractRecord(target).CopyFrom(Record64Array.ExtractRecord(source));
 			}
-			target.GetRecordCopy().Field01 = ByteSearch.SwapUInt32(source.GetRecord().Field01);
-			target.GetRecordCopy().Field02 = ByteSearch.SwapUInt32(source.GetRecord().Field02);
-			target.GetRecordCopy().Field03 = ByteSearch.SwapUInt32(source.GetRecord().Field03);
-			target.GetRecordCopy().Field04 = ByteSearch.SwapUInt32(source.GetRecord().Field04);
+			target.GetRecordCopy().Word0 = ByteSearch.SwapUInt32(source.GetRecord().Word0);
+			target.GetRecordCopy().Word4 = ByteSearch.SwapUInt32(source.GetRecord().Word4);
+			target.GetRecordCopy().Word8 = ByteSearch.SwapUInt32(source.GetRecord().Word8);
+			target.GetRecordCopy().Word12 = ByteSearch.SwapUInt32(source.GetRecord().Word12);
 			uint index = 0u;
 			while (index < 2u)
 			{
-				UIntPointer sourceValues = source.GetRecord().Field05;
-				UIntPointer targetValues = target.GetRecordCopy().Field05;
+				UIntPointer sourceValues = source.GetRecord().Segment16;
+				UIntPointer targetValues = target.GetRecordCopy().Segment16;
 				targetValues[(int)index] = ByteSearch.SwapUInt32(sourceValues[(int)index]);
 				index += 1u;
 			}
-			target.GetRecordCopy().Field06 = ByteSearch.SwapUInt32(source.GetRecord().Field06);
+			target.GetRecordCopy().Word24 = ByteSearch.SwapUInt32(source.GetRecord().Word24);
 			index = 0u;
 			while (index < 2u)
 			{
-				UIntPointer sourceValues2 = source.GetRecord().Field07;
-				UIntPointer targetValues2 = target.GetRecordCopy().Field07;
+				UIntPointer sourceValues2 = source.GetRecord().Segment28;
+				UIntPointer targetValues2 = target.GetRecordCopy().Segment28;
 				targetValues2[(int)index] = ByteSearch.SwapUInt32(sourceValues2[(int)index]);
 				index += 1u;
 			}
-			target.GetRecordCopy().Field08 = ByteSearch.SwapUInt32(source.GetRecord().Field08);
-			target.GetRecordCopy().Field09 = ByteSearch.SwapUInt32(source.GetRecord().Field09);
-			target.GetRecordCopy().Field10 = ByteSearch.SwapUInt32(source.GetRecord().Field10);
-			target.GetRecordCopy().Field11 = ByteSearch.SwapUInt32(source.GetRecord().Field11);
-			target.GetRecordCopy().Field12 = ByteSearch.SwapUInt32(source.GetRecord().Field12);
-			target.GetRecordCopy().Field13 = ByteSearch.SwapUInt32(source.GetRecord().Field13);
-			target.GetRecordCopy().Field14 = ByteSearch.SwapUInt32(source.GetRecord().Field14);
+			target.GetRecordCopy().Word36 = ByteSearch.SwapUInt32(source.GetRecord().Word36);
+			target.GetRecordCopy().Word40 = ByteSearch.SwapUInt32(source.GetRecord().Word40);
+			target.GetRecordCopy().Word44 = ByteSearch.SwapUInt32(source.GetRecord().Word44);
+			target.GetRecordCopy().Word48 = ByteSearch.SwapUInt32(source.GetRecord().Word48);
+			target.GetRecordCopy().Word52 = ByteSearch.SwapUInt32(source.GetRecord().Word52);
+			target.GetRecordCopy().Word56 = ByteSearch.SwapUInt32(source.GetRecord().Word56);
+			target.GetRecordCopy().Word60 = ByteSearch.SwapUInt32(source.GetRecord().Word60);
 		}
 
 		public static void CopyPartHeader(Record16Array source, Record16Span target)
@@ -1517,11 +1521,11 @@ namespace App.Bytes
 			{
 				Record16Span.ExtractRecord(target).CopyFrom(Record16Array.ExtractRecord(source));
 			}
-			target.GetRecord().Field01 = ByteSearch.SwapUInt32(source.GetRecord().Field01);
-			target.GetRecord().Field02 = ByteSearch.SwapUInt16(source.GetRecord().Field02);
-			target.GetRecord().Field03 = ByteSearch.SwapUInt16(source.GetRecord().Field03);
-			target.GetRecord().Field04 = ByteSearch.SwapUInt32(source.GetRecord().Field04);
-			target.GetRecord().Field05 = ByteSearch.SwapUInt32(source.GetRecord().Field05);
+			target.GetRecord().Word0 = ByteSearch.SwapUInt32(source.GetRecord().Word0);
+			target.GetRecord().Half4 = ByteSearch.SwapUInt16(source.GetRecord().Half4);
+			target.GetRecord().Half6 = ByteSearch.SwapUInt16(source.GetRecord().Half6);
+			target.GetRecord().Word8 = ByteSearch.SwapUInt32(source.GetRecord().Word8);
+			target.GetRecord().Word12 = ByteSearch.SwapUInt32(source.GetRecord().Word12);
 		}
 
 		public static void CopyTableHeader(Record44Array source, Record44Span target)
@@ -1532,22 +1536,22 @@ namespace App.Bytes
 			{
 				Record44Span.ExtractRecord(target).CopyFrom(Record44Array.ExtractRecord(source));
 			}
-			target.GetRecord().Field01 = ByteSearch.SwapUInt32(source.GetRecord().Field01);
-			target.GetRecord().Field02 = ByteSearch.SwapUInt32(source.GetRecord().Field02);
-			target.GetRecord().Field03 = ByteSearch.SwapUInt32(source.GetRecord().Field03);
-			target.GetRecord().Field04 = ByteSearch.SwapUInt32(source.GetRecord().Field04);
-			target.GetRecord().Field05 = ByteSearch.SwapUInt32(source.GetRecord().Field05);
-			target.GetRecord().Field06 = ByteSearch.SwapUInt32(source.GetRecord().Field06);
-			target.GetRecord().Field07 = ByteSearch.SwapUInt32(source.GetRecord().Field07);
-			target.GetRecord().Field08 = ByteSearch.SwapUInt32(source.GetRecord().Field08);
-			target.GetRecord().Field09 = ByteSearch.SwapUInt32(source.GetRecord().Field09);
-			target.GetRecord().Field10 = ByteSearch.SwapUInt32(source.GetRecord().Field10);
-			// The 64 entries of Field11 are copied without swapping.
+			target.GetRecord().Word0 = ByteSearch.SwapUInt32(source.GetRecord().Word0);
+			target.GetRecord().Word4 = ByteSearch.SwapUInt32(source.GetRecord().Word4);
+			target.GetRecord().Word8 = ByteSearch.SwapUInt32(source.GetRecord().Word8);
+			target.GetRecord().Word12 = ByteSearch.SwapUInt32(source.GetRecord().Word12);
+			target.GetRecord().Word16 = ByteSearch.SwapUInt32(source.GetRecord().Word16);
+			target.GetRecord().Word20 = ByteSearch.SwapUInt32(source.GetRecord().Word20);
+			target.GetRecord().Word24 = ByteSearch.SwapUInt32(source.GetRecord().Word24);
+			target.GetRecord().Word28 = ByteSearch.SwapUInt32(source.GetRecord().Word28);
+			target.GetRecord().Word32 = ByteSearch.SwapUInt32(source.GetRecord().Word32);
+			target.GetRecord().Word36 = ByteSearch.SwapUInt32(source.GetRecord().Word36);
+			// The 64 entries of Segment40 are copied without swapping.
 			uint index = 0u;
 			while (index < 64u)
 			{
-				UIntPointer sourceValues = source.GetRecord().Field11;
-				UIntPointer targetValues = target.GetRecord().Field11;
+				UIntPointer sourceValues = source.GetRecord().Segment40;
+				UIntPointer targetValues = target.GetRecord().Segment40;
 				targetValues[(int)index] = sourceValues[(int)index];
 				index += 1u;
 			}
@@ -1577,41 +1581,41 @@ namespace App.Bytes
 			{
 				RecordHandle6.ToRecord(target).CopyFrom(RecordRef3.ToRecord(source));
 			}
-			target.GetRecord().Field01 = ByteSearch.SwapUInt16(source.GetRecord().Field01);
-			target.GetRecord().Field02 = ByteSearch.SwapUInt16(source.GetRecord().Field02);
-			target.GetRecord().Field03 = ByteSearch.SwapUInt16(source.GetRecord().Field03);
-			target.GetRecord().Field04 = ByteSearch.SwapUInt32(source.GetRecord().Field04);
-			target.GetRecord().Field05 = ByteSearch.SwapUInt32(source.GetRecord().Field05);
-			target.GetRecord().Field06 = ByteSearch.SwapUInt32(source.GetRecord().Field06);
-			target.GetRecord().Field07 = ByteSearch.SwapUInt16(source.GetRecord().Field07);
-			target.GetRecord().Field08 = ByteSearch.SwapUInt16(source.GetRecord().Field08);
+			target.GetRecord().FirstWord = ByteSearch.SwapUInt16(source.GetRecord().FirstWord);
+			target.GetRecord().SecondWord = ByteSearch.SwapUInt16(source.GetRecord().SecondWord);
+			target.GetRecord().ThirdWord = ByteSearch.SwapUInt16(source.GetRecord().ThirdWord);
+			target.GetRecord().Timestamp = ByteSearch.SwapUInt32(source.GetRecord().Timestamp);
+			target.GetRecord().Checksum = ByteSearch.SwapUInt32(source.GetRecord().Checksum);
+			target.GetRecord().Length = ByteSearch.SwapUInt32(source.GetRecord().Length);
+			target.GetRecord().Count = ByteSearch.SwapUInt16(source.GetRecord().Count);
+			target.GetRecord().Extra = ByteSearch.SwapUInt16(source.GetRecord().Extra);
 			PairView targetFirst = default(PairView);
-			target.GetRecord().ReadFirstPair(ref targetFirst);
+			target.GetRecord().ReadLink(ref targetFirst);
 			PairHandle2 firstHandle = PairHandle2.FromPair(PairView.Identity(targetFirst));
 			PairView sourceFirst = default(PairView);
-			source.GetRecord().ReadFirstPair(ref sourceFirst);
+			source.GetRecord().ReadLink(ref sourceFirst);
 			ByteSearch.CopyTableEntry(RecordArray2.FromRecord(PairView.Identity(sourceFirst)), firstHandle);
 			PairView targetSecond = default(PairView);
-			target.GetRecord().ReadSecondPair(ref targetSecond);
+			target.GetRecord().ReadParent(ref targetSecond);
 			PairHandle2 secondHandle = PairHandle2.FromPair(PairView.Identity(targetSecond));
 			PairView sourceSecond = default(PairView);
-			source.GetRecord().ReadSecondPair(ref sourceSecond);
+			source.GetRecord().ReadParent(ref sourceSecond);
 			ByteSearch.CopyTableEntry(RecordArray2.FromRecord(PairView.Identity(sourceSecond)), secondHandle);
 			PairView targetThird = default(PairView);
-			target.GetRecord().ReadThirdPair(ref targetThird);
+			target.GetRecord().ReadTail(ref targetThird);
 			PairHandle2 thirdHandle = PairHandle2.FromPair(PairView.Identity(targetThird));
 			PairView sourceThird = default(PairView);
-			source.GetRecord().ReadThirdPair(ref sourceThird);
+			source.GetRecord().ReadTail(ref sourceThird);
 			ByteSearch.CopyTableEntry(RecordArray2.FromRecord(PairView.Identity(sourceThird)), thirdHandle);
-			target.GetRecord().Field09 = ByteSearch.SwapUInt64(source.GetRecord().Field09);
-			target.GetRecord().Field10 = ByteSearch.SwapUInt64(source.GetRecord().Field10);
-			target.GetRecord().Field11 = ByteSearch.SwapUInt32(source.GetRecord().Field11);
-			target.GetRecord().Field12 = ByteSearch.SwapUInt32(source.GetRecord().Field12);
-			target.GetRecord().Field13 = ByteSearch.SwapUInt16(source.GetRecord().Field13);
-			target.GetRecord().Field14 = ByteSearch.SwapUInt32(source.GetRecord().Field14);
-			target.GetRecord().Field15 = ByteSearch.SwapUInt16(source.GetRecord().Field15);
-			target.GetRecord().Field16 = ByteSearch.SwapUInt16(source.GetRecord().Field16);
-			target.GetRecord().Field17 = ByteSearch.SwapUInt32(source.GetRecord().Field17);
+			target.GetRecord().Stamp = ByteSearch.SwapUInt64(source.GetRecord().Stamp);
+			target.GetRecord().Serial = ByteSearch.SwapUInt64(source.GetRecord().Serial);
+			target.GetRecord().Offset = ByteSearch.SwapUInt32(source.GetRecord().Offset);
+			target.GetRecord().Extent = ByteSearch.SwapUInt32(source.GetRecord().Extent);
+			target.GetRecord().Mode = ByteSearch.SwapUInt16(source.GetRecord().Mode);
+			target.GetRecord().Bits = ByteSearch.SwapUInt32(source.GetRecord().Bits);
+			target.GetRecord().Group = ByteSearch.SwapUInt16(source.GetRecord().Group);
+			target.GetRecord().Rank = ByteSearch.SwapUInt16(source.GetRecord().Rank);
+			target.GetRecord().Hash = ByteSearch.SwapUInt32(source.GetRecord().Hash);
 		}
 
 		public static void CopyLeafNode(ShortPairRef source, ShortPairHandle target)
@@ -1638,15 +1642,15 @@ namespace App.Bytes
 			{
 				BlockHandle2.ToView(target).CopyFrom(BlockRef3.ToView(source));
 			}
-			target.GetView().Field01 = ByteSearch.SwapUInt32(source.GetView().Field01);
+			target.GetView().Id = ByteSearch.SwapUInt32(source.GetView().Id);
 			uint index = 0u;
 			while (index < 3u)
 			{
 				ShortPairView targetPair = default(ShortPairView);
-				target.GetView().ReadPair(ref targetPair, (int)index);
+				target.GetView().ReadItem(ref targetPair, (int)index);
 				ShortPairHandle targetHandle = ShortPairHandle.FromView(ShortPairView.Identity(targetPair));
 				ShortPairView sourcePair = default(ShortPairView);
-				source.GetView().ReadPair(ref sourcePair, (int)index);
+				source.GetView().ReadItem(ref sourcePair, (int)index);
 				ByteSearch.CopyLeafNode(ShortPairRef.FromView(ShortPairView.Identity(sourcePair)), targetHandle);
 				index += 1u;
 			}
@@ -1660,7 +1664,7 @@ namespace App.Bytes
 			{
 				RecordView6.RecordOf(target).CopyFrom(RecordArray3.ToRecord(source));
 			}
-			target.GetRecord().Field01 = ByteSearch.SwapUInt64(source.GetRecord().Field01);
+			target.GetRecord().Key = ByteSearch.SwapUInt64(source.GetRecord().Key);
 		}
 	}
 }

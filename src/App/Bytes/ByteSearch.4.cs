@@ -763,7 +763,7 @@ internal partial class ByteSearch {
 
                 BufferPointer br5__ = br.GetExtent2().Bytes;
                 BufferPointer br6__ = ver.LazyData;
-                br6__[(int)fileNameIndex__] = br5__[(int)iName__];
+                br6__[(int)fileNameIndex__] = ToNameCase(br5__[(int)iName__], (byte)(br.GetExtent2().Byte12 & 8));
                 ++fileNameIndex__;
             }
 
@@ -781,7 +781,7 @@ internal partial class ByteSearch {
 
                     BufferPointer ptr18__ = br.GetExtent2().Bytes;
                     BufferPointer ptr19__ = ver.LazyData;
-                    ptr19__[(int)fileNameIndex__] = ptr18__[(int)iExt__ + 8];
+                    ptr19__[(int)fileNameIndex__] = ToNameCase(ptr18__[(int)iExt__ + 8], (byte)(br.GetExtent2().Byte12 & 16));
                     ++fileNameIndex__;
                 }
             }
@@ -802,6 +802,18 @@ internal partial class ByteSearch {
         ver.Length = br.GetExtent2().Word22;
         ver.Tag = br.GetExtent2().Word24;
         ver.Serial = br.GetExtent2().DWord28;
+    }
+
+    // Byte 12 of a short entry: bit 3 marks a lower-case base name, bit 4 a lower-case extension.
+    public static byte ToNameCase(byte ch, byte lower)
+    {
+        byte rc__ = ch;
+        if (lower != 0 && ch >= 65 && ch <= 90)
+        {
+            rc__ = (byte)(ch + 32);
+        }
+
+        return rc__;
     }
 
     public static uint GetNextCluster(VolumeContext reader, uint clusterIndex)

@@ -654,13 +654,13 @@ namespace App.Bytes
         }
         public static int OpenQuaternary(Buffers.Tag tag, Buffers.BytePointer path, byte mode)
         {
-            Buffers.Reader image = CreateImageState();
+            Buffers.FileContext image = CreateState();
             if (image == null)
             {
                 return -205;
             }
-            ResetImageState(image);
-            int status = MountImageIntoState(image, path, mode);
+            ResetState(image);
+            int status = OpenStore(image, path, mode, 0u, null, 0u);
             int result;
             if (status == 0)
             {
@@ -1341,9 +1341,11 @@ namespace App.Bytes
                 entries = allocated;
                 if (!Buffers.EntrySpan.AreEqual((System.ValueType)entries, (System.ValueType)null))
                 {
-                    // The second scan uses the count from the first one. Both scans must see the
-                    // same image.
-                    status = ScanPartitionTable(driver, 0u, 0u, 256u, ref entryCount, entries);
+                    // The second scan uses the count from the first one as its limit and counts
+                    // again from zero. Both scans must see the same image.
+                    uint capacity = entryCount;
+                    entryCount = 0;
+                    status = ScanPartitionTable(driver, 0u, 0u, capacity, ref entryCount, entries);
                     if (status == 0)
                     {
                         // Entries are sorted before blocks are collected.
