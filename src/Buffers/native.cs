@@ -1440,8 +1440,9 @@ namespace Buffers
 
         public static uint GetRecordSize()
         {
-            // Record44 stride and copy length. The last field, Segment40, ends at byte 44.
-            uint size = 44u;
+            // Record44 stride and copy length: the XFS AGI header, whose last field, Segment40, is
+            // the 64-entry unlinked table, so the record ends at byte 40 + 64 * 4 = 296.
+            uint size = 296u;
             return size;
         }
 

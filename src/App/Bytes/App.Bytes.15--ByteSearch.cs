@@ -771,6 +771,26 @@ namespace App.Bytes
             sec.Header.TotalSectors = (uint)(GetRedoDiskSize(sec) / 512uL);
             sec.Header.Heads = 16u;
             sec.Header.SectorsPerTrack = 63u;
+            if (IsRedoUndoable(sec) != 0)
+            {
+                // An undoable redolog holds only the changed sectors. The others come from the
+                // base image, whose name is the redolog's without ".redolog".
+                string text = ToPathString(path);
+                if (text != null && text.EndsWith(".redolog", StringComparison.OrdinalIgnoreCase))
+                {
+                    NativeString basePath = new NativeString(text.Substring(0, text.Length - 8), NativeString.EncodingKind);
+                    if (PathExists(basePath.Bytes) != 0)
+                    {
+                        int status = AttachRedoCatalog(sec, basePath.Bytes);
+                        if (status != 0)
+                        {
+                            CloseRedoImage(sec);
+                            return status;
+                        }
+                    }
+                }
+            }
+
             return 0;
         }
 

@@ -1739,7 +1739,8 @@ namespace App.Bytes
 			// The thread gives the file's parent and name: the key of its file record.
 			Buffers.RecordSlice thread = Buffers.RecordSlice.FromBuffer(output);
 			uint units = thread.NameLength;
-			key.Length = thread.ParentId;
+			uint parentId = thread.ParentId;
+			key.Length = parentId;
 			key.Kind = (ushort)(6u + units * 2u);
 			name.Version = (ushort)units;
 			Buffers.BufferPointer nameTarget = Buffers.BufferPointer.Add(ref key.data, 8);
@@ -1763,7 +1764,7 @@ namespace App.Bytes
 			// The record found must carry exactly the thread's parent and name.
 			Buffers.Page foundName = default(Buffers.Page);
 			found.GetPage(ref foundName);
-			if (found.Length != thread.ParentId || foundName.Version != units)
+			if (found.Length != parentId || foundName.Version != units)
 			{
 				return -206;
 			}

@@ -184,9 +184,12 @@ namespace App.Bytes
                     hasFlags = 1;
                     continue;
                 }
-                // An unknown key is an error here, unlike the stripe segment parser, which has no
-                // such branch.
-                return 0;
+                // Any other "key = value" (newer LVM2 versions add some) is skipped; anything else
+                // is an error here, unlike the stripe segment parser, which has no such branch.
+                if (TrySkipKeyValue(ref text, length) == 0)
+                {
+                    return 0;
+                }
             }
             // Device and status may be absent, but a volume without id, size or extent range
             // cannot be placed, so it is rejected.
@@ -482,6 +485,11 @@ namespace App.Bytes
                         return 0;
                     }
                     hasFlags = 1;
+                    continue;
+                }
+                // Other "key = value" attributes (creation_time, creation_host, ...) are skipped.
+                if (TrySkipKeyValue(ref text, length) != 0)
+                {
                     continue;
                 }
                 // Fixed capacity of four segments. A fifth is rejected before Blocks is indexed.
@@ -834,8 +842,11 @@ namespace App.Bytes
                     hasFlags = 1;
                     continue;
                 }
-                // Any other key in a volume group is an error.
-                return 0;
+                // Any other "key = value" (such as format) is skipped; anything else is an error.
+                if (TrySkipKeyValue(ref text, length) == 0)
+                {
+                    return 0;
+                }
             }
             // Only extent_size is mandatory at this level. It is the unit in which the extent
             // counts of the volumes are expressed.
@@ -1110,6 +1121,25 @@ namespace App.Bytes
             target.GetEntry().Count = ReadUInt32LittleEndian(source.GetEntry().Count);
             target.GetEntry().Ticks = ReadUInt64LittleEndian(source.GetEntry().Ticks);
             target.GetEntry().Hash = ReadUInt64LittleEndian(source.GetEntry().Hash);
+        }
+        /// <summary>
+        /// Skips the "= value" that follows a key this parser does not store. Returns 0, leaving
+        /// text at the next token, when no '=' follows or the value is malformed.
+        /// </summary>
+        public static byte TrySkipKeyValue(ref NativeString text, uint length)
+        {
+            BufferPointer equalsStorage = new BufferPointer(8);
+            NativeString equals = default(NativeString);
+            equals.Bytes = BufferPointer.ToBytePointer(ref equalsStorage);
+            SetFromString(ref equals, "=", length);
+            SkipWhitespaceAndComments(ref text, length);
+            if (text.ByteLength == 0 || CompareBuffers(ref text, ref equals, equals.ByteLength, 0, length) != 0)
+            {
+                return 0;
+            }
+            NativeString value = default(NativeString);
+            byte result = ReadKeyValue(ref text, ref value, length);
+            return result;
         }
         /// <summary>
         /// Takes the key or section name at the start of text: every byte up to a blank, comment,

@@ -1,0 +1,171 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using App.Bytes;
+using Buffers;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// QCOW version 1 (plain, compressed, with a backing file, AES-encrypted) made with qemu-img,
+	/// and Bochs growing redolog and sparse images written here, each holding a FAT floppy.
+	/// </summary>
+	public class BochsQcowTests : IDisposable
+	{
+		readonly string dir;
+		readonly string floppy;
+		readonly byte[] raw;
+
+		public BochsQcowTests()
+		{
+			dir = Path.Combine(Path.GetTempPath(), "bochs-qcow-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			floppy = Path.Combine(dir, "floppy.img");
+			Run("mkfs.fat", "-C \"" + floppy + "\" 1440");
+			File.WriteAllText(Path.Combine(dir, "a.txt"), "qcow and bochs\n");
+			Run("mcopy", "-i \"" + floppy + "\" \"" + Path.Combine(dir, "a.txt") + "\" ::A.TXT");
+			raw = File.ReadAllBytes(floppy);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(dir, true);
+		}
+
+		static void Run(string tool, string arguments)
+		{
+			ProcessStartInfo info = new ProcessStartInfo(File.Exists("/usr/sbin/" + tool) ? "/usr/sbin/" + tool : tool, arguments);
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			info.RedirectStandardError = true;
+			using (Process p = Process.Start(info))
+			{
+				p.StandardOutput.ReadToEnd();
+				string error = p.StandardError.ReadToEnd();
+				p.WaitForExit();
+				Assert.True(p.ExitCode == 0, tool + " failed: " + error);
+			}
+		}
+
+		static BytePointer PathOf(string file)
+		{
+			return new NativeString(file, NativeString.EncodingKind).Bytes;
+		}
+
+		void ReadsBackTheFloppy(Tag tag, uint kind)
+		{
+			Assert.Equal(kind, tag.Kind);
+			byte[] data = new byte[raw.Length];
+			Assert.Equal(0, ByteSearch.ReadFromDriver(tag, 0, (uint)data.Length, new BufferPointer(new ByteArrayMemory(data), 0)));
+			Assert.Equal(raw, data);
+			Cursor cursor = ByteSearch.CreatePending();
+			ByteSearch.ResetPending(cursor);
+			Assert.Equal(0, ByteSearch.AcquireCell(cursor, tag));
+			Assert.Equal(2u, cursor.Blocks[0].Checksum);
+			ByteSearch.ClosePending(cursor);
+			ByteSearch.CloseDriver(tag);
+		}
+
+		int Open(string file, Tag tag)
+		{
+			ByteSearch.ResetDriver(tag);
+			return ByteSearch.ExecuteDefault(tag, PathOf(file), 1);
+		}
+
+		[Fact]
+		public void QcowPlainCompressedAndWithBackingFile()
+		{
+			string plain = Path.Combine(dir, "plain.qcow");
+			string packed = Path.Combine(dir, "packed.qcow");
+			string child = Path.Combine(dir, "child.qcow");
+			Run("qemu-img", "convert -f raw -O qcow \"" + floppy + "\" \"" + plain + "\"");
+			Run("qemu-img", "convert -c -f raw -O qcow \"" + floppy + "\" \"" + packed + "\"");
+			Run("qemu-img", "create -f qcow -b floppy.img -F raw \"" + child + "\"");
+			foreach (string file in new[] { plain, packed, child })
+			{
+				Tag tag = ByteSearch.CreateDriver();
+				Assert.Equal(0, Open(file, tag));
+				ReadsBackTheFloppy(tag, 18);
+			}
+		}
+
+		[Fact]
+		public void EncryptedQcowAsksForTheKey()
+		{
+			string file = Path.Combine(dir, "aes.qcow");
+			Run("qemu-img", "convert --object secret,id=s0,data=0123456789abcdef -f raw -O qcow -o encrypt.format=aes,encrypt.key-secret=s0 \"" + floppy + "\" \"" + file + "\"");
+			Tag tag = ByteSearch.CreateDriver();
+			Assert.Equal(-210, Open(file, tag));
+			ByteSearch.ResetDriver(tag);
+			BytePointer key = BytePointer.FromString("0123456789abcdef");
+			Assert.Equal(0, ByteSearch.InvokeWithSpan(tag, PathOf(file), 1, key, 16));
+			ReadsBackTheFloppy(tag, 18);
+		}
+
+		[Fact]
+		public void BochsGrowingRedolog()
+		{
+			// 512-byte header, a one-entry catalog, then one extent: a 512-byte bitmap and 4096 sectors.
+			byte[] header = new byte[512];
+			System.Text.Encoding.ASCII.GetBytes("Bochs Virtual HD Image").CopyTo(header, 0);
+			System.Text.Encoding.ASCII.GetBytes("Redolog").CopyTo(header, 32);
+			System.Text.Encoding.ASCII.GetBytes("Growing").CopyTo(header, 48);
+			BitConverter.GetBytes(0x00020000).CopyTo(header, 64);
+			BitConverter.GetBytes(512).CopyTo(header, 68);
+			BitConverter.GetBytes(1).CopyTo(header, 72);
+			BitConverter.GetBytes(512).CopyTo(header, 76);
+			BitConverter.GetBytes(4096 * 512).CopyTo(header, 80);
+			BitConverter.GetBytes((long)raw.Length).CopyTo(header, 88);
+			byte[] bitmap = new byte[512];
+			byte[] extent = new byte[4096 * 512];
+			for (int sector = 0; sector < raw.Length / 512; sector++)
+			{
+				if (Array.FindIndex(raw, sector * 512, 512, b => b != 0) < 0)
+					continue;
+				bitmap[sector / 8] |= (byte)(1 << (sector % 8));
+				Array.Copy(raw, sector * 512, extent, sector * 512, 512);
+			}
+			string file = Path.Combine(dir, "growing.img");
+			using (FileStream f = File.Create(file))
+			{
+				f.Write(header, 0, header.Length);
+				f.Write(new byte[4], 0, 4);
+				f.Write(bitmap, 0, bitmap.Length);
+				f.Write(extent, 0, extent.Length);
+			}
+			Tag tag = ByteSearch.CreateDriver();
+			Assert.Equal(0, Open(file, tag));
+			ReadsBackTheFloppy(tag, 16);
+		}
+
+		[Fact]
+		public void BochsSparse()
+		{
+			// 256-byte header (version 2 with the disk size), the page table, then 64 KiB pages
+			// from the first page boundary after the table.
+			const int page = 65536;
+			int pages = (raw.Length + page - 1) / page;
+			byte[] header = new byte[256];
+			BitConverter.GetBytes(0x02468ACE).CopyTo(header, 0);
+			BitConverter.GetBytes(2).CopyTo(header, 4);
+			BitConverter.GetBytes(page).CopyTo(header, 8);
+			BitConverter.GetBytes(pages).CopyTo(header, 12);
+			BitConverter.GetBytes((long)raw.Length).CopyTo(header, 16);
+			string file = Path.Combine(dir, "sparse.img");
+			using (FileStream f = File.Create(file))
+			{
+				f.Write(header, 0, header.Length);
+				for (int i = 0; i < pages; i++)
+					f.Write(BitConverter.GetBytes(i), 0, 4);
+				f.Write(new byte[page - header.Length - pages * 4], 0, page - header.Length - pages * 4);
+				byte[] data = new byte[pages * page];
+				raw.CopyTo(data, 0);
+				f.Write(data, 0, data.Length);
+			}
+			Tag tag = ByteSearch.CreateDriver();
+			Assert.Equal(0, Open(file, tag));
+			ReadsBackTheFloppy(tag, 17);
+		}
+	}
+}
