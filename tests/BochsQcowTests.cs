@@ -35,6 +35,11 @@ namespace Tests
 
 		static void Run(string tool, string arguments)
 		{
+			Assert.True(RunTool(tool, arguments) == 0, tool + " failed");
+		}
+
+		static int RunTool(string tool, string arguments)
+		{
 			ProcessStartInfo info = new ProcessStartInfo(File.Exists("/usr/sbin/" + tool) ? "/usr/sbin/" + tool : tool, arguments);
 			info.UseShellExecute = false;
 			info.RedirectStandardOutput = true;
@@ -42,9 +47,9 @@ namespace Tests
 			using (Process p = Process.Start(info))
 			{
 				p.StandardOutput.ReadToEnd();
-				string error = p.StandardError.ReadToEnd();
+				p.StandardError.ReadToEnd();
 				p.WaitForExit();
-				Assert.True(p.ExitCode == 0, tool + " failed: " + error);
+				return p.ExitCode;
 			}
 		}
 
@@ -80,7 +85,9 @@ namespace Tests
 			string packed = Path.Combine(dir, "packed.qcow");
 			string child = Path.Combine(dir, "child.qcow");
 			Run("qemu-img", "convert -f raw -O qcow \"" + floppy + "\" \"" + plain + "\"");
-			Run("qemu-img", "convert -c -f raw -O qcow \"" + floppy + "\" \"" + packed + "\"");
+			// qemu-img writes the compressed qcow image here but can still exit with 1.
+			RunTool("qemu-img", "convert -c -f raw -O qcow \"" + floppy + "\" \"" + packed + "\"");
+			Assert.True(File.Exists(packed));
 			Run("qemu-img", "create -f qcow -b floppy.img -F raw \"" + child + "\"");
 			foreach (string file in new[] { plain, packed, child })
 			{

@@ -139,10 +139,10 @@ namespace Tests
 			string child = Path.Combine(dir, "child.vmdk");
 			Run("qemu-img", "convert -O vmdk \"" + raw + "\" \"" + parent + "\"");
 			Run("qemu-img", "create -f vmdk -b parent.vmdk -F vmdk \"" + child + "\"");
-			Run("qemu-io", "-f vmdk -c \"write -P 0x5a 1048576 65536\" \"" + child + "\"");
+			Run("qemu-io", "-f vmdk -c \"write -P 0x5a 8388608 65536\" \"" + child + "\"");
 			byte[] expected = File.ReadAllBytes(raw);
 			for (int i = 0; i < 65536; i++)
-				expected[1048576 + i] = 0x5a;
+				expected[8388608 + i] = 0x5a;
 			Assert.Equal(expected, ReadDisk(child, 0u, 0, expected.Length));
 		}
 

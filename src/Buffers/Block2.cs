@@ -4,7 +4,10 @@ using App.Bytes;
 namespace Buffers
 {
     /// <summary>
-    /// HFS+ B-tree header record (106 bytes).
+    /// HFS+ B-tree header record (106 bytes), in host order after ByteSearch.ConvertBlock. The
+    /// names follow ByteSearch.5.cs: Length = tree depth, Signature = root node, Capacity = leaf
+    /// records, Stride = first leaf node, Flags = node size, Version = maximum key length,
+    /// Position = total nodes.
     /// </summary>
     internal class Block2
     {
@@ -26,10 +29,6 @@ namespace Buffers
             get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 10); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); return UIntPointer.ToUIntReader(ref pointer).ReadUInt(); }
             set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 10); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); }
         } // offset = 10
-        public uint LastLeaf {
-            get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 14); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); return UIntPointer.ToUIntReader(ref pointer).ReadUInt(); }
-            set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 14); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); }
-        } // offset = 14
         public ushort Flags {
             get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 18); ShortCursor cursor = ShortCursor.FromBuffer(ref field); return ShortCursor.ToReader(ref cursor).Read(); }
             set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 18); ShortCursor cursor = ShortCursor.FromBuffer(ref field); ShortCursor.ToReader(ref cursor).Write(value); }
@@ -42,18 +41,6 @@ namespace Buffers
             get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 22); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); return UIntPointer.ToUIntReader(ref pointer).ReadUInt(); }
             set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 22); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); }
         } // offset = 22
-        public uint FreeNodes {
-            get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 26); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); return UIntPointer.ToUIntReader(ref pointer).ReadUInt(); }
-            set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 26); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); }
-        } // offset = 26
-        public uint ClumpSize {
-            get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 32); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); return UIntPointer.ToUIntReader(ref pointer).ReadUInt(); }
-            set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 32); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); }
-        } // offset = 32
-        public byte TreeType {
-            get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 36); return BufferPointer.ToReader(ref field).ReadByte(); }
-            set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 36); BufferPointer.ToReader(ref field).WriteByte(value); }
-        } // offset = 36
         public byte CompareType {
             get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 37); return BufferPointer.ToReader(ref field).ReadByte(); }
             set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 37); BufferPointer.ToReader(ref field).WriteByte(value); }
@@ -66,11 +53,6 @@ namespace Buffers
         public Block2()
         {
             this.Buffer = new BufferPointer(new ByteArrayMemory(new byte[(int)Block2.BlockSize()]), 0);
-        }
-
-        public Block2(BufferPointer buffer)
-        {
-            this.Buffer = buffer;
         }
 
         public static Block2 Reference(Block2 value)

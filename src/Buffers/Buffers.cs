@@ -166,11 +166,20 @@ namespace Buffers
         /// <summary>
         /// A memcmp: compares count bytes in order and returns -1, 0 or 1 at the first difference.
         /// </summary>
+        /// <summary>
+        /// memcmp over count bytes. A buffer that ends before the first difference, such as a short
+        /// literal, compares unequal.
+        /// </summary>
         public static int Compare(ref BytePointer str1, ref BytePointer str2, int count)
         {
-            int num = str1.Buffer.CompareNibbles(str1.Offset, str2.Buffer, str2.Offset, count);
-            int num1 = num;
-            return num1;
+            try
+            {
+                return str1.Buffer.CompareNibbles(str1.Offset, str2.Buffer, str2.Offset, count);
+            }
+            catch (IndexOutOfRangeException)
+            {
+                return 1;
+            }
         }
 
         public static BytePointer Subtract(ref BytePointer str, int offset)

@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 namespace Buffers
 {
 	/// <summary>
@@ -10,13 +8,6 @@ namespace Buffers
 	{
 		public Frame3 Payload;
 		public uint Rank;
-
-		[SpecialName]
-		public static ChainLink Identity(ChainLink link)
-		{
-			ChainLink result = link;
-			return result;
-		}
 
 		public ChainLink CopyFrom(ChainLink source)
 		{

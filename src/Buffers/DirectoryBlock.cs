@@ -20,7 +20,6 @@ namespace Buffers
 
 		private static uint recordSize = 12u;
 		public static uint Size() { uint size = DirectoryBlock.recordSize; return size; }
-		public DirectoryBlock(BufferPointer buffer) { this.Buffer = buffer; }
 		public DirectoryBlock()
 		{
 			BufferPointer buffer = new BufferPointer((MemoryStore)new ByteArrayMemory(new byte[(int)DirectoryBlock.Size()]), 0);
@@ -31,10 +30,5 @@ namespace Buffers
 		/// </summary>
 		public static DirectoryBlock Wrap(DirectoryBlock source) { DirectoryBlock result = source; return result; }
 		public static BufferPointer ToBuffer(DirectoryBlock record) { BufferPointer buffer = record.Buffer; return buffer; }
-		public static BytePointer ToBytePointer(DirectoryBlock record) { BytePointer pointer = BufferPointer.ToBytePointer(ref record.Buffer); return pointer; }
-		/// <summary>
-		/// Copies one whole record of bytes from source into this record and returns this.
-		/// </summary>
-		public DirectoryBlock CopyFrom(DirectoryBlock source) { BytePointer pointer = BufferPointer.ToBytePointer(ref source.Buffer); BufferPointer.CopyFromBytes(ref pointer, ref this.Buffer, (int)Size()); DirectoryBlock self = this; return self; }
 	}
 }

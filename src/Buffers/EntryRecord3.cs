@@ -15,7 +15,6 @@ namespace Buffers
 
 		private static uint recordSize = 24u;
 		public static uint RecordSize() { uint size = EntryRecord3.recordSize; return size; }
-		public EntryRecord3(BufferPointer buffer) { this.Buffer = buffer; }
 		public EntryRecord3()
 		{
 			BufferPointer buffer = new BufferPointer((MemoryStore)new ByteArrayMemory(new byte[(int)EntryRecord3.RecordSize()]), 0);
@@ -26,7 +25,6 @@ namespace Buffers
 		/// </summary>
 		public static EntryRecord3 Duplicate(EntryRecord3 source) { EntryRecord3 result = source; return result; }
 		public static BufferPointer GetBuffer(EntryRecord3 record) { BufferPointer buffer = record.Buffer; return buffer; }
-		public static BytePointer ToBytePointer(EntryRecord3 record) { BytePointer pointer = BufferPointer.ToBytePointer(ref record.Buffer); return pointer; }
 		/// <summary>
 		/// Copies one whole record of bytes from source into this record and returns this.
 		/// </summary>

@@ -20,11 +20,6 @@ namespace Buffers
             this.Buffer = new BufferPointer(new ByteArrayMemory(new byte[(int)Half.HalfSize()]), 0);
         }
 
-        public Half(BufferPointer buffer)
-        {
-            this.Buffer = buffer;
-        }
-
         public static Half Identity(Half value)
         {
             return value;

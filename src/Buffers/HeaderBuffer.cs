@@ -42,7 +42,6 @@ namespace Buffers
 		/// Grain directory, in sectors.
 		/// </summary>
 		public ulong DirectoryOffset { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 56); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 56); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 56
-		public ulong Overhead { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 64); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 64); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 64
 		/// <summary>
 		/// Unclean-shutdown byte followed by the three line-end check characters "\n", " ", "\r".
 		/// </summary>
@@ -51,7 +50,6 @@ namespace Buffers
 		/// Last line-end check character "\n" and the low byte of the compression algorithm.
 		/// </summary>
 		public ushort Layout { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 76); ShortCursor cursor = ShortCursor.FromBuffer(ref field); ushort result = ShortCursor.ToReader(ref cursor).Read(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 76); ShortCursor cursor = ShortCursor.FromBuffer(ref field); ShortCursor.ToReader(ref cursor).Write(value); } } // offset = 76
-		public ushort CompressAlgorithm { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 77); ShortCursor cursor = ShortCursor.FromBuffer(ref field); ushort result = ShortCursor.ToReader(ref cursor).Read(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 77); ShortCursor cursor = ShortCursor.FromBuffer(ref field); ShortCursor.ToReader(ref cursor).Write(value); } } // offset = 77
 
 		private static uint recordSize = 512u;
 		public static uint Size() { uint size = HeaderBuffer.recordSize; return size; }
@@ -66,7 +64,6 @@ namespace Buffers
 		/// </summary>
 		public static HeaderBuffer Wrap(HeaderBuffer source) { HeaderBuffer result = source; return result; }
 		public static BufferPointer ToBuffer(HeaderBuffer record) { BufferPointer buffer = record.Buffer; return buffer; }
-		public static BytePointer ToBytePointer(HeaderBuffer record) { BytePointer pointer = BufferPointer.ToBytePointer(ref record.Buffer); return pointer; }
 		/// <summary>
 		/// Copies one whole record of bytes from source into this record and returns this.
 		/// </summary>

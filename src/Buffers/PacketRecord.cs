@@ -24,7 +24,6 @@ namespace Buffers
 
 		private static uint recordSize = 68u;
 		public static uint PacketSize() { uint size = PacketRecord.recordSize; return size; }
-		public PacketRecord(BufferPointer buffer) { this.Buffer = buffer; }
 		public PacketRecord()
 		{
 			BufferPointer buffer = new BufferPointer((MemoryStore)new ByteArrayMemory(new byte[(int)PacketRecord.PacketSize()]), 0);
@@ -35,7 +34,6 @@ namespace Buffers
 		/// </summary>
 		public static PacketRecord Duplicate(PacketRecord source) { PacketRecord result = source; return result; }
 		public static BufferPointer GetBuffer(PacketRecord record) { BufferPointer buffer = record.Buffer; return buffer; }
-		public static BytePointer ToBytePointer(PacketRecord record) { BytePointer pointer = BufferPointer.ToBytePointer(ref record.Buffer); return pointer; }
 		/// <summary>
 		/// Copies one whole record of bytes from source into this record and returns this.
 		/// </summary>

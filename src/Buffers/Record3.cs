@@ -4,7 +4,8 @@ using App.Bytes;
 namespace Buffers
 {
     /// <summary>
-    /// HFS+ B-tree node descriptor (14 bytes): forward link, backward link, kind (-1 leaf, 0 index, 1 header, 2 map), height and record count.
+    /// HFS+ B-tree node descriptor (14 bytes): Key = forward link, Value = backward link, Kind
+    /// (-1 leaf, 0 index, 1 header, 2 map), Height, Width = record count.
     /// </summary>
     internal class Record3
     {
@@ -22,27 +23,14 @@ namespace Buffers
             get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 8); return BufferPointer.ToReader(ref field).ReadByte(); }
             set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 8); BufferPointer.ToReader(ref field).WriteByte(value); }
         } // offset = 8
-        public byte Height {
-            get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 9); return BufferPointer.ToReader(ref field).ReadByte(); }
-            set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 9); BufferPointer.ToReader(ref field).WriteByte(value); }
-        } // offset = 9
         public ushort Width {
             get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 10); ShortCursor cursor = ShortCursor.FromBuffer(ref field); return ShortCursor.ToReader(ref cursor).Read(); }
             set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 10); ShortCursor cursor = ShortCursor.FromBuffer(ref field); ShortCursor.ToReader(ref cursor).Write(value); }
         } // offset = 10
-        public ushort Reserved {
-            get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 12); ShortCursor cursor = ShortCursor.FromBuffer(ref field); return ShortCursor.ToReader(ref cursor).Read(); }
-            set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 12); ShortCursor cursor = ShortCursor.FromBuffer(ref field); ShortCursor.ToReader(ref cursor).Write(value); }
-        } // offset = 12
 
         public Record3()
         {
             this.Buffer = new BufferPointer(new ByteArrayMemory(new byte[(int)Record3.RecordSize()]), 0);
-        }
-
-        public Record3(BufferPointer buffer)
-        {
-            this.Buffer = buffer;
         }
 
         public static Record3 Reference(Record3 value)

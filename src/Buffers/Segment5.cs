@@ -23,7 +23,6 @@ namespace Buffers
 
 		private static uint recordSize = 52u;
 		public static uint Size() { uint size = Segment5.recordSize; return size; }
-		public Segment5(BufferPointer buffer) { this.Buffer = buffer; }
 		public Segment5()
 		{
 			BufferPointer buffer = new BufferPointer((MemoryStore)new ByteArrayMemory(new byte[(int)Segment5.Size()]), 0);
@@ -34,7 +33,6 @@ namespace Buffers
 		/// </summary>
 		public static Segment5 Duplicate(Segment5 source) { Segment5 result = source; return result; }
 		public static BufferPointer ToBuffer(Segment5 record) { BufferPointer buffer = record.Buffer; return buffer; }
-		public static BytePointer ToBytePointer(Segment5 record) { BytePointer pointer = BufferPointer.ToBytePointer(ref record.Buffer); return pointer; }
 		/// <summary>
 		/// Copies one whole record of bytes from source into this record and returns this.
 		/// </summary>

@@ -21,7 +21,6 @@ namespace Buffers
 
 		private static uint recordSize = 44u;
 		public static uint SegmentSize() { uint size = SegmentRecord.recordSize; return size; }
-		public SegmentRecord(BufferPointer buffer) { this.Buffer = buffer; }
 		public SegmentRecord()
 		{
 			BufferPointer buffer = new BufferPointer((MemoryStore)new ByteArrayMemory(new byte[(int)SegmentRecord.SegmentSize()]), 0);
@@ -32,7 +31,6 @@ namespace Buffers
 		/// </summary>
 		public static SegmentRecord Duplicate(SegmentRecord source) { SegmentRecord result = source; return result; }
 		public static BufferPointer GetBuffer(SegmentRecord record) { BufferPointer buffer = record.Buffer; return buffer; }
-		public static BytePointer ToBytePointer(SegmentRecord record) { BytePointer pointer = BufferPointer.ToBytePointer(ref record.Buffer); return pointer; }
 		/// <summary>
 		/// Copies one whole record of bytes from source into this record and returns this.
 		/// </summary>

@@ -20,11 +20,6 @@ namespace Buffers
             this.Buffer = new BufferPointer(new ByteArrayMemory(new byte[(int)Tag2.TagSize()]), 0);
         }
 
-        public Tag2(BufferPointer buffer)
-        {
-            this.Buffer = buffer;
-        }
-
         public static Tag2 Reference(Tag2 value)
         {
             return value;

@@ -20,11 +20,6 @@ namespace Buffers
             this.Buffer = new BufferPointer(new ByteArrayMemory(new byte[(int)Word.WordSize()]), 0);
         }
 
-        public Word(BufferPointer buffer)
-        {
-            this.Buffer = buffer;
-        }
-
         public static Word Reference(Word value)
         {
             return value;

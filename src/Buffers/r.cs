@@ -149,6 +149,7 @@ internal class BlockHeader {
 	public ulong Timestamp;
 	public ushort Version;
 	public byte Reserved;
+	public byte Format;
 	/// <summary>
 	/// Hands back the same reference, so CopyFrom copies field values from the source object into
 	/// this.

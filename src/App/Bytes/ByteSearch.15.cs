@@ -160,7 +160,7 @@ namespace App.Bytes
                 return 0;
             }
             // Only one block's sector bitmap is cached. Reading another block replaces it, and
-            // CachedBlock is set only after a successful read, so a failed read never leaves a
+            // CurrentBlock is set only after a successful read, so a failed read never leaves a
             // wrong block marked as cached.
             if (block != packer.CurrentBlock)
             {
@@ -179,8 +179,8 @@ namespace App.Bytes
                 BytePointer bitmap = BufferPointer.ToBytePointer(ref packer.Buffer);
                 if (TestBit2(cursor.SectorIndex, bitmap) != 0)
                 {
-                    // A sector present in this image is read from: block start + BitmapSize +
-                    // sector * 512 + offset within the sector.
+                    // A sector present in this image is read from: block start + HeaderLength
+                    // (the bitmap size) + sector * 512 + offset within the sector.
                     if (TryReadBlock(packer.Stream, packer.Table[(int)block] * 512L + packer.HeaderLength + cursor.SectorIndex * 512u + cursor.SectorOffset, cursor.SectorLength, target) == 0)
                     {
                         return -202;
@@ -840,8 +840,8 @@ namespace App.Bytes
         }
 
         /// <summary>
-        /// Only the array that matches FlatMode is released. ResetLoader then clears all fields, so
-        /// calling this twice is harmless.
+        /// Only the array that matches Reserved (the flat-extent flag) is released. ResetLoader
+        /// then clears all fields, so calling this twice is harmless.
         /// </summary>
         public static void DisposeLoader(Writer writer)
         {
@@ -1022,8 +1022,8 @@ namespace App.Bytes
                         }
                     }
                 }
-                // FlatMode picks which array is used, Files or Streams, and DisposeLoader and
-                // FindPageIndex rely on the same choice.
+                // Reserved (the flat-extent flag) picks which array is used, Items or Sectors,
+                // and DisposeLoader and FindPageIndex rely on the same choice.
                 writer.Position = header.Depth;
                 writer.Reserved = header.Height;
                 if (writer.Reserved == 0u)
@@ -1142,9 +1142,9 @@ namespace App.Bytes
                     }
                 }
                 // With no parent field, the geometry comes from the descriptor. With a parent
-                // field but no parent opened, Heads and SectorsPerTrack are unknown and
-                // GeometryGuessed is set. Otherwise the parent's geometry must cover exactly the
-                // same sectors.
+                // field but no parent opened, Heads and SectorsPerTrack are unknown and Flag
+                // (geometry guessed) is set. Otherwise the parent's geometry must cover exactly
+                // the same sectors.
                 if (header.Pitch == 0u)
                 {
                     writer.Geometry.TotalSectors = total;

@@ -12,7 +12,7 @@ namespace App.Bytes
 		{
 			uint index = 0u;
 			int result;
-			// The request must end within the disk, TotalSectors times BytesPerSector bytes;
+			// The request must end within the disk, TotalSectors times SectorSize bytes;
 			// otherwise it fails with -207 before any extent is touched.
 			bool flag = offset + (long)(ulong)count > (long)((ulong)writer.Geometry.TotalSectors * (ulong)writer.Geometry.SectorSize);
 			if (flag)
@@ -944,8 +944,8 @@ namespace App.Bytes
 		/// "key = value" settings or extent lines 'ACCESS SECTORS TYPE "FILE" [OFFSET]'; comment and
 		/// blank lines are skipped. Text fields and extent paths point into text. Returns 1 for a
 		/// usable descriptor and 0 otherwise: no extents, more than 1000, flat and sparse extents
-		/// mixed, an extent type that cannot be read (ZERO, VMFSRDM, ...), a bad number, or a
-		/// parent CID without a parent file name.
+		/// mixed, an extent type that cannot be read (ZERO, VMFSSPARSE, VMFSRDM, ...), a bad
+		/// number, or a parent CID without a parent file name.
 		/// </summary>
 		public static byte ParseDescriptor(ref FileHeader2 header, ref NativeString text)
 		{
@@ -1000,7 +1000,7 @@ namespace App.Bytes
 					{
 						flatExtents += 1u;
 					}
-					else if (ByteSearch.IsDescriptorWord(ref typeText, "SPARSE") || ByteSearch.IsDescriptorWord(ref typeText, "VMFSSPARSE"))
+					else if (ByteSearch.IsDescriptorWord(ref typeText, "SPARSE"))
 					{
 						sparseExtents += 1u;
 					}

@@ -191,7 +191,7 @@ namespace App.Bytes
                             }
                             if (result == 0)
                             {
-                                result = ReadNodeBlock(volume, runs.Items[runs.Start].StartBlock, stream.Extra);
+                                result = ReadRunBlock(volume, runs, count, 0ul, stream.Extra);
                                 if (result != 0)
                                 {
                                     ReleaseObject(runs);
@@ -242,7 +242,7 @@ namespace App.Bytes
                                         }
                                         else
                                         {
-                                            result = ReadNodeBlock(volume, runs.Items[runs.Start].StartBlock, stream.Extra);
+                                            result = ReadRunBlock(volume, runs, count, 0ul, stream.Extra);
                                             if (result != 0)
                                             {
                                                 ReleaseObject(runs);
@@ -283,19 +283,36 @@ namespace App.Bytes
             return result;
         }
 
+        /// <summary>
+        /// Moves the stream to the next block of the file (Attributes counts file blocks) and
+        /// loads it into Extra.
+        /// </summary>
         public static int AdvanceCursor(BlockHeader volume, SegmentHeader stream)
         {
             stream.Attributes = stream.Attributes + 1u;
-            if (stream.Attributes == stream.Segments.Items[stream.Segments.Start + (int)stream.Checksum].BlockCount)
-            {
-                stream.Checksum = stream.Checksum + 1u;
-                stream.Attributes = 0u;
-            }
-            int result = ReadNodeBlock(volume, stream.Segments.Items[stream.Segments.Start + (int)stream.Checksum].StartBlock + stream.Attributes, stream.Extra);
+            int result = ReadRunBlock(volume, stream.Segments, stream.Size, stream.Attributes, stream.Extra);
             if (result != 0)
             {
                 return result;
             }
+            return 0;
+        }
+
+        /// <summary>
+        /// Reads file block fileBlock through the first count extents of runs. A block that no
+        /// extent maps (a hole, or the tail past the last extent) reads as zeros.
+        /// </summary>
+        public static int ReadRunBlock(BlockHeader volume, SegmentList runs, uint count, ulong fileBlock, BufferPointer buffer)
+        {
+            for (uint index = 0u; index < count; index++)
+            {
+                ExtentEntry run = runs.Items[runs.Start + (int)index];
+                if (fileBlock >= run.Offset && fileBlock - run.Offset < run.BlockCount)
+                {
+                    return ReadNodeBlock(volume, run.StartBlock + (fileBlock - run.Offset), buffer);
+                }
+            }
+            BufferPointer.Fill(buffer, 0, (int)volume.Checksum);
             return 0;
         }
 

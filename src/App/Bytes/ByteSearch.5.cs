@@ -1572,6 +1572,10 @@ namespace App.Bytes
 			session.Table.Tag = 0L;
 			session.Table.BlockSize = 0u;
 			session.Table.Extents = Buffers.ObjectSegment.FromValue((ValueType)null);
+			session.Table.Overflow = Buffers.ObjectSegment.FromValue((ValueType)null);
+			session.Table.OverflowNodeSize = 0u;
+			session.Table.OverflowFirstLeaf = 0u;
+			session.Table.OverflowNodes = 0u;
 			Buffers.BufferPointer.Fill(Buffers.Block2.ToBytes(session.Lookup), 0, (int)Buffers.Block2.BlockSize());
 		}
 
@@ -1643,16 +1647,27 @@ namespace App.Bytes
 			{
 				return -206;
 			}
+			// The extents overflow file (fork data at 192) holds the extents past the eighth of
+			// any fork; the catalog's own continue there under file id 4.
+			session.Table.Tag = partitionStart;
+			session.Table.BlockSize = blockSize;
+			status = OpenOverflowFile(session.Table, parent, header);
+			if (status != 0)
+			{
+				return status;
+			}
 			if (mapped < catalogBlocks)
 			{
-				return -216;
+				status = AppendOverflowExtents(session.Table, parent, 4u, ref extents, mapped, catalogBlocks);
+				if (status != 0)
+				{
+					return status;
+				}
 			}
 			session.Parent = parent;
 			session.Length = blockSize / 512u;
 			session.Version = blockSize;
 			session.Source = extents;
-			session.Table.Tag = partitionStart;
-			session.Table.BlockSize = blockSize;
 			session.Table.Extents = extents;
 			Buffers.Record3 node = new Buffers.Record3();
 			status = ReadAt(session, 0L, Buffers.Record3.RecordSize(), Buffers.Record3.ToBytes(node));
@@ -1684,6 +1699,131 @@ namespace App.Bytes
 			{
 				return -206;
 			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Takes the extents overflow file's extents from the volume header and reads its B-tree
+		/// header (node size, first leaf, total nodes) into table. An empty overflow file is
+		/// allowed; forks that need it then fail with -216.
+		/// </summary>
+		public static int OpenOverflowFile(Buffers.ObjectTable table, Buffers.Tag parent, Buffers.BufferPointer volumeHeader)
+		{
+			table.Overflow = Buffers.ObjectSegment.FromValue((ValueType)null);
+			table.OverflowNodeSize = 0u;
+			table.OverflowFirstLeaf = 0u;
+			table.OverflowNodes = 0u;
+			Buffers.ObjectSegment extents = new Buffers.ObjectSegment(8u);
+			if (extents.Items == null)
+			{
+				return -205;
+			}
+			uint mapped = 0u;
+			for (int index = 0; index < 8; index++)
+			{
+				extents.Items[index].BlockStart = GetBigEndian32(volumeHeader, 208 + index * 8);
+				extents.Items[index].BlockCount = GetBigEndian32(volumeHeader, 212 + index * 8);
+				mapped += extents.Items[index].BlockCount;
+			}
+			if (mapped == 0u)
+			{
+				return 0;
+			}
+			Buffers.BufferPointer header = new Buffers.BufferPointer(Buffers.Record3.RecordSize() + Buffers.Block2.BlockSize());
+			int status = ReadForkBytes(table.Tag, parent, extents, table.BlockSize, 0L, Buffers.Record3.RecordSize() + Buffers.Block2.BlockSize(), header);
+			if (status != 0)
+			{
+				return status;
+			}
+			uint nodeSize = GetBigEndian16(header, 14 + 18);
+			if ((sbyte)header[8] != 1 || nodeSize < 512u || nodeSize > 32768u || (nodeSize & (nodeSize - 1u)) != 0u)
+			{
+				return -206;
+			}
+			table.Overflow = extents;
+			table.OverflowNodeSize = nodeSize;
+			table.OverflowFirstLeaf = GetBigEndian32(header, 14 + 10);
+			table.OverflowNodes = GetBigEndian32(header, 14 + 22);
+			return 0;
+		}
+
+		/// <summary>
+		/// Appends to extents the data-fork extents of fileId kept in the extents overflow file,
+		/// walking its leaf nodes in key order from the first leaf, until totalBlocks blocks are
+		/// mapped. Returns 0, a read status, -206 on a damaged tree, or -216 when the overflow file
+		/// does not cover the fork.
+		/// </summary>
+		public static int AppendOverflowExtents(Buffers.ObjectTable table, Buffers.Tag parent, uint fileId, ref Buffers.ObjectSegment extents, uint mapped, uint totalBlocks)
+		{
+			uint nodeSize = table.OverflowNodeSize;
+			if (nodeSize == 0u)
+			{
+				return -216;
+			}
+			System.Collections.Generic.List<Buffers.ObjectExtent> list = new System.Collections.Generic.List<Buffers.ObjectExtent>();
+			for (int index = extents.Start; index < extents.Items.Length; index++)
+			{
+				if (extents.Items[index].BlockCount != 0u)
+				{
+					list.Add(extents.Items[index]);
+				}
+			}
+			Buffers.BufferPointer node = new Buffers.BufferPointer(nodeSize);
+			uint current = table.OverflowFirstLeaf;
+			uint visited = 0u;
+			while (current != 0u && mapped < totalBlocks)
+			{
+				if (current >= table.OverflowNodes || visited >= table.OverflowNodes)
+				{
+					return -206;
+				}
+				int status = ReadForkBytes(table.Tag, parent, table.Overflow, table.BlockSize, (long)current * nodeSize, nodeSize, node);
+				if (status != 0)
+				{
+					return status;
+				}
+				if ((sbyte)node[8] != -1)
+				{
+					return -206;
+				}
+				uint records = GetBigEndian16(node, 10);
+				for (uint index = 0u; index < records && mapped < totalBlocks; index++)
+				{
+					uint off = GetBigEndian16(node, (int)(nodeSize - (index + 1u) * 2u));
+					// Key: length 10, fork type (0 data), pad, file id, first block of the record.
+					if (off + 12u + 64u > nodeSize || GetBigEndian16(node, (int)off) != 10u)
+					{
+						return -206;
+					}
+					if (node[(int)off + 2] != 0 || GetBigEndian32(node, (int)off + 4) != fileId)
+					{
+						continue;
+					}
+					if (GetBigEndian32(node, (int)off + 8) != mapped)
+					{
+						return -206;
+					}
+					for (uint extent = 0u; extent < 8u && mapped < totalBlocks; extent++)
+					{
+						Buffers.ObjectExtent item = default(Buffers.ObjectExtent);
+						item.BlockStart = GetBigEndian32(node, (int)(off + 12u + extent * 8u));
+						item.BlockCount = GetBigEndian32(node, (int)(off + 16u + extent * 8u));
+						if (item.BlockCount == 0u)
+						{
+							break;
+						}
+						list.Add(item);
+						mapped += item.BlockCount;
+					}
+				}
+				current = GetBigEndian32(node, 0);
+				visited++;
+			}
+			if (mapped < totalBlocks)
+			{
+				return -216;
+			}
+			extents = new Buffers.ObjectSegment(list.ToArray(), 0);
 			return 0;
 		}
 
@@ -1796,9 +1936,19 @@ namespace App.Bytes
 					count++;
 				}
 			}
-			if (mapped < totalBlocks || mapped * session.Version < logicalSize)
+			if (mapped < totalBlocks)
 			{
-				return -216;
+				status = AppendOverflowExtents(session.Table, session.Parent, fileId, ref extents, (uint)mapped, totalBlocks);
+				if (status != 0)
+				{
+					return status;
+				}
+				count = (uint)(extents.Items.Length - extents.Start);
+				mapped = totalBlocks;
+			}
+			if (mapped * session.Version < logicalSize)
+			{
+				return -206;
 			}
 			if (Buffers.ObjectSegment.IsNotEqual(frame.Owner, (ValueType)null))
 			{
