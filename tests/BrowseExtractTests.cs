@@ -66,22 +66,22 @@ namespace Tests
 			}
 		}
 
-		static object Get(object o, string name)
+		internal static object Get(object o, string name)
 		{
 			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 		}
 
-		static object Call(MainForm form, string name, params object[] args)
+		internal static object Call(MainForm form, string name, params object[] args)
 		{
 			return typeof(MainForm).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
 		}
 
-		static IArchiveNode NodeOf(TreeNode node)
+		internal static IArchiveNode NodeOf(TreeNode node)
 		{
 			return (IArchiveNode)Get(node.Tag, "Filesystem");
 		}
 
-		static TreeNode Child(TreeNode node, string text)
+		internal static TreeNode Child(TreeNode node, string text)
 		{
 			foreach (TreeNode child in node.Nodes)
 				if (child.Text == text)
@@ -92,13 +92,13 @@ namespace Tests
 		/// <summary>
 		/// Selects node as a click on the tree would and returns the list's rows (name, size, date).
 		/// </summary>
-		static List<string[]> Select(MainForm form, TreeNode node)
+		internal static List<string[]> Select(MainForm form, TreeNode node)
 		{
 			Call(form, "TreeView_AfterSelect", form, new TreeViewEventArgs(node));
 			return Rows(form);
 		}
 
-		static List<string[]> Rows(MainForm form)
+		internal static List<string[]> Rows(MainForm form)
 		{
 			ListView list = (ListView)Get(form, "listView");
 			List<string[]> rows = new List<string[]>();
@@ -120,7 +120,7 @@ namespace Tests
 			return names;
 		}
 
-		static int Extract(IArchiveNode node, List<ArchiveEntry> entries, string target, QuestionProgressDialog.QuestionAnswer answer, List<string> questions)
+		internal static int Extract(IArchiveNode node, List<ArchiveEntry> entries, string target, QuestionProgressDialog.QuestionAnswer answer, List<string> questions)
 		{
 			IArchiveNode.ListingState state = new IArchiveNode.ListingState();
 			state.Owner = node;

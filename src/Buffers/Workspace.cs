@@ -4,12 +4,11 @@ using App.Bytes;
 namespace Buffers
 {
     /// <summary>
-    /// One image layer of a Parallels bundle extent: the open image file and its snapshot identifier.
+    /// One image layer of a Parallels bundle extent: the open image file.
     /// </summary>
     internal class Workspace
     {
         public FileContext Context;
-        public NativeString Guid;
 
         [SpecialName]
         public static Workspace Identity(Workspace source)

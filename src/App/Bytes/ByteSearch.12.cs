@@ -1419,7 +1419,6 @@ internal partial class ByteSearch
 					return -206;
 				}
 				Workspace workspace = extent.Items[(int)layer];
-				FindChildReference(images[(int)layer], guidName, ref workspace.Guid);
 				workspace.Context = CreateState();
 				ResetState(workspace.Context);
 				result = OpenStore(workspace.Context, BufferPointer.ToBytePointer(ref outputStorage), mode, 0u, workspace, layer);
@@ -1441,7 +1440,6 @@ internal partial class ByteSearch
 		scanner.Geometry.Cylinders = cylinders;
 		scanner.Geometry.SectorSize = 512u;
 		scanner.Flag = 1;
-		// The text the tree points into is no longer needed once the images are open.
 		return 0;
 	}
 

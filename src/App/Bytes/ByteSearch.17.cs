@@ -340,6 +340,7 @@ namespace App.Bytes
             state.Timestamp = 0ul;
             state.Version = 0;
             state.Reserved = 0;
+            state.Format = 0;
         }
 
         public static void ReleaseExtentState(BlockHeader state)
@@ -387,6 +388,21 @@ namespace App.Bytes
                         state.Timestamp = superBlock.RootInode;
                         state.Version = superBlock.InodeSize;
                         state.Reserved = superBlock.DirBlockLog;
+                        // Version 5 metadata (CRC headers, 176-byte inode cores) and the file type
+                        // byte in directory entries.
+                        state.Format = 0;
+                        if ((superBlock.VersionNumber & 15) == 5)
+                        {
+                            state.Format = 1;
+                            if ((SwapUInt32(superBlock.IncompatibleFeatures) & 1u) != 0u)
+                            {
+                                state.Format = 3;
+                            }
+                        }
+                        else if ((superBlock.MoreFeatures & 0x200u) != 0u)
+                        {
+                            state.Format = 2;
+                        }
                         result = 0;
                     }
                 }
@@ -451,7 +467,7 @@ namespace App.Bytes
             BytePointer cursor;
             cursor = default(BytePointer);
 
-            fork = CreateBuffer(state.Version - 100u);
+            fork = CreateBuffer(state.Version - InodeCoreSize(state));
 
             int result;
 
@@ -461,7 +477,7 @@ namespace App.Bytes
             }
             else
             {
-                result = ReadFromDriver(state.Info, inodeOffset + 100L, state.Version - 100u, fork);
+                result = ReadFromDriver(state.Info, inodeOffset + InodeCoreSize(state), state.Version - InodeCoreSize(state), fork);
                 if (result == 0)
                 {
                     cursor = BufferPointer.ToBytePointer(ref fork);
@@ -503,12 +519,12 @@ namespace App.Bytes
 
                     cursor = BytePointer.Add(ref cursor, (int) headerSize);
                     uint index;
-                    uint forkSize = state.Version - 100u;
+                    uint forkSize = state.Version - InodeCoreSize(state);
                     uint position = headerSize;
 
                     for (index = 0u; index < entryCount; index += 1u)
                     {
-                        uint recordSize = (uint) cursor[0] + 3u + (shortNumbers != 0 ? 4u : 8u);
+                        uint recordSize = (uint) cursor[0] + 3u + EntryTypeSize(state) + (shortNumbers != 0 ? 4u : 8u);
                         if (position + recordSize > forkSize)
                         {
                             result = -212;
@@ -534,13 +550,13 @@ namespace App.Bytes
                             {
                                 BytePointer shortLength = BytePointer.Add(ref cursor, 1);
                                 BytePointer shortName = BytePointer.Add(ref shortLength, 2);
-                                inodeNumber = ReadUInt32LittleEndian(BytePointer.Add(ref shortName, cursor[0]));
+                                inodeNumber = ReadUInt32LittleEndian(BytePointer.Add(ref shortName, cursor[0] + (int) EntryTypeSize(state)));
                             }
                             else
                             {
                                 BytePointer longLength = BytePointer.Add(ref cursor, 1);
                                 BytePointer longName = BytePointer.Add(ref longLength, 2);
-                                inodeNumber = ReadUInt64LittleEndian(BytePointer.Add(ref longName, cursor[0]));
+                                inodeNumber = ReadUInt64LittleEndian(BytePointer.Add(ref longName, cursor[0] + (int) EntryTypeSize(state)));
                             }
                             slot.Position = inodeNumber;
                             RecordHandle6 handle = RecordHandle6.FromRecord(RecordView5.Identity(inode));
@@ -568,7 +584,7 @@ namespace App.Bytes
                         {
                             numberSize = 8u;
                         }
-                        cursor = BytePointer.Add(ref cursor, cursor[0] + 3 + (int) numberSize);
+                        cursor = BytePointer.Add(ref cursor, cursor[0] + 3 + (int) EntryTypeSize(state) + (int) numberSize);
                     }
                 }
             }
@@ -611,18 +627,18 @@ namespace App.Bytes
                 uint leafCount;
                 BufferPointer blockEnd;
 
-                if (handle.GetView().Id == 1480864322u)
+                if (handle.GetView().Id == 1480864322u || handle.GetView().Id == 1480868403u)
                 {
                     tailStart = BufferPointer.Add(ref buffer, (int) blockBytes - 8);
                     end = BufferPointer.ToBytePointer(ref tailStart);
                     leafCount = ReadUInt32LittleEndian(end);
-                    if (blockBytes < 8u + BlockView2.Size() || leafCount > (blockBytes - 8u - BlockView2.Size())/8u)
+                    if (blockBytes < 8u + DirectoryHeaderSize(state) || leafCount > (blockBytes - 8u - DirectoryHeaderSize(state))/8u)
                     {
                         return -212;
                     }
                     end = BytePointer.Subtract(ref end, (int) leafCount*8);
                 }
-                else if (handle.GetView().Id == 1480864324u)
+                else if (handle.GetView().Id == 1480864324u || handle.GetView().Id == 1480868915u)
                 {
                     blockEnd = BufferPointer.Add(ref buffer, (int) blockBytes);
                     end = BufferPointer.ToBytePointer(ref blockEnd);
@@ -633,7 +649,7 @@ namespace App.Bytes
                 }
 
                 BufferPointer entryStart = BlockHandle2.ToBuffer(handle);
-                entry = ShortPairView2.WrapBuffer(BufferPointer.Add(ref entryStart, (int) BlockView2.Size()));
+                entry = ShortPairView2.WrapBuffer(BufferPointer.Add(ref entryStart, (int) DirectoryHeaderSize(state)));
                 while (true)
                 {
                     BufferPointer entryBytes = ShortPairView2.UnwrapBuffer(entry);
@@ -659,7 +675,7 @@ namespace App.Bytes
                         record = RecordView6.WrapBuffer(ShortPairView2.UnwrapBuffer(entry));
                         CopyIndexHeader(RecordArray3.FromView(record), record);
 
-                        if (record.GetRecord().Flags + 11u > BytePointer.DistanceTo(ref end, ref entryPointer))
+                        if (record.GetRecord().Flags + 11u + EntryTypeSize(state) > BytePointer.DistanceTo(ref end, ref entryPointer))
                         {
                             return -212;
                         }
@@ -697,7 +713,7 @@ namespace App.Bytes
                         }
 
                         count = count + 1ul;
-                        uint entrySize = DivideRoundUpUInt32(record.GetRecord().Flags + 11u, 8u)*8u;
+                        uint entrySize = DivideRoundUpUInt32(record.GetRecord().Flags + 11u + EntryTypeSize(state), 8u)*8u;
                         BufferPointer nextStart = ShortPairView2.UnwrapBuffer(entry);
                         entry = ShortPairView2.WrapBuffer(BufferPointer.Add(ref nextStart, (int) entrySize));
                     }
@@ -718,7 +734,7 @@ namespace App.Bytes
             for (index = 0u; index < extentCount; index += 1u)
             {
                 UnpackExtent(extents, ref fileOffset, ref startBlock, ref blockCount, ref flag);
-                if (fileOffset < 8388608u)
+                if (fileOffset < 34359738368ul / state.Checksum)
                 {
                     uint step;
 
@@ -743,7 +759,7 @@ namespace App.Bytes
             BufferPointer fork = BufferPointer.FromValue(null);
             BufferPointer block = BufferPointer.FromValue(null);
 
-            fork = CreateBuffer(state.Version - 100u);
+            fork = CreateBuffer(state.Version - InodeCoreSize(state));
             int result;
 
             if (BufferPointer.AreEqual(fork, null))
@@ -752,7 +768,7 @@ namespace App.Bytes
             }
             else
             {
-                result = ReadFromDriver(state.Info, inodeOffset + 100L, state.Version - 100u, fork);
+                result = ReadFromDriver(state.Info, inodeOffset + InodeCoreSize(state), state.Version - InodeCoreSize(state), fork);
                 if (result == 0)
                 {
                     block = CreateBuffer(state.Checksum << state.Reserved);
@@ -806,11 +822,11 @@ namespace App.Bytes
                     header = HeaderView.WrapBuffer(block);
                     CopyBlockAttributes(HeaderArray.FromView(header), header);
 
-                    if (header.GetHeader().Version != 1112359248u)
+                    if (header.GetHeader().Version != 1112359248u && header.GetHeader().Version != 1112359219u)
                     {
                         result = -212;
                     }
-                    else if (blockBytes < Header4.Size() || header.GetHeader().Length > (blockBytes - Header4.Size())/16u)
+                    else if (blockBytes < BmapHeaderSize(state) || header.GetHeader().Length > (blockBytes - BmapHeaderSize(state))/16u)
                     {
                         result = -212;
                     }
@@ -825,21 +841,21 @@ namespace App.Bytes
                         {
                             if (header.GetHeader().Kind == 0)
                             {
-                                BufferPointer recordStart = BufferPointer.Add(ref block, (int) Header4.Size());
+                                BufferPointer recordStart = BufferPointer.Add(ref block, (int) BmapHeaderSize(state));
                                 BytePointer extents = BufferPointer.ToBytePointer(ref recordStart);
                                 result = ScanExtentRanges(state, extents, header.GetHeader().Length, scratch, entries, ref count);
                             }
                             else
                             {
                                 BufferCursor pointers = default(BufferCursor);
-                                BufferPointer keyStart = BufferPointer.Add(ref block, (int) Header4.Size());
-                                BufferPointer pointerStart = BufferPointer.Add(ref keyStart, (int) ((blockBytes - Header4.Size())/16u)*8);
+                                BufferPointer keyStart = BufferPointer.Add(ref block, (int) BmapHeaderSize(state));
+                                BufferPointer pointerStart = BufferPointer.Add(ref keyStart, (int) ((blockBytes - BmapHeaderSize(state))/16u)*8);
                                 pointers = BufferCursor.FromPointer(ref pointerStart);
 
                                 uint index;
                                 for (index = 0u; index < header.GetHeader().Length; index += 1u)
                                 {
-                                    result = ReadIndirectExtents(state, SwapUInt64(BufferCursor.ToReader(ref pointers).ReadValue()), entries, ref count);
+                                    result = ReadIndirectExtents(state, SwapUInt64(pointers[(int) index]), entries, ref count);
                                     if (result != 0)
                                     {
                                         break;
@@ -875,7 +891,7 @@ namespace App.Bytes
             BufferCursor pointers;
             pointers = default(BufferCursor);
 
-            fork = CreateBuffer(state.Version - 100u);
+            fork = CreateBuffer(state.Version - InodeCoreSize(state));
             int result;
             if (BufferPointer.AreEqual(fork, null))
             {
@@ -883,13 +899,13 @@ namespace App.Bytes
             }
             else
             {
-                result = ReadFromDriver(state.Info, inodeOffset + 100L, state.Version - 100u, fork);
+                result = ReadFromDriver(state.Info, inodeOffset + InodeCoreSize(state), state.Version - InodeCoreSize(state), fork);
                 if (result == 0)
                 {
                     root = WordPairView.WrapBuffer(fork);
                     CopyLeafAttributes(WordPairArray.FromView(root), root);
 
-                    uint pointerOffset = WordPair.Size() + (uint) (inode.GetRecord().Flag*8 - (int) WordPair.Size())/16u*8u;
+                    uint pointerOffset = WordPair.Size() + (DataForkSize(state, inode.GetRecord().Flag) - WordPair.Size())/16u*8u;
 
                     BufferPointer keyStart = BufferPointer.Add(ref fork, (int) WordPair.Size());
                     keys = BufferCursor.FromPointer(ref keyStart);
@@ -1077,7 +1093,7 @@ namespace App.Bytes
         {
             BufferPointer fork = BufferPointer.FromValue(null);
 
-            fork = CreateBuffer(state.Version - 100u);
+            fork = CreateBuffer(state.Version - InodeCoreSize(state));
             int result;
             if (BufferPointer.AreEqual(fork, null))
             {
@@ -1085,7 +1101,7 @@ namespace App.Bytes
             }
             else
             {
-                result = ReadFromDriver(state.Info, inodeOffset + 100L, state.Version - 100u, fork);
+                result = ReadFromDriver(state.Info, inodeOffset + InodeCoreSize(state), state.Version - InodeCoreSize(state), fork);
                 if (result == 0)
                 {
                     BytePointer extents = BufferPointer.ToBytePointer(ref fork);
@@ -1152,6 +1168,48 @@ namespace App.Bytes
             fileOffset = (high & 0x7FFFFFFFFFFFFFFFul) >> 9;
             startBlock = ((high & 0x1FFul) << 43) | (low >> 21);
             blockCount = (uint) (low & 0x1FFFFFul);
+        }
+    
+        /// <summary>
+        /// Size of the inode core before the data fork: 176 bytes for version 5 file systems,
+        /// 100 before.
+        /// </summary>
+        public static uint InodeCoreSize(BlockHeader state)
+        {
+            return (state.Format & 1) != 0 ? 176u : 100u;
+        }
+
+        /// <summary>
+        /// 1 when directory entries carry a file type byte after the name, else 0.
+        /// </summary>
+        public static uint EntryTypeSize(BlockHeader state)
+        {
+            return (state.Format & 2) != 0 ? 1u : 0u;
+        }
+
+        /// <summary>
+        /// Header size of a directory data block: 64 bytes with CRC headers, 16 before.
+        /// </summary>
+        public static uint DirectoryHeaderSize(BlockHeader state)
+        {
+            return (state.Format & 1) != 0 ? 64u : BlockView2.Size();
+        }
+
+        /// <summary>
+        /// Header size of a bmap btree block: 72 bytes with CRC headers, 24 before.
+        /// </summary>
+        public static uint BmapHeaderSize(BlockHeader state)
+        {
+            return (state.Format & 1) != 0 ? 72u : Header4.Size();
+        }
+
+        /// <summary>
+        /// Bytes of the data fork: forkOffset (in 8-byte units) when the inode has an attribute
+        /// fork, else all of the inode after the core.
+        /// </summary>
+        public static uint DataForkSize(BlockHeader state, byte forkOffset)
+        {
+            return forkOffset != 0 ? forkOffset * 8u : state.Version - InodeCoreSize(state);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace App.Bytes
                 {
                     HeaderView header = HeaderView.WrapBuffer(buffer);
                     CopyBlockAttributes(HeaderArray.FromView(header), header);
-                    if (header.GetHeader().Version != 0x424D4150u)
+                    if (header.GetHeader().Version != 0x424D4150u && header.GetHeader().Version != 0x424D4133u)
                     {
                         result = -212;
                     }
@@ -35,13 +35,13 @@ namespace App.Bytes
                     }
                     else if (header.GetHeader().Kind == 0)
                     {
-                        BufferPointer records = BufferPointer.Add(ref buffer, (int)Header4.Size());
+                        BufferPointer records = BufferPointer.Add(ref buffer, (int)BmapHeaderSize(volume));
                         BytePointer recordBytes = BufferPointer.ToBytePointer(ref records);
                         result = CollectNodeRuns(volume, recordBytes, header.GetHeader().Length, runs, ref count);
                     }
                     else
                     {
-                        long pointerStart = (long)Header4.Size() + (long)((volume.Checksum - Header4.Size()) / 12u) * 16L;
+                        long pointerStart = (long)BmapHeaderSize(volume) + (long)((volume.Checksum - BmapHeaderSize(volume)) / 16u) * 8L;
                         if (pointerStart > (long)volume.Checksum || (long)header.GetHeader().Length > ((long)volume.Checksum - pointerStart) / 8L)
                         {
                             result = -212;
@@ -49,12 +49,12 @@ namespace App.Bytes
                         else
                         {
                             uint level = (uint)header.GetHeader().Kind;
-                            BufferPointer keys = BufferPointer.Add(ref buffer, (int)Header4.Size());
-                            BufferPointer pointers = BufferPointer.Add(ref keys, (int)((volume.Checksum - Header4.Size()) / 12u) * 16);
+                            BufferPointer keys = BufferPointer.Add(ref buffer, (int)BmapHeaderSize(volume));
+                            BufferPointer pointers = BufferPointer.Add(ref keys, (int)((volume.Checksum - BmapHeaderSize(volume)) / 16u) * 8);
                             BufferCursor cursor = BufferCursor.FromPointer(ref pointers);
                             for (uint i = 0u; i < header.GetHeader().Length; i++)
                             {
-                                result = ReadExtentBlocksBelow(volume, SwapUInt64(BufferCursor.ToReader(ref cursor).ReadValue()), runs, ref count, level);
+                                result = ReadExtentBlocksBelow(volume, SwapUInt64(cursor[(int)i]), runs, ref count, level);
                                 if (result != 0)
                                 {
                                     break;
@@ -73,7 +73,7 @@ namespace App.Bytes
 
         public static int ReadIndirectBlocks(BlockHeader volume, long offset, RecordRef3 record, SegmentList runs, ref uint count)
         {
-            BufferPointer buffer = CreateBuffer(volume.Version - 100u);
+            BufferPointer buffer = CreateBuffer(volume.Version - InodeCoreSize(volume));
             int result;
             if (BufferPointer.AreEqual(buffer, null))
             {
@@ -81,13 +81,13 @@ namespace App.Bytes
             }
             else
             {
-                result = ReadFromDriver(volume.Info, offset + 100L, volume.Version - 100u, buffer);
+                result = ReadFromDriver(volume.Info, offset + InodeCoreSize(volume), volume.Version - InodeCoreSize(volume), buffer);
                 if (result == 0)
                 {
                     WordPairView root = WordPairView.WrapBuffer(buffer);
                     CopyLeafAttributes(WordPairArray.FromView(root), root);
-                    uint pointerOffset = WordPair.Size() + (uint)(record.GetRecord().Flag * 8 - (int)WordPair.Size()) / 16u * 8u;
-                    uint bufferSize = volume.Version - 100u;
+                    uint pointerOffset = WordPair.Size() + (DataForkSize(volume, record.GetRecord().Flag) - WordPair.Size()) / 16u * 8u;
+                    uint bufferSize = volume.Version - InodeCoreSize(volume);
                     if (pointerOffset > bufferSize || (long)root.GetPair().Second > (long)((bufferSize - pointerOffset) / 8u))
                     {
                         result = -212;
@@ -213,7 +213,7 @@ namespace App.Bytes
                             }
                             else if (record.Kind == 1)
                             {
-                                result = ReadFromDriver(volume.Info, offset + 100L, (uint)record.Stamp, stream.Extra);
+                                result = ReadFromDriver(volume.Info, offset + InodeCoreSize(volume), (uint)record.Stamp, stream.Extra);
                                 if (result == 0)
                                 {
                                     stream.Segments = SegmentList.FromBoxed(null);

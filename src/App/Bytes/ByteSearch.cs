@@ -978,7 +978,7 @@ namespace App.Bytes
         }
         /// <summary>
         /// Tries the formats from index first upward, going on while a format answers -206 (not
-        /// this format). Any other result, success or error, ends the search. Returns -206 when no
+        /// this format) or -202 (too short for its header). Any other result, success or error, ends the search. Returns -206 when no
         /// format takes the file.
         /// </summary>
         public static int ExecuteAt(Buffers.Tag tag, Buffers.BytePointer path, byte mode, uint first)
@@ -991,6 +991,11 @@ namespace App.Bytes
                     continue;
                 }
                 result = Dispatch(tag, path, mode, format);
+                // A file too short for this format's header (-202) is not of this format either.
+                if (result == -202)
+                {
+                    result = -206;
+                }
                 if (result != -206)
                 {
                     break;

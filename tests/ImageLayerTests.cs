@@ -1,0 +1,216 @@
+using System;
+using System.IO;
+using System.Text;
+using App.Bytes;
+using Buffers;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// VirtualBox VDI (made by qemu-img, plus a differencing child the test writes itself, since no
+	/// tool here makes one), the Parallels .hdd made by qemu-img, and a Parallels bundle
+	/// (DiskDescriptor.xml) with two snapshots written by the test. Each reads back the bytes of the
+	/// raw disk it was made from.
+	/// </summary>
+	public class ImageLayerTests : IDisposable
+	{
+		readonly string dir;
+		readonly string raw;
+
+		public ImageLayerTests()
+		{
+			dir = Path.Combine(Path.GetTempPath(), "layer-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			raw = VmdkTests.MakeRawDisk(dir);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(dir, true);
+		}
+
+		[Fact]
+		public void OpensVdi()
+		{
+			string image = Path.Combine(dir, "disk.vdi");
+			VmdkTests.Run("qemu-img", "convert -O vdi \"" + raw + "\" \"" + image + "\"");
+			byte[] expected = File.ReadAllBytes(raw);
+			Assert.Equal(expected, VmdkTests.ReadDisk(image, 19u, 0, expected.Length));
+		}
+
+		[Fact]
+		public void VdiChildReadsThroughParent()
+		{
+			string parent = Path.Combine(dir, "parent.vdi");
+			VmdkTests.Run("qemu-img", "convert -O vdi \"" + raw + "\" \"" + parent + "\"");
+			byte[] header = File.ReadAllBytes(parent);
+			int blocks = (int)BitConverter.ToUInt32(header, 0x154);
+			int data = (int)BitConverter.ToUInt32(header, 0x158);
+			int blockSize = (int)BitConverter.ToUInt32(header, 0x178);
+			int count = (int)BitConverter.ToUInt32(header, 0x180);
+			// The child keeps the parent's header with type 4 (differencing) and one block of its
+			// own, block 2; every other map entry is 0xFFFFFFFF (read the parent).
+			byte[] expected = File.ReadAllBytes(raw);
+			byte[] child = new byte[data + blockSize];
+			Array.Copy(header, child, data);
+			BitConverter.GetBytes(4u).CopyTo(child, 0x4C);
+			BitConverter.GetBytes(1u).CopyTo(child, 0x184);
+			for (int i = 0; i < count; i++)
+				BitConverter.GetBytes(i == 2 ? 0u : uint.MaxValue).CopyTo(child, blocks + 4 * i);
+			for (int i = 0; i < blockSize; i++)
+			{
+				child[data + i] = (byte)(i * 7);
+				expected[2 * blockSize + i] = (byte)(i * 7);
+			}
+			string childPath = Path.Combine(dir, "child.vdi");
+			File.WriteAllBytes(childPath, child);
+
+			Tag tag = ByteSearch.CreateDriver();
+			ByteSearch.ResetDriver(tag);
+			NativeString path = new NativeString(childPath, NativeString.EncodingKind);
+			NativeString parentPath = new NativeString(parent, NativeString.EncodingKind);
+			ElementSpan parents = new ElementSpan(new BytePointer[] { parentPath.Bytes });
+			Assert.Equal(0, ByteSearch.InvokeWithCallback(tag, path.Bytes, 1, 1u, parents));
+			Assert.Equal(19u, tag.Kind);
+			try
+			{
+				Assert.Equal(expected, Read(tag, expected.Length));
+			}
+			finally
+			{
+				ByteSearch.CloseDriver(tag);
+			}
+		}
+
+		[Fact]
+		public void OpensParallelsImage()
+		{
+			string image = Path.Combine(dir, "disk.hdd");
+			VmdkTests.Run("qemu-img", "convert -O parallels \"" + raw + "\" \"" + image + "\"");
+			byte[] expected = File.ReadAllBytes(raw);
+			Assert.Equal(expected, VmdkTests.ReadDisk(image, 14u, 0, expected.Length));
+		}
+
+		[Fact]
+		public void OpensParallelsBundleSnapshots()
+		{
+			byte[] baseDisk = File.ReadAllBytes(raw);
+			byte[] newest = (byte[])baseDisk.Clone();
+			const int blockSectors = 256;
+			const int blockSize = blockSectors * 512;
+			// The newer snapshot holds only block 5, changed; everything else comes from the base.
+			for (int i = 0; i < blockSize; i++)
+				newest[5 * blockSize + i] = (byte)(i * 3 + 1);
+			string first = "{5fbaabe3-6958-40ff-92a7-860e329aab41}";
+			string second = "{1c2d3e4f-0000-4aaa-bbbb-123456789abc}";
+			WriteParallels(Path.Combine(dir, "disk.hdd.0." + first + ".hds"), baseDisk, blockSectors, -1);
+			WriteParallels(Path.Combine(dir, "disk.hdd.0." + second + ".hds"), newest, blockSectors, 5);
+			int sectors = baseDisk.Length / 512;
+			string image = "<Image><GUID>{0}</GUID><Type>Compressed</Type><File>disk.hdd.0.{0}.hds</File></Image>";
+			string shot = "<Shot><GUID>{0}</GUID><ParentGUID>{1}</ParentGUID></Shot>";
+			string xml = "<?xml version='1.0' encoding='UTF-8'?>\n<Parallels_disk_image Version=\"1.0\">\n" +
+				" <Disk_Parameters><Disk_size>" + sectors + "</Disk_size><Cylinders>32</Cylinders><Heads>16</Heads><Sectors>63</Sectors></Disk_Parameters>\n" +
+				" <StorageData><Storage><Start>0</Start><End>" + sectors + "</End><Blocksize>" + blockSectors + "</Blocksize>\n" +
+				string.Format(image, first) + string.Format(image, second) + "</Storage></StorageData>\n" +
+				" <Snapshots>" + string.Format(shot, first, "{00000000-0000-0000-0000-000000000000}") + string.Format(shot, second, first) + "</Snapshots>\n" +
+				"</Parallels_disk_image>\n";
+			string descriptor = Path.Combine(dir, "DiskDescriptor.xml");
+			File.WriteAllText(descriptor, xml);
+
+			// Found by content, the bundle opens at its newest snapshot.
+			Assert.Equal(newest, VmdkTests.ReadDisk(descriptor, 15u, 0, newest.Length));
+
+			// The snapshot list the picker shows, and the older snapshot opened by its GUID.
+			Node4 cache = new Node4();
+			ByteSearch.ResetCache(cache);
+			NativeString path = new NativeString(descriptor, NativeString.EncodingKind);
+			Assert.Equal(0, ByteSearch.ReadEntries(cache, path.Bytes));
+			Assert.Equal(2u, cache.Size);
+			Assert.Equal(second, cache.Primary.Items[1].ToText());
+			Assert.Equal(first, cache.Secondary.Items[1].ToText());
+			ByteSearch.ReleaseCache(cache);
+
+			Tag tag = ByteSearch.CreateDriver();
+			ByteSearch.ResetDriver(tag);
+			NativeString guid = new NativeString(first, NativeString.EncodingKind);
+			Assert.Equal(0, ByteSearch.InvokeSpan(tag, path.Bytes, 1, guid.Bytes));
+			Assert.Equal(15u, tag.Kind);
+			try
+			{
+				Assert.Equal(baseDisk, Read(tag, baseDisk.Length));
+			}
+			finally
+			{
+				ByteSearch.CloseDriver(tag);
+			}
+		}
+
+		[Fact]
+		public void BrokenDescriptorIsRefused()
+		{
+			string descriptor = Path.Combine(dir, "DiskDescriptor.xml");
+			File.WriteAllText(descriptor, "<Parallels_disk_image><Disk_Parameters><Disk_size>10</Disk_size></Disk_Parameters>");
+			int status;
+			Tag tag = VmdkTests.Open(descriptor, out status);
+			Assert.NotEqual(0, status);
+			Assert.NotEqual(15u, tag.Kind);
+		}
+
+		/// <summary>
+		/// Writes a "WithoutFreeSpace" image of data with blockSectors sectors per block. Map
+		/// entries are sector numbers. With only at 0 or above, just that block is stored; else
+		/// every block that is not all zeros.
+		/// </summary>
+		static void WriteParallels(string file, byte[] data, int blockSectors, int only)
+		{
+			int blockSize = blockSectors * 512;
+			int blocks = (data.Length + blockSize - 1) / blockSize;
+			int dataStart = (64 + 4 * blocks + 511) / 512;
+			MemoryStream output = new MemoryStream();
+			byte[] header = new byte[dataStart * 512];
+			Encoding.ASCII.GetBytes("WithoutFreeSpace").CopyTo(header, 0);
+			BitConverter.GetBytes(2u).CopyTo(header, 16);
+			BitConverter.GetBytes(16u).CopyTo(header, 20);
+			BitConverter.GetBytes((uint)(data.Length / 512 / 16 / 32)).CopyTo(header, 24);
+			BitConverter.GetBytes((uint)blockSectors).CopyTo(header, 28);
+			BitConverter.GetBytes((uint)blocks).CopyTo(header, 32);
+			BitConverter.GetBytes((ulong)(data.Length / 512)).CopyTo(header, 36);
+			BitConverter.GetBytes((uint)dataStart).CopyTo(header, 48);
+			output.Write(header, 0, header.Length);
+			int next = dataStart;
+			for (int block = 0; block < blocks; block++)
+			{
+				bool keep = only >= 0 ? block == only : Array.Exists(Slice(data, block, blockSize), b => b != 0);
+				if (!keep)
+					continue;
+				BitConverter.GetBytes((uint)next).CopyTo(output.GetBuffer(), 64 + 4 * block);
+				byte[] bytes = Slice(data, block, blockSize);
+				output.Write(bytes, 0, bytes.Length);
+				next += blockSectors;
+			}
+			File.WriteAllBytes(file, output.ToArray());
+		}
+
+		static byte[] Slice(byte[] data, int block, int blockSize)
+		{
+			byte[] bytes = new byte[blockSize];
+			Array.Copy(data, block * blockSize, bytes, 0, Math.Min(blockSize, data.Length - block * blockSize));
+			return bytes;
+		}
+
+		static byte[] Read(Tag tag, int length)
+		{
+			byte[] data = new byte[length];
+			BufferPointer buffer = new BufferPointer(1u << 20);
+			for (int position = 0; position < length; position += 1 << 20)
+			{
+				uint count = (uint)Math.Min(1 << 20, length - position);
+				Assert.Equal(0, ByteSearch.ReadFromDriver(tag, position, count, buffer));
+				for (int i = 0; i < count; i++)
+					data[position + i] = buffer[i];
+			}
+			return data;
+		}
+	}
+}
