@@ -4,7 +4,8 @@ using App.Bytes;
 namespace Buffers
 {
     /// <summary>
-    /// Parse context handed to UpdateNodeState: the element being filled (Node) and the kind of the last token taken (Version).
+    /// Parse context handed to UpdateNodeState: the element being filled (Node) and the kind of the
+    /// last token taken (Version).
     /// </summary>
     internal class Container
     {

@@ -3,7 +3,8 @@ using App.Bytes;
 namespace Buffers
 {
 	/// <summary>
-	/// VHD footer (512 bytes, big-endian on disk): features at 8, format version at 12, data offset at 16, current size at 48, CHS at 56-59, disk type at 60, checksum at 64, reserved from 85.
+	/// VHD footer (512 bytes, big-endian on disk): features at 8, format version at 12, data offset at
+	/// 16, current size at 48, CHS at 56-59, disk type at 60, checksum at 64, reserved from 85.
 	/// </summary>
 	internal class ControlBlock4
 	{

@@ -3,7 +3,8 @@ using App.Bytes;
 namespace Buffers
 {
 	/// <summary>
-	/// A VDI geometry record (16 bytes): cylinders at 0, heads at 4, sectors per track at 8, sector size at 12.
+	/// A VDI geometry record (16 bytes): cylinders at 0, heads at 4, sectors per track at 8, sector
+	/// size at 12.
 	/// </summary>
 	internal class DmaDescriptor
 	{

@@ -3,7 +3,9 @@ using App.Bytes;
 namespace Buffers
 {
 	/// <summary>
-	/// VHD dynamic disk header (1024 bytes, big-endian on disk): cookie, data offset, table offset at 16, version at 24, max table entries at 28, block size at 32, checksum at 36, parent name at 64, parent locators at 576.
+	/// VHD dynamic disk header (1024 bytes, big-endian on disk): cookie, data offset, table offset at
+	/// 16, version at 24, max table entries at 28, block size at 32, checksum at 36, parent name at 64,
+	/// parent locators at 576.
 	/// </summary>
 	internal class ExtendedBlock
 	{
@@ -14,11 +16,9 @@ namespace Buffers
 		public uint Version { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 24); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 24); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); } } // offset = 24
 		public uint Revision { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 28); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 28); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); } } // offset = 28
 		public uint Index { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 32); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 32); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); } } // offset = 32
-		public BufferPointer ParentId { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 40); return field; } } // offset = 40
 		public uint Timestamp { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 56); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 56); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); } } // offset = 56
 		public uint Status { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 60); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 60); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); } } // offset = 60
 		public BufferPointer Extra { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 64); return field; } } // offset = 64
-		public BufferPointer Banks { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 576); return field; } } // offset = 576
 		public BufferPointer Trailer { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 768); return field; } } // offset = 768
 
 		private static uint recordSize = 1024u;

@@ -4,7 +4,9 @@ using App.Bytes;
 namespace Buffers
 {
     /// <summary>
-    /// An open Parallels image ("WithoutFreeSpace"): geometry, file, block map (Cache, in sectors), block size in bytes (Position) and sectors (Length), a sector offset added to map entries (Reserved), the owning bundle layer (Workspace) and flags.
+    /// An open Parallels image ("WithoutFreeSpace"): geometry, file, block map (Cache, in sectors),
+    /// block size in bytes (Position) and sectors (Length), a sector offset added to map entries
+    /// (Reserved), the owning bundle layer (Workspace) and flags.
     /// </summary>
     internal class FileContext
     {

@@ -3,7 +3,8 @@ using App.Bytes;
 namespace Buffers
 {
 	/// <summary>
-	/// VHD parent locator entry (24 bytes): platform code at 0, data space at 4, data length at 8, reserved at 12, data offset at 16.
+	/// VHD parent locator entry (24 bytes): platform code at 0, data space at 4, data length at 8,
+	/// reserved at 12, data offset at 16.
 	/// </summary>
 	internal class HeaderRecord3
 	{

@@ -4,7 +4,8 @@ using App.Bytes;
 namespace Buffers
 {
     /// <summary>
-    /// One element of a parsed markup tree: its name, its text, its child elements (Primary) and its attributes (Secondary, Metadata items). Flags bit 1 = start tag ended, bit 2 = element closed.
+    /// One element of a parsed markup tree: its name, its text, its child elements (Primary) and its
+    /// attributes (Secondary, Metadata items). Flags bit 1 = start tag ended, bit 2 = element closed.
     /// </summary>
     internal class Node3
     {

@@ -4,7 +4,8 @@ using App.Bytes;
 namespace Buffers
 {
     /// <summary>
-    /// One storage extent of a Parallels bundle as listed in its descriptor: first and last sector and the block size in sectors.
+    /// One storage extent of a Parallels bundle as listed in its descriptor: first and last sector and
+    /// the block size in sectors.
     /// </summary>
     internal class Range
     {

@@ -4,7 +4,8 @@ using App.Bytes;
 namespace Buffers
 {
     /// <summary>
-    /// A parsed Parallels descriptor: the file text (Buffer, which the tree points into), the tree (Root), the element holding the snapshots (Parent) and the number of snapshot entries (Count).
+    /// A parsed Parallels descriptor: the file text (Buffer, which the tree points into), the tree
+    /// (Root), the element holding the snapshots (Parent) and the number of snapshot entries (Count).
     /// </summary>
     internal class Table2
     {
