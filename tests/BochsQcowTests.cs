@@ -1,9 +1,9 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using App.Bytes;
 using Buffers;
 using Xunit;
+using static Tests.Support;
 
 namespace Tests
 {
@@ -19,8 +19,7 @@ namespace Tests
 
 		public BochsQcowTests()
 		{
-			dir = Path.Combine(Path.GetTempPath(), "bochs-qcow-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
+			dir = NewFolder("bochs-qcow-test");
 			floppy = Path.Combine(dir, "floppy.img");
 			Run("mkfs.fat", "-C \"" + floppy + "\" 1440");
 			File.WriteAllText(Path.Combine(dir, "a.txt"), "qcow and bochs\n");
@@ -33,51 +32,6 @@ namespace Tests
 			Directory.Delete(dir, true);
 		}
 
-		static void Run(string tool, string arguments)
-		{
-			Assert.True(RunTool(tool, arguments) == 0, tool + " failed");
-		}
-
-		static int RunTool(string tool, string arguments)
-		{
-			ProcessStartInfo info = new ProcessStartInfo(File.Exists("/usr/sbin/" + tool) ? "/usr/sbin/" + tool : tool, arguments);
-			info.UseShellExecute = false;
-			info.RedirectStandardOutput = true;
-			info.RedirectStandardError = true;
-			using (Process p = Process.Start(info))
-			{
-				p.StandardOutput.ReadToEnd();
-				p.StandardError.ReadToEnd();
-				p.WaitForExit();
-				return p.ExitCode;
-			}
-		}
-
-		static BytePointer PathOf(string file)
-		{
-			return new NativeString(file, NativeString.EncodingKind).Bytes;
-		}
-
-		void ReadsBackTheFloppy(Tag tag, uint kind)
-		{
-			Assert.Equal(kind, tag.Kind);
-			byte[] data = new byte[raw.Length];
-			Assert.Equal(0, ByteSearch.ReadFromDriver(tag, 0, (uint)data.Length, new BufferPointer(new ByteArrayMemory(data), 0)));
-			Assert.Equal(raw, data);
-			Cursor cursor = ByteSearch.CreatePending();
-			ByteSearch.ResetPending(cursor);
-			Assert.Equal(0, ByteSearch.AcquireCell(cursor, tag));
-			Assert.Equal(2u, cursor.Blocks[0].Checksum);
-			ByteSearch.ClosePending(cursor);
-			ByteSearch.CloseDriver(tag);
-		}
-
-		int Open(string file, Tag tag)
-		{
-			ByteSearch.ResetDriver(tag);
-			return ByteSearch.ExecuteDefault(tag, PathOf(file), 1);
-		}
-
 		[Fact]
 		public void QcowPlainCompressedAndWithBackingFile()
 		{
@@ -86,15 +40,12 @@ namespace Tests
 			string child = Path.Combine(dir, "child.qcow");
 			Run("qemu-img", "convert -f raw -O qcow \"" + floppy + "\" \"" + plain + "\"");
 			// qemu-img writes the compressed qcow image here but can still exit with 1.
-			RunTool("qemu-img", "convert -c -f raw -O qcow \"" + floppy + "\" \"" + packed + "\"");
+			string error;
+			RunTool("qemu-img", "convert -c -f raw -O qcow \"" + floppy + "\" \"" + packed + "\"", out error);
 			Assert.True(File.Exists(packed));
 			Run("qemu-img", "create -f qcow -b floppy.img -F raw \"" + child + "\"");
 			foreach (string file in new[] { plain, packed, child })
-			{
-				Tag tag = ByteSearch.CreateDriver();
-				Assert.Equal(0, Open(file, tag));
-				ReadsBackTheFloppy(tag, 18);
-			}
+				Assert.Equal(raw, ReadDisk(file, 18, 1, raw.Length));
 		}
 
 		[Fact]
@@ -102,12 +53,13 @@ namespace Tests
 		{
 			string file = Path.Combine(dir, "aes.qcow");
 			Run("qemu-img", "convert --object secret,id=s0,data=0123456789abcdef -f raw -O qcow -o encrypt.format=aes,encrypt.key-secret=s0 \"" + floppy + "\" \"" + file + "\"");
-			Tag tag = ByteSearch.CreateDriver();
-			Assert.Equal(-210, Open(file, tag));
+			int status;
+			Tag tag = OpenDisk(file, out status);
+			Assert.Equal(-210, status);
 			ByteSearch.ResetDriver(tag);
 			BytePointer key = BytePointer.FromString("0123456789abcdef");
 			Assert.Equal(0, ByteSearch.InvokeWithSpan(tag, PathOf(file), 1, key, 16));
-			ReadsBackTheFloppy(tag, 18);
+			Assert.Equal(raw, ReadDisk(tag, 18, 1, raw.Length));
 		}
 
 		[Fact]
@@ -141,9 +93,7 @@ namespace Tests
 				f.Write(bitmap, 0, bitmap.Length);
 				f.Write(extent, 0, extent.Length);
 			}
-			Tag tag = ByteSearch.CreateDriver();
-			Assert.Equal(0, Open(file, tag));
-			ReadsBackTheFloppy(tag, 16);
+			Assert.Equal(raw, ReadDisk(file, 16, 1, raw.Length));
 		}
 
 		[Fact]
@@ -170,9 +120,7 @@ namespace Tests
 				raw.CopyTo(data, 0);
 				f.Write(data, 0, data.Length);
 			}
-			Tag tag = ByteSearch.CreateDriver();
-			Assert.Equal(0, Open(file, tag));
-			ReadsBackTheFloppy(tag, 17);
+			Assert.Equal(raw, ReadDisk(file, 17, 1, raw.Length));
 		}
 	}
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Archives;
 using Xunit;
@@ -23,7 +21,7 @@ namespace Tests
 
 		public BrowseExtractTests()
 		{
-			dir = Path.Combine(Path.GetTempPath(), "browse-test-" + Guid.NewGuid().ToString("N"));
+			dir = Support.NewFolder("browse-test");
 			source = Path.Combine(dir, "src");
 			Directory.CreateDirectory(Path.Combine(source, "docs", "deep"));
 			Directory.CreateDirectory(Path.Combine(source, "empty"));
@@ -32,8 +30,8 @@ namespace Tests
 			Write(Path.Combine("docs", "A long file name.dat"), 5000, new DateTime(2002, 6, 7, 8, 9, 10));
 			Write(Path.Combine("docs", "deep", "z.txt"), 1, new DateTime(2000, 1, 1, 0, 0, 0));
 			image = Path.Combine(dir, "fat16.img");
-			Run("mkfs.fat", "-C -F 16 -s 1 \"" + image + "\" 2880");
-			Run("mcopy", "-s -m -i \"" + image + "\" \"" + Path.Combine(source, "small.txt") + "\" \"" + Path.Combine(source, "big.bin") + "\" \"" + Path.Combine(source, "docs") + "\" \"" + Path.Combine(source, "empty") + "\" ::");
+			Support.Run("mkfs.fat", "-C -F 16 -s 1 \"" + image + "\" 2880");
+			Support.Run("mcopy", "-s -m -i \"" + image + "\" \"" + Path.Combine(source, "small.txt") + "\" \"" + Path.Combine(source, "big.bin") + "\" \"" + Path.Combine(source, "docs") + "\" \"" + Path.Combine(source, "empty") + "\" ::");
 		}
 
 		public void Dispose()
@@ -50,63 +48,6 @@ namespace Tests
 			File.SetLastWriteTime(file, time);
 		}
 
-		static void Run(string tool, string arguments)
-		{
-			ProcessStartInfo info = new ProcessStartInfo(File.Exists("/usr/sbin/" + tool) ? "/usr/sbin/" + tool : tool, arguments);
-			info.UseShellExecute = false;
-			info.RedirectStandardOutput = true;
-			info.RedirectStandardError = true;
-			info.EnvironmentVariables["MTOOLS_SKIP_CHECK"] = "1";
-			using (Process p = Process.Start(info))
-			{
-				p.StandardOutput.ReadToEnd();
-				string error = p.StandardError.ReadToEnd();
-				p.WaitForExit();
-				Assert.True(p.ExitCode == 0, tool + " failed: " + error);
-			}
-		}
-
-		internal static object Get(object o, string name)
-		{
-			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
-		}
-
-		internal static object Call(MainForm form, string name, params object[] args)
-		{
-			return typeof(MainForm).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
-		}
-
-		internal static IArchiveNode NodeOf(TreeNode node)
-		{
-			return (IArchiveNode)Get(node.Tag, "Filesystem");
-		}
-
-		internal static TreeNode Child(TreeNode node, string text)
-		{
-			foreach (TreeNode child in node.Nodes)
-				if (child.Text == text)
-					return child;
-			throw new Exception("no folder " + text);
-		}
-
-		/// <summary>
-		/// Selects node as a click on the tree would and returns the list's rows (name, size, date).
-		/// </summary>
-		internal static List<string[]> Select(MainForm form, TreeNode node)
-		{
-			Call(form, "TreeView_AfterSelect", form, new TreeViewEventArgs(node));
-			return Rows(form);
-		}
-
-		internal static List<string[]> Rows(MainForm form)
-		{
-			ListView list = (ListView)Get(form, "listView");
-			List<string[]> rows = new List<string[]>();
-			foreach (ListViewItem item in list.Items)
-				rows.Add(new string[] { item.SubItems[0].Text, item.SubItems[1].Text, item.SubItems[2].Text });
-			return rows;
-		}
-
 		static List<string> Sorted(MainForm form, int column)
 		{
 			Call(form, "ListView_ColumnClick", form, new ColumnClickEventArgs(column));
@@ -118,28 +59,6 @@ namespace Tests
 			foreach (ListViewItem item in items)
 				names.Add(item.SubItems[0].Text);
 			return names;
-		}
-
-		internal static int Extract(IArchiveNode node, List<ArchiveEntry> entries, string target, QuestionProgressDialog.QuestionAnswer answer, List<string> questions)
-		{
-			IArchiveNode.ListingState state = new IArchiveNode.ListingState();
-			state.Owner = node;
-			state.Children = entries;
-			state.Path = target;
-			return ArchiveExtractor.ExtractWorker(state,
-				(done, total, p) => true, null,
-				(name, kind, p) => { questions.Add(kind + " " + Path.GetFileName(name)); return answer; }, null,
-				(name, done, total, p) => true, null);
-		}
-
-		static void AssertSameTree(string expected, string actual)
-		{
-			Assert.Equal(Directory.GetDirectories(expected).Length, Directory.GetDirectories(actual).Length);
-			Assert.Equal(Directory.GetFiles(expected).Length, Directory.GetFiles(actual).Length);
-			foreach (string file in Directory.GetFiles(expected))
-				Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(actual, Path.GetFileName(file))));
-			foreach (string sub in Directory.GetDirectories(expected))
-				AssertSameTree(sub, Path.Combine(actual, Path.GetFileName(sub)));
 		}
 
 		[Fact]

@@ -5,6 +5,7 @@ using System.Text;
 using System.Windows.Forms;
 using Archives;
 using Xunit;
+using static Tests.Support;
 
 namespace Tests
 {
@@ -13,7 +14,7 @@ namespace Tests
 	/// image so that it opens as a whole-disk volume without the geometry dialog: 4096-byte
 	/// allocation blocks, a catalog of a header node and one leaf node, a root holding small.txt,
 	/// big.bin (three blocks in two extents), an empty file and docs/nested/deep.txt. The main
-	/// window opens, lists and extracts it as in BrowseExtractTests.
+	/// window opens, lists and extracts it as in 
 	/// </summary>
 	public class HfsTests : IDisposable
 	{
@@ -27,8 +28,7 @@ namespace Tests
 
 		public HfsTests()
 		{
-			dir = Path.Combine(Path.GetTempPath(), "hfs-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
+			dir = NewFolder("hfs-test");
 			new Random(7).NextBytes(big);
 			image = Path.Combine(dir, "hfs.img");
 			File.WriteAllBytes(image, MakeImage());
@@ -222,11 +222,6 @@ namespace Tests
 			return data;
 		}
 
-		static string Size(ulong size)
-		{
-			return size.ToString(ResourceLookup.GetText("NmSizeFormat"));
-		}
-
 		/// <summary>
 		/// The list shows the content modified date, converted from UTC to local time.
 		/// </summary>
@@ -240,24 +235,24 @@ namespace Tests
 		{
 			using (MainForm form = new MainForm())
 			{
-				BrowseExtractTests.Call(form, "OpenImageFile", image);
-				TreeView tree = (TreeView)BrowseExtractTests.Get(form, "treeView");
+				Call(form, "OpenImageFile", image);
+				TreeView tree = (TreeView)Get(form, "treeView");
 				TreeNode root = (TreeNode)Assert.Single(tree.Nodes);
 				Assert.Equal("HFS(0[2880])", root.Text);
 
-				List<string[]> rows = BrowseExtractTests.Select(form, root);
+				List<string[]> rows = Select(form, root);
 				Assert.Equal(new[] { "big.bin", "docs", "empty", "small.txt" }, rows.ConvertAll(r => r[0]).ToArray());
 				Assert.Equal(new[] { Size(10000), "<DIR>", Size(0), Size(13) }, rows.ConvertAll(r => r[1]).ToArray());
 				Assert.Equal(new[] { Date(Time + 2000), Date(Time + 3000), Date(Time + 4000), Date(Time + 1000) }, rows.ConvertAll(r => r[2]).ToArray());
 
-				BrowseExtractTests.Call(form, "TreeView_BeforeExpand", form, new TreeViewCancelEventArgs(root, false, TreeViewAction.Expand));
-				TreeNode docs = BrowseExtractTests.Child(root, "docs");
-				rows = BrowseExtractTests.Select(form, docs);
+				Call(form, "TreeView_BeforeExpand", form, new TreeViewCancelEventArgs(root, false, TreeViewAction.Expand));
+				TreeNode docs = Child(root, "docs");
+				rows = Select(form, docs);
 				Assert.Equal("nested", rows[0][0]);
 				Assert.Equal(Date(Time + 5000), rows[0][2]);
 				Assert.Single(rows);
-				BrowseExtractTests.Call(form, "TreeView_BeforeExpand", form, new TreeViewCancelEventArgs(docs, false, TreeViewAction.Expand));
-				rows = BrowseExtractTests.Select(form, BrowseExtractTests.Child(docs, "nested"));
+				Call(form, "TreeView_BeforeExpand", form, new TreeViewCancelEventArgs(docs, false, TreeViewAction.Expand));
+				rows = Select(form, Child(docs, "nested"));
 				Assert.Equal(new[] { "deep.txt", Size(10), Date(Time + 6000) }, rows[0]);
 				Assert.Single(rows);
 			}
@@ -268,16 +263,16 @@ namespace Tests
 		{
 			using (MainForm form = new MainForm())
 			{
-				BrowseExtractTests.Call(form, "OpenImageFile", image);
-				TreeView tree = (TreeView)BrowseExtractTests.Get(form, "treeView");
-				IArchiveNode root = BrowseExtractTests.NodeOf(tree.Nodes[0]);
+				Call(form, "OpenImageFile", image);
+				TreeView tree = (TreeView)Get(form, "treeView");
+				IArchiveNode root = NodeOf(tree.Nodes[0]);
 				Assert.Equal(0, root.GetChildCount());
 				List<ArchiveEntry> entries = root.GetChildren().FindAll(e => e.GetName() == "big.bin" || e.GetName() == "docs");
 				Assert.Equal(2, entries.Count);
 				string target = Path.Combine(dir, "out");
 				Directory.CreateDirectory(target);
 				List<string> questions = new List<string>();
-				Assert.Equal(0, BrowseExtractTests.Extract(root, entries, target, QuestionProgressDialog.QuestionAnswer.Yes, questions));
+				Assert.Equal(0, Extract(root, entries, target, QuestionProgressDialog.QuestionAnswer.Yes, questions));
 				Assert.Empty(questions);
 				Assert.Equal(big, File.ReadAllBytes(Path.Combine(target, "big.bin")));
 				Assert.Equal(deep, File.ReadAllBytes(Path.Combine(target, "docs", "nested", "deep.txt")));

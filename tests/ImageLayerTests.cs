@@ -4,6 +4,7 @@ using System.Text;
 using App.Bytes;
 using Buffers;
 using Xunit;
+using static Tests.Support;
 
 namespace Tests
 {
@@ -20,9 +21,8 @@ namespace Tests
 
 		public ImageLayerTests()
 		{
-			dir = Path.Combine(Path.GetTempPath(), "layer-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			raw = VmdkTests.MakeRawDisk(dir);
+			dir = NewFolder("layer-test");
+			raw = MakeRawDisk(dir);
 		}
 
 		public void Dispose()
@@ -34,16 +34,16 @@ namespace Tests
 		public void OpensVdi()
 		{
 			string image = Path.Combine(dir, "disk.vdi");
-			VmdkTests.Run("qemu-img", "convert -O vdi \"" + raw + "\" \"" + image + "\"");
+			Run("qemu-img", "convert -O vdi \"" + raw + "\" \"" + image + "\"");
 			byte[] expected = File.ReadAllBytes(raw);
-			Assert.Equal(expected, VmdkTests.ReadDisk(image, 19u, 0, expected.Length));
+			Assert.Equal(expected, ReadDisk(image, 19u, 0, expected.Length));
 		}
 
 		[Fact]
 		public void VdiChildReadsThroughParent()
 		{
 			string parent = Path.Combine(dir, "parent.vdi");
-			VmdkTests.Run("qemu-img", "convert -O vdi \"" + raw + "\" \"" + parent + "\"");
+			Run("qemu-img", "convert -O vdi \"" + raw + "\" \"" + parent + "\"");
 			byte[] header = File.ReadAllBytes(parent);
 			int blocks = (int)BitConverter.ToUInt32(header, 0x154);
 			int data = (int)BitConverter.ToUInt32(header, 0x158);
@@ -87,9 +87,9 @@ namespace Tests
 		public void OpensParallelsImage()
 		{
 			string image = Path.Combine(dir, "disk.hdd");
-			VmdkTests.Run("qemu-img", "convert -O parallels \"" + raw + "\" \"" + image + "\"");
+			Run("qemu-img", "convert -O parallels \"" + raw + "\" \"" + image + "\"");
 			byte[] expected = File.ReadAllBytes(raw);
-			Assert.Equal(expected, VmdkTests.ReadDisk(image, 14u, 0, expected.Length));
+			Assert.Equal(expected, ReadDisk(image, 14u, 0, expected.Length));
 		}
 
 		[Fact]
@@ -119,7 +119,7 @@ namespace Tests
 			File.WriteAllText(descriptor, xml);
 
 			// Found by content, the bundle opens at its newest snapshot.
-			Assert.Equal(newest, VmdkTests.ReadDisk(descriptor, 15u, 0, newest.Length));
+			Assert.Equal(newest, ReadDisk(descriptor, 15u, 0, newest.Length));
 
 			// The snapshot list the picker shows, and the older snapshot opened by its GUID.
 			Node4 cache = new Node4();
@@ -152,7 +152,7 @@ namespace Tests
 			string descriptor = Path.Combine(dir, "DiskDescriptor.xml");
 			File.WriteAllText(descriptor, "<Parallels_disk_image><Disk_Parameters><Disk_size>10</Disk_size></Disk_Parameters>");
 			int status;
-			Tag tag = VmdkTests.Open(descriptor, out status);
+			Tag tag = OpenDisk(descriptor, out status);
 			Assert.NotEqual(0, status);
 			Assert.NotEqual(15u, tag.Kind);
 		}

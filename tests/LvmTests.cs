@@ -5,6 +5,7 @@ using System.Text;
 using System.Windows.Forms;
 using Archives;
 using Xunit;
+using static Tests.Support;
 
 namespace Tests
 {
@@ -27,14 +28,13 @@ namespace Tests
 
 		public LvmTests()
 		{
-			dir = Path.Combine(Path.GetTempPath(), "lvm-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
+			dir = NewFolder("lvm-test");
 			file = Path.Combine(dir, "hello.txt");
 			File.WriteAllText(file, "hello from LVM\n");
 			File.SetLastWriteTime(file, new DateTime(2004, 5, 6, 7, 8, 10));
 			string fat = Path.Combine(dir, "fat.img");
-			VmdkTests.Run("mkfs.fat", "-C \"" + fat + "\" 1024");
-			VmdkTests.Run("mcopy", "-m -i \"" + fat + "\" \"" + file + "\" ::");
+			Run("mkfs.fat", "-C \"" + fat + "\" 1024");
+			Run("mcopy", "-m -i \"" + fat + "\" \"" + file + "\" ::");
 
 			int length = DataStart + Extents * Extent;
 			byte[] disk = new byte[(Partition + length) * 512];
@@ -49,7 +49,7 @@ namespace Tests
 			string raw = Path.Combine(dir, "raw.img");
 			File.WriteAllBytes(raw, disk);
 			image = Path.Combine(dir, "lvm.vdi");
-			VmdkTests.Run("qemu-img", "convert -O vdi \"" + raw + "\" \"" + image + "\"");
+			Run("qemu-img", "convert -O vdi \"" + raw + "\" \"" + image + "\"");
 		}
 
 		public void Dispose()
@@ -122,19 +122,19 @@ namespace Tests
 		{
 			using (MainForm form = new MainForm())
 			{
-				BrowseExtractTests.Call(form, "OpenImageFile", image);
-				TreeView tree = (TreeView)BrowseExtractTests.Get(form, "treeView");
+				Call(form, "OpenImageFile", image);
+				TreeView tree = (TreeView)Get(form, "treeView");
 				TreeNode root = (TreeNode)Assert.Single(tree.Nodes);
 				Assert.Equal("FAT(" + (Partition + DataStart + 2 * Extent) + "[" + (Extents - 2) * Extent + "])", root.Text);
 
-				List<string[]> rows = BrowseExtractTests.Select(form, root);
+				List<string[]> rows = Select(form, root);
 				Assert.Equal(new[] { new[] { "hello.txt", 15UL.ToString(ResourceLookup.GetText("NmSizeFormat")), new DateTime(2004, 5, 6, 7, 8, 10).ToString() } }, rows.ToArray());
 
-				IArchiveNode volume = BrowseExtractTests.NodeOf(root);
+				IArchiveNode volume = NodeOf(root);
 				string target = Path.Combine(dir, "out");
 				Directory.CreateDirectory(target);
 				List<string> questions = new List<string>();
-				Assert.Equal(0, BrowseExtractTests.Extract(volume, volume.GetChildren(), target, QuestionProgressDialog.QuestionAnswer.Yes, questions));
+				Assert.Equal(0, Extract(volume, volume.GetChildren(), target, QuestionProgressDialog.QuestionAnswer.Yes, questions));
 				Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(target, "hello.txt")));
 			}
 		}

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Archives;
 using Buffers;
 using Xunit;
+using static Tests.Support;
 
 namespace Tests
 {
@@ -23,8 +23,7 @@ namespace Tests
 
 		public NtfsTests()
 		{
-			dir = Path.Combine(Path.GetTempPath(), "ntfs-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
+			dir = NewFolder("ntfs-test");
 			image = Path.Combine(dir, "ntfs.img");
 			using (FileStream f = File.Create(image))
 				f.SetLength(32L << 20);
@@ -49,21 +48,6 @@ namespace Tests
 		{
 			stream.Dispose();
 			Directory.Delete(dir, true);
-		}
-
-		static void Run(string tool, string arguments)
-		{
-			ProcessStartInfo info = new ProcessStartInfo(File.Exists("/usr/sbin/" + tool) ? "/usr/sbin/" + tool : tool, arguments);
-			info.UseShellExecute = false;
-			info.RedirectStandardOutput = true;
-			info.RedirectStandardError = true;
-			using (Process p = Process.Start(info))
-			{
-				p.StandardOutput.ReadToEnd();
-				string error = p.StandardError.ReadToEnd();
-				p.WaitForExit();
-				Assert.True(p.ExitCode == 0, tool + " failed: " + error);
-			}
 		}
 
 		ArchiveFileItem OpenRoot()

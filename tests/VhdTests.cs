@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 using Xunit;
+using static Tests.Support;
 
 namespace Tests
 {
@@ -18,9 +19,8 @@ namespace Tests
 
 		public VhdTests()
 		{
-			dir = Path.Combine(Path.GetTempPath(), "vhd-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			raw = VmdkTests.MakeRawDisk(dir);
+			dir = NewFolder("vhd-test");
+			raw = MakeRawDisk(dir);
 		}
 
 		public void Dispose()
@@ -34,16 +34,16 @@ namespace Tests
 		public void OpensFixedAndDynamic(string subformat, uint kind)
 		{
 			string image = Path.Combine(dir, subformat + ".vhd");
-			VmdkTests.Run("qemu-img", "convert -O vpc -o subformat=" + subformat + " \"" + raw + "\" \"" + image + "\"");
+			Run("qemu-img", "convert -O vpc -o subformat=" + subformat + " \"" + raw + "\" \"" + image + "\"");
 			byte[] expected = File.ReadAllBytes(raw);
-			Assert.Equal(expected, VmdkTests.ReadDisk(image, kind, 0, expected.Length));
+			Assert.Equal(expected, ReadDisk(image, kind, 0, expected.Length));
 		}
 
 		[Fact]
 		public void DifferencingReadsThroughParent()
 		{
 			string parent = Path.Combine(dir, "parent.vhd");
-			VmdkTests.Run("qemu-img", "convert -O vpc -o subformat=dynamic \"" + raw + "\" \"" + parent + "\"");
+			Run("qemu-img", "convert -O vpc -o subformat=dynamic \"" + raw + "\" \"" + parent + "\"");
 			byte[] parentBytes = File.ReadAllBytes(parent);
 			byte[] parentFooter = new byte[512];
 			Array.Copy(parentBytes, parentBytes.Length - 512, parentFooter, 0, 512);
@@ -101,7 +101,7 @@ namespace Tests
 			}
 			string image = Path.Combine(dir, "child.vhd");
 			File.WriteAllBytes(image, child);
-			Assert.Equal(expected, VmdkTests.ReadDisk(image, 9u, 0, expected.Length));
+			Assert.Equal(expected, ReadDisk(image, 9u, 0, expected.Length));
 		}
 
 		[Fact]
@@ -110,8 +110,8 @@ namespace Tests
 			string floppy = Path.Combine(dir, "floppy.img");
 			using (FileStream f = File.Create(floppy))
 				f.SetLength(1474560);
-			VmdkTests.Run("mkfs.fat", "-F 12 \"" + floppy + "\"");
-			VmdkTests.Run("mcopy", "-i \"" + floppy + "\" \"" + Path.Combine(dir, "big.bin") + "\" ::");
+			Run("mkfs.fat", "-F 12 \"" + floppy + "\"");
+			Run("mcopy", "-i \"" + floppy + "\" \"" + Path.Combine(dir, "big.bin") + "\" ::");
 			string container = Path.Combine(dir, "floppy.zip");
 			using (ZipArchive zip = new ZipArchive(File.Create(container), ZipArchiveMode.Create))
 			using (Stream entry = zip.CreateEntry("FLOPPY.IMG").Open())
@@ -120,7 +120,7 @@ namespace Tests
 				entry.Write(bytes, 0, bytes.Length);
 			}
 			byte[] expected = File.ReadAllBytes(floppy);
-			Assert.Equal(expected, VmdkTests.ReadDisk(container, 33u, 1, expected.Length));
+			Assert.Equal(expected, ReadDisk(container, 33u, 1, expected.Length));
 		}
 
 		static uint Checksum(byte[] data)

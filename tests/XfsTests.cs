@@ -5,6 +5,7 @@ using System.Text;
 using App.Bytes;
 using Buffers;
 using Xunit;
+using static Tests.Support;
 
 namespace Tests
 {
@@ -21,7 +22,7 @@ namespace Tests
 
 		public XfsTests()
 		{
-			dir = Path.Combine(Path.GetTempPath(), "xfs-test-" + Guid.NewGuid().ToString("N"));
+			dir = NewFolder("xfs-test");
 			source = Path.Combine(dir, "src");
 			Directory.CreateDirectory(source);
 			Random random = new Random(5);
@@ -75,10 +76,10 @@ namespace Tests
 			File.Delete(image);
 			using (FileStream f = File.Create(image))
 				f.SetLength(400L << 20);
-			VmdkTests.Run("mkfs.xfs", "-q " + options + " -p \"" + protoFile + "\" \"" + image + "\"");
+			Run("mkfs.xfs", "-q " + options + " -p \"" + protoFile + "\" \"" + image + "\"");
 			string vdi = Path.Combine(dir, "xfs.vdi");
 			File.Delete(vdi);
-			VmdkTests.Run("qemu-img", "convert -O vdi \"" + image + "\" \"" + vdi + "\"");
+			Run("qemu-img", "convert -O vdi \"" + image + "\" \"" + vdi + "\"");
 			return vdi;
 		}
 
@@ -89,7 +90,7 @@ namespace Tests
 		{
 			string image = MakeImage(options);
 			int status;
-			Tag tag = VmdkTests.Open(image, out status);
+			Tag tag = OpenDisk(image, out status);
 			Assert.Equal(0, status);
 			BlockHeader volume = ByteSearch.CreateExtentState();
 			ByteSearch.ResetExtentState(volume);

@@ -1438,23 +1438,23 @@ namespace App.Bytes
 			{
 				RecordInfo.ExtractRecord(target).CopyFrom(AttributeList.ExtractRecord(source));
 			}
-			target.GetRecord().Field01 = ByteSearch.SwapUInt32(source.GetRecord().Field01);
-			target.GetRecord().Field02 = ByteSearch.SwapUInt32(source.GetRecord().Field02);
-			target.GetRecord().Field03 = ByteSearch.SwapUInt64(source.GetRecord().Field03);
+			target.GetRecord().Magic = ByteSearch.SwapUInt32(source.GetRecord().Magic);
+			target.GetRecord().BlockSize = ByteSearch.SwapUInt32(source.GetRecord().BlockSize);
+			target.GetRecord().TotalBlocks = ByteSearch.SwapUInt64(source.GetRecord().TotalBlocks);
 			target.GetRecord().Field04 = ByteSearch.SwapUInt64(source.GetRecord().Field04);
 			target.GetRecord().Field05 = ByteSearch.SwapUInt64(source.GetRecord().Field05);
 			target.GetRecord().Field06 = ByteSearch.SwapUInt64(source.GetRecord().Field06);
-			target.GetRecord().Field07 = ByteSearch.SwapUInt64(source.GetRecord().Field07);
+			target.GetRecord().RootInode = ByteSearch.SwapUInt64(source.GetRecord().RootInode);
 			target.GetRecord().Field08 = ByteSearch.SwapUInt64(source.GetRecord().Field08);
 			target.GetRecord().Field09 = ByteSearch.SwapUInt64(source.GetRecord().Field09);
 			target.GetRecord().Field10 = ByteSearch.SwapUInt32(source.GetRecord().Field10);
-			target.GetRecord().Field11 = ByteSearch.SwapUInt32(source.GetRecord().Field11);
-			target.GetRecord().Field12 = ByteSearch.SwapUInt32(source.GetRecord().Field12);
+			target.GetRecord().GroupBlocks = ByteSearch.SwapUInt32(source.GetRecord().GroupBlocks);
+			target.GetRecord().GroupCount = ByteSearch.SwapUInt32(source.GetRecord().GroupCount);
 			target.GetRecord().Field13 = ByteSearch.SwapUInt32(source.GetRecord().Field13);
 			target.GetRecord().Field14 = ByteSearch.SwapUInt32(source.GetRecord().Field14);
-			target.GetRecord().Field15 = ByteSearch.SwapUInt16(source.GetRecord().Field15);
+			target.GetRecord().VersionNumber = ByteSearch.SwapUInt16(source.GetRecord().VersionNumber);
 			target.GetRecord().Field16 = ByteSearch.SwapUInt16(source.GetRecord().Field16);
-			target.GetRecord().Field17 = ByteSearch.SwapUInt16(source.GetRecord().Field17);
+			target.GetRecord().InodeSize = ByteSearch.SwapUInt16(source.GetRecord().InodeSize);
 			target.GetRecord().Field18 = ByteSearch.SwapUInt16(source.GetRecord().Field18);
 			target.GetRecord().Field19 = ByteSearch.SwapUInt64(source.GetRecord().Field19);
 			target.GetRecord().Field20 = ByteSearch.SwapUInt64(source.GetRecord().Field20);
@@ -1468,7 +1468,7 @@ namespace App.Bytes
 			target.GetRecord().Field28 = ByteSearch.SwapUInt32(source.GetRecord().Field28);
 			target.GetRecord().Field29 = ByteSearch.SwapUInt16(source.GetRecord().Field29);
 			target.GetRecord().Field30 = ByteSearch.SwapUInt32(source.GetRecord().Field30);
-			target.GetRecord().Field31 = ByteSearch.SwapUInt32(source.GetRecord().Field31);
+			target.GetRecord().MoreFeatures = ByteSearch.SwapUInt32(source.GetRecord().MoreFeatures);
 		}
 
 		/// <summary>

@@ -1631,17 +1631,11 @@ namespace App.Bytes
 			// The catalog file's fork data sits at 272: logical size, clump size, total blocks
 			// and 8 extents.
 			uint catalogBlocks = GetBigEndian32(header, 284);
-			Buffers.ObjectSegment extents = new Buffers.ObjectSegment(8u);
+			uint mapped = 0u;
+			Buffers.ObjectSegment extents = ReadForkExtents(header, 288, ref mapped);
 			if (extents.Items == null)
 			{
 				return -205;
-			}
-			uint mapped = 0u;
-			for (int index = 0; index < 8; index++)
-			{
-				extents.Items[index].BlockStart = GetBigEndian32(header, 288 + index * 8);
-				extents.Items[index].BlockCount = GetBigEndian32(header, 292 + index * 8);
-				mapped += extents.Items[index].BlockCount;
 			}
 			if (catalogBlocks == 0u)
 			{
@@ -1713,17 +1707,11 @@ namespace App.Bytes
 			table.OverflowNodeSize = 0u;
 			table.OverflowFirstLeaf = 0u;
 			table.OverflowNodes = 0u;
-			Buffers.ObjectSegment extents = new Buffers.ObjectSegment(8u);
+			uint mapped = 0u;
+			Buffers.ObjectSegment extents = ReadForkExtents(volumeHeader, 208, ref mapped);
 			if (extents.Items == null)
 			{
 				return -205;
-			}
-			uint mapped = 0u;
-			for (int index = 0; index < 8; index++)
-			{
-				extents.Items[index].BlockStart = GetBigEndian32(volumeHeader, 208 + index * 8);
-				extents.Items[index].BlockCount = GetBigEndian32(volumeHeader, 212 + index * 8);
-				mapped += extents.Items[index].BlockCount;
 			}
 			if (mapped == 0u)
 			{
@@ -1745,6 +1733,23 @@ namespace App.Bytes
 			table.OverflowFirstLeaf = GetBigEndian32(header, 14 + 10);
 			table.OverflowNodes = GetBigEndian32(header, 14 + 22);
 			return 0;
+		}
+
+		/// <summary>
+		/// Reads the eight big-endian extents (start block, block count) of the HFS+ fork data whose
+		/// extent records begin at offset in header, and adds their block counts to mapped. Items is
+		/// null when the segment could not be allocated.
+		/// </summary>
+		public static Buffers.ObjectSegment ReadForkExtents(Buffers.BufferPointer header, int offset, ref uint mapped)
+		{
+			Buffers.ObjectSegment extents = new Buffers.ObjectSegment(8u);
+			for (int index = 0; extents.Items != null && index < 8; index++)
+			{
+				extents.Items[index].BlockStart = GetBigEndian32(header, offset + index * 8);
+				extents.Items[index].BlockCount = GetBigEndian32(header, offset + 4 + index * 8);
+				mapped += extents.Items[index].BlockCount;
+			}
+			return extents;
 		}
 
 		/// <summary>

@@ -1530,112 +1530,49 @@ namespace App.Bytes
         /// </summary>
         public static int ReadPartitionSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
         {
-            Buffers.PartitionInfo state = CreateVolumeState();
-            if (state == null)
-            {
-                return -205;
-            }
-            ResetVolumeState(state);
-            int status = RecoverNtfsFile(state, driver, first, count);
-            if (status != 0)
-            {
-                ReleaseVolumeState(state);
-                ReleaseObject(state);
-                return status;
-            }
-            block.State = state;
-            return 0;
+            return LoadVolumeState(block, CreateVolumeState(), ResetVolumeState, RecoverNtfsFile, ReleaseVolumeState, driver, first, count);
         }
         public static int ReadVolumeSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
         {
-            Buffers.Meta state = CreateBitmapState();
-            if (state == null)
-            {
-                return -205;
-            }
-            ResetBitmapState(state);
-            int status = LoadUpcaseTable(state, driver, first, count);
-            if (status != 0)
-            {
-                ReleaseBitmapState(state);
-                ReleaseObject(state);
-                return status;
-            }
-            block.State = state;
-            return 0;
+            return LoadVolumeState(block, CreateBitmapState(), ResetBitmapState, LoadUpcaseTable, ReleaseBitmapState, driver, first, count);
         }
         public static int ReadSessionSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
         {
-            Buffers.TagInfo state = CreateChainHandle();
-            if (state == null)
-            {
-                return -205;
-            }
-            ResetChainHandle(state);
-            int status = OpenChainHandle(state, driver, first, count);
-            if (status != 0)
-            {
-                ReleaseChainHandle(state);
-                ReleaseObject(state);
-                return status;
-            }
-            block.State = state;
-            return 0;
+            return LoadVolumeState(block, CreateChainHandle(), ResetChainHandle, OpenChainHandle, ReleaseChainHandle, driver, first, count);
         }
         /// <summary>
         /// XFS probe. Shares its name with the NFD-r0 sector reader, which takes a Splitter.
         /// </summary>
         public static int ReadFileSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
         {
-            Buffers.SectorInfo state = CreateChainState2();
-            if (state == null)
-            {
-                return -205;
-            }
-            ResetChainState(state);
-            int status = LoadChain(state, driver, first, count);
-            if (status != 0)
-            {
-                ReleaseChainState(state);
-                ReleaseObject(state);
-                return status;
-            }
-            block.State = state;
-            return 0;
+            return LoadVolumeState(block, CreateChainState2(), ResetChainState, LoadChain, ReleaseChainState, driver, first, count);
         }
         public static int ReadNodeSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
         {
-            Buffers.Descriptor state = CreateChainState();
-            if (state == null)
-            {
-                return -205;
-            }
-            ResetChainState(state);
-            int status = ExtendChain(state, driver, first, count);
-            if (status != 0)
-            {
-                ReleaseChainState(state);
-                ReleaseObject(state);
-                return status;
-            }
-            block.State = state;
-            return 0;
+            return LoadVolumeState(block, CreateChainState(), ResetChainState, ExtendChain, ReleaseChainState, driver, first, count);
         }
         /// <summary>
         /// The DiskGeometry kind is not supported: BeginUpdate always refuses it with -216.
         /// </summary>
         public static int ReadGeometrySectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
         {
-            Buffers.DiskGeometry state = CreateSession2();
+            return LoadVolumeState(block, CreateSession2(), PrepareSession, BeginUpdate, FinishSession, driver, first, count);
+        }
+        /// <summary>
+        /// Shared body of the probes above: resets state (-205 if it could not be created), loads it
+        /// with load and, on success, leaves it in block.State; on failure releases it again.
+        /// </summary>
+        private static int LoadVolumeState<T>(Buffers.BlockRecord block, T state, System.Action<T> reset, System.Func<T, Buffers.Tag, uint, uint, int> load, System.Action<T> release, Buffers.Tag driver, uint first, uint count) where T : class
+        {
             if (state == null)
             {
                 return -205;
             }
-            PrepareSession(state);
-            int status = BeginUpdate(state, driver, first, count);
+            reset(state);
+            int status = load(state, driver, first, count);
             if (status != 0)
             {
-                FinishSession(state);
+                release(state);
                 ReleaseObject(state);
                 return status;
             }
