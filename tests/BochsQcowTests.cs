@@ -20,10 +20,7 @@ namespace Tests
 		public BochsQcowTests()
 		{
 			dir = NewFolder("bochs-qcow-test");
-			floppy = Path.Combine(dir, "floppy.img");
-			Run("mkfs.fat", "-C \"" + floppy + "\" 1440");
-			File.WriteAllText(Path.Combine(dir, "a.txt"), "qcow and bochs\n");
-			Run("mcopy", "-i \"" + floppy + "\" \"" + Path.Combine(dir, "a.txt") + "\" ::A.TXT");
+			floppy = MakeFloppy(dir, "qcow and bochs\n");
 			raw = File.ReadAllBytes(floppy);
 		}
 

@@ -8,10 +8,10 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// EXT2 made by mkfs.ext2 -d from a folder, wrapped in a VDI so that it opens as a whole disk
-	/// through the main window: folders two levels deep, a file larger than 12 blocks (so it needs
-	/// the indirect block), an empty file and a symbolic link list with their sizes and dates and
-	/// extract with their bytes.
+	/// EXT2 made by mkfs.ext2 -d from a folder in a 2.88 MB image (a floppy size, so it opens as a
+	/// whole disk without the geometry dialog) through the main window: folders two levels deep, a
+	/// file larger than 12 blocks (so it needs the indirect block), an empty file and a symbolic
+	/// link list with their sizes and dates and extract with their bytes.
 	/// </summary>
 	public class Ext2Tests : IDisposable
 	{
@@ -48,12 +48,10 @@ namespace Tests
 
 		string MakeImage(int blockSize, int inodeSize)
 		{
-			string raw = Path.Combine(dir, "ext2.img");
-			using (FileStream f = File.Create(raw))
-				f.SetLength(4 << 20);
-			Support.Run("mkfs.ext2", "-q -b " + blockSize + " -I " + inodeSize + " -d \"" + source + "\" \"" + raw + "\"");
-			string image = Path.Combine(dir, "ext2.vdi");
-			Support.Run("qemu-img", "convert -O vdi \"" + raw + "\" \"" + image + "\"");
+			string image = Path.Combine(dir, "ext2.img");
+			using (FileStream f = File.Create(image))
+				f.SetLength(2880 * 1024);
+			Support.Run("mkfs.ext2", "-q -b " + blockSize + " -I " + inodeSize + " -d \"" + source + "\" \"" + image + "\"");
 			return image;
 		}
 
@@ -73,7 +71,7 @@ namespace Tests
 			using (MainForm form = Support.Open(MakeImage(blockSize, inodeSize)))
 			{
 				TreeNode root = (TreeNode)Assert.Single(Support.Tree(form).Nodes);
-				Assert.Equal("EXT2(0[8192])", root.Text);
+				Assert.Equal("EXT2(0[5760])", root.Text);
 				List<string[]> rows = Support.Select(form, root);
 				rows.Sort((x, y) => string.CompareOrdinal(x[0], y[0]));
 				Assert.Equal(new[] { "big.bin", "docs", "empty", "link", "lost+found" }, rows.ConvertAll(r => r[0]).ToArray());

@@ -233,10 +233,9 @@ namespace Tests
 		[Fact]
 		public void OpensAndLists()
 		{
-			using (MainForm form = new MainForm())
+			using (MainForm form = Open(image))
 			{
-				Call(form, "OpenImageFile", image);
-				TreeView tree = (TreeView)Get(form, "treeView");
+				TreeView tree = Tree(form);
 				TreeNode root = (TreeNode)Assert.Single(tree.Nodes);
 				Assert.Equal("HFS(0[2880])", root.Text);
 
@@ -245,14 +244,12 @@ namespace Tests
 				Assert.Equal(new[] { Size(10000), "<DIR>", Size(0), Size(13) }, rows.ConvertAll(r => r[1]).ToArray());
 				Assert.Equal(new[] { Date(Time + 2000), Date(Time + 3000), Date(Time + 4000), Date(Time + 1000) }, rows.ConvertAll(r => r[2]).ToArray());
 
-				Call(form, "TreeView_BeforeExpand", form, new TreeViewCancelEventArgs(root, false, TreeViewAction.Expand));
-				TreeNode docs = Child(root, "docs");
+				TreeNode docs = Child(form, root, "docs");
 				rows = Select(form, docs);
 				Assert.Equal("nested", rows[0][0]);
 				Assert.Equal(Date(Time + 5000), rows[0][2]);
 				Assert.Single(rows);
-				Call(form, "TreeView_BeforeExpand", form, new TreeViewCancelEventArgs(docs, false, TreeViewAction.Expand));
-				rows = Select(form, Child(docs, "nested"));
+				rows = Select(form, Child(form, docs, "nested"));
 				Assert.Equal(new[] { "deep.txt", Size(10), Date(Time + 6000) }, rows[0]);
 				Assert.Single(rows);
 			}
@@ -261,10 +258,9 @@ namespace Tests
 		[Fact]
 		public void ExtractsFileAndFolder()
 		{
-			using (MainForm form = new MainForm())
+			using (MainForm form = Open(image))
 			{
-				Call(form, "OpenImageFile", image);
-				TreeView tree = (TreeView)Get(form, "treeView");
+				TreeView tree = Tree(form);
 				IArchiveNode root = NodeOf(tree.Nodes[0]);
 				Assert.Equal(0, root.GetChildCount());
 				List<ArchiveEntry> entries = root.GetChildren().FindAll(e => e.GetName() == "big.bin" || e.GetName() == "docs");

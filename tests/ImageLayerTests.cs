@@ -66,21 +66,10 @@ namespace Tests
 			string childPath = Path.Combine(dir, "child.vdi");
 			File.WriteAllBytes(childPath, child);
 
-			Tag tag = ByteSearch.CreateDriver();
-			ByteSearch.ResetDriver(tag);
-			NativeString path = new NativeString(childPath, NativeString.EncodingKind);
-			NativeString parentPath = new NativeString(parent, NativeString.EncodingKind);
-			ElementSpan parents = new ElementSpan(new BytePointer[] { parentPath.Bytes });
-			Assert.Equal(0, ByteSearch.InvokeWithCallback(tag, path.Bytes, 1, 1u, parents));
-			Assert.Equal(19u, tag.Kind);
-			try
-			{
-				Assert.Equal(expected, Read(tag, expected.Length));
-			}
-			finally
-			{
-				ByteSearch.CloseDriver(tag);
-			}
+			Tag tag = NewDriver();
+			ElementSpan parents = new ElementSpan(new BytePointer[] { PathOf(parent) });
+			Assert.Equal(0, ByteSearch.InvokeWithCallback(tag, PathOf(childPath), 1, 1u, parents));
+			Assert.Equal(expected, ReadDisk(tag, 19u, 0, expected.Length));
 		}
 
 		[Fact]
@@ -124,26 +113,15 @@ namespace Tests
 			// The snapshot list the picker shows, and the older snapshot opened by its GUID.
 			Node4 cache = new Node4();
 			ByteSearch.ResetCache(cache);
-			NativeString path = new NativeString(descriptor, NativeString.EncodingKind);
-			Assert.Equal(0, ByteSearch.ReadEntries(cache, path.Bytes));
+			Assert.Equal(0, ByteSearch.ReadEntries(cache, PathOf(descriptor)));
 			Assert.Equal(2u, cache.Size);
 			Assert.Equal(second, cache.Primary.Items[1].ToText());
 			Assert.Equal(first, cache.Secondary.Items[1].ToText());
 			ByteSearch.ReleaseCache(cache);
 
-			Tag tag = ByteSearch.CreateDriver();
-			ByteSearch.ResetDriver(tag);
-			NativeString guid = new NativeString(first, NativeString.EncodingKind);
-			Assert.Equal(0, ByteSearch.InvokeSpan(tag, path.Bytes, 1, guid.Bytes));
-			Assert.Equal(15u, tag.Kind);
-			try
-			{
-				Assert.Equal(baseDisk, Read(tag, baseDisk.Length));
-			}
-			finally
-			{
-				ByteSearch.CloseDriver(tag);
-			}
+			Tag tag = NewDriver();
+			Assert.Equal(0, ByteSearch.InvokeSpan(tag, PathOf(descriptor), 1, PathOf(first)));
+			Assert.Equal(baseDisk, ReadDisk(tag, 15u, 0, baseDisk.Length));
 		}
 
 		[Fact]
@@ -197,20 +175,6 @@ namespace Tests
 			byte[] bytes = new byte[blockSize];
 			Array.Copy(data, block * blockSize, bytes, 0, Math.Min(blockSize, data.Length - block * blockSize));
 			return bytes;
-		}
-
-		static byte[] Read(Tag tag, int length)
-		{
-			byte[] data = new byte[length];
-			BufferPointer buffer = new BufferPointer(1u << 20);
-			for (int position = 0; position < length; position += 1 << 20)
-			{
-				uint count = (uint)Math.Min(1 << 20, length - position);
-				Assert.Equal(0, ByteSearch.ReadFromDriver(tag, position, count, buffer));
-				for (int i = 0; i < count; i++)
-					data[position + i] = buffer[i];
-			}
-			return data;
 		}
 	}
 }

@@ -120,15 +120,14 @@ namespace Tests
 		[Fact]
 		public void ShowsLogicalVolumeAndExtracts()
 		{
-			using (MainForm form = new MainForm())
+			using (MainForm form = Open(image))
 			{
-				Call(form, "OpenImageFile", image);
-				TreeView tree = (TreeView)Get(form, "treeView");
+				TreeView tree = Tree(form);
 				TreeNode root = (TreeNode)Assert.Single(tree.Nodes);
 				Assert.Equal("FAT(" + (Partition + DataStart + 2 * Extent) + "[" + (Extents - 2) * Extent + "])", root.Text);
 
 				List<string[]> rows = Select(form, root);
-				Assert.Equal(new[] { new[] { "hello.txt", 15UL.ToString(ResourceLookup.GetText("NmSizeFormat")), new DateTime(2004, 5, 6, 7, 8, 10).ToString() } }, rows.ToArray());
+				Assert.Equal(new[] { new[] { "hello.txt", Size(15), new DateTime(2004, 5, 6, 7, 8, 10).ToString() } }, rows.ToArray());
 
 				IArchiveNode volume = NodeOf(root);
 				string target = Path.Combine(dir, "out");

@@ -9,6 +9,10 @@ using Archives;
 using Buffers;
 using Xunit;
 
+// Mono's Windows Forms (fontconfig under it) crashes when several threads make windows at once,
+// so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
 	/// <summary>
@@ -82,20 +86,15 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The first length bytes of the open disk.
+		/// A 1.44 MB FAT12 floppy in dir holding A.TXT with text; returns its path.
 		/// </summary>
-		internal static byte[] Read(Tag tag, long length)
+		internal static string MakeFloppy(string dir, string text)
 		{
-			byte[] data = new byte[length];
-			BufferPointer buffer = new BufferPointer(1u << 20);
-			for (long position = 0; position < length; position += 1 << 20)
-			{
-				uint count = (uint)Math.Min(1L << 20, length - position);
-				Assert.Equal(0, ByteSearch.ReadFromDriver(tag, position, count, buffer));
-				for (int i = 0; i < count; i++)
-					data[position + i] = buffer[i];
-			}
-			return data;
+			string floppy = Path.Combine(dir, "floppy.img");
+			Run("mkfs.fat", "-C \"" + floppy + "\" 1440");
+			File.WriteAllText(Path.Combine(dir, "a.txt"), text);
+			Run("mcopy", "-i \"" + floppy + "\" \"" + Path.Combine(dir, "a.txt") + "\" ::A.TXT");
+			return floppy;
 		}
 
 		/// <summary>
@@ -149,7 +148,7 @@ namespace Tests
 				DiskGeometry2 geometry = default(DiskGeometry2);
 				ByteSearch.QueryGeometry(tag, ref geometry);
 				Assert.True((long)geometry.TotalSectors * geometry.SectorSize >= length);
-				Cursor partitions = ByteSearch.CreatePending();
+				Buffers.Cursor partitions = ByteSearch.CreatePending();
 				ByteSearch.ResetPending(partitions);
 				Assert.Equal(0, wholeDisk != 0 ? ByteSearch.AcquireCell(partitions, tag) : ByteSearch.AcquireHandle(partitions, tag));
 				Assert.Equal(1u, partitions.Count);
@@ -157,7 +156,16 @@ namespace Tests
 				if (wholeDisk != 0)
 					Assert.Equal((long)geometry.TotalSectors, (long)partitions.Blocks[0].Length);
 				ByteSearch.ClosePending(partitions);
-				return Read(tag, length);
+				byte[] data = new byte[length];
+				BufferPointer buffer = new BufferPointer(1u << 20);
+				for (long position = 0; position < length; position += 1 << 20)
+				{
+					uint count = (uint)Math.Min(1L << 20, length - position);
+					Assert.Equal(0, ByteSearch.ReadFromDriver(tag, position, count, buffer));
+					for (int i = 0; i < count; i++)
+						data[position + i] = buffer[i];
+				}
+				return data;
 			}
 			finally
 			{
@@ -180,9 +188,47 @@ namespace Tests
 			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 		}
 
-		internal static object Call(MainForm form, string name, params object[] args)
+		internal static object Call(object o, string name, params object[] args)
 		{
-			return typeof(MainForm).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+			return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+		}
+
+		/// <summary>
+		/// Runs action and returns the texts of the message boxes it shows, each closed (as by its
+		/// OK button), and the captions of the other dialogs, each answered with its accept
+		/// button, by a timer that ticks inside their modal loops. Dialogs of tests running on
+		/// other threads are left alone.
+		/// </summary>
+		internal static List<string> Messages(Action action)
+		{
+			List<string> texts = new List<string>();
+			using (Timer timer = new Timer())
+			{
+				timer.Interval = 50;
+				timer.Tick += (sender, e) =>
+				{
+					List<Form> dialogs = new List<Form>();
+					foreach (Form form in Application.OpenForms)
+						if (form.Modal && !form.InvokeRequired)
+							dialogs.Add(form);
+					foreach (Form dialog in dialogs)
+					{
+						if (dialog.GetType().Name == "MessageBoxForm")
+						{
+							texts.Add((string)Get(dialog, "msgbox_text"));
+							dialog.DialogResult = DialogResult.OK;
+						}
+						else
+						{
+							texts.Add(dialog.Text);
+							((Button)dialog.AcceptButton).PerformClick();
+						}
+					}
+				};
+				timer.Start();
+				action();
+			}
+			return texts;
 		}
 
 		internal static TreeView Tree(MainForm form)

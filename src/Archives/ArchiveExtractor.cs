@@ -85,22 +85,11 @@ namespace Archives
             if (!context.OnNextFile(target, 0UL, 0UL, context.NextFileParam))
                 return 1;
 
-            if (File.Exists(target))
-            {
-                // A file has the folder's name: OK skips the folder, Cancel stops.
-                QuestionProgressDialog.QuestionAnswer answer = context.OnQuestion(target, QuestionProgressDialog.QuestionKind.DiskOk, context.QuestionParam);
-                return answer == QuestionProgressDialog.QuestionAnswer.Ok ? 0 : 1;
-            }
-            if (Directory.Exists(target))
-            {
-                // The folder exists: Yes extracts into it, No skips it, Cancel stops.
-                QuestionProgressDialog.QuestionAnswer answer = context.OnQuestion(target, QuestionProgressDialog.QuestionKind.DiskYesNo, context.QuestionParam);
-                if (answer == QuestionProgressDialog.QuestionAnswer.No)
-                    return 0;
-                if (answer != QuestionProgressDialog.QuestionAnswer.Yes)
-                    return 1;
-            }
-            else
+            // A file in the way: OK skips the folder. The folder exists: Yes extracts into it.
+            int answer;
+            if (AskAboutTarget(context, target, true, out answer))
+                return answer;
+            if (!Directory.Exists(target))
             {
                 try
                 {
@@ -137,21 +126,10 @@ namespace Archives
             if (!context.OnNextFile(target, 0UL, size, context.NextFileParam))
                 return 1;
 
-            if (Directory.Exists(target))
-            {
-                // A folder has the file's name: OK skips the file, Cancel stops.
-                QuestionProgressDialog.QuestionAnswer answer = context.OnQuestion(target, QuestionProgressDialog.QuestionKind.FileOk, context.QuestionParam);
-                return answer == QuestionProgressDialog.QuestionAnswer.Ok ? 0 : 1;
-            }
-            if (File.Exists(target))
-            {
-                // The file exists: Yes overwrites it, No skips it, Cancel stops.
-                QuestionProgressDialog.QuestionAnswer answer = context.OnQuestion(target, QuestionProgressDialog.QuestionKind.FileYesNo, context.QuestionParam);
-                if (answer == QuestionProgressDialog.QuestionAnswer.No)
-                    return 0;
-                if (answer != QuestionProgressDialog.QuestionAnswer.Yes)
-                    return 1;
-            }
+            // A folder in the way: OK skips the file. The file exists: Yes overwrites it.
+            int answer;
+            if (AskAboutTarget(context, target, false, out answer))
+                return answer;
 
             FileStream stream;
             try
@@ -191,6 +169,31 @@ namespace Archives
             {
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Asks about what already has target's name before a folder (directory true) or a file is
+        /// extracted there. Something of the other kind in the way: OK skips the entry, Cancel
+        /// stops. One of the same kind: Yes goes on, No skips the entry, Cancel stops. Returns false
+        /// to go on; otherwise ret is 0 to skip the entry or 1 to stop.
+        /// </summary>
+        private static bool AskAboutTarget(ExtractContext context, string target, bool directory, out int ret)
+        {
+            QuestionProgressDialog.QuestionAnswer answer;
+            ret = 1;
+            if (directory ? File.Exists(target) : Directory.Exists(target))
+            {
+                answer = context.OnQuestion(target, directory ? QuestionProgressDialog.QuestionKind.DiskOk : QuestionProgressDialog.QuestionKind.FileOk, context.QuestionParam);
+                if (answer == QuestionProgressDialog.QuestionAnswer.Ok)
+                    ret = 0;
+                return true;
+            }
+            if (!(directory ? Directory.Exists(target) : File.Exists(target)))
+                return false;
+            answer = context.OnQuestion(target, directory ? QuestionProgressDialog.QuestionKind.DiskYesNo : QuestionProgressDialog.QuestionKind.FileYesNo, context.QuestionParam);
+            if (answer == QuestionProgressDialog.QuestionAnswer.No)
+                ret = 0;
+            return answer != QuestionProgressDialog.QuestionAnswer.Yes;
         }
 
         /// <summary>

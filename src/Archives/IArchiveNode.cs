@@ -583,7 +583,7 @@ namespace Archives {
         }
         /// <summary>
         /// Copies one directory entry read by EnumerateClusters. Kind 1 marks a long name in
-        /// UTF-16LE, Kind 0 a short 8.3 name in the program's code page. Always returns 0.
+        /// UTF-16LE, Kind 0 a short 8.3 name in Shift-JIS (whatever LANG is). Always returns 0.
         /// </summary>
         public int LoadFromCacheBlock(ref CacheBlock st, uint offset)
         {
@@ -598,7 +598,7 @@ namespace Archives {
                 {
                     st.Payload[0] = 229;
                 }
-                this.Name = st.Owner.ToText();
+                this.Name = st.Owner.ToText(0U);
             }
             this.Attributes = st.Flags;
             this.Size = st.Serial;
