@@ -1,7 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
-using App.Bytes;
-using Buffers;
+using System.Windows.Forms;
+using Archives;
 using Xunit;
 using static Tests.Support;
 
@@ -45,18 +46,30 @@ namespace Tests
 				Assert.Equal(raw, ReadDisk(file, 18, 1, raw.Length));
 		}
 
+		/// <summary>
+		/// Opened in the main window, the encrypted image asks for the key: a 17-byte key is refused
+		/// and the dialog stays open, and the 16-byte key then opens it.
+		/// </summary>
 		[Fact]
 		public void EncryptedQcowAsksForTheKey()
 		{
+			// The main window looks for partitions in a QCOW image, so it holds a partitioned disk.
 			string file = Path.Combine(dir, "aes.qcow");
-			Run("qemu-img", "convert --object secret,id=s0,data=0123456789abcdef -f raw -O qcow -o encrypt.format=aes,encrypt.key-secret=s0 \"" + floppy + "\" \"" + file + "\"");
-			int status;
-			Tag tag = OpenDisk(file, out status);
-			Assert.Equal(-210, status);
-			ByteSearch.ResetDriver(tag);
-			BytePointer key = BytePointer.FromString("0123456789abcdef");
-			Assert.Equal(0, ByteSearch.InvokeWithSpan(tag, PathOf(file), 1, key, 16));
-			Assert.Equal(raw, ReadDisk(tag, 18, 1, raw.Length));
+			Run("qemu-img", "convert --object secret,id=s0,data=0123456789abcdef -f raw -O qcow -o encrypt.format=aes,encrypt.key-secret=s0 \"" + MakeRawDisk(dir) + "\" \"" + file + "\"");
+			string[] keys = { "0123456789abcdef0", "0123456789abcdef" };
+			int tries = 0;
+			using (MainForm form = new MainForm())
+			{
+				List<string> dialogs = Messages(() => Call(form, "OpenImageFile", file), dialog => dialog.Controls[0].Text = keys[Math.Min(tries++, 1)]);
+				Assert.Equal(new[] { "aes.qcow", "aes.qcow" }, dialogs);
+				TreeNode root = (TreeNode)Assert.Single(Tree(form).Nodes);
+				Assert.Equal(2, Select(form, root).Count);
+				IArchiveNode volume = NodeOf(root);
+				string target = Path.Combine(dir, "out");
+				Directory.CreateDirectory(target);
+				Assert.Equal(0, Extract(volume, volume.GetChildren(), target, QuestionProgressDialog.QuestionAnswer.Yes, new List<string>()));
+				Assert.Equal(File.ReadAllBytes(Path.Combine(dir, "big.bin")), File.ReadAllBytes(Path.Combine(target, "big.bin")));
+			}
 		}
 
 		[Fact]

@@ -11,7 +11,9 @@ namespace Tests
 	/// EXT2 made by mkfs.ext2 -d from a folder in a 2.88 MB image (a floppy size, so it opens as a
 	/// whole disk without the geometry dialog) through the main window: folders two levels deep, a
 	/// file larger than 12 blocks (so it needs the indirect block), an empty file and a symbolic
-	/// link list with their sizes and dates and extract with their bytes.
+	/// link list with their sizes and dates and extract with their bytes. One file has a UTF-8
+	/// name, which lists and extracts readable, and the image lies in a folder with a non-ASCII
+	/// name.
 	/// </summary>
 	public class Ext2Tests : IDisposable
 	{
@@ -22,16 +24,16 @@ namespace Tests
 
 		public Ext2Tests()
 		{
-			dir = Support.NewFolder("ext2-test");
+			dir = Support.NewFolder("ext2-テスト");
 			source = Path.Combine(dir, "src");
 			Directory.CreateDirectory(Path.Combine(source, "docs", "deep"));
 			byte[] big = new byte[100000];
 			new Random(8).NextBytes(big);
 			Write("big.bin", big, 0);
-			Write(Path.Combine("docs", "note.txt"), new byte[] { 0x6E, 0x6F, 0x74, 0x65 }, 1000);
+			Write(Path.Combine("docs", "ノート.txt"), new byte[] { 0x6E, 0x6F, 0x74, 0x65 }, 1000);
 			Write(Path.Combine("docs", "deep", "z.txt"), new byte[] { 0x7A }, 2000);
 			Write("empty", new byte[0], 3000);
-			Support.Run("ln", "-s docs/note.txt \"" + Path.Combine(source, "link") + "\"");
+			Support.Run("ln", "-s docs/ノート.txt \"" + Path.Combine(source, "link") + "\"");
 		}
 
 		public void Dispose()
@@ -82,8 +84,8 @@ namespace Tests
 				TreeNode docs = Support.Child(form, root, "docs");
 				rows = Support.Select(form, docs);
 				rows.Sort((x, y) => string.CompareOrdinal(x[0], y[0]));
-				Assert.Equal(new[] { "deep", "note.txt" }, rows.ConvertAll(r => r[0]).ToArray());
-				Assert.Equal(new[] { "note.txt", Support.Size(4), Date(1000) }, rows[1]);
+				Assert.Equal(new[] { "deep", "ノート.txt" }, rows.ConvertAll(r => r[0]).ToArray());
+				Assert.Equal(new[] { "ノート.txt", Support.Size(4), Date(1000) }, rows[1]);
 				rows = Support.Select(form, Support.Child(form, docs, "deep"));
 				Assert.Equal(new[] { "z.txt", Support.Size(1), Date(2000) }, Assert.Single(rows));
 			}

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Windows.Forms;
 using App.Bytes;
+using Archives;
 using Buffers;
 using Xunit;
 using static Tests.Support;
@@ -12,7 +15,8 @@ namespace Tests
 	/// VirtualBox VDI (made by qemu-img, plus a differencing child the test writes itself, since no
 	/// tool here makes one), the Parallels .hdd made by qemu-img, and a Parallels bundle
 	/// (DiskDescriptor.xml) with two snapshots written by the test. Each reads back the bytes of the
-	/// raw disk it was made from.
+	/// raw disk it was made from; a VirtualBox settings file opens a chosen child through the main
+	/// window.
 	/// </summary>
 	public class ImageLayerTests : IDisposable
 	{
@@ -44,32 +48,59 @@ namespace Tests
 		{
 			string parent = Path.Combine(dir, "parent.vdi");
 			Run("qemu-img", "convert -O vdi \"" + raw + "\" \"" + parent + "\"");
-			byte[] header = File.ReadAllBytes(parent);
-			int blocks = (int)BitConverter.ToUInt32(header, 0x154);
-			int data = (int)BitConverter.ToUInt32(header, 0x158);
-			int blockSize = (int)BitConverter.ToUInt32(header, 0x178);
-			int count = (int)BitConverter.ToUInt32(header, 0x180);
-			// The child keeps the parent's header with type 4 (differencing) and one block of its
-			// own, block 2; every other map entry is 0xFFFFFFFF (read the parent).
+			// qemu-img writes 1 MiB blocks; the child changes block 2.
 			byte[] expected = File.ReadAllBytes(raw);
-			byte[] child = new byte[data + blockSize];
-			Array.Copy(header, child, data);
-			BitConverter.GetBytes(4u).CopyTo(child, 0x4C);
-			BitConverter.GetBytes(1u).CopyTo(child, 0x184);
-			for (int i = 0; i < count; i++)
-				BitConverter.GetBytes(i == 2 ? 0u : uint.MaxValue).CopyTo(child, blocks + 4 * i);
-			for (int i = 0; i < blockSize; i++)
-			{
-				child[data + i] = (byte)(i * 7);
-				expected[2 * blockSize + i] = (byte)(i * 7);
-			}
+			for (int i = 0; i < 1 << 20; i++)
+				expected[(2 << 20) + i] = (byte)(i * 7);
 			string childPath = Path.Combine(dir, "child.vdi");
-			File.WriteAllBytes(childPath, child);
+			WriteVdiChild(parent, childPath, expected, 2);
 
 			Tag tag = NewDriver();
 			ElementSpan parents = new ElementSpan(new BytePointer[] { PathOf(parent) });
 			Assert.Equal(0, ByteSearch.InvokeWithCallback(tag, PathOf(childPath), 1, 1u, parents));
 			Assert.Equal(expected, ReadDisk(tag, 19u, 0, expected.Length));
+		}
+
+		/// <summary>
+		/// A VirtualBox settings file (the old innotek namespace, DiskRegistry layout) listing a base
+		/// VDI with a differencing child shows the disk list; the child chosen there opens over its
+		/// parent, and the file it changed reads back.
+		/// </summary>
+		[Fact]
+		public void SettingsFileListsDisksAndOpensChild()
+		{
+			string parent = Path.Combine(dir, "parent.vdi");
+			Run("qemu-img", "convert -O vdi \"" + raw + "\" \"" + parent + "\"");
+			byte[] disk = File.ReadAllBytes(raw);
+			int at = Encoding.GetEncoding(28591).GetString(disk).IndexOf("hello\n", StringComparison.Ordinal);
+			Encoding.ASCII.GetBytes("HELLO\n").CopyTo(disk, at);
+			WriteVdiChild(parent, Path.Combine(dir, "child.vdi"), disk, at >> 20);
+			string settings = Path.Combine(dir, "VirtualBox.xml");
+			File.WriteAllText(settings, "<?xml version=\"1.0\"?>\n<VirtualBox xmlns=\"http://www.innotek.de/VirtualBox-settings\" version=\"1.2-linux\">" +
+				"<Global><DiskRegistry><HardDisks><HardDisk uuid=\"{11111111-2222-3333-4444-555555555555}\" type=\"normal\">" +
+				"<VirtualDiskImage filePath=\"parent.vdi\"/><DiffHardDisk uuid=\"{66666666-7777-8888-9999-000000000000}\">" +
+				"<VirtualDiskImage filePath=\"child.vdi\"/></DiffHardDisk></HardDisk></HardDisks></DiskRegistry></Global></VirtualBox>\n");
+
+			using (MainForm form = new MainForm())
+			{
+				List<string> disks = new List<string>();
+				List<string> dialogs = Messages(() => Call(form, "OpenImageFile", settings), dialog =>
+				{
+					TreeView list = (TreeView)dialog.Controls[0];
+					disks.Add(list.Nodes[0].Text);
+					disks.Add(((TreeNode)Assert.Single(list.Nodes[0].Nodes)).Text);
+					list.SelectedNode = list.Nodes[0].Nodes[0];
+				});
+				Assert.Equal(new[] { ResourceLookup.GetText("VbsfdOkTitle") }, dialogs);
+				Assert.Equal(new[] { parent, Path.Combine(dir, "child.vdi") }, disks);
+				TreeNode root = (TreeNode)Assert.Single(Tree(form).Nodes);
+				Assert.Equal(2, Select(form, root).Count);
+				IArchiveNode volume = NodeOf(root);
+				string target = Path.Combine(dir, "out");
+				Directory.CreateDirectory(target);
+				Assert.Equal(0, Extract(volume, volume.GetChildren(), target, QuestionProgressDialog.QuestionAnswer.Yes, new List<string>()));
+				Assert.Equal("HELLO\n", File.ReadAllText(Path.Combine(target, "small.txt")));
+			}
 		}
 
 		[Fact]
@@ -168,6 +199,28 @@ namespace Tests
 				next += blockSectors;
 			}
 			File.WriteAllBytes(file, output.ToArray());
+		}
+
+		/// <summary>
+		/// Writes a differencing child of the VDI parent: the parent's header with type 4
+		/// (differencing) and one block of its own, block of disk; every other map entry is
+		/// 0xFFFFFFFF (read the parent).
+		/// </summary>
+		static void WriteVdiChild(string parent, string file, byte[] disk, int block)
+		{
+			byte[] header = File.ReadAllBytes(parent);
+			int blocks = (int)BitConverter.ToUInt32(header, 0x154);
+			int data = (int)BitConverter.ToUInt32(header, 0x158);
+			int blockSize = (int)BitConverter.ToUInt32(header, 0x178);
+			int count = (int)BitConverter.ToUInt32(header, 0x180);
+			byte[] child = new byte[data + blockSize];
+			Array.Copy(header, child, data);
+			BitConverter.GetBytes(4u).CopyTo(child, 0x4C);
+			BitConverter.GetBytes(1u).CopyTo(child, 0x184);
+			for (int i = 0; i < count; i++)
+				BitConverter.GetBytes(i == block ? 0u : uint.MaxValue).CopyTo(child, blocks + 4 * i);
+			Array.Copy(disk, block * blockSize, child, data, blockSize);
+			File.WriteAllBytes(file, child);
 		}
 
 		static byte[] Slice(byte[] data, int block, int blockSize)

@@ -195,11 +195,11 @@ namespace Tests
 
 		/// <summary>
 		/// Runs action and returns the texts of the message boxes it shows, each closed (as by its
-		/// OK button), and the captions of the other dialogs, each answered with its accept
-		/// button, by a timer that ticks inside their modal loops. Dialogs of tests running on
-		/// other threads are left alone.
+		/// OK button), and the captions of the other dialogs, each filled in by answer (when
+		/// given) and answered with its accept button, by a timer that ticks inside their modal
+		/// loops. Dialogs of tests running on other threads are left alone.
 		/// </summary>
-		internal static List<string> Messages(Action action)
+		internal static List<string> Messages(Action action, Action<Form> answer = null)
 		{
 			List<string> texts = new List<string>();
 			using (Timer timer = new Timer())
@@ -221,6 +221,8 @@ namespace Tests
 						else
 						{
 							texts.Add(dialog.Text);
+							if (answer != null)
+								answer(dialog);
 							((Button)dialog.AcceptButton).PerformClick();
 						}
 					}
