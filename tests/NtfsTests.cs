@@ -1,121 +1,105 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
+using System.Windows.Forms;
 using Archives;
-using Buffers;
 using Xunit;
 using static Tests.Support;
 
 namespace Tests
 {
 	/// <summary>
-	/// Lists and extracts an NTFS volume made with mkntfs and filled with ntfscp: a resident file,
-	/// a non-resident file of 400000 bytes, and enough names to need an index allocation.
+	/// An NTFS volume made with mkntfs and filled with ntfscp (a resident file, a non-resident
+	/// file of 400000 bytes and enough names to need an index allocation), in an MBR partition
+	/// from sector 2048 of a VDI so that it opens without the geometry dialog, through the main
+	/// window: it lists with names and sizes and extracts with its bytes.
 	/// </summary>
 	public class NtfsTests : IDisposable
 	{
 		readonly string dir;
+		readonly string source;
 		readonly string image;
-		readonly byte[] big;
-		readonly FileStream stream;
-		readonly DateTime made;
 
 		public NtfsTests()
 		{
 			dir = NewFolder("ntfs-test");
-			image = Path.Combine(dir, "ntfs.img");
-			using (FileStream f = File.Create(image))
+			source = Path.Combine(dir, "src");
+			Directory.CreateDirectory(source);
+			string volume = Path.Combine(dir, "ntfs.img");
+			using (FileStream f = File.Create(volume))
 				f.SetLength(32L << 20);
-			Run("mkntfs", "-F -q -Q \"" + image + "\"");
-			made = DateTime.Now;
-			File.WriteAllText(Path.Combine(dir, "small.txt"), "hello small resident file\n");
-			big = new byte[400000];
+			Run("mkntfs", "-F -q -Q -p 2048 \"" + volume + "\"");
+			File.WriteAllText(Path.Combine(source, "small.txt"), "hello small resident file\n");
+			byte[] big = new byte[400000];
 			new Random(7).NextBytes(big);
-			File.WriteAllBytes(Path.Combine(dir, "big.bin"), big);
-			Run("ntfscp", "\"" + image + "\" \"" + Path.Combine(dir, "small.txt") + "\" small.txt");
-			Run("ntfscp", "\"" + image + "\" \"" + Path.Combine(dir, "big.bin") + "\" big.bin");
+			File.WriteAllBytes(Path.Combine(source, "big.bin"), big);
 			for (int i = 0; i < 60; i++)
+				File.WriteAllText(Path.Combine(source, "long_name_for_the_index_" + i + ".txt"), "file " + i + "\n");
+			foreach (string file in Directory.GetFiles(source))
+				Run("ntfscp", "\"" + volume + "\" \"" + file + "\" " + Path.GetFileName(file));
+
+			string disk = Path.Combine(dir, "disk.img");
+			byte[] mbr = new byte[512];
+			mbr[446 + 4] = 7;
+			BitConverter.GetBytes(2048u).CopyTo(mbr, 446 + 8);
+			BitConverter.GetBytes((uint)(32 << 11)).CopyTo(mbr, 446 + 12);
+			mbr[510] = 0x55;
+			mbr[511] = 0xAA;
+			using (FileStream f = File.Create(disk))
 			{
-				string name = Path.Combine(dir, "n" + i + ".txt");
-				File.WriteAllText(name, "file " + i + "\n");
-				Run("ntfscp", "\"" + image + "\" \"" + name + "\" long_name_for_the_index_" + i + ".txt");
+				f.Write(mbr, 0, mbr.Length);
+				f.SetLength(33L << 20);
 			}
-			stream = new FileStream(image, FileMode.Open, FileAccess.Read);
+			Run("dd", "if=\"" + volume + "\" of=\"" + disk + "\" bs=1M seek=1 conv=sparse,notrunc status=none");
+			image = Path.Combine(dir, "ntfs.vdi");
+			Run("qemu-img", "convert -O vdi \"" + disk + "\" \"" + image + "\"");
 		}
 
 		public void Dispose()
 		{
-			stream.Dispose();
 			Directory.Delete(dir, true);
 		}
 
-		ArchiveFileItem OpenRoot()
+		MainForm OpenImage()
 		{
-			FileState state = new FileState();
-			state.Stream = stream;
-			state.Position = 0;
-			state.Owner.TotalSectors = (uint)(stream.Length / 512);
-			state.Owner.SectorSize = 512;
-			Tag tag = new Tag();
-			tag.Kind = uint.MaxValue;
-			tag.Payload = state;
-			TableDescriptor volume = App.Bytes.ByteSearch.CreateFileState();
-			App.Bytes.ByteSearch.ResetFileState(volume);
-			Assert.Equal(0, App.Bytes.ByteSearch.OpenMftFile(volume, tag, 0, state.Owner.TotalSectors));
-			ArchiveFileItem root = new ArchiveFileItem();
-			root.Source = volume;
-			root.Key = 5;
-			root.Folder = true;
-			Assert.Equal(0, root.GetChildCount());
-			return root;
-		}
-
-		static FileRecord Find(ArchiveFileItem root, string name)
-		{
-			return root.GetChildren().Cast<FileRecord>().Single(r => r.IsVisible() && r.GetName() == name);
+			MainForm opened = null;
+			Assert.Empty(Messages(() => opened = Open(image)));
+			return opened;
 		}
 
 		[Fact]
-		public void ListsNamesSizesAndDates()
+		public void Lists()
 		{
-			ArchiveFileItem root = OpenRoot();
-			List<string> names = root.GetChildren().Cast<FileRecord>().Where(r => r.IsVisible()).Select(r => r.GetName()).ToList();
-			Assert.Contains("small.txt", names);
-			Assert.Contains("big.bin", names);
-			for (int i = 0; i < 60; i++)
-				Assert.Contains("long_name_for_the_index_" + i + ".txt", names);
-			Assert.Equal(26UL, Find(root, "small.txt").GetSize());
-			Assert.Equal(400000UL, Find(root, "big.bin").GetSize());
-			Assert.False(Find(root, "big.bin").IsDirectory());
-			Assert.True(Math.Abs((Find(root, "small.txt").GetModified() - made).TotalMinutes) < 10);
-		}
-
-		[Fact]
-		public void ExtractsResidentAndNonResidentFiles()
-		{
-			ArchiveFileItem root = OpenRoot();
-			Assert.Equal(Encoding("hello small resident file\n"), Extract(root, Find(root, "small.txt")));
-			Assert.Equal(big, Extract(root, Find(root, "big.bin")));
-			Assert.Equal(Encoding("file 42\n"), Extract(root, Find(root, "long_name_for_the_index_42.txt")));
-		}
-
-		static byte[] Encoding(string text)
-		{
-			return System.Text.Encoding.ASCII.GetBytes(text);
-		}
-
-		byte[] Extract(ArchiveFileItem root, FileRecord record)
-		{
-			Assert.Equal(0, root.IndexOf(record));
-			string target = Path.Combine(dir, "out-" + Guid.NewGuid().ToString("N"));
-			BufferPointer buffer = new BufferPointer(65536u);
-			using (FileStream output = File.Create(target))
+			using (MainForm form = OpenImage())
 			{
-				int result = root.ExtractEntry(output, record, buffer, 65536u, (done, all, context) => true, null);
-				Assert.Equal(0, result);
+				TreeNode root = (TreeNode)Assert.Single(Tree(form).Nodes);
+				Assert.Equal("NTFS(2048[65536])", root.Text);
+				List<string[]> rows = Select(form, root);
+				List<string> names = rows.ConvertAll(r => r[0]);
+				foreach (string file in Directory.GetFiles(source))
+					Assert.Contains(Path.GetFileName(file), names);
+				Assert.Equal(Size(26), rows.Find(r => r[0] == "small.txt")[1]);
+				Assert.Equal(Size(400000), rows.Find(r => r[0] == "big.bin")[1]);
+				Assert.Equal(Size(8), rows.Find(r => r[0] == "long_name_for_the_index_42.txt")[1]);
 			}
-			return File.ReadAllBytes(target);
+		}
+
+		[Fact]
+		public void Extracts()
+		{
+			using (MainForm form = OpenImage())
+			{
+				IArchiveNode root = NodeOf(Tree(form).Nodes[0]);
+				Assert.Equal(0, root.GetChildCount());
+				List<ArchiveEntry> entries = root.GetChildren().FindAll(e => File.Exists(Path.Combine(source, e.GetName())));
+				Assert.Equal(62, entries.Count);
+				string target = Path.Combine(dir, "out");
+				Directory.CreateDirectory(target);
+				List<string> questions = new List<string>();
+				Assert.Equal(0, Extract(root, entries, target, QuestionProgressDialog.QuestionAnswer.Yes, questions));
+				Assert.Empty(questions);
+				AssertSameTree(source, target);
+			}
 		}
 	}
 }

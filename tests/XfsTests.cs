@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using App.Bytes;
-using Buffers;
+using System.Windows.Forms;
+using Archives;
 using Xunit;
 using static Tests.Support;
 
@@ -11,12 +11,19 @@ namespace Tests
 {
 	/// <summary>
 	/// XFS made by mkfs.xfs from a proto file (default version 5 and the older version 4), wrapped
-	/// in a VDI so that it opens as a disk: the root (short form), a block directory, a leaf
-	/// directory, a directory large enough for a btree, a file of several blocks and an empty file
-	/// list with their names and extract with their bytes.
+	/// in a VDI so that it opens as a whole disk without the geometry dialog, through the main
+	/// window: the root (short form), a block directory, a leaf directory, a directory of long
+	/// names whose extents need a btree, a file of several blocks and an empty file list with
+	/// their names and sizes and extract with their bytes.
 	/// </summary>
 	public class XfsTests : IDisposable
 	{
+		/// <summary>
+		/// 200 characters, so that few names fit a directory block and the tree folder's blocks
+		/// (allocated between its files' blocks) take more extents than the inode holds.
+		/// </summary>
+		static readonly string LongName = new string('t', 200);
+
 		readonly string dir;
 		readonly string source;
 
@@ -25,9 +32,8 @@ namespace Tests
 			dir = NewFolder("xfs-test");
 			source = Path.Combine(dir, "src");
 			Directory.CreateDirectory(source);
-			Random random = new Random(5);
-			byte[] big = new byte[3000000];
-			random.NextBytes(big);
+			byte[] big = new byte[100000];
+			new Random(5).NextBytes(big);
 			File.WriteAllBytes(Path.Combine(source, "big.bin"), big);
 			File.WriteAllText(Path.Combine(source, "small.txt"), "hello xfs\n");
 			File.WriteAllBytes(Path.Combine(source, "empty"), new byte[0]);
@@ -35,7 +41,7 @@ namespace Tests
 			File.WriteAllText(Path.Combine(source, "sub", "inner.txt"), "inside\n");
 			MakeFolder("block", 30, "file_");
 			MakeFolder("leaf", 300, "a_somewhat_longer_file_name_");
-			MakeFolder("tree", 6000, "t");
+			MakeFolder("tree", 600, LongName);
 		}
 
 		public void Dispose()
@@ -53,7 +59,7 @@ namespace Tests
 		/// <summary>
 		/// The proto file lists source depth first, as mkfs.xfs -p reads it.
 		/// </summary>
-		void WriteProto(StringBuilder proto, string folder)
+		static void WriteProto(StringBuilder proto, string folder)
 		{
 			foreach (string file in Directory.GetFiles(folder))
 				proto.Append(Path.GetFileName(file) + " ---644 0 0 " + file + "\n");
@@ -65,6 +71,11 @@ namespace Tests
 			}
 		}
 
+		/// <summary>
+		/// A 400 MiB XFS (mkfs.xfs makes none smaller) in an MBR partition (type 0x83) from sector
+		/// 2048, as the main window finds volumes on a hard disk image through its partition table,
+		/// in a VDI.
+		/// </summary>
 		string MakeImage(string options)
 		{
 			StringBuilder proto = new StringBuilder("boot\n0 0\nd--755 0 0\n");
@@ -73,96 +84,98 @@ namespace Tests
 			string protoFile = Path.Combine(dir, "proto.txt");
 			File.WriteAllText(protoFile, proto.ToString());
 			string image = Path.Combine(dir, "xfs.img");
-			File.Delete(image);
 			using (FileStream f = File.Create(image))
 				f.SetLength(400L << 20);
 			Run("mkfs.xfs", "-q " + options + " -p \"" + protoFile + "\" \"" + image + "\"");
+			string disk = Path.Combine(dir, "disk.img");
+			byte[] mbr = new byte[512];
+			mbr[446 + 4] = 0x83;
+			BitConverter.GetBytes(2048u).CopyTo(mbr, 446 + 8);
+			BitConverter.GetBytes((uint)(400 << 11)).CopyTo(mbr, 446 + 12);
+			mbr[510] = 0x55;
+			mbr[511] = 0xAA;
+			using (FileStream f = File.Create(disk))
+			{
+				f.Write(mbr, 0, mbr.Length);
+				f.SetLength(401L << 20);
+			}
+			Run("dd", "if=\"" + image + "\" of=\"" + disk + "\" bs=1M seek=1 conv=sparse,notrunc status=none");
+			File.Delete(image);
 			string vdi = Path.Combine(dir, "xfs.vdi");
-			File.Delete(vdi);
-			Run("qemu-img", "convert -O vdi \"" + image + "\" \"" + vdi + "\"");
+			Run("qemu-img", "convert -O vdi \"" + disk + "\" \"" + vdi + "\"");
+			File.Delete(disk);
 			return vdi;
+		}
+
+		static List<string[]> Sorted(List<string[]> rows)
+		{
+			rows.Sort((x, y) => string.CompareOrdinal(x[0], y[0]));
+			return rows;
+		}
+
+		/// <summary>
+		/// The names in a folder of count files named prefix and a number, in ordinal order.
+		/// </summary>
+		static string[] Names(string prefix, int count)
+		{
+			List<string> names = new List<string>();
+			for (int i = 0; i < count; i++)
+				names.Add(prefix + i);
+			names.Sort(string.CompareOrdinal);
+			return names.ToArray();
 		}
 
 		[Theory]
 		[InlineData("")]
 		[InlineData("-m crc=0 -n ftype=0")]
-		public void ListsAndExtracts(string options)
+		public void Lists(string options)
 		{
 			string image = MakeImage(options);
-			int status;
-			Tag tag = OpenDisk(image, out status);
-			Assert.Equal(0, status);
-			BlockHeader volume = ByteSearch.CreateExtentState();
-			ByteSearch.ResetExtentState(volume);
-			try
+			MainForm opened = null;
+			Assert.Empty(Messages(() => opened = Open(image)));
+			using (MainForm form = opened)
 			{
-				Assert.Equal(0, ByteSearch.OpenExtentList(volume, tag, 0u, 0u));
-				CheckFolder(volume, ByteSearch.GetExtentCounter(volume), source);
-			}
-			finally
-			{
-				ByteSearch.ReleaseExtentState(volume);
-				ByteSearch.CloseDriver(tag);
+				TreeNode root = (TreeNode)Assert.Single(Tree(form).Nodes);
+				Assert.Equal("XFS(2048[819200])", root.Text);
+				List<string[]> rows = Sorted(Select(form, root));
+				Assert.Equal(new[] { "big.bin", "block", "empty", "leaf", "small.txt", "sub", "tree" }, rows.ConvertAll(r => r[0]).ToArray());
+				Assert.Equal(new[] { Size(100000), "<DIR>", Size(0), "<DIR>", Size(10), "<DIR>", "<DIR>" }, rows.ConvertAll(r => r[1]).ToArray());
+
+				rows = Select(form, Child(form, root, "sub"));
+				Assert.Equal("inner.txt", Assert.Single(rows)[0]);
+				Assert.Equal(Size(7), rows[0][1]);
+
+				rows = Sorted(Select(form, Child(form, root, "block")));
+				Assert.Equal(Names("file_", 30), rows.ConvertAll(r => r[0]).ToArray());
+				Assert.Equal(new[] { "file_0", Size(3) }, new[] { rows[0][0], rows[0][1] });
+
+				rows = Sorted(Select(form, Child(form, root, "leaf")));
+				Assert.Equal(Names("a_somewhat_longer_file_name_", 300), rows.ConvertAll(r => r[0]).ToArray());
+
+				rows = Sorted(Select(form, Child(form, root, "tree")));
+				Assert.Equal(Names(LongName, 600), rows.ConvertAll(r => r[0]).ToArray());
+				Assert.Equal(Size(5), rows.Find(r => r[0] == LongName + "599")[1]);
 			}
 		}
 
-		/// <summary>
-		/// Lists the folder at inode and compares names, kinds and file bytes with expected.
-		/// </summary>
-		static void CheckFolder(BlockHeader volume, ulong inode, string expected)
+		[Theory]
+		[InlineData("")]
+		[InlineData("-m crc=0 -n ftype=0")]
+		public void Extracts(string options)
 		{
-			ulong count = 0;
-			Assert.Equal(0, ByteSearch.ReadNodeData(volume, inode, ChunkList3.FromBoxed(null), ref count));
-			ChunkList3 list = new ChunkList3((uint)count);
-			Assert.Equal(0, ByteSearch.ReadNodeData(volume, inode, list, ref count));
-			List<string> names = new List<string>();
-			for (int i = 0; i < (int)count; i++)
+			string image = MakeImage(options);
+			MainForm opened = null;
+			Assert.Empty(Messages(() => opened = Open(image)));
+			using (MainForm form = opened)
 			{
-				ChunkSlot slot = list.Items[list.Start + i];
-				string name = slot.Header.ToText();
-				if (name == "." || name == "..")
-					continue;
-				names.Add(name);
-				string path = Path.Combine(expected, name);
-				if ((slot.Tag & 0xF000) == 0x4000)
-				{
-					Assert.True(Directory.Exists(path), path);
-					CheckFolder(volume, slot.Position, path);
-				}
-				else
-				{
-					Assert.Equal(File.ReadAllBytes(path), Extract(volume, slot.Position, slot.Total));
-				}
-			}
-			List<string> wanted = new List<string>();
-			foreach (string entry in Directory.GetFileSystemEntries(expected))
-				wanted.Add(Path.GetFileName(entry));
-			names.Sort(string.CompareOrdinal);
-			wanted.Sort(string.CompareOrdinal);
-			Assert.Equal(wanted, names);
-		}
-
-		static byte[] Extract(BlockHeader volume, ulong inode, ulong size)
-		{
-			SegmentHeader stream = ByteSearch.CreateNodeCursor();
-			ByteSearch.ResetNodeCursor(volume, stream);
-			Assert.Equal(0, ByteSearch.OpenStream(volume, stream, inode));
-			try
-			{
-				byte[] data = new byte[size];
-				BufferPointer buffer = new BufferPointer(65536u);
-				for (ulong position = 0; position < size; position += 65536)
-				{
-					uint length = (uint)Math.Min(65536ul, size - position);
-					Assert.Equal(0, ByteSearch.ReadStreamData(volume, stream, length, buffer));
-					for (int i = 0; i < length; i++)
-						data[position + (ulong)i] = buffer[i];
-				}
-				return data;
-			}
-			finally
-			{
-				ByteSearch.ReleaseNodeCursor(volume, stream);
+				IArchiveNode root = NodeOf(Tree(form).Nodes[0]);
+				Assert.Equal(0, root.GetChildCount());
+				string target = Path.Combine(dir, "out");
+				Directory.CreateDirectory(target);
+				List<string> questions = new List<string>();
+				Assert.Equal(0, Extract(root, root.GetChildren(), target, QuestionProgressDialog.QuestionAnswer.Yes, questions));
+				Assert.Empty(questions);
+				AssertSameTree(source, target);
 			}
 		}
 	}

@@ -210,12 +210,15 @@ namespace App.Bytes
                     node = Record16Span.FromBytes(block);
                     CopyPartHeader(Record16Array.FromSpan(node), node);
 
-                    if (node.GetRecord().Word0 != 1094865986u)
+                    // 'ABTB' (version 4) has a 16-byte block header, 'AB3B' (version 5, with CRCs)
+                    // a 56-byte one; the first 16 bytes are the same.
+                    uint headerSize = node.GetRecord().Word0 == 1094857538u ? 56u : Record16.GetRecordSize();
+                    if (node.GetRecord().Word0 != 1094865986u && node.GetRecord().Word0 != 1094857538u)
                     {
                         result = -212;
                     }
-                    else if (blockSize < Record16.GetRecordSize() ||
-                             node.GetRecord().Half6 > (blockSize - Record16.GetRecordSize())/(node.GetRecord().Half4 == 0u ? 8u : 12u))
+                    else if (blockSize < headerSize ||
+                             node.GetRecord().Half6 > (blockSize - headerSize)/(node.GetRecord().Half4 == 0u ? 8u : 12u))
                     {
                         result = -212;
                     }
@@ -223,7 +226,7 @@ namespace App.Bytes
                     {
                         if (node.GetRecord().Half4 == 0u)
                         {
-                            BufferPointer recordStart = BufferPointer.Add(ref block, (int) Record16.GetRecordSize());
+                            BufferPointer recordStart = BufferPointer.Add(ref block, (int) headerSize);
 
                             BufferCursor3 leafRecords = new BufferCursor3(ref recordStart, 2u);
                             records = leafRecords;
@@ -250,7 +253,7 @@ namespace App.Bytes
                         }
                         else
                         {
-                            BufferPointer keyStart = BufferPointer.Add(ref block, (int) Record16.GetRecordSize());
+                            BufferPointer keyStart = BufferPointer.Add(ref block, (int) headerSize);
 
                             BufferCursor3 nodeKeys = new BufferCursor3(ref keyStart, 2u);
                             records = nodeKeys;
@@ -267,8 +270,8 @@ namespace App.Bytes
                                 targetCount[1] = SwapUInt32(sourceCount[1]);
                             }
 
-                            BufferPointer headerEnd = BufferPointer.Add(ref block, (int) Record16.GetRecordSize());
-                            BufferPointer pointerStart = BufferPointer.Add(ref headerEnd, (int) ((blockSize - Record16.GetRecordSize())/12u)*8);
+                            BufferPointer headerEnd = BufferPointer.Add(ref block, (int) headerSize);
+                            BufferPointer pointerStart = BufferPointer.Add(ref headerEnd, (int) ((blockSize - headerSize)/12u)*8);
                             children = UIntPointer.FromBufferPointer(ref pointerStart);
 
                             for (index = 0u; index < node.GetRecord().Half6; index += 1u)
