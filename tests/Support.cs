@@ -27,6 +27,15 @@ namespace Tests
 		/// </summary>
 		internal static int RunTool(string tool, string arguments, out string error, string input = null)
 		{
+			string output;
+			return RunTool(tool, arguments, out output, out error, input);
+		}
+
+		/// <summary>
+		/// RunTool that also returns what the tool wrote to standard output.
+		/// </summary>
+		internal static int RunTool(string tool, string arguments, out string output, out string error, string input = null)
+		{
 			ProcessStartInfo info = new ProcessStartInfo(File.Exists("/usr/sbin/" + tool) ? "/usr/sbin/" + tool : tool, arguments);
 			info.UseShellExecute = false;
 			info.RedirectStandardInput = input != null;
@@ -40,7 +49,7 @@ namespace Tests
 					p.StandardInput.Write(input);
 					p.StandardInput.Close();
 				}
-				p.StandardOutput.ReadToEnd();
+				output = p.StandardOutput.ReadToEnd();
 				error = p.StandardError.ReadToEnd();
 				p.WaitForExit();
 				return p.ExitCode;

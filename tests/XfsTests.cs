@@ -14,7 +14,8 @@ namespace Tests
 	/// in a VDI so that it opens as a whole disk without the geometry dialog, through the main
 	/// window: the root (short form), a block directory, a leaf directory, a directory of long
 	/// names whose extents need a btree, a file of several blocks and an empty file list with
-	/// their names and sizes and extract with their bytes.
+	/// their names and sizes and extract with their bytes; the file of several blocks is remapped as
+	/// several extents (SplitBig).
 	/// </summary>
 	public class XfsTests : IDisposable
 	{
@@ -87,6 +88,7 @@ namespace Tests
 			using (FileStream f = File.Create(image))
 				f.SetLength(400L << 20);
 			Run("mkfs.xfs", "-q " + options + " -p \"" + protoFile + "\" \"" + image + "\"");
+			SplitBig(image, options.Contains("crc=0") ? "u" : "u3");
 			string disk = Path.Combine(dir, "disk.img");
 			byte[] mbr = new byte[512];
 			mbr[446 + 4] = 0x83;
@@ -105,6 +107,31 @@ namespace Tests
 			Run("qemu-img", "convert -O vdi \"" + disk + "\" \"" + vdi + "\"");
 			File.Delete(disk);
 			return vdi;
+		}
+
+		/// <summary>
+		/// mkfs.xfs -p writes each file as one extent, so xfs_db maps big.bin's 25 blocks (of 4 KiB)
+		/// anew as three extents out of disk order: its blocks 12 to 23, then 0 to 11, then 24. The
+		/// file keeps its own blocks, so the file system stays consistent; the source copy's first
+		/// two 12-block parts are swapped to match. fork is xfs_db's name of the data fork: u3 in
+		/// version 5 inodes, u before.
+		/// </summary>
+		void SplitBig(string image, string fork)
+		{
+			string output, error;
+			Assert.True(RunTool("xfs_db", "-r -c \"path /big.bin\" -c \"print " + fork + ".bmx[0].startblock\" \"" + image + "\"", out output, out error) == 0, error);
+			ulong start = ulong.Parse(output.Substring(output.IndexOf('=') + 1).Trim());
+			Run("xfs_db", "-x -c \"path /big.bin\" -c \"write core.nextents 3\""
+				+ " -c \"write " + fork + ".bmx[0].startblock " + (start + 12) + "\" -c \"write " + fork + ".bmx[0].blockcount 12\""
+				+ " -c \"write " + fork + ".bmx[1].startoff 12\" -c \"write " + fork + ".bmx[1].startblock " + start + "\" -c \"write " + fork + ".bmx[1].blockcount 12\""
+				+ " -c \"write " + fork + ".bmx[2].startoff 24\" -c \"write " + fork + ".bmx[2].startblock " + (start + 24) + "\" -c \"write " + fork + ".bmx[2].blockcount 1\""
+				+ " \"" + image + "\"");
+			string big = Path.Combine(source, "big.bin");
+			byte[] bytes = File.ReadAllBytes(big);
+			byte[] split = (byte[])bytes.Clone();
+			Array.Copy(bytes, 12 << 12, split, 0, 12 << 12);
+			Array.Copy(bytes, 0, split, 12 << 12, 12 << 12);
+			File.WriteAllBytes(big, split);
 		}
 
 		static List<string[]> Sorted(List<string[]> rows)
