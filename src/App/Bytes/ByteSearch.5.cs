@@ -1023,43 +1023,44 @@ namespace App.Bytes
 
 		/// <summary>
 		/// Reverses width bytes at offset off of source into target. Source and target may be the
-		/// same bytes: the field is read in full before it is written.
+		/// same bytes: each pair of bytes that trade places is read before either is written.
 		/// </summary>
 		public static void SwapFieldBytes(Buffers.BufferPointer source, Buffers.BufferPointer target, int off, int width)
 		{
-			byte[] field = new byte[width];
-			for (int index = 0; index < width; index++)
+			for (int low = off, high = off + width - 1; low <= high; low++, high--)
 			{
-				field[index] = source[off + index];
-			}
-			for (int index = 0; index < width; index++)
-			{
-				target[off + index] = field[width - 1 - index];
+				byte first = source[low];
+				byte last = source[high];
+				target[low] = last;
+				target[high] = first;
 			}
 		}
 
 		/// <summary>
-		/// Swaps a catalog key (key length, parent id, name length and at most 255 name units) held
-		/// at offset off; the name length is read from the big-endian source before the swap.
+		/// Swaps a catalog key (key length, parent id, then the node name) held at offset off.
 		/// </summary>
 		public static void SwapCatalogKey(Buffers.BufferPointer source, Buffers.BufferPointer target, int off)
 		{
-			uint units = GetBigEndian16(source, off + 6);
+			SwapFieldBytes(source, target, off, 2);
+			SwapFieldBytes(source, target, off + 2, 4);
+			SwapUnicodeName(source, target, off + 6);
+		}
+
+		/// <summary>
+		/// Swaps a node name held at offset off: its length in units, then at most 255 units; the
+		/// length is read from the big-endian source before the swap.
+		/// </summary>
+		public static void SwapUnicodeName(Buffers.BufferPointer source, Buffers.BufferPointer target, int off)
+		{
+			uint units = GetBigEndian16(source, off);
 			if (units > 255u)
 			{
 				units = 255u;
 			}
 			SwapFieldBytes(source, target, off, 2);
-			SwapFieldBytes(source, target, off + 2, 4);
-			SwapFieldBytes(source, target, off + 6, 2);
-			SwapUnicodeName(source, target, off + 8, units);
-		}
-
-		public static void SwapUnicodeName(Buffers.BufferPointer source, Buffers.BufferPointer target, int off, uint units)
-		{
 			for (uint index = 0u; index < units; index++)
 			{
-				SwapFieldBytes(source, target, off + (int)index * 2, 2);
+				SwapFieldBytes(source, target, off + 2 + (int)index * 2, 2);
 			}
 		}
 
@@ -1184,16 +1185,10 @@ namespace App.Bytes
 		{
 			Buffers.BufferPointer from = Buffers.RecordList.ToBuffer(source);
 			Buffers.BufferPointer to = Buffers.RecordSlice.ToBuffer(target);
-			uint units = GetBigEndian16(from, 8);
-			if (units > 255u)
-			{
-				units = 255u;
-			}
 			SwapFieldBytes(from, to, 0, 2);
 			SwapFieldBytes(from, to, 2, 2);
 			SwapFieldBytes(from, to, 4, 4);
-			SwapFieldBytes(from, to, 8, 2);
-			SwapUnicodeName(from, to, 10, units);
+			SwapUnicodeName(from, to, 8);
 		}
 
 		/// <summary>
@@ -1230,10 +1225,7 @@ namespace App.Bytes
 		public static void FillFromEntry(ref Buffers.Page2 target, Buffers.PageSpan source, Buffers.EntrySpan2 entry)
 		{
 			Buffers.BufferPointer record = Buffers.EntrySpan2.ToBuffer(entry);
-			Buffers.BufferPointer sizeField = Buffers.BufferPointer.Add(ref record, 88);
-			Buffers.BufferCursor cursor = Buffers.BufferCursor.FromPointer(ref sizeField);
-			ulong size = Buffers.BufferCursor.ToReader(ref cursor).ReadValue();
-			FillListingItem(ref target, source, record, 0, size);
+			FillListingItem(ref target, source, record, 0, ReadUInt64At(record, 88));
 		}
 
 		/// <summary>
@@ -1265,6 +1257,13 @@ namespace App.Bytes
 			target.Reserved = ReadUInt32At(record, 8);
 			target.Mode = (byte)(ReadUInt16At(record, 42) >> 12);
 			target.Flags = (byte)ReadUInt16At(record, 2);
+		}
+
+		public static ulong ReadUInt64At(Buffers.BufferPointer buffer, int off)
+		{
+			Buffers.BufferPointer field = Buffers.BufferPointer.Add(ref buffer, off);
+			Buffers.BufferCursor cursor = Buffers.BufferCursor.FromPointer(ref field);
+			return Buffers.BufferCursor.ToReader(ref cursor).ReadValue();
 		}
 
 		public static uint ReadUInt32At(Buffers.BufferPointer buffer, int off)
@@ -1300,10 +1299,8 @@ namespace App.Bytes
 				return uint.MaxValue;
 			}
 			Buffers.BufferPointer target = Buffers.BufferPointer.Add(ref output.Data, (int)output.Length);
-			for (uint index = 0u; index < bytes; index++)
-			{
-				target[(int)index] = name.Bytes[(int)(start * 2u + index)];
-			}
+			Buffers.BytePointer from = Buffers.BytePointer.Add(ref name.Bytes, (int)(start * 2u));
+			Buffers.BufferPointer.CopyFromBytes(ref from, ref target, (int)bytes);
 			if (terminate != 0)
 			{
 				target[(int)bytes] = 0;
@@ -1913,16 +1910,15 @@ namespace App.Bytes
 			{
 				return -206;
 			}
-			Buffers.BufferPointer foundBytes = Buffers.BufferPointer.Add(ref found.data, 8);
-			for (uint unit = 0u; unit < units * 2u; unit++)
+			Buffers.BufferPointer foundAt = Buffers.BufferPointer.Add(ref found.data, 8);
+			Buffers.BytePointer foundBytes = Buffers.BufferPointer.ToBytePointer(ref foundAt);
+			Buffers.BytePointer wantedBytes = Buffers.BufferPointer.ToBytePointer(ref nameTarget);
+			if (Buffers.BytePointer.Compare(ref foundBytes, ref wantedBytes, (int)(units * 2u)) != 0)
 			{
-				if (foundBytes[(int)unit] != nameTarget[(int)unit])
-				{
-					return -206;
-				}
+				return -206;
 			}
 			// Data fork at 88: logical size, clump size, total blocks, then 8 extents.
-			ulong logicalSize = ((ulong)ReadUInt32At(output, 92) << 32) | ReadUInt32At(output, 88);
+			ulong logicalSize = ReadUInt64At(output, 88);
 			uint totalBlocks = ReadUInt32At(output, 100);
 			Buffers.ObjectSegment extents = new Buffers.ObjectSegment(8u);
 			if (extents.Items == null)

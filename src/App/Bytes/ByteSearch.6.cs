@@ -1124,19 +1124,11 @@ namespace App.Bytes
         }
         /// <summary>
         /// Skips the "= value" that follows a key this parser does not store. Returns 0, leaving
-        /// text at the next token, when no '=' follows or the value is malformed.
+        /// text at the next token, when no '=' follows (ReadKeyValue checks that before it moves
+        /// text), or when the value is malformed.
         /// </summary>
         public static byte TrySkipKeyValue(ref NativeString text, uint length)
         {
-            BufferPointer equalsStorage = new BufferPointer(8);
-            NativeString equals = default(NativeString);
-            equals.Bytes = BufferPointer.ToBytePointer(ref equalsStorage);
-            SetFromString(ref equals, "=", length);
-            SkipWhitespaceAndComments(ref text, length);
-            if (text.ByteLength == 0 || CompareBuffers(ref text, ref equals, equals.ByteLength, 0, length) != 0)
-            {
-                return 0;
-            }
             NativeString value = default(NativeString);
             byte result = ReadKeyValue(ref text, ref value, length);
             return result;

@@ -102,11 +102,9 @@ namespace App.Bytes
                 {
                     ref Chunk chunk = ref region.SectionList[0].GroupList[(int) segment];
                     ref PhysicalVolumeRecord volume = ref region.SectionList[0].NodeList[0];
-                    FileHeader entry = entries[(int) index];
-                    entry.Byte0 = 0;
-                    entry.DWord8 = (startSector + volume.ExtentStart) + (chunk.Blocks[0].Slots[0].Number * region.SectionList[0].Span);
-                    entry.DWord12 = chunk.Blocks[0].Mid * region.SectionList[0].Span;
-                    entries[(int) index] = entry;
+                    entries[(int) index].Byte0 = 0;
+                    entries[(int) index].DWord8 = (startSector + volume.ExtentStart) + (chunk.Blocks[0].Slots[0].Number * region.SectionList[0].Span);
+                    entries[(int) index].DWord12 = chunk.Blocks[0].Mid * region.SectionList[0].Span;
                 }
                 index += 1u;
                 if (capacity == index)
