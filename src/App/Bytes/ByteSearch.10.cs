@@ -832,11 +832,8 @@ internal partial class ByteSearch {
 				spec = zero && width > 0 ? ":D" + width : "";
 				break;
 			case 's':
-				if (n < arg.Length && arg[n] is Buffers.NativeString) {
-					Buffers.NativeString	ns = (Buffers.NativeString)arg[n];
-					System.Text.Encoding	e = GetStrictEncoding (GetEncodingName (Buffers.NativeString.EncodingKind));
-					arg[n] = e == null ? "" : System.Text.Encoding.GetEncoding (e.CodePage).GetString (ns.ToByteArray ());
-				}
+				if (n < arg.Length && arg[n] is Buffers.NativeString)
+					arg[n] = ((Buffers.NativeString)arg[n]).ToText ();
 				break;
 			}
 			string	align = (!zero && width > 0) ? "," + (left ? "-" : "") + width : "";
@@ -962,15 +959,7 @@ internal partial class ByteSearch {
 				r = -213;
 				break;
 			}
-			if ((uint)(px.GetRecord ().UpdateSequenceOffset + px.GetRecord ().UpdateSequenceCount * 2) > 510u) {
-				r = -213;
-				break;
-			}
-			if (px.GetRecord ().UpdateSequenceCount - 1 != (int)(byte0 / 512u)) {
-				r = -213;
-				break;
-			}
-			if (VerifyUpdateSequence (w, px.GetRecord ().UpdateSequenceOffset, px.GetRecord ().UpdateSequenceCount) == 0) {
+			if (VerifyUpdateSequence (w, px.GetRecord ().UpdateSequenceOffset, px.GetRecord ().UpdateSequenceCount, byte0) == 0) {
 				r = -213;
 				break;
 			}
@@ -1062,15 +1051,7 @@ internal partial class ByteSearch {
 				r = -213;
 				break;
 			}
-			if ((uint)(px.GetRecord ().UpdateSequenceOffset + px.GetRecord ().UpdateSequenceCount * 2) > 510u) {
-				r = -213;
-				break;
-			}
-			if (px.GetRecord ().UpdateSequenceCount - 1 != (int)(byte0 / 512u)) {
-				r = -213;
-				break;
-			}
-			if (VerifyUpdateSequence (bitmap_w, px.GetRecord ().UpdateSequenceOffset, px.GetRecord ().UpdateSequenceCount) == 0) {
+			if (VerifyUpdateSequence (bitmap_w, px.GetRecord ().UpdateSequenceOffset, px.GetRecord ().UpdateSequenceCount, byte0) == 0) {
 				r = -213;
 				break;
 			}
@@ -1176,8 +1157,10 @@ internal partial class ByteSearch {
 		return r;
 	}
 
+	/* Checks the update sequence (count words at head) of a record of size bytes against the
+	 * end of each sector and puts the saved words back. Returns 0 for a bad record. */
 	public static byte
-	VerifyUpdateSequence (Buffers.BufferPointer ds, ushort head, ushort count)
+	VerifyUpdateSequence (Buffers.BufferPointer ds, ushort head, ushort count, uint size)
 	{
 		Buffers.ShortCursor2	sig;
 		Buffers.ShortCursor	x;
@@ -1186,8 +1169,9 @@ internal partial class ByteSearch {
 		ushort	mark;
 		uint	n;
 
+		if ((uint)(head + count * 2) > 510u || count - 1 != (int)(size / 512u))
+			return 0;
 		at = Buffers.BufferPointer.Add (ref ds, head);
-		x = Buffers.ShortCursor.FromBuffer (ref at);
 		bp = Buffers.BufferPointer.ToBytePointer (ref at);
 		sig = Buffers.ShortCursor2.FromRaw (ref bp);
 		mark = sig[0];

@@ -282,22 +282,8 @@ namespace App.Bytes
 							if (result == 0)
 							{
 								recordHeader = EntryList.FromGraph(BufferPointer.ToBytePointer(ref cluster));
-								SetFromString(ref signature, "FILE", 0u);
-								BufferPointer recordSignature = recordHeader.GetRecord().Signature;
-								BytePointer recordPointer = BufferPointer.ToBytePointer(ref recordSignature);
-								if (BytePointer.Compare(ref recordPointer, ref signature.Bytes, 4) != 0)
-								{
-									result = -213;
-								}
-								else if ((uint)(recordHeader.GetRecord().UpdateSequenceOffset + recordHeader.GetRecord().UpdateSequenceCount * 2) > 510u || recordHeader.GetRecord().UpdateSequenceCount - 1 != (int)(recordSize / 512u))
-								{
-									result = -213;
-								}
-								else if (VerifyUpdateSequence(cluster, recordHeader.GetRecord().UpdateSequenceOffset, recordHeader.GetRecord().UpdateSequenceCount) == 0)
-								{
-									result = -213;
-								}
-								else
+								result = CheckMftRecord(cluster, recordSize);
+								if (result == 0)
 								{
 									BytePointer recordStart = BufferPointer.ToBytePointer(ref cluster);
 									attribute = SlotList.FromGraph(BytePointer.Add(ref recordStart, recordHeader.GetRecord().FirstAttributeOffset));
@@ -441,7 +427,6 @@ namespace App.Bytes
 		{
 			BufferPointer record = BufferPointer.FromValue(null);
 			EntryList header = default(EntryList);
-			NativeString signature = new NativeString("FILE", 2u);
 			SlotList attribute = default(SlotList);
 			BufferPointer attributeList = BufferPointer.FromValue(null);
 			RecordList2 listEntry = default(RecordList2);
@@ -460,25 +445,8 @@ namespace App.Bytes
 				if (result == 0)
 				{
 					header = EntryList.FromGraph(BufferPointer.ToBytePointer(ref record));
-					BufferPointer recordSignature = header.GetRecord().Signature;
-					BytePointer signaturePointer = BufferPointer.ToBytePointer(ref recordSignature);
-					if (BytePointer.Compare(ref signaturePointer, ref signature.Bytes, (int)signature.ByteLength) != 0)
-					{
-						result = -213;
-					}
-					else if ((uint)(header.GetRecord().UpdateSequenceOffset + header.GetRecord().UpdateSequenceCount * 2) > 510u)
-					{
-						result = -213;
-					}
-					else if (header.GetRecord().UpdateSequenceCount - 1 != (int)(recordSize / 512u))
-					{
-						result = -213;
-					}
-					else if (VerifyUpdateSequence(record, header.GetRecord().UpdateSequenceOffset, header.GetRecord().UpdateSequenceCount) == 0)
-					{
-						result = -213;
-					}
-					else
+					result = CheckMftRecord(record, recordSize);
+					if (result == 0)
 					{
 						uint listLength = 0u;
 						BytePointer recordStart = BufferPointer.ToBytePointer(ref record);
@@ -676,7 +644,6 @@ namespace App.Bytes
 		{
 			BufferPointer record = BufferPointer.FromValue(null);
 			EntryList header = default(EntryList);
-			NativeString signature = new NativeString("FILE", 2u);
 			SlotList attribute = default(SlotList);
 			record = CreateBuffer(recordSize);
 			int result;
@@ -690,25 +657,8 @@ namespace App.Bytes
 				if (result == 0)
 				{
 					header = EntryList.FromGraph(BufferPointer.ToBytePointer(ref record));
-					BufferPointer recordSignature = header.GetRecord().Signature;
-					BytePointer signaturePointer = BufferPointer.ToBytePointer(ref recordSignature);
-					if (BytePointer.Compare(ref signaturePointer, ref signature.Bytes, (int)signature.ByteLength) != 0)
-					{
-						result = -213;
-					}
-					else if ((uint)(header.GetRecord().UpdateSequenceOffset + header.GetRecord().UpdateSequenceCount * 2) > 510u)
-					{
-						result = -213;
-					}
-					else if (header.GetRecord().UpdateSequenceCount - 1 != (int)(recordSize / 512u))
-					{
-						result = -213;
-					}
-					else if (VerifyUpdateSequence(record, header.GetRecord().UpdateSequenceOffset, header.GetRecord().UpdateSequenceCount) == 0)
-					{
-						result = -213;
-					}
-					else
+					result = CheckMftRecord(record, recordSize);
+					if (result == 0)
 					{
 						byte found = 0;
 						BytePointer recordStart = BufferPointer.ToBytePointer(ref record);
@@ -861,6 +811,15 @@ namespace App.Bytes
 			{
 				return result;
 			}
+			return CheckMftRecord(record, recordSize);
+		}
+
+		/// <summary>
+		/// Checks the "FILE" signature of an MFT record just read, applies its update sequence and
+		/// checks that the first attribute starts inside it. Returns 0 or -213.
+		/// </summary>
+		public static int CheckMftRecord(BufferPointer record, uint recordSize)
+		{
 			NativeString signature = new NativeString("FILE", 2u);
 			EntryList header = EntryList.FromGraph(BufferPointer.ToBytePointer(ref record));
 			BufferPointer recordSignature = header.GetRecord().Signature;
@@ -869,11 +828,7 @@ namespace App.Bytes
 			{
 				return -213;
 			}
-			if ((uint)(header.GetRecord().UpdateSequenceOffset + header.GetRecord().UpdateSequenceCount * 2) > 510u || header.GetRecord().UpdateSequenceCount - 1 != (int)(recordSize / 512u))
-			{
-				return -213;
-			}
-			if (VerifyUpdateSequence(record, header.GetRecord().UpdateSequenceOffset, header.GetRecord().UpdateSequenceCount) == 0)
+			if (VerifyUpdateSequence(record, header.GetRecord().UpdateSequenceOffset, header.GetRecord().UpdateSequenceCount, recordSize) == 0)
 			{
 				return -213;
 			}
@@ -885,17 +840,18 @@ namespace App.Bytes
 		}
 
 		/// <summary>
-		/// Finds the first attribute of the given type with no name in a record that has passed
-		/// ReadMftRecord. Returns null when there is none.
+		/// Finds the first attribute of the given type with no name, and with the given id unless
+		/// attributeId is negative, in a record that has passed ReadMftRecord. Returns null when
+		/// there is none.
 		/// </summary>
-		public static SlotList FindUnnamedAttribute(BufferPointer record, uint recordSize, uint attributeType)
+		public static SlotList FindUnnamedAttribute(BufferPointer record, uint recordSize, uint attributeType, int attributeId)
 		{
 			EntryList header = EntryList.FromGraph(BufferPointer.ToBytePointer(ref record));
 			BytePointer recordStart = BufferPointer.ToBytePointer(ref record);
 			SlotList attribute = SlotList.FromGraph(BytePointer.Add(ref recordStart, header.GetRecord().FirstAttributeOffset));
 			while (AttributeFits(recordStart, attribute, recordSize) && attribute.GetSlot().SequenceNumber != uint.MaxValue && attribute.GetSlot().Checksum != 0u)
 			{
-				if (attribute.GetSlot().SequenceNumber == attributeType && attribute.GetSlot().NameLength == 0)
+				if (attribute.GetSlot().SequenceNumber == attributeType && attribute.GetSlot().NameLength == 0 && (attributeId < 0 || attribute.GetSlot().AttributeId == attributeId))
 				{
 					return attribute;
 				}
@@ -1180,7 +1136,7 @@ namespace App.Bytes
 				{
 					continue;
 				}
-				if ((uint)(blockHeader.UpdateSequenceOffset + blockHeader.UpdateSequenceCount * 2) > 510u || blockHeader.UpdateSequenceCount - 1 != (int)(blockBytes / 512u) || VerifyUpdateSequence(block, blockHeader.UpdateSequenceOffset, blockHeader.UpdateSequenceCount) == 0)
+				if (VerifyUpdateSequence(block, blockHeader.UpdateSequenceOffset, blockHeader.UpdateSequenceCount, blockBytes) == 0)
 				{
 					block[0] = 0;
 				}
@@ -1378,10 +1334,10 @@ namespace App.Bytes
 					return result;
 				}
 				EntryList header = EntryList.FromGraph(BufferPointer.ToBytePointer(ref record));
-				SlotList listAttribute = FindUnnamedAttribute(record, recordSize, 32u);
+				SlotList listAttribute = FindUnnamedAttribute(record, recordSize, 32u, -1);
 				if (listAttribute == null)
 				{
-					SlotList data = FindUnnamedAttribute(record, recordSize, 128u);
+					SlotList data = FindUnnamedAttribute(record, recordSize, 128u, -1);
 					if (data == null)
 					{
 						return -213;
@@ -1421,32 +1377,19 @@ namespace App.Bytes
 						{
 							return result;
 						}
-						EntryList otherHeader = EntryList.FromGraph(BufferPointer.ToBytePointer(ref other));
-						BytePointer otherStart = BufferPointer.ToBytePointer(ref other);
-						SlotList attribute = SlotList.FromGraph(BytePointer.Add(ref otherStart, otherHeader.GetRecord().FirstAttributeOffset));
-						byte matched = 0;
-						while (AttributeFits(otherStart, attribute, recordSize) && attribute.GetSlot().SequenceNumber != uint.MaxValue && attribute.GetSlot().Checksum != 0u)
-						{
-							if (attribute.GetSlot().SequenceNumber == 128u && attribute.GetSlot().NameLength == 0 && attribute.GetSlot().AttributeId == entry.GetRecords().AttributeId)
-							{
-								if ((attribute.GetSlot().AttributeFlags & 0x4001) != 0)
-								{
-									return -216;
-								}
-								result = AddAttributeExtent(stream, attribute);
-								if (result != 0)
-								{
-									return result;
-								}
-								matched = 1;
-								break;
-							}
-							BytePointer attributeStart = SlotList.ToGraph(attribute);
-							attribute = SlotList.FromGraph(BytePointer.Add(ref attributeStart, (int)attribute.GetSlot().Checksum));
-						}
-						if (matched == 0)
+						SlotList attribute = FindUnnamedAttribute(other, recordSize, 128u, entry.GetRecords().AttributeId);
+						if (attribute == null)
 						{
 							return -213;
+						}
+						if ((attribute.GetSlot().AttributeFlags & 0x4001) != 0)
+						{
+							return -216;
+						}
+						result = AddAttributeExtent(stream, attribute);
+						if (result != 0)
+						{
+							return result;
 						}
 						found = 1;
 					}
