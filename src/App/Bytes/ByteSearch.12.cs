@@ -785,6 +785,44 @@ internal partial class ByteSearch
 	}
 	
 	/// <summary>
+	/// Collects GUID and ParentGUID from each "Shot" entry under builder.Parent into two parallel
+	/// arrays with room for builder.Count entries, so entry i of each belongs to the same snapshot;
+	/// a field the entry lacks is left empty. Returns the number of entries.
+	/// </summary>
+	static public uint CollectShotGuids( Table2 builder, NativeStringCursor ids, NativeStringCursor parentIds )  {
+		uint  count = 0;
+		uint  total = GetCount(builder.Parent.Primary);
+		uint  index = 0;
+		while (index < total) 
+		{
+			NativeString guid;
+			NativeString parentGuid;
+			guid = default(NativeString);
+			parentGuid = default(NativeString);
+			Node3 entry = (Node3) GetItem(builder.Parent.Primary, index);
+			BytePointer shotName = BytePointer.FromString("Shot");
+			// Entries that are not snapshots are skipped and leave no slot behind;
+			// count advances only for matched entries.
+			if (MatchesName( entry, shotName ) == 0)
+			{
+				index += 1;
+				continue;
+			}
+			BytePointer  guidName = BytePointer.FromString("GUID");
+			FindChildReference( entry, guidName, ref guid );
+			ref NativeString idSlot = ref ids.Items[ids.Index + (int)(count)];
+			idSlot = guid ;
+			BytePointer  parentGuidName = BytePointer.FromString("ParentGUID");
+			FindChildReference( entry, parentGuidName, ref parentGuid );
+			ref NativeString parentIdSlot = ref parentIds.Items[parentIds.Index + (int)(count)];
+			parentIdSlot = parentGuid ;
+			count += 1;
+			index += 1;
+		}
+		return count;
+	}
+	
+	/// <summary>
 	/// Collects GUID and ParentGUID from each "Shot" entry into two parallel arrays, so entry i of
 	/// each belongs to the same snapshot. Arrays are sized to builder.Count. On success the cache
 	/// takes ownership of the buffer and both arrays; the locals are nulled so the cleanup below
@@ -813,35 +851,7 @@ internal partial class ByteSearch
 				}
 				else
 				{
-					uint  count = 0;
-					uint  total = GetCount(builder.Parent.Primary);
-					uint  index = 0;
-					while (index < total) 
-					{
-						NativeString guid;
-						NativeString parentGuid;
-						guid = default(NativeString);
-						parentGuid = default(NativeString);
-						Node3 entry = (Node3) GetItem(builder.Parent.Primary, index);
-						BytePointer shotName = BytePointer.FromString("Shot");
-						// Entries that are not snapshots are skipped and leave no slot behind;
-						// count advances only for matched entries.
-						if (MatchesName( entry, shotName ) == 0)
-						{
-							index += 1;
-							continue;
-						}
-						BytePointer  guidName = BytePointer.FromString("GUID");
-						FindChildReference( entry, guidName, ref guid );
-						ref NativeString idSlot = ref ids.Items[ids.Index + (int)(count)];
-						idSlot = guid ;
-						BytePointer  parentGuidName = BytePointer.FromString("ParentGUID");
-						FindChildReference( entry, parentGuidName, ref parentGuid );
-						ref NativeString parentIdSlot = ref parentIds.Items[parentIds.Index + (int)(count)];
-						parentIdSlot = parentGuid ;
-						count += 1;
-						index += 1;
-					}
+					uint  count = CollectShotGuids(builder, ids, parentIds);
 					ref BufferPointer pointerSlot = ref cache.Pointer;
 					pointerSlot = builder.Buffer;
 					builder.Buffer = BufferPointer.FromValue(null);
@@ -1231,11 +1241,11 @@ internal partial class ByteSearch
 		}
 		Node3 document = (Node3) GetItem(builder.Root.Primary, 0);
 		BytePointer guidName = BytePointer.FromString("GUID");
-		BytePointer parentGuidName = BytePointer.FromString("ParentGUID");
-		BytePointer shotName = BytePointer.FromString("Shot");
 
 		// The chain of snapshot GUIDs, newest first.
-		uint shots = GetCount(builder.Parent.Primary);
+		NativeString[] ids = new NativeString[(int)builder.Count];
+		NativeString[] parentIds = new NativeString[(int)builder.Count];
+		uint shots = CollectShotGuids(builder, new NativeStringCursor(ids, 0), new NativeStringCursor(parentIds, 0));
 		NativeString[] chain = new NativeString[(int)shots + 1];
 		uint chainLength = 0;
 		if (builder.Count != 0) {
@@ -1245,21 +1255,14 @@ internal partial class ByteSearch
 			} else {
 				// The newest snapshot is the one that is no other snapshot's parent.
 				for (uint index = 0; index < shots && current.ByteLength == 0; index++) {
-					Node3 shot = (Node3) GetItem(builder.Parent.Primary, index);
-					NativeString guid = default(NativeString);
-					if (MatchesName(shot, shotName) == 0 || FindChildReference(shot, guidName, ref guid) == 0) {
-						continue;
-					}
 					byte isParent = 0;
 					for (uint other = 0; other < shots; other++) {
-						Node3 next = (Node3) GetItem(builder.Parent.Primary, other);
-						NativeString parentGuid = default(NativeString);
-						if (MatchesName(next, shotName) != 0 && FindChildReference(next, parentGuidName, ref parentGuid) != 0 && SameGuidText(ref parentGuid, ref guid) != 0) {
+						if (SameGuidText(ref parentIds[(int)other], ref ids[(int)index]) != 0) {
 							isParent = 1;
 						}
 					}
 					if (isParent == 0) {
-						current = guid;
+						current = ids[(int)index];
 					}
 				}
 			}
@@ -1271,10 +1274,8 @@ internal partial class ByteSearch
 				chainLength += 1;
 				NativeString parentGuid = default(NativeString);
 				for (uint index = 0; index < shots; index++) {
-					Node3 shot = (Node3) GetItem(builder.Parent.Primary, index);
-					NativeString guid = default(NativeString);
-					if (MatchesName(shot, shotName) != 0 && FindChildReference(shot, guidName, ref guid) != 0 && SameGuidText(ref guid, ref current) != 0) {
-						FindChildReference(shot, parentGuidName, ref parentGuid);
+					if (SameGuidText(ref ids[(int)index], ref current) != 0) {
+						parentGuid = parentIds[(int)index];
 						break;
 					}
 				}
