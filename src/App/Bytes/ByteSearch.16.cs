@@ -964,7 +964,7 @@ namespace App.Bytes
 				line.ByteLength = end - position;
 				position = end + 1u;
 				ByteSearch.TrimDescriptorText(ref line);
-				if (line.ByteLength == 0u || ByteSearch.IsCommentLine(ref line) != 0 || line.Bytes[0] == 35)
+				if (ByteSearch.IsCommentLine(ref line) != 0)
 				{
 					continue;
 				}
