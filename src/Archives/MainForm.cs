@@ -1113,35 +1113,29 @@ namespace Archives
 				}
 			}
 
+			Buffers.Cursor mi = null;
 			switch (ret)
 			{
 				case 0:
 					// 成功した
+					// OpenPartitions shows its own message when nothing could be mounted.
+					mi = this.OpenPartitions(uio, type);
 					break;
 				case 1:
 					// キャンセルされた
-					ByteSearch.CloseDriver(uio);
-					ByteSearch.ReleaseObject(uio);
-					return;
+					break;
 				case -206:
 					MessageBox.Show(ResourceLookup.GetText("NmMessage3"));
-					ByteSearch.CloseDriver(uio);
-					ByteSearch.ReleaseObject(uio);
-					return;
+					break;
 				case -216:
 					MessageBox.Show(ResourceLookup.GetText("SuMessage3"));
-					ByteSearch.CloseDriver(uio);
-					ByteSearch.ReleaseObject(uio);
-					return;
+					break;
 				default:
 					MessageBox.Show(ResourceLookup.GetText("NmMessage2"));
-					ByteSearch.CloseDriver(uio);
-					ByteSearch.ReleaseObject(uio);
-					return;
+					break;
 			}
 
-			// OpenPartitions shows its own message when nothing could be mounted.
-			Buffers.Cursor mi = this.OpenPartitions(uio, type);
+			// Cancelled, failed, or nothing mounted: the driver is not kept.
 			if (mi == null)
 			{
 				ByteSearch.CloseDriver(uio);
@@ -1187,39 +1181,40 @@ namespace Archives
 		{
 			Node4 cache = new Node4();
 			ByteSearch.ResetCache(cache);
-			// With no snapshot beyond the base image, the image already opened stays open.
-			if (ByteSearch.ReadEntries(cache, hf) != 0 || cache.Size < 2)
+			try
 			{
-				ByteSearch.ReleaseCache(cache);
-				return 0;
-			}
-
-			int ret;
-			using (TreeSelectDialog dialog = new TreeSelectDialog())
-			{
-				// The base image's ParentGUID is the all-zero GUID, so the tree starts below it.
-				NativeString root = new NativeString("{00000000-0000-0000-0000-000000000000}", 2U);
-				ByteSearch.PopulateTreeNodes(cache, ref root, dialog.Tree.Nodes);
-				if (dialog.Tree.Nodes.Count == 0)
+				// With no snapshot beyond the base image, the image already opened stays open.
+				if (ByteSearch.ReadEntries(cache, hf) != 0 || cache.Size < 2)
 				{
-					ByteSearch.ReleaseCache(cache);
 					return 0;
 				}
-				dialog.Tree.ExpandAll();
-				if (dialog.ShowDialog(this) != DialogResult.OK)
-				{
-					ByteSearch.ReleaseCache(cache);
-					return 1;
-				}
 
-				// The chosen GUID is a slice of the descriptor text; a terminated copy is passed on.
-				NativeString guid = new NativeString(dialog.Selection.ToText(2U), 2U);
-				ByteSearch.CloseDriver(uio);
-				ByteSearch.ResetDriver(uio);
-				ret = ByteSearch.InvokeSpan(uio, hf, 1, guid.Bytes);
+				using (TreeSelectDialog dialog = new TreeSelectDialog())
+				{
+					// The base image's ParentGUID is the all-zero GUID, so the tree starts below it.
+					NativeString root = new NativeString("{00000000-0000-0000-0000-000000000000}", 2U);
+					ByteSearch.PopulateTreeNodes(cache, ref root, dialog.Tree.Nodes);
+					if (dialog.Tree.Nodes.Count == 0)
+					{
+						return 0;
+					}
+					dialog.Tree.ExpandAll();
+					if (dialog.ShowDialog(this) != DialogResult.OK)
+					{
+						return 1;
+					}
+
+					// The chosen GUID is a slice of the descriptor text; a terminated copy is passed on.
+					NativeString guid = new NativeString(dialog.Selection.ToText(2U), 2U);
+					ByteSearch.CloseDriver(uio);
+					ByteSearch.ResetDriver(uio);
+					return ByteSearch.InvokeSpan(uio, hf, 1, guid.Bytes);
+				}
 			}
-			ByteSearch.ReleaseCache(cache);
-			return ret;
+			finally
+			{
+				ByteSearch.ReleaseCache(cache);
+			}
 		}
 
 		/// <summary>

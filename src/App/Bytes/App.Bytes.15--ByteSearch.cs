@@ -768,7 +768,7 @@ namespace App.Bytes
 
             sec.Reserved = uint.MaxValue;
             sec.Header.SectorSize = 512u;
-            sec.Header.TotalSectors = (uint)(GetRedoDiskSize(sec) / 512uL);
+            sec.Header.TotalSectors = (uint)(diskSize / 512uL);
             sec.Header.Heads = 16u;
             sec.Header.SectorsPerTrack = 63u;
             if (IsRedoUndoable(sec) != 0)

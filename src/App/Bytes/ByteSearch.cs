@@ -1594,13 +1594,13 @@ namespace App.Bytes
             {
                 return status;
             }
-            uint signature = ((uint)header[0] << 8) | header[1];
+            uint signature = GetBigEndian16(header, 0);
             if (signature != 0x482B && signature != 0x4858)
             {
                 return -212;
             }
-            uint blockSize = ReadBigEndianAt(header, 40);
-            uint totalBlocks = ReadBigEndianAt(header, 44);
+            uint blockSize = GetBigEndian32(header, 40);
+            uint totalBlocks = GetBigEndian32(header, 44);
             if (blockSize < 512 || IsPowerOfTwo(blockSize) == 0 || totalBlocks == 0)
             {
                 return -212;
@@ -1624,7 +1624,7 @@ namespace App.Bytes
             }
             Buffers.BufferPointer.Fill(state.Data, 0xFF, (int)bytes);
             // Allocation file fork: logical size at 112, extents (start block, block count) at 128.
-            ulong remaining = ((ulong)ReadBigEndianAt(header, 112) << 32) | ReadBigEndianAt(header, 116);
+            ulong remaining = ((ulong)GetBigEndian32(header, 112) << 32) | GetBigEndian32(header, 116);
             if (remaining > bytes)
             {
                 remaining = bytes;
@@ -1632,8 +1632,8 @@ namespace App.Bytes
             uint position = 0;
             for (int extent = 0; extent < 8 && remaining > 0; extent++)
             {
-                uint startBlock = ReadBigEndianAt(header, 128 + extent * 8);
-                uint blockCount = ReadBigEndianAt(header, 132 + extent * 8);
+                uint startBlock = GetBigEndian32(header, 128 + extent * 8);
+                uint blockCount = GetBigEndian32(header, 132 + extent * 8);
                 if (blockCount == 0)
                 {
                     break;
@@ -1674,10 +1674,6 @@ namespace App.Bytes
                 SetBit(bitOffset + index, bits, TestBitReversed(allocationBlock, map));
             }
             return 0;
-        }
-        private static uint ReadBigEndianAt(Buffers.BufferPointer data, int offset)
-        {
-            return ((uint)data[offset] << 24) | ((uint)data[offset + 1] << 16) | ((uint)data[offset + 2] << 8) | data[offset + 3];
         }
     }
 }
