@@ -679,10 +679,11 @@ namespace Buffers {
 	 		get {
 				BufferPointer @as;
 
-				// The 256-byte buffer is created on first read only when Payload compares equal to
-				// a null pointer. Later reads return that same buffer until Payload is replaced.
+				// The 512-byte buffer (a long name holds up to 255 UTF-16 chars) is created on first
+				// read only when Payload compares equal to a null pointer. Later reads return that
+				// same buffer until Payload is replaced.
 				if (BufferPointer.AreEqual((ValueType)this.Payload, null)) {
-					@as = new BufferPointer(256);
+					@as = new BufferPointer(512);
 					// This stores into the struct the getter runs on. Reading LazyData from a copy
 					// or from a readonly field leaves the original Payload unset, so the next read
 					// there allocates again.

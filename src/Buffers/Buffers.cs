@@ -165,10 +165,7 @@ namespace Buffers
 
         /// <summary>
         /// A memcmp: compares count bytes in order and returns -1, 0 or 1 at the first difference.
-        /// </summary>
-        /// <summary>
-        /// memcmp over count bytes. A buffer that ends before the first difference, such as a short
-        /// literal, compares unequal.
+        /// A buffer that ends before the first difference, such as a short literal, compares unequal.
         /// </summary>
         public static int Compare(ref BytePointer str1, ref BytePointer str2, int count)
         {

@@ -659,12 +659,6 @@ internal partial class ByteSearch {
         DirectoryEntryBuffer fileEntry__;
         byte firstCluster__;
         uint lfnIndex__;
-        // A long name holds up to 255 UTF-16 chars (510 bytes); LazyData alone would give 256.
-        if (BufferPointer.AreEqual(ver.Payload, null))
-        {
-            ver.Payload = new BufferPointer(512u);
-        }
-
         if (longEntry != 0)
         {
             fileEntry__ = DirectoryEntryBuffer.From(ExtentArray.Unwrap(br));
