@@ -108,8 +108,7 @@ namespace Tests
 				Assert.Equal(new[] { "small.txt", "big.bin", "docs", "empty" }, rows.ConvertAll(r => r[0]).ToArray());
 				Assert.Equal(new[] { Size(10), Size(300000), "<DIR>" }, new[] { rows[0][1], rows[1][1], rows[2][1] });
 				Assert.Equal(new DateTime(2001, 2, 3, 4, 5, 6).ToString(), rows[0][2]);
-				rows = Select(form, Child(form, root, "docs"));
-				rows.Sort((x, y) => string.CompareOrdinal(x[0], y[0]));
+				rows = ByName(Select(form, Child(form, root, "docs")));
 				Assert.Equal(new[] { "A long file name.dat", "deep" }, rows.ConvertAll(r => r[0]).ToArray());
 				Assert.Equal(new[] { Size(5000), new DateTime(2002, 6, 7, 8, 9, 10).ToString() }, new[] { rows[0][1], rows[0][2] });
 				Assert.Empty(Select(form, Child(form, root, "empty")));

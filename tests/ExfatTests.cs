@@ -178,8 +178,7 @@ namespace Tests
 			{
 				TreeNode root = (TreeNode)Assert.Single(Support.Tree(form).Nodes);
 				Assert.Equal("exFAT(0[5760])", root.Text);
-				List<string[]> rows = Support.Select(form, root);
-				rows.Sort((x, y) => string.CompareOrdinal(x[0], y[0]));
+				List<string[]> rows = Support.ByName(Support.Select(form, root));
 				Assert.Equal(new[] { "big.bin", "docs", "small.txt" }, rows.ConvertAll(r => r[0]).ToArray());
 				Assert.Equal(new[] { Support.Size(20000), "<DIR>", Support.Size(6) }, rows.ConvertAll(r => r[1]).ToArray());
 				Assert.Equal(new[] { Time(100).ToString(), Time(300).ToString(), Time(200).ToString() }, rows.ConvertAll(r => r[2]).ToArray());

@@ -74,16 +74,14 @@ namespace Tests
 			{
 				TreeNode root = (TreeNode)Assert.Single(Support.Tree(form).Nodes);
 				Assert.Equal("EXT2(0[5760])", root.Text);
-				List<string[]> rows = Support.Select(form, root);
-				rows.Sort((x, y) => string.CompareOrdinal(x[0], y[0]));
+				List<string[]> rows = Support.ByName(Support.Select(form, root));
 				Assert.Equal(new[] { "big.bin", "docs", "empty", "link", "lost+found" }, rows.ConvertAll(r => r[0]).ToArray());
 				Assert.Equal(new[] { Support.Size(100000), "<DIR>", Support.Size(0), "[LINK]", "<DIR>" }, rows.ConvertAll(r => r[1]).ToArray());
 				Assert.Equal(Date(0), rows[0][2]);
 				Assert.Equal(Date(3000), rows[2][2]);
 
 				TreeNode docs = Support.Child(form, root, "docs");
-				rows = Support.Select(form, docs);
-				rows.Sort((x, y) => string.CompareOrdinal(x[0], y[0]));
+				rows = Support.ByName(Support.Select(form, docs));
 				Assert.Equal(new[] { "deep", "ノート.txt" }, rows.ConvertAll(r => r[0]).ToArray());
 				Assert.Equal(new[] { "ノート.txt", Support.Size(4), Date(1000) }, rows[1]);
 				rows = Support.Select(form, Support.Child(form, docs, "deep"));

@@ -65,9 +65,7 @@ namespace Tests
 			byte[] content = new byte[20000];
 			new Random(31).NextBytes(content);
 			File.WriteAllBytes(Path.Combine(source, "data.bin"), content);
-			string floppy = Path.Combine(dir, "floppy.img");
-			Support.Run("mkfs.fat", "-C \"" + floppy + "\" 1440");
-			Support.Run("mcopy", "-i \"" + floppy + "\" \"" + Path.Combine(source, "data.bin") + "\" ::");
+			string floppy = Support.MakeFloppy(dir, Path.Combine(source, "data.bin"), "::");
 			string header = Path.Combine(dir, "disk.hdr");
 			WriteDat(File.ReadAllBytes(floppy), header, Path.Combine(dir, "disk.DAT"));
 

@@ -38,11 +38,7 @@ namespace Tests
 
 			int length = DataStart + Extents * Extent;
 			byte[] disk = new byte[(Partition + length) * 512];
-			disk[446 + 4] = 0x8E;
-			BitConverter.GetBytes((uint)Partition).CopyTo(disk, 446 + 8);
-			BitConverter.GetBytes((uint)length).CopyTo(disk, 446 + 12);
-			disk[510] = 0x55;
-			disk[511] = 0xAA;
+			WritePartition(disk, 0x8E, Partition, (uint)length);
 			WritePhysicalVolume(disk, Partition * 512, length);
 			byte[] volume = File.ReadAllBytes(fat);
 			Array.Copy(volume, 0, disk, (Partition + DataStart + 2 * Extent) * 512, volume.Length);

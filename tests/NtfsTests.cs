@@ -38,21 +38,8 @@ namespace Tests
 			foreach (string file in Directory.GetFiles(source))
 				Run("ntfscp", "\"" + volume + "\" \"" + file + "\" " + Path.GetFileName(file));
 
-			string disk = Path.Combine(dir, "disk.img");
-			byte[] mbr = new byte[512];
-			mbr[446 + 4] = 7;
-			BitConverter.GetBytes(2048u).CopyTo(mbr, 446 + 8);
-			BitConverter.GetBytes((uint)(32 << 11)).CopyTo(mbr, 446 + 12);
-			mbr[510] = 0x55;
-			mbr[511] = 0xAA;
-			using (FileStream f = File.Create(disk))
-			{
-				f.Write(mbr, 0, mbr.Length);
-				f.SetLength(33L << 20);
-			}
-			Run("dd", "if=\"" + volume + "\" of=\"" + disk + "\" bs=1M seek=1 conv=sparse,notrunc status=none");
 			image = Path.Combine(dir, "ntfs.vdi");
-			Run("qemu-img", "convert -O vdi \"" + disk + "\" \"" + image + "\"");
+			WriteVdi(volume, 7, image);
 		}
 
 		public void Dispose()
@@ -60,17 +47,10 @@ namespace Tests
 			Directory.Delete(dir, true);
 		}
 
-		MainForm OpenImage()
-		{
-			MainForm opened = null;
-			Assert.Empty(Messages(() => opened = Open(image)));
-			return opened;
-		}
-
 		[Fact]
 		public void Lists()
 		{
-			using (MainForm form = OpenImage())
+			using (MainForm form = OpenWithoutDialogs(image))
 			{
 				TreeNode root = (TreeNode)Assert.Single(Tree(form).Nodes);
 				Assert.Equal("NTFS(2048[65536])", root.Text);
@@ -87,7 +67,7 @@ namespace Tests
 		[Fact]
 		public void Extracts()
 		{
-			using (MainForm form = OpenImage())
+			using (MainForm form = OpenWithoutDialogs(image))
 			{
 				IArchiveNode root = NodeOf(Tree(form).Nodes[0]);
 				Assert.Equal(0, root.GetChildCount());

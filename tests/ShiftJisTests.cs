@@ -32,9 +32,7 @@ namespace Tests
 		{
 			string file = Path.Combine(dir, "NIHON.TXT");
 			File.WriteAllText(file, "nihongo\n");
-			string image = Path.Combine(dir, "sjis.img");
-			Support.Run("mkfs.fat", "-C \"" + image + "\" 1440");
-			Support.Run("mcopy", "-i \"" + image + "\" \"" + file + "\" ::NIHON.TXT");
+			string image = Support.MakeFloppy(dir, file, "::NIHON.TXT");
 			// The root folder of a 1.44 MB floppy starts at sector 19; its first entry is the file.
 			byte[] floppy = File.ReadAllBytes(image);
 			Assert.Equal("NIHON   TXT", Encoding.ASCII.GetString(floppy, 19 * 512, 11));

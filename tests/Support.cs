@@ -99,11 +99,54 @@ namespace Tests
 		/// </summary>
 		internal static string MakeFloppy(string dir, string text)
 		{
+			File.WriteAllText(Path.Combine(dir, "a.txt"), text);
+			return MakeFloppy(dir, Path.Combine(dir, "a.txt"), "::A.TXT");
+		}
+
+		/// <summary>
+		/// A 1.44 MB FAT12 floppy (floppy.img in dir) holding file, copied by mcopy to target
+		/// ("::" keeps its name); returns its path.
+		/// </summary>
+		internal static string MakeFloppy(string dir, string file, string target)
+		{
 			string floppy = Path.Combine(dir, "floppy.img");
 			Run("mkfs.fat", "-C \"" + floppy + "\" 1440");
-			File.WriteAllText(Path.Combine(dir, "a.txt"), text);
-			Run("mcopy", "-i \"" + floppy + "\" \"" + Path.Combine(dir, "a.txt") + "\" ::A.TXT");
+			Run("mcopy", "-i \"" + floppy + "\" \"" + file + "\" " + target);
 			return floppy;
+		}
+
+		/// <summary>
+		/// Writes the first entry of the MBR at the start of disk (a partition of type from sector
+		/// start, count sectors long) and the boot signature.
+		/// </summary>
+		internal static void WritePartition(byte[] disk, byte type, uint start, uint count)
+		{
+			disk[446 + 4] = type;
+			BitConverter.GetBytes(start).CopyTo(disk, 446 + 8);
+			BitConverter.GetBytes(count).CopyTo(disk, 446 + 12);
+			disk[510] = 0x55;
+			disk[511] = 0xAA;
+		}
+
+		/// <summary>
+		/// Wraps volume as an MBR partition of type from sector 2048 of a disk (disk.img beside vdi,
+		/// deleted after) and converts that disk to the VDI vdi, so that it opens without the
+		/// geometry dialog.
+		/// </summary>
+		internal static void WriteVdi(string volume, byte type, string vdi)
+		{
+			long size = new FileInfo(volume).Length;
+			string disk = Path.Combine(Path.GetDirectoryName(vdi), "disk.img");
+			byte[] mbr = new byte[512];
+			WritePartition(mbr, type, 2048u, (uint)(size / 512));
+			using (FileStream f = File.Create(disk))
+			{
+				f.Write(mbr, 0, mbr.Length);
+				f.SetLength(size + (1L << 20));
+			}
+			Run("dd", "if=\"" + volume + "\" of=\"" + disk + "\" bs=1M seek=1 conv=sparse,notrunc status=none");
+			Run("qemu-img", "convert -O vdi \"" + disk + "\" \"" + vdi + "\"");
+			File.Delete(disk);
 		}
 
 		/// <summary>
@@ -124,11 +167,7 @@ namespace Tests
 			byte[] disk = new byte[16 << 20];
 			byte[] fat = File.ReadAllBytes(part);
 			Array.Copy(fat, 0, disk, 2048 * 512, fat.Length);
-			disk[446 + 4] = 6;
-			BitConverter.GetBytes(2048u).CopyTo(disk, 446 + 8);
-			BitConverter.GetBytes((uint)(fat.Length / 512)).CopyTo(disk, 446 + 12);
-			disk[510] = 0x55;
-			disk[511] = 0xAA;
+			WritePartition(disk, 6, 2048u, (uint)(fat.Length / 512));
 			string raw = Path.Combine(dir, "raw.img");
 			File.WriteAllBytes(raw, disk);
 			return raw;
@@ -190,6 +229,16 @@ namespace Tests
 			MainForm form = new MainForm();
 			Call(form, "OpenImageFile", image);
 			return form;
+		}
+
+		/// <summary>
+		/// Open that checks that no message box or dialog came up on the way.
+		/// </summary>
+		internal static MainForm OpenWithoutDialogs(string image)
+		{
+			MainForm opened = null;
+			Assert.Empty(Messages(() => opened = Open(image)));
+			return opened;
 		}
 
 		internal static object Get(object o, string name)
@@ -271,6 +320,15 @@ namespace Tests
 		{
 			Call(form, "TreeView_AfterSelect", form, new TreeViewEventArgs(node));
 			return Rows(form);
+		}
+
+		/// <summary>
+		/// rows sorted by name in ordinal order.
+		/// </summary>
+		internal static List<string[]> ByName(List<string[]> rows)
+		{
+			rows.Sort((x, y) => string.CompareOrdinal(x[0], y[0]));
+			return rows;
 		}
 
 		internal static List<string[]> Rows(MainForm form)

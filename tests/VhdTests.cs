@@ -107,11 +107,7 @@ namespace Tests
 		[Fact]
 		public void ZippedFloppyOpensAsWholeDiskFat()
 		{
-			string floppy = Path.Combine(dir, "floppy.img");
-			using (FileStream f = File.Create(floppy))
-				f.SetLength(1474560);
-			Run("mkfs.fat", "-F 12 \"" + floppy + "\"");
-			Run("mcopy", "-i \"" + floppy + "\" \"" + Path.Combine(dir, "big.bin") + "\" ::");
+			string floppy = MakeFloppy(dir, Path.Combine(dir, "big.bin"), "::");
 			string container = Path.Combine(dir, "floppy.zip");
 			using (ZipArchive zip = new ZipArchive(File.Create(container), ZipArchiveMode.Create))
 			using (Stream entry = zip.CreateEntry("FLOPPY.IMG").Open())

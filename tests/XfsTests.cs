@@ -89,23 +89,9 @@ namespace Tests
 				f.SetLength(400L << 20);
 			Run("mkfs.xfs", "-q " + options + " -p \"" + protoFile + "\" \"" + image + "\"");
 			SplitBig(image, options.Contains("crc=0") ? "u" : "u3");
-			string disk = Path.Combine(dir, "disk.img");
-			byte[] mbr = new byte[512];
-			mbr[446 + 4] = 0x83;
-			BitConverter.GetBytes(2048u).CopyTo(mbr, 446 + 8);
-			BitConverter.GetBytes((uint)(400 << 11)).CopyTo(mbr, 446 + 12);
-			mbr[510] = 0x55;
-			mbr[511] = 0xAA;
-			using (FileStream f = File.Create(disk))
-			{
-				f.Write(mbr, 0, mbr.Length);
-				f.SetLength(401L << 20);
-			}
-			Run("dd", "if=\"" + image + "\" of=\"" + disk + "\" bs=1M seek=1 conv=sparse,notrunc status=none");
-			File.Delete(image);
 			string vdi = Path.Combine(dir, "xfs.vdi");
-			Run("qemu-img", "convert -O vdi \"" + disk + "\" \"" + vdi + "\"");
-			File.Delete(disk);
+			WriteVdi(image, 0x83, vdi);
+			File.Delete(image);
 			return vdi;
 		}
 
@@ -134,12 +120,6 @@ namespace Tests
 			File.WriteAllBytes(big, split);
 		}
 
-		static List<string[]> Sorted(List<string[]> rows)
-		{
-			rows.Sort((x, y) => string.CompareOrdinal(x[0], y[0]));
-			return rows;
-		}
-
 		/// <summary>
 		/// The names in a folder of count files named prefix and a number, in ordinal order.
 		/// </summary>
@@ -157,14 +137,11 @@ namespace Tests
 		[InlineData("-m crc=0 -n ftype=0")]
 		public void Lists(string options)
 		{
-			string image = MakeImage(options);
-			MainForm opened = null;
-			Assert.Empty(Messages(() => opened = Open(image)));
-			using (MainForm form = opened)
+			using (MainForm form = OpenWithoutDialogs(MakeImage(options)))
 			{
 				TreeNode root = (TreeNode)Assert.Single(Tree(form).Nodes);
 				Assert.Equal("XFS(2048[819200])", root.Text);
-				List<string[]> rows = Sorted(Select(form, root));
+				List<string[]> rows = ByName(Select(form, root));
 				Assert.Equal(new[] { "big.bin", "block", "empty", "leaf", "small.txt", "sub", "tree" }, rows.ConvertAll(r => r[0]).ToArray());
 				Assert.Equal(new[] { Size(100000), "<DIR>", Size(0), "<DIR>", Size(10), "<DIR>", "<DIR>" }, rows.ConvertAll(r => r[1]).ToArray());
 
@@ -172,14 +149,14 @@ namespace Tests
 				Assert.Equal("inner.txt", Assert.Single(rows)[0]);
 				Assert.Equal(Size(7), rows[0][1]);
 
-				rows = Sorted(Select(form, Child(form, root, "block")));
+				rows = ByName(Select(form, Child(form, root, "block")));
 				Assert.Equal(Names("file_", 30), rows.ConvertAll(r => r[0]).ToArray());
 				Assert.Equal(new[] { "file_0", Size(3) }, new[] { rows[0][0], rows[0][1] });
 
-				rows = Sorted(Select(form, Child(form, root, "leaf")));
+				rows = ByName(Select(form, Child(form, root, "leaf")));
 				Assert.Equal(Names("a_somewhat_longer_file_name_", 300), rows.ConvertAll(r => r[0]).ToArray());
 
-				rows = Sorted(Select(form, Child(form, root, "tree")));
+				rows = ByName(Select(form, Child(form, root, "tree")));
 				Assert.Equal(Names(LongName, 600), rows.ConvertAll(r => r[0]).ToArray());
 				Assert.Equal(Size(5), rows.Find(r => r[0] == LongName + "599")[1]);
 			}
@@ -190,10 +167,7 @@ namespace Tests
 		[InlineData("-m crc=0 -n ftype=0")]
 		public void Extracts(string options)
 		{
-			string image = MakeImage(options);
-			MainForm opened = null;
-			Assert.Empty(Messages(() => opened = Open(image)));
-			using (MainForm form = opened)
+			using (MainForm form = OpenWithoutDialogs(MakeImage(options)))
 			{
 				IArchiveNode root = NodeOf(Tree(form).Nodes[0]);
 				Assert.Equal(0, root.GetChildCount());
