@@ -14,7 +14,7 @@ namespace Tests
 	/// in a VDI so that it opens as a whole disk without the geometry dialog, through the main
 	/// window: the root (short form), a block directory, a leaf directory, a directory of long
 	/// names whose extents need a btree, a file of several blocks and an empty file list with
-	/// their names and sizes and extract with their bytes; the file of several blocks is remapped as
+	/// their names, sizes and dates and extract with their bytes; the file of several blocks is remapped as
 	/// several extents (SplitBig).
 	/// </summary>
 	public class XfsTests : IDisposable
@@ -137,13 +137,20 @@ namespace Tests
 		[InlineData("-m crc=0 -n ftype=0")]
 		public void Lists(string options)
 		{
-			using (MainForm form = OpenWithoutDialogs(MakeImage(options)))
+			DateTime made = DateTime.UtcNow.AddSeconds(-1);
+			string image = MakeImage(options);
+			DateTime done = DateTime.UtcNow;
+			using (MainForm form = OpenWithoutDialogs(image))
 			{
 				TreeNode root = (TreeNode)Assert.Single(Tree(form).Nodes);
 				Assert.Equal("XFS(2048[819200])", root.Text);
 				List<string[]> rows = ByName(Select(form, root));
 				Assert.Equal(new[] { "big.bin", "block", "empty", "leaf", "small.txt", "sub", "tree" }, rows.ConvertAll(r => r[0]).ToArray());
 				Assert.Equal(new[] { Size(100000), "<DIR>", Size(0), "<DIR>", Size(10), "<DIR>", "<DIR>" }, rows.ConvertAll(r => r[1]).ToArray());
+				// mkfs.xfs dates every file and folder when it makes the volume (bigtime in version 5);
+				// the list shows that time in UTC.
+				foreach (string[] row in rows)
+					Assert.InRange(DateTime.Parse(row[2]), made, done);
 
 				rows = Select(form, Child(form, root, "sub"));
 				Assert.Equal("inner.txt", Assert.Single(rows)[0]);

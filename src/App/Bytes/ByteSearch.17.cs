@@ -1021,6 +1021,21 @@ namespace App.Bytes
                 {
                     result = -212;
                 }
+                else if ((state.Format & 1) != 0)
+                {
+                    // A version 5 inode with the bigtime flag (bit 3 of di_flags2, offset 120) holds
+                    // each time as one count of nanoseconds since 1901-12-13 20:45:52 UTC.
+                    BufferPointer flags = CreateBuffer(8u);
+                    result = ReadFromDriver(state.Info, offset + 120, 8u, flags);
+                    for (int at = 32; result == 0 && (BufferPointer.ToBytePointer(ref flags)[7] & 8) != 0 && at <= 48; at += 8)
+                    {
+                        PairView time = new PairView(BufferPointer.Add(ref raw, at));
+                        ulong nanoseconds = ((ulong) time.First << 32) | time.Second;
+                        time.First = (uint) (nanoseconds/1000000000ul - 2147483648ul);
+                        time.Second = (uint) (nanoseconds%1000000000ul);
+                    }
+                    ReleaseBuffer(flags);
+                }
                 else
                 {
                     result = 0;
