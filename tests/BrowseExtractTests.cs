@@ -103,6 +103,8 @@ namespace Tests
 				Assert.Equal(label, root.Text);
 				Assert.Equal(icon, root.ImageIndex);
 				Assert.Contains(Path.GetFileName(image), form.Text);
+				ToolStripStatusLabel status = (ToolStripStatusLabel)Get(form, "diskStatusLabel");
+				Assert.Equal(image, status.Text);
 
 				List<string[]> rows = Select(form, root);
 				Assert.Equal(new[] { "small.txt", "big.bin", "docs", "empty" }, rows.ConvertAll(r => r[0]).ToArray());
@@ -125,6 +127,7 @@ namespace Tests
 				Assert.Empty(tree.Nodes);
 				Assert.Empty(Rows(form));
 				Assert.Equal("NORTARA", form.Text);
+				Assert.Equal("", status.Text);
 			}
 		}
 

@@ -14,7 +14,7 @@ namespace Tests
 	/// image so that it opens as a whole-disk volume without the geometry dialog: 4096-byte
 	/// allocation blocks, a catalog of a header node and one leaf node, a root holding small.txt,
 	/// big.bin (three blocks in two extents), an empty file and docs/nested/deep.txt. The main
-	/// window opens, lists and extracts it as in 
+	/// window opens, lists and extracts it.
 	/// </summary>
 	public class HfsTests : IDisposable
 	{

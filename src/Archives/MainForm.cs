@@ -1263,6 +1263,7 @@ namespace Archives
 			this.treeView.Nodes.Clear();
 			this.listView.Items.Clear();
 			Text = "NORTARA";
+			this.diskStatusLabel.Text = "";
 		}
 
 		/// <summary>

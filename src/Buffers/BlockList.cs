@@ -10,27 +10,20 @@ namespace Buffers
 	internal class BlockList
 	{
 		public BufferPointer Buffer;
-		public ulong StartVcn { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 0); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 0); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 0
-		public ulong LastVcn { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 8); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 8); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 8
-		public ushort RunListOffset { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 16); ShortCursor cursor = ShortCursor.FromBuffer(ref field); ushort result = ShortCursor.ToReader(ref cursor).Read(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 16); ShortCursor cursor = ShortCursor.FromBuffer(ref field); ShortCursor.ToReader(ref cursor).Write(value); } } // offset = 16
-		public ushort CompressionUnit { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 18); ShortCursor cursor = ShortCursor.FromBuffer(ref field); ushort result = ShortCursor.ToReader(ref cursor).Read(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 18); ShortCursor cursor = ShortCursor.FromBuffer(ref field); ShortCursor.ToReader(ref cursor).Write(value); } } // offset = 18
-		public ulong AllocatedSize { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 24); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 24); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 24
-		public ulong DataSize { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 32); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 32); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 32
-		public ulong InitializedSize { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 40); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 40); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 40
+		public ulong StartVcn { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 0); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } } // offset = 0
+		public ulong LastVcn { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 8); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } } // offset = 8
+		public ushort RunListOffset { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 16); ShortCursor cursor = ShortCursor.FromBuffer(ref field); ushort result = ShortCursor.ToReader(ref cursor).Read(); return result; } } // offset = 16
+		public ulong AllocatedSize { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 24); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } } // offset = 24
+		public ulong DataSize { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 32); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } } // offset = 32
+		public ulong InitializedSize { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 40); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } } // offset = 40
 		private static uint size = 48u;
 		public static uint RecordSize() { uint result = BlockList.size; return result; }
-		public BlockList(BlockList source) { this.Buffer = source.Buffer; }
 		public BlockList(BufferPointer buffer) { this.Buffer = buffer; }
-		public BlockList() { BufferPointer buffer = new BufferPointer((MemoryStore)new ByteArrayMemory(new byte[(int)RecordSize()]), 0); this.Buffer = buffer; }
-		public static BlockList Clone(BlockList source) { return source; }
-		public static BytePointer ToBytePointer(BlockList view) { BytePointer pointer = BufferPointer.ToBytePointer(ref view.Buffer); return pointer; }
-		public static BufferPointer ToBuffer(BlockList view) { BufferPointer buffer = view.Buffer; return buffer; }
 		public static BlockList FromGraph(BytePointer pointer) { BufferPointer buffer = BufferPointer.FromBytePointer(ref pointer); BlockList view = new BlockList(buffer); return view; }
 		public static BytePointer ToGraph(BlockList view) { BytePointer pointer = BufferPointer.ToBytePointer(ref view.Buffer); return pointer; }
 		/// <summary>
 		/// The view itself: its fields are read in place.
 		/// </summary>
 		public BlockList GetBlock() { BlockList self = this; return self; }
-		public BlockList CopyFrom(BlockList source) { BytePointer pointer = BufferPointer.ToBytePointer(ref source.Buffer); BufferPointer.CopyFromBytes(ref pointer, ref this.Buffer, (int)RecordSize()); BlockList self = this; return self; }
 	}
 }

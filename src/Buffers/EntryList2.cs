@@ -10,24 +10,17 @@ namespace Buffers
 	internal class EntryList2
 	{
 		public BufferPointer Buffer;
-		public uint EntriesOffset { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 0); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 0); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); } } // offset = 0
-		public uint IndexLength { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 4); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 4); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); } } // offset = 4
-		public uint AllocatedLength { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 8); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 8); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); } } // offset = 8
-		public byte IndexFlags { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 12); byte result = BufferPointer.ToReader(ref field).ReadByte(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 12); BufferPointer.ToReader(ref field).WriteByte(value); } } // offset = 12
+		public uint EntriesOffset { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 0); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } } // offset = 0
+		public uint IndexLength { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 4); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } } // offset = 4
+		public byte IndexFlags { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 12); byte result = BufferPointer.ToReader(ref field).ReadByte(); return result; } } // offset = 12
 		private static uint size = 16u;
 		public static uint RecordSize() { uint result = EntryList2.size; return result; }
-		public EntryList2(EntryList2 source) { this.Buffer = source.Buffer; }
 		public EntryList2(BufferPointer buffer) { this.Buffer = buffer; }
-		public EntryList2() { BufferPointer buffer = new BufferPointer((MemoryStore)new ByteArrayMemory(new byte[(int)RecordSize()]), 0); this.Buffer = buffer; }
-		public static EntryList2 Clone(EntryList2 source) { return source; }
-		public static BytePointer ToBytePointer(EntryList2 view) { BytePointer pointer = BufferPointer.ToBytePointer(ref view.Buffer); return pointer; }
-		public static BufferPointer ToBuffer(EntryList2 view) { BufferPointer buffer = view.Buffer; return buffer; }
 		public static EntryList2 FromBuffer(BytePointer pointer) { BufferPointer buffer = BufferPointer.FromBytePointer(ref pointer); EntryList2 view = new EntryList2(buffer); return view; }
 		public static BytePointer ToPointer(EntryList2 view) { BytePointer pointer = BufferPointer.ToBytePointer(ref view.Buffer); return pointer; }
 		/// <summary>
 		/// The view itself: its fields are read in place.
 		/// </summary>
 		public EntryList2 GetEntries() { EntryList2 self = this; return self; }
-		public EntryList2 CopyFrom(EntryList2 source) { BytePointer pointer = BufferPointer.ToBytePointer(ref source.Buffer); BufferPointer.CopyFromBytes(ref pointer, ref this.Buffer, (int)RecordSize()); EntryList2 self = this; return self; }
 	}
 }

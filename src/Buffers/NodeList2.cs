@@ -10,38 +10,27 @@ namespace Buffers
 	internal class NodeList2
 	{
 		public BufferPointer Buffer;
-		public ulong ParentReference { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 0); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 0); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 0
-		public ulong CreationTime { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 8); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 8); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 8
-		public ulong ModificationTime { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 16); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 16); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 16
-		public ulong ChangeTime { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 24); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 24); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 24
-		public ulong AccessTime { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 32); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 32); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 32
-		public ulong AllocatedSize { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 40); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 40); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 40
-		public ulong DataSize { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 48); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 48); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 48
-		public uint FileAttributes { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 56); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 56); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); } } // offset = 56
-		public uint ReparseValue { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 60); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 60); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); } } // offset = 60
+		public ulong CreationTime { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 8); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } } // offset = 8
+		public ulong ModificationTime { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 16); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } } // offset = 16
+		public ulong AccessTime { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 32); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } } // offset = 32
+		public ulong DataSize { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 48); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } } // offset = 48
+		public uint FileAttributes { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 56); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } } // offset = 56
 		/// <summary>
 		/// Name length in UTF-16 units.
 		/// </summary>
-		public byte NameLength { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 64); byte result = BufferPointer.ToReader(ref field).ReadByte(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 64); BufferPointer.ToReader(ref field).WriteByte(value); } } // offset = 64
+		public byte NameLength { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 64); byte result = BufferPointer.ToReader(ref field).ReadByte(); return result; } } // offset = 64
 		/// <summary>
 		/// 0 POSIX, 1 Win32, 2 DOS, 3 Win32 and DOS.
 		/// </summary>
-		public byte Namespace { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 65); byte result = BufferPointer.ToReader(ref field).ReadByte(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 65); BufferPointer.ToReader(ref field).WriteByte(value); } } // offset = 65
+		public byte Namespace { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 65); byte result = BufferPointer.ToReader(ref field).ReadByte(); return result; } } // offset = 65
 		public BufferPointer NameBuffer { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 66); return field; } } // offset = 66
 		private static uint size = 66u;
 		public static uint RecordSize() { uint result = NodeList2.size; return result; }
-		public NodeList2(NodeList2 source) { this.Buffer = source.Buffer; }
 		public NodeList2(BufferPointer buffer) { this.Buffer = buffer; }
-		public NodeList2() { BufferPointer buffer = new BufferPointer((MemoryStore)new ByteArrayMemory(new byte[(int)RecordSize()]), 0); this.Buffer = buffer; }
-		public static NodeList2 Clone(NodeList2 source) { return source; }
-		public static BytePointer ToBytePointer(NodeList2 view) { BytePointer pointer = BufferPointer.ToBytePointer(ref view.Buffer); return pointer; }
-		public static BufferPointer ToBuffer(NodeList2 view) { BufferPointer buffer = view.Buffer; return buffer; }
 		public static NodeList2 FromGraph(BytePointer pointer) { BufferPointer buffer = BufferPointer.FromBytePointer(ref pointer); NodeList2 view = new NodeList2(buffer); return view; }
-		public static BytePointer ToGraph(NodeList2 view) { BytePointer pointer = BufferPointer.ToBytePointer(ref view.Buffer); return pointer; }
 		/// <summary>
 		/// The view itself: its fields are read in place.
 		/// </summary>
 		public NodeList2 GetNode() { NodeList2 self = this; return self; }
-		public NodeList2 CopyFrom(NodeList2 source) { BytePointer pointer = BufferPointer.ToBytePointer(ref source.Buffer); BufferPointer.CopyFromBytes(ref pointer, ref this.Buffer, (int)RecordSize()); NodeList2 self = this; return self; }
 	}
 }

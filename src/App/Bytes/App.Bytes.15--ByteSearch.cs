@@ -42,29 +42,6 @@ namespace App.Bytes
             return 0;
         }
 
-        /// <summary>
-        /// Creates the file for writing, replacing any existing one.
-        /// </summary>
-        public static byte TryOpenFile(BytePointer path, ref FileStream p)
-        {
-            try
-            {
-                string text = ToPathString(path);
-                if (text == null)
-                {
-                    return 0;
-                }
-
-                p = new FileStream(text, FileMode.Create, FileAccess.Write, FileShare.Read);
-                return 1;
-            }
-            catch
-            {
-            }
-
-            return 0;
-        }
-
         public static byte TryGetLength(FileStream p, ref long length)
         {
             try
