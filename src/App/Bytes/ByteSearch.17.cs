@@ -1027,12 +1027,15 @@ namespace App.Bytes
                     // each time as one count of nanoseconds since 1901-12-13 20:45:52 UTC.
                     BufferPointer flags = CreateBuffer(8u);
                     result = ReadFromDriver(state.Info, offset + 120, 8u, flags);
-                    for (int at = 32; result == 0 && (BufferPointer.ToBytePointer(ref flags)[7] & 8) != 0 && at <= 48; at += 8)
+                    if (result == 0 && (BufferPointer.ToBytePointer(ref flags)[7] & 8) != 0)
                     {
-                        PairView time = new PairView(BufferPointer.Add(ref raw, at));
-                        ulong nanoseconds = ((ulong) time.First << 32) | time.Second;
-                        time.First = (uint) (nanoseconds/1000000000ul - 2147483648ul);
-                        time.Second = (uint) (nanoseconds%1000000000ul);
+                        for (int at = 32; at <= 48; at += 8)
+                        {
+                            PairView time = new PairView(BufferPointer.Add(ref raw, at));
+                            ulong nanoseconds = ((ulong) time.First << 32) | time.Second;
+                            time.First = (uint) (nanoseconds/1000000000ul - 2147483648ul);
+                            time.Second = (uint) (nanoseconds%1000000000ul);
+                        }
                     }
                     ReleaseBuffer(flags);
                 }
