@@ -1216,7 +1216,7 @@ namespace App.Bytes
                     {
                         start = writer.Sectors[(int)middle].Capacity;
                     }
-                    if (start < sector)
+                    if (start <= sector)
                     {
                         low = middle + 1u;
                     }
