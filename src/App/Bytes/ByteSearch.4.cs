@@ -900,7 +900,7 @@ internal partial class ByteSearch {
                 clusterIndex__ = dirStartCluster;
                 while (IsCursorEndOfChain(reader, clusterIndex__) == 0)
                 {
-                    long offset__ = (long)reader.FirstSector * 512L + reader.Position + reader.Capacity * (clusterIndex__ - 2);
+                    long offset__ = (long)reader.FirstSector * 512L + reader.Position + (long)reader.Capacity * (clusterIndex__ - 2);
                     BufferPointer ptr__ = BufferPointer.Add(ref bi__, (int)(reader.Capacity * clusterCount__));
                     rc__ = ReadFromDriver(reader.Disk, offset__, reader.Capacity, ptr__);
                     if (rc__ != 0)
@@ -1004,7 +1004,7 @@ internal partial class ByteSearch {
             }
             else
             {
-                long clusterOffset__ = (long)reader.FirstSector * 512L + reader.Position + reader.Capacity * (firstCluster - 2);
+                long clusterOffset__ = (long)reader.FirstSector * 512L + reader.Position + (long)reader.Capacity * (firstCluster - 2);
                 rc__ = ReadFromDriver(reader.Disk, clusterOffset__, reader.Capacity, track.Content);
                 if (rc__ == 0)
                 {
@@ -1061,7 +1061,7 @@ internal partial class ByteSearch {
                 if (track.Count == reader.Capacity)
                 {
                     track.Index = GetNextCluster(reader, track.Index);
-                    long clusterOffset__ = (long)reader.FirstSector * 512L + reader.Position + reader.Capacity * (track.Index - 2);
+                    long clusterOffset__ = (long)reader.FirstSector * 512L + reader.Position + (long)reader.Capacity * (track.Index - 2);
                     int rc2__ = ReadFromDriver(reader.Disk, clusterOffset__, reader.Capacity, track.Content);
                     if (rc2__ != 0)
                     {
