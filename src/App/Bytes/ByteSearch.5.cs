@@ -289,8 +289,13 @@ namespace App.Bytes
 				return -206;
 			}
 			uint current = block.Stride;
+			uint visited = 0u;
 			while (current != 0)
 			{
+				if (visited >= block.Position)
+				{
+					return -206;
+				}
 				long blockOffset = (long)block.Flags * (long)current;
 				offset = blockOffset;
 				Buffers.BufferPointer currentBuffer = Buffers.Record3.ToBytes(Buffers.Record3.Reference(node));
@@ -335,6 +340,7 @@ namespace App.Bytes
 					index++;
 				}
 				current = node.Key;
+				visited++;
 			}
 			return -206;
 		}
