@@ -530,15 +530,15 @@ namespace App.Bytes {
 			uint ix1;
 
 			if (bigEndian != 0) {
-				ix0 = 1;
-			} else {
 				ix0 = 0;
+			} else {
+				ix0 = 1;
 			}
 
 			if (bigEndian != 0) {
-				ix1 = 0;
-			} else {
 				ix1 = 1;
+			} else {
+				ix1 = 0;
 			}
 
 			// A high surrogate needs 4 bytes and a following low surrogate. A lone low surrogate
@@ -553,15 +553,15 @@ namespace App.Bytes {
 				uint ix3;
 
 				if (bigEndian != 0) {
-					ix2 = 1;
-				} else {
 					ix2 = 0;
+				} else {
+					ix2 = 1;
 				}
 
 				if (bigEndian != 0) {
-					ix3 = 0;
-				} else {
 					ix3 = 1;
+				} else {
+					ix3 = 0;
 				}
 
 				ushort w2 = (ushort)(((uint)text[(int)ix2 + 2] << 8) + text[(int)ix3 + 2]);
@@ -732,15 +732,15 @@ namespace App.Bytes {
 			uint ix1;
 
 			if (bigEndian != 0) {
-				ix0 = 1;
-			} else {
 				ix0 = 0;
+			} else {
+				ix0 = 1;
 			}
 
 			if (bigEndian != 0) {
-				ix1 = 0;
-			} else {
 				ix1 = 1;
+			} else {
+				ix1 = 0;
 			}
 
 			// Unlike MeasureUtf16Char, this checks neither the length nor the low surrogate. It
@@ -816,7 +816,7 @@ namespace App.Bytes {
 					}
 				}
 
-				k += ln;
+				k += ln != 0 ? ln : 1;
 			}
 		}
 
@@ -848,7 +848,7 @@ namespace App.Bytes {
 
 				p = BytePointer.Add(ref text, (int)s);
 				// The step comes from the lead-byte size table and is never checked against the
-				// bytes left. A lead byte the table rejects gives 0, and then s stops advancing.
+				// bytes left. A lead byte the table rejects gives 0, and then s moves on by one byte.
 				k = CountCharsWith(p, encoding);
 
 				if (match != 0) {
@@ -865,7 +865,7 @@ namespace App.Bytes {
 						return s;  // different char
 				}
 
-				s = s + k;
+				s = s + (k != 0 ? k : 1);
 			}
 		}
 
@@ -884,7 +884,7 @@ namespace App.Bytes {
 				if (CompareStrings(str1, len1, ch, charLength, 0, encoding) == 0)
 					return 1;
 
-				i = i + len1;
+				i = i + (len1 != 0 ? len1 : 1);
 			}
 
 			return 0;
@@ -1019,15 +1019,15 @@ namespace App.Bytes {
 			uint ix1;
 
 			if (bigEndian != 0) {
-				ix0 = 1;
-			} else {
 				ix0 = 0;
+			} else {
+				ix0 = 1;
 			}
 
 			if (bigEndian != 0) {
-				ix1 = 0;
-			} else {
 				ix1 = 1;
+			} else {
+				ix1 = 0;
 			}
 
 			// The byte order picks which byte is the high one. Example: bytes 41 00 read as little
@@ -1040,15 +1040,15 @@ namespace App.Bytes {
 				uint xx1;
 
 				if (bigEndian != 0) {
-					xx0 = 1;
-				} else {
 					xx0 = 0;
+				} else {
+					xx0 = 1;
 				}
 
 				if (bigEndian != 0) {
-					xx1 = 0;
-				} else {
 					xx1 = 1;
+				} else {
+					xx1 = 0;
 				}
 
 				ushort w2 = (ushort)(((uint)text[(int)xx0 + 2] << 8) + text[(int)xx1 + 2]);
