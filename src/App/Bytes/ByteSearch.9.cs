@@ -1027,14 +1027,16 @@ namespace App.Bytes
 
                 BufferPointer.CopyFromBytes(ref replacement.Bytes, ref target, (int)replacement.ByteLength);
 
+                uint step = replacement.ByteLength != 0u ? replacement.ByteLength : search.ByteLength;
+
                 BytePointer next = BytePointer.Add
                 (
                     ref remaining.Bytes,
-                    (int)(index + replacement.ByteLength)
+                    (int)(index + step)
                 );
                 remaining.Bytes = next;
 
-                remaining.ByteLength = remaining.ByteLength - (index + replacement.ByteLength);
+                remaining.ByteLength = remaining.ByteLength - (index + step);
             }
         }
 
@@ -1117,7 +1119,8 @@ namespace App.Bytes
 
                     uint secondWidth = CountCharsWith(second, encoding);
 
-                    if (CompareStrings(second, secondWidth, prefixMarker.Bytes, prefixMarker.ByteLength, 0, encoding) == 0)
+                    if (CompareStrings(second, secondWidth, prefixMarker.Bytes, prefixMarker.ByteLength, 0, encoding) == 0
+                        && source.ByteLength >= firstWidth + secondWidth + separator.ByteLength)
                     {
                         // For example, if the first character and the marker are one byte each and
                         // the separator is one byte, prefixEnd is 3, so three bytes are kept as
