@@ -160,6 +160,7 @@ namespace App.Bytes
             if (Buffers.RecordView.IsEqual(records, empty))
             {
                 // -205 is the allocation-failure code used throughout this class.
+                TryReadBlock(writer.Stream, (long)offsets[(int)writer.Offset], Buffers.IndexRecord.RecordSize(), headerBytes);
                 return -205;
             }
             int result = 0;
@@ -249,6 +250,7 @@ namespace App.Bytes
                 ReleaseObject(records);
                 records = Buffers.RecordView.FromRecord((Buffers.Record)null);
             }
+            TryReadBlock(writer.Stream, (long)offsets[(int)writer.Offset], Buffers.IndexRecord.RecordSize(), headerBytes);
             return result;
         }
         /// <summary>
