@@ -81,6 +81,10 @@ namespace Archives
             this.flgDoContinue = true;
             this.flgQuestioning = false;
 
+            // The window handle is created here, so the worker's Invoke calls have a target even
+            // before ShowDialog runs.
+            IntPtr hWnd = this.Handle;
+
             this.pAsyncDelegate = RunWorker;
             // The worker must start before ShowDialog, because ShowDialog blocks until OnFinished
             // sets DialogResult.
@@ -127,7 +131,15 @@ namespace Archives
 
         private void OnWorkerDone(IAsyncResult result)
         {
-            pAsyncDelegate.EndInvoke(result);
+            try
+            {
+                pAsyncDelegate.EndInvoke(result);
+            }
+            catch (Exception)
+            {
+                // A job that throws ends as a failed read, so the dialog still closes.
+                this.BeginInvoke(new FinishFunc(this.OnFinished), -202);
+            }
         }
 
         /// <summary>
