@@ -240,7 +240,15 @@ namespace Archives
 
         private void OnWorkerDone(IAsyncResult result)
         {
-            pAsyncDelegate.EndInvoke(result);
+            try
+            {
+                pAsyncDelegate.EndInvoke(result);
+            }
+            catch (Exception)
+            {
+                // A job that throws ends as a failed read, so the dialog still closes.
+                this.BeginInvoke(new FinishFunc(this.OnFinished), -202);
+            }
         }
 
         /// <summary>
