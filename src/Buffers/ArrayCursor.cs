@@ -61,8 +61,8 @@ internal struct ArrayCursor
 	[SpecialName]
 	public static ref Slot5 First(ref ArrayCursor cursor)
 	{
-		// Returns slot zero of the whole array, not the slot at Offset.
-		return ref cursor.Items[0];
+		// Returns the slot at Offset.
+		return ref cursor.Items[cursor.Offset];
 	}
 
 	[SpecialName]
