@@ -60,8 +60,8 @@ internal struct ChunkCursor2
 	[SpecialName]
 	public static ref Chunk2 First(ref ChunkCursor2 cursor)
 	{
-		// Refers to slot zero of the array even when Offset is not zero.
-		return ref cursor.Chunks[0];
+		// Refers to the slot at the cursor's current offset.
+		return ref cursor.Chunks[cursor.Offset];
 	}
 
 	[SpecialName]
