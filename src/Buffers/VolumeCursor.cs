@@ -61,8 +61,8 @@ internal struct VolumeCursor
 	[SpecialName]
 	public static ref VolumeInfo First(ref VolumeCursor cursor)
 	{
-		// Always the array's slot zero, regardless of Offset.
-		return ref cursor.Volumes[0];
+		// The element at the cursor's Offset.
+		return ref cursor.Volumes[cursor.Offset];
 	}
 
 	[SpecialName]
