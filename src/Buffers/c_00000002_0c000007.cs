@@ -247,9 +247,9 @@ namespace Buffers
 		[SpecialName]
 		public static ref object ItemRef(ref ObjectSegment2 segment)
 		{
-			// This returns a ref to Items[0] and ignores Start. It throws if Items is null or the
-			// array is empty.
-			return ref segment.Items[0];
+			// This returns a ref to Items[Start]. It throws if Items is null or Start is outside the
+			// array.
+			return ref segment.Items[segment.Start];
 		}
 		[SpecialName]
 		[return: MarshalAs(UnmanagedType.U1)]
