@@ -35,10 +35,10 @@ internal struct ChunkList3 {
 		}
 	}
 	/// <summary>
-	/// Always returns element 0 of the array and ignores Start.
+	/// Returns the list's first element, at index Start of the array.
 	/// </summary>
 	public static ref ChunkSlot FirstItem(ref ChunkList3 list){
-		return ref list.Items[0];
+		return ref list.Items[list.Start];
 	}
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	public static bool IsSameListBoxed(System.ValueType left,System.ValueType right)
