@@ -35,10 +35,10 @@ internal struct SegmentList {
 		}
 	}
 	/// <summary>
-	/// Returns element 0 whatever Start is.
+	/// Returns the element at Start.
 	/// </summary>
 	public static ref ExtentEntry FirstItem(ref SegmentList list){
-		return ref list.Items[0];
+		return ref list.Items[list.Start];
 	}
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	public static bool IsSameListBoxed(System.ValueType left,System.ValueType right)
