@@ -802,12 +802,12 @@ namespace Buffers
         }
 
         /// <summary>
-        /// Always returns element 0 of Items, whatever Index holds. It throws when Items is null or
-        /// empty.
+        /// Returns the element at Index. It throws when Items is null or Index is outside the
+        /// array.
         /// </summary>
         public static ref NativeString FirstItemRef(ref NativeStringCursor cptr)
         {
-            return ref cptr.Items[0];
+            return ref cptr.Items[cptr.Index];
         }
 
         /// <summary>

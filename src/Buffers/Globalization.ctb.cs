@@ -70,12 +70,12 @@ namespace Buffers
 			return new ItemSpan(span.Items, span.Start);
 		}
 		/// <summary>
-		/// Returns a reference into the array relative to index 0, ignoring Start; throws when
-		/// Items is null or empty.
+		/// Returns a reference to the element at Start; throws when Items is null or Start is
+		/// outside the array.
 		/// </summary>
 		public static ref DataRun FirstItem(ref ItemSpan span)
 		{
-			return ref span.Items[0];
+			return ref span.Items[span.Start];
 		}
 		public static bool IsEqualBoxed(ValueType left, ValueType right)
 		{

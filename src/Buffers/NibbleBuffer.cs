@@ -332,7 +332,7 @@ namespace Buffers {
 		}
 		public static ref Page2
 		FirstPage(ref PageSpan2 span) {
-			return ref span.Pages[0];
+			return ref span.Pages[span.Offset];
 		}
 		public static bool
 		IsEqual(ValueType left,

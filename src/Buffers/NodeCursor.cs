@@ -60,8 +60,7 @@ internal struct NodeCursor
 	[SpecialName]
 	public static ref Cell First(ref NodeCursor cursor)
 	{
-		// Slot zero of the array, not the slot at Offset.
-		return ref cursor.Cells[0];
+		return ref cursor.Cells[cursor.Offset];
 	}
 
 	[SpecialName]

@@ -59,8 +59,7 @@ internal struct RecordCursor2
 	[SpecialName]
 	public static ref Record10 First(ref RecordCursor2 cursor)
 	{
-		// Returns the array's first slot, ignoring Offset.
-		return ref cursor.Records[0];
+		return ref cursor.Records[cursor.Offset];
 	}
 
 	[SpecialName]

@@ -487,7 +487,7 @@ namespace Buffers {
         }
         [System.Runtime.CompilerServices.SpecialName()]
         public static ref ElementSpan FirstElement(ref BlockSlice slice) {
-            return ref slice.Blocks[0];
+            return ref slice.Blocks[slice.BlockOffset];
         }
         [System.Runtime.CompilerServices.SpecialName()]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
