@@ -48,12 +48,12 @@ namespace Tests
 			File.SetLastWriteTimeUtc(file, Time.AddSeconds(seconds));
 		}
 
-		string MakeImage(int blockSize, int inodeSize)
+		string MakeImage(int blockSize, int inodeSize, string options = "")
 		{
 			string image = Path.Combine(dir, "ext2.img");
 			using (FileStream f = File.Create(image))
 				f.SetLength(2880 * 1024);
-			Support.Run("mkfs.ext2", "-q -b " + blockSize + " -I " + inodeSize + " -d \"" + source + "\" \"" + image + "\"");
+			Support.Run("mkfs.ext2", "-q " + options + " -b " + blockSize + " -I " + inodeSize + " -d \"" + source + "\" \"" + image + "\"");
 			return image;
 		}
 
@@ -89,10 +89,15 @@ namespace Tests
 			}
 		}
 
-		[Fact]
-		public void Extracts()
+		/// <summary>
+		/// Also with extent-mapped files, where the empty file has no extent.
+		/// </summary>
+		[Theory]
+		[InlineData("")]
+		[InlineData("-O extent")]
+		public void Extracts(string options)
 		{
-			using (MainForm form = Support.Open(MakeImage(1024, 128)))
+			using (MainForm form = Support.Open(MakeImage(1024, 128, options)))
 			{
 				IArchiveNode root = Support.NodeOf(Support.Tree(form).Nodes[0]);
 				Assert.Equal(0, root.GetChildCount());
