@@ -48,9 +48,10 @@ namespace Tests
 		/// <summary>
 		/// FAT of bits (12, 16 or 32) holding source with 512-byte clusters. FAT12 and FAT16 fill
 		/// 1.44 and 2.88 MB floppies, which open as whole disks by their size; FAT32, which needs
-		/// 65525 clusters, is a partition from sector 2048 of a disk in a VDI.
+		/// 65525 clusters, is a partition of megabytes from sector 2048 of a disk in a VDI. On one
+		/// larger than 4 GiB the files lie past 4 GiB.
 		/// </summary>
-		string MakeImage(int bits)
+		string MakeImage(int bits, int megabytes = 0)
 		{
 			string image = Path.Combine(dir, "fat" + bits + ".img");
 			string files = "";
@@ -63,9 +64,18 @@ namespace Tests
 				return image;
 			}
 			using (FileStream f = File.Create(image))
-				f.SetLength(36L << 20);
+				f.SetLength((megabytes + 1L) << 20);
 			Run("sfdisk", "-q \"" + image + "\"", "label: dos\nstart=2048, type=c\n");
-			Run("mkfs.fat", "-F 32 -s 1 --offset 2048 \"" + image + "\" 35840");
+			Run("mkfs.fat", "-F 32 -s 1 --offset 2048 \"" + image + "\" " + megabytes * 1024);
+			if (megabytes > 4096)
+			{
+				// mtools takes free clusters from the FSInfo sector's next-free hint on.
+				using (FileStream f = File.OpenWrite(image))
+				{
+					f.Position = (1 << 20) + 512 + 492;
+					f.Write(BitConverter.GetBytes(9000000), 0, 4);
+				}
+			}
 			Run("mcopy", "-s -m -i \"" + image + "@@1048576\" " + files + "::");
 			string vdi = Path.Combine(dir, "fat32.vdi");
 			Run("qemu-img", "convert -O vdi \"" + image + "\" \"" + vdi + "\"");
@@ -90,12 +100,13 @@ namespace Tests
 		/// cluster chain; each lists its folders, extracts its whole tree and closes.
 		/// </summary>
 		[Theory]
-		[InlineData(12, "FAT(0[2880])", 1)]
-		[InlineData(16, "FAT(0[5760])", 1)]
-		[InlineData(32, "FAT(2048[71680])", 0)]
-		public void OpensListsExtractsAndCloses(int bits, string label, int icon)
+		[InlineData(12, "FAT(0[2880])", 1, 0)]
+		[InlineData(16, "FAT(0[5760])", 1, 0)]
+		[InlineData(32, "FAT(2048[71680])", 0, 35)]
+		[InlineData(32, "FAT(2048[10485760])", 0, 5120)]
+		public void OpensListsExtractsAndCloses(int bits, string label, int icon, int megabytes)
 		{
-			string image = MakeImage(bits);
+			string image = MakeImage(bits, megabytes);
 			using (MainForm form = Open(image))
 			{
 				TreeView tree = Tree(form);
