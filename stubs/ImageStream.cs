@@ -1,6 +1,6 @@
 // Replacement for the outside container reader `a.ImageStream` / `a.ImageSection` (not in the repository):
 // a zip-style archive opened through System.IO.Compression.ZipArchive. Only the members DetectGeometry
-// (App/Bytes/ByteSearch.16.cs) and Saver use: the section count, the sections with their length and
+// (App/Bytes/ByteSearch.VmdkZipFloppy.cs) and Saver use: the section count, the sections with their length and
 // stream, and Close.
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ namespace Buffers
 {
     /// <summary>
     /// HFS+ B-tree header record (106 bytes), in host order after ByteSearch.ConvertBlock. The
-    /// names follow ByteSearch.5.cs: Length = tree depth, Signature = root node, Capacity = leaf
+    /// names follow ByteSearch.HfsLvmTokens.cs: Length = tree depth, Signature = root node, Capacity = leaf
     /// records, Stride = first leaf node, Flags = node size, Version = maximum key length,
     /// Position = total nodes.
     /// </summary>

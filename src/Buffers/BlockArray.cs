@@ -4,7 +4,7 @@ using App.Bytes;
 namespace Buffers
 {
     /// <summary>
-    /// Source view over a Block2 for the big-endian Convert* helpers in ByteSearch.5.cs.
+    /// Source view over a Block2 for the big-endian Convert* helpers in ByteSearch.HfsLvmTokens.cs.
     /// </summary>
     internal struct BlockArray
     {

@@ -3,7 +3,7 @@ using App.Bytes;
 namespace Buffers
 {
     /// <summary>
-    /// The 248-byte HFS+ catalog file record (ByteSearch.5.cs reads it whole); EntryView and
+    /// The 248-byte HFS+ catalog file record (ByteSearch.HfsLvmTokens.cs reads it whole); EntryView and
     /// EntrySpan2 step through these by GetRecordSize().
     /// </summary>
     internal class BufferView

@@ -1,7 +1,7 @@
 namespace Buffers
 {
 	/// <summary>
-	/// State of the metadata probe in ByteSearch.15.cs (CreateBuffer / ClearBuffer / LoadMetadata):
+	/// State of the metadata probe in ByteSearch.VhdVmdkDescriptor.cs (CreateBuffer / ClearBuffer / LoadMetadata):
 	/// the index frame it would read and its rank. That probe always ends with -216.
 	/// </summary>
 	internal class ChainLink

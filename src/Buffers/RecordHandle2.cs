@@ -4,7 +4,7 @@ using App.Bytes;
 namespace Buffers
 {
     /// <summary>
-    /// Target view over a Record3 for the big-endian Convert* helpers in ByteSearch.5.cs.
+    /// Target view over a Record3 for the big-endian Convert* helpers in ByteSearch.HfsLvmTokens.cs.
     /// </summary>
     internal struct RecordHandle2
     {
