@@ -17,7 +17,7 @@ namespace Archives
         private ProgressBar pProgressBar;
         private YesNoDialog pYesNoMessageBox;
 
-        private rj pDoFunction;
+        private ProgressJob pDoFunction;
 
         private object pDoParam;
         /// <summary>
@@ -30,7 +30,7 @@ namespace Archives
         private delegate int WorkerFunc(ProgressDialog pThis);
         private WorkerFunc pAsyncDelegate;
 
-        public ProgressDialog(rj pDoFunction, object pDoParam)
+        public ProgressDialog(ProgressJob pDoFunction, object pDoParam)
         {
             this.pDoFunction = pDoFunction;
             this.pDoParam = pDoParam;
@@ -205,7 +205,7 @@ namespace Archives
         private static int RunWorker(ProgressDialog pThis)
         {
             int iRet = pThis.pDoFunction(pThis.pDoParam
-                    , new Buffers.qf(ProgressDialog.WrappedDoContinue), pThis);
+                    , new Buffers.ProgressCallback(ProgressDialog.WrappedDoContinue), pThis);
 
             object[] pArgs = { iRet };
             pThis.Invoke(new FinishFunc(pThis.OnFinished), pArgs);
