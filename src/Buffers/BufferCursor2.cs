@@ -1,15 +1,15 @@
 namespace Buffers
 {
     /// <summary>
-    /// Read-only pointer to 32-bit little-endian words in a NibbleSource. Offset is in bytes;
+    /// Read-only pointer to 32-bit little-endian words in a ByteSource. Offset is in bytes;
     /// element i sits at Offset + 4*i.
     /// </summary>
     internal struct BufferCursor2
     {
-        public NibbleSource Source;
+        public ByteSource Source;
         public int Offset;
 
-        public BufferCursor2(NibbleSource source, int offset)
+        public BufferCursor2(ByteSource source, int offset)
         {
             this.Source = source;
             this.Offset = offset;
@@ -19,7 +19,7 @@ namespace Buffers
         {
             get
             {
-                uint num = this.Source.GetWord(this.Offset + index * 4);
+                uint num = this.Source.GetUInt32(this.Offset + index * 4);
                 return num;
             }
         }

@@ -7,7 +7,7 @@ namespace Buffers
 
     internal struct BytePointer
     {
-        public NibbleSource Buffer;
+        public ByteSource Buffer;
         public int Offset;
         public BytePointer(string str)
         {
@@ -43,7 +43,7 @@ namespace Buffers
             this.Offset = str.Offset;
         }
 
-        public BytePointer(NibbleSource mbPtr, int offset)
+        public BytePointer(ByteSource mbPtr, int offset)
         {
             this.Buffer = mbPtr;
             this.Offset = offset;
@@ -139,7 +139,7 @@ namespace Buffers
         {
             get
             {
-                byte num = (byte)this.Buffer.GetNibble(this.Offset+index);
+                byte num = (byte)this.Buffer.GetByte(this.Offset+index);
                 byte num1 = num;
                 return num1;
             }
@@ -171,7 +171,7 @@ namespace Buffers
         {
             try
             {
-                return str1.Buffer.CompareNibbles(str1.Offset, str2.Buffer, str2.Offset, count);
+                return str1.Buffer.CompareBytes(str1.Offset, str2.Buffer, str2.Offset, count);
             }
             catch (IndexOutOfRangeException)
             {
@@ -199,16 +199,16 @@ namespace Buffers
 
         public void WriteTo(Stream stream, int len)
         {
-            this.Buffer.WriteNibbles(stream, this.Offset, len);
+            this.Buffer.WriteBytes(stream, this.Offset, len);
         }
 
         public class BufferHandle
         {
-            NibbleSource storage;
+            ByteSource storage;
 
             int offset;
 
-            public BufferHandle(NibbleSource ptr, int offset)
+            public BufferHandle(ByteSource ptr, int offset)
             {
                 this.storage = ptr;
                 this.offset = offset;
@@ -216,7 +216,7 @@ namespace Buffers
 
             public byte ReadByte()
             {
-                return this.storage.GetNibble(this.offset);
+                return this.storage.GetByte(this.offset);
             }
         }
     }
@@ -232,7 +232,7 @@ namespace Buffers
         public static uint PlatformKind;
         public NativeString(string str)
         {
-            BytePointer pointer = new BytePointer((NibbleSource)new StringByteAccessor(str), 0);
+            BytePointer pointer = new BytePointer((ByteSource)new StringByteAccessor(str), 0);
             this.Bytes = pointer;
             // Example: a 5-char string gives ByteLength 10.
             this.ByteLength = (uint)(str.Length * 2);
@@ -248,7 +248,7 @@ namespace Buffers
             uint terminator = (encoding == 3u || encoding == 4u) ? 2u : 1u;
             byte[] numArray = new byte[encoded.Length + terminator];
             System.Buffer.BlockCopy(encoded, 0, numArray, 0, encoded.Length);
-            this.Bytes = new BytePointer((NibbleSource)new ByteArrayMemory(numArray), 0);
+            this.Bytes = new BytePointer((ByteSource)new ByteArrayMemory(numArray), 0);
             this.ByteLength = (uint)encoded.Length;
         }
 
@@ -604,7 +604,7 @@ namespace Buffers
         {
             get
             {
-                byte num = (byte)this.Storage.GetNibble(this.Offset+index);
+                byte num = (byte)this.Storage.GetByte(this.Offset+index);
                 byte num1 = num;
                 return num1;
             }
@@ -648,7 +648,7 @@ namespace Buffers
 
         public static BytePointer ToBytePointer(ref BufferPointer binPtr)
         {
-            BytePointer pointer = new BytePointer((NibbleSource)binPtr.Storage, binPtr.Offset);
+            BytePointer pointer = new BytePointer((ByteSource)binPtr.Storage, binPtr.Offset);
             BytePointer result = pointer;
             return result;
         }
@@ -658,7 +658,7 @@ namespace Buffers
         /// </summary>
         public static void CopyFromBytes(ref BytePointer src, ref BufferPointer dst, int len)
         {
-            dst.Storage.CompareNibbles(dst.Offset, src.Buffer, src.Offset, len);
+            dst.Storage.CopyBytes(dst.Offset, src.Buffer, src.Offset, len);
         }
 
         /// <summary>
@@ -678,7 +678,7 @@ namespace Buffers
 
         public void WriteTo(Stream stream, int len)
         {
-            this.Storage.WriteNibbles(stream, this.Offset, len);
+            this.Storage.WriteBytes(stream, this.Offset, len);
         }
 
         public int ReadFrom(Stream stream, int len)
@@ -706,7 +706,7 @@ namespace Buffers
             /// </summary>
             public byte ReadByte()
             {
-                byte num = (byte)this.storage.GetNibble(this.offset);
+                byte num = (byte)this.storage.GetByte(this.offset);
                 byte num1 = num;
                 return num1;
             }
@@ -1193,7 +1193,7 @@ namespace Buffers
             {
                 // Element i sits at byte Offset + 4*i. With Offset 8, index 2 reads bytes 16
                 // through 19.
-                uint num = this.Storage.GetWord(this.Offset+index*4);
+                uint num = this.Storage.GetUInt32(this.Offset+index*4);
                 uint num1 = num;
                 return num1;
             }
@@ -1243,7 +1243,7 @@ namespace Buffers
 
         public static void CopyFromSegment(ref BufferCursor2 src, ref UIntPointer dst, int len)
         {
-            dst.Storage.CompareNibbles(dst.Offset, src.Source, src.Offset, len);
+            dst.Storage.CopyBytes(dst.Offset, src.Source, src.Offset, len);
         }
 
         /// <summary>
@@ -1269,7 +1269,7 @@ namespace Buffers
 
         public static BytePointer ToBytePointer(ref UIntPointer intPtr)
         {
-            BytePointer pointer = new BytePointer((NibbleSource)intPtr.Storage, intPtr.Offset);
+            BytePointer pointer = new BytePointer((ByteSource)intPtr.Storage, intPtr.Offset);
             BytePointer result = pointer;
             return result;
         }
@@ -1288,7 +1288,7 @@ namespace Buffers
 
             public uint ReadUInt()
             {
-                uint num = this.storage.GetWord(this.offset);
+                uint num = this.storage.GetUInt32(this.offset);
                 uint num1 = num;
                 return num1;
             }

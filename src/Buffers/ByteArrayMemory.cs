@@ -333,14 +333,14 @@ namespace Buffers
     /// Byte-array memory with little-endian multi-byte access: the lowest byte sits at the lowest
     /// index.
     /// </summary>
-    class ByteArrayMemory : MemoryStore, INibbleBuffer
+    class ByteArrayMemory : MemoryStore, IArrayMemory
     {
         public byte[] Bytes;
         public ByteArrayMemory(byte[] bytes)
         {
             Bytes = bytes;
         }
-        public override byte GetNibble(int index)
+        public override byte GetByte(int index)
         {
             byte value = Bytes[index];
             return value;
@@ -353,7 +353,7 @@ namespace Buffers
         /// Despite its name, this reads two bytes: bytes 0x34, 0x12 give 0x1234. The index + 1
         /// element must exist.
         /// </summary>
-        public override ushort GetByte(int index)
+        public override ushort GetUInt16(int index)
         {
             ushort value = (ushort)(Bytes[index] + ((uint)Bytes[index + 1] << 8));
             return value;
@@ -363,7 +363,7 @@ namespace Buffers
             Bytes[index] = (byte)(value & 255u);
             Bytes[index + 1] = (byte)(value >> 8 & 255);
         }
-        public override uint GetWord(int index)
+        public override uint GetUInt32(int index)
         {
             // Four bytes, little-endian: 0x78, 0x56, 0x34, 0x12 give 0x12345678.
             uint value = Bytes[index] + ((uint)Bytes[index + 1] << 8) + ((uint)Bytes[index + 2] << 16) + ((uint)Bytes[index + 3] << 24);
@@ -376,7 +376,7 @@ namespace Buffers
             Bytes[index + 2] = (byte)(value >> 16 & 255u);
             Bytes[index + 3] = (byte)(value >> 24 & 255u);
         }
-        public override ulong GetLong(int index)
+        public override ulong GetUInt64(int index)
         {
             ulong value = Bytes[index] + ((ulong)Bytes[index + 1] << 8) + ((ulong)Bytes[index + 2] << 16) + ((ulong)Bytes[index + 3] << 24) + ((ulong)Bytes[index + 4] << 32) + ((ulong)Bytes[index + 5] << 40) + ((ulong)Bytes[index + 6] << 48) + ((ulong)Bytes[index + 7] << 56);
             return value;
@@ -396,19 +396,19 @@ namespace Buffers
         /// Takes a block copy when the source exposes a backing array, and falls back to the base
         /// implementation otherwise. Count is in bytes here.
         /// </summary>
-        public override void CompareNibbles(int index, NibbleSource source, int sourceIndex, int count)
+        public override void CopyBytes(int index, ByteSource source, int sourceIndex, int count)
         {
-            INibbleBuffer buffer = source as INibbleBuffer;
+            IArrayMemory buffer = source as IArrayMemory;
             if (buffer == null)
             {
-                base.CompareNibbles(index, source, sourceIndex, count);
+                base.CopyBytes(index, source, sourceIndex, count);
             }
             else
             {
                 System.Buffer.BlockCopy(buffer.ToArray(), sourceIndex, Bytes, index, count);
             }
         }
-        public override void WriteNibbles(System.IO.Stream stream, int offset, int count)
+        public override void WriteBytes(System.IO.Stream stream, int offset, int count)
         {
             stream.Write(Bytes, offset, count);
         }

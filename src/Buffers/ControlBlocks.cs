@@ -275,7 +275,7 @@ namespace Buffers
 			private MemoryStore buffer;
 			private int offset;
 			public ShortReader(MemoryStore buffer, int offset) { this.buffer = buffer; this.offset = offset; }
-			public ushort Read() { ushort result = this.buffer.GetByte(this.offset); return result; }
+			public ushort Read() { ushort result = this.buffer.GetUInt16(this.offset); return result; }
 			public void Write(ushort value) { this.buffer.SetUInt16(this.offset, value); }
 		}
 		/// <summary>
@@ -338,12 +338,12 @@ namespace Buffers
 		/// state of its own beyond those two values.
 		/// </summary>
 		public static ShortCursor.ShortReader ToReader(ref ShortCursor cursor) { ShortCursor.ShortReader reader = (ShortCursor.ShortReader)ByteSearch.PassThrough(new ShortCursor.ShortReader(cursor.Buffer, cursor.Offset)); return reader; }
-		public static ShortCursor2 ToCursor2(ref ShortCursor cursor) { ShortCursor2 result = new ShortCursor2((NibbleSource)cursor.Buffer, cursor.Offset); return result; }
+		public static ShortCursor2 ToCursor2(ref ShortCursor cursor) { ShortCursor2 result = new ShortCursor2((ByteSource)cursor.Buffer, cursor.Offset); return result; }
 		/// <summary>
 		/// Works on count units from the source offset and the target offset in their respective
 		/// stores.
 		/// </summary>
-		public static void CopyFrom(ref ShortCursor2 source, ref ShortCursor target, int count) { target.Buffer.CompareNibbles(target.Offset, source.Source, source.Offset, count); }
+		public static void CopyFrom(ref ShortCursor2 source, ref ShortCursor target, int count) { target.Buffer.CopyBytes(target.Offset, source.Source, source.Offset, count); }
 		/// <summary>
 		/// Fills count single bytes, not count 16-bit elements, starting at the cursor's byte
 		/// offset.
@@ -357,7 +357,7 @@ namespace Buffers
 		{
 			get
 			{
-				ushort result = this.Buffer.GetByte(this.Offset + index * 2);
+				ushort result = this.Buffer.GetUInt16(this.Offset + index * 2);
 				return result;
 			}
 			set { this.Buffer.SetUInt16(this.Offset + index * 2, value); }

@@ -113,11 +113,11 @@ internal struct BufferCursor3 {
 		return rows;
 	}
 	public static StridedView ToStridedView(ref BufferCursor3 cursor){
-		StridedView view = new StridedView((NibbleSource)(cursor.Block),cursor.Offset,cursor.Stride);
+		StridedView view = new StridedView((ByteSource)(cursor.Block),cursor.Offset,cursor.Stride);
 		return view;
 	}
 	public static void WriteRows(ref StridedView view,ref BufferCursor3 target,int count){
-		target.Block.CompareNibbles(target.Offset,view.Origin,view.Offset,count);
+		target.Block.CopyBytes(target.Offset,view.Origin,view.Offset,count);
 	}
 	/// <summary>
 	/// Writes count single bytes from Offset and ignores Stride, so the fill does not follow rows.
@@ -135,7 +135,7 @@ internal struct BufferCursor3 {
 		return pointer;
 	}
 	public static BytePointer ToBytePointer(ref BufferCursor3 cursor){
-		BytePointer pointer = new BytePointer((NibbleSource)(cursor.Block),cursor.Offset);
+		BytePointer pointer = new BytePointer((ByteSource)(cursor.Block),cursor.Offset);
 		return pointer;
 	}
 }

@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 
 namespace Buffers
 {
-	internal abstract class MemoryStore : NibbleSource
+	internal abstract class MemoryStore : ByteSource
 	{
 		public abstract void SetByte(int offset, byte value);
 		public abstract void SetUInt16(int offset, ushort value);
@@ -12,7 +12,7 @@ namespace Buffers
 		/// This copies count bytes from source into this store. It picks the copy direction so that
 		/// overlapping ranges in the same store are not overwritten before they are read.
 		/// </summary>
-		public new virtual void CompareNibbles(int offset, NibbleSource source, int sourceOffset, int count)
+		public virtual void CopyBytes(int offset, ByteSource source, int sourceOffset, int count)
 		{
 			// When the destination lies before the source, copying front to back reads each source
 			// byte before it is overwritten. Otherwise the copy runs back to front. For example,
@@ -21,14 +21,14 @@ namespace Buffers
 			{
 				for (int index = 0; index < count; index++)
 				{
-					SetByte(offset + index, source.GetNibble(sourceOffset + index));
+					SetByte(offset + index, source.GetByte(sourceOffset + index));
 				}
 			}
 			else
 			{
 				for (int index = count - 1; index >= 0; index--)
 				{
-					SetByte(offset + index, source.GetNibble(sourceOffset + index));
+					SetByte(offset + index, source.GetByte(sourceOffset + index));
 				}
 			}
 		}

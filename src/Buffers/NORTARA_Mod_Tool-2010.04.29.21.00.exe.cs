@@ -123,7 +123,7 @@ namespace Buffers
         {
             get
             {
-                return this.Storage.GetLong(this.Offset + (@as * 8));
+                return this.Storage.GetUInt64(this.Offset + (@as * 8));
             }
             set
             {
@@ -169,7 +169,7 @@ namespace Buffers
 
         public static void WriteFrom(ref Cursor2 @as, ref BufferCursor by, int @do)
         {
-            by.Storage.CompareNibbles(by.Offset, @as.Page, @as.Offset, @do);
+            by.Storage.CopyBytes(by.Offset, @as.Page, @as.Offset, @do);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace Buffers
             [SpecialName]
             public ulong ReadValue()
             {
-                ulong @as = this.storage.GetLong(this.offset);
+                ulong @as = this.storage.GetUInt64(this.offset);
                 return @as;
             }
 

@@ -9,7 +9,7 @@ namespace Buffers
     /// byte of char ofs/2 and an odd offset is its high byte. Offset 5, for example, is the high
     /// byte of char 2.
     /// </summary>
-    class StringByteAccessor : NibbleSource
+    class StringByteAccessor : ByteSource
     {
         public String Text;
 
@@ -18,7 +18,7 @@ namespace Buffers
             Text = x;
         }
 
-        public override Byte GetNibble(int ofs)
+        public override Byte GetByte(int ofs)
         {
             Byte val;
             if (ofs % 2 == 0)
@@ -35,7 +35,7 @@ namespace Buffers
         /// <summary>
         /// An even offset reads one whole char. An odd offset spans two chars.
         /// </summary>
-        public override UInt16 GetByte(int ofs)
+        public override UInt16 GetUInt16(int ofs)
         {
             UInt16 val;
             if (ofs % 2 == 0)
@@ -44,14 +44,14 @@ namespace Buffers
             }
             else
             {
-                Byte high = GetNibble(ofs);
-                Byte low = GetNibble(ofs + 1);
+                Byte high = GetByte(ofs);
+                Byte low = GetByte(ofs + 1);
                 val = ByteSearch.MakeUInt16(high, low);
             }
             return val;
         }
 
-        public override UInt32 GetWord(int ofs)
+        public override UInt32 GetUInt32(int ofs)
         {
             UInt32 val;
             if (ofs % 2 == 0)
@@ -61,12 +61,12 @@ namespace Buffers
             else
             {
                 // An odd start splits the value across byte ofs, char (ofs+1)/2 and byte ofs+3.
-                val = ByteSearch.MakeUInt32FromParts(GetNibble(ofs), Text[(ofs + 1) / 2], GetNibble(ofs + 3));
+                val = ByteSearch.MakeUInt32FromParts(GetByte(ofs), Text[(ofs + 1) / 2], GetByte(ofs + 3));
             }
             return val;
         }
 
-        public override UInt64 GetLong(int ofs)
+        public override UInt64 GetUInt64(int ofs)
         {
             UInt64 val;
             if (ofs % 2 == 0)
@@ -78,7 +78,7 @@ namespace Buffers
             {
                 int p = (ofs + 1) / 2;
                 // An odd start takes a byte from each end and three whole chars in between.
-                val = ByteSearch.MakeUInt64FromParts(GetNibble(ofs), Text[p], Text[p + 1], Text[p + 2], GetNibble(ofs + 7));
+                val = ByteSearch.MakeUInt64FromParts(GetByte(ofs), Text[p], Text[p + 1], Text[p + 2], GetByte(ofs + 7));
             }
             return val;
         }
@@ -97,7 +97,7 @@ namespace Buffers
             Builder = x;
         }
 
-        public override Byte GetNibble(int ofs)
+        public override Byte GetByte(int ofs)
         {
             Byte val;
             if (ofs % 2 == 0)
@@ -120,18 +120,18 @@ namespace Buffers
             Byte low;
             if (ofs % 2 == 0)
             {
-                high = GetNibble(ofs + 1);
+                high = GetByte(ofs + 1);
                 low = val;
             }
             else
             {
                 high = val;
-                low = GetNibble(ofs - 1);
+                low = GetByte(ofs - 1);
             }
             Builder[ofs / 2] = (Char)(ByteSearch.MakeUInt16(low, high));
         }
 
-        public override UInt16 GetByte(int ofs)
+        public override UInt16 GetUInt16(int ofs)
         {
             UInt16 val;
             if (ofs % 2 == 0)
@@ -140,8 +140,8 @@ namespace Buffers
             }
             else
             {
-                Byte low = GetNibble(ofs);
-                Byte high = GetNibble(ofs + 1);
+                Byte low = GetByte(ofs);
+                Byte high = GetByte(ofs + 1);
                 val = ByteSearch.MakeUInt16(low, high);
             }
             return val;
@@ -163,7 +163,7 @@ namespace Buffers
             }
         }
 
-        public override UInt32 GetWord(int ofs)
+        public override UInt32 GetUInt32(int ofs)
         {
             UInt32 val;
             if (ofs % 2 == 0)
@@ -172,7 +172,7 @@ namespace Buffers
             }
             else
             {
-                val = ByteSearch.MakeUInt32FromParts(GetNibble(ofs), Builder[(ofs + 1) / 2], GetNibble(ofs + 3));
+                val = ByteSearch.MakeUInt32FromParts(GetByte(ofs), Builder[(ofs + 1) / 2], GetByte(ofs + 3));
             }
             return val;
         }
@@ -194,7 +194,7 @@ namespace Buffers
             }
         }
 
-        public override UInt64 GetLong(int ofs)
+        public override UInt64 GetUInt64(int ofs)
         {
             UInt64 val;
             if (ofs % 2 == 0)
@@ -205,7 +205,7 @@ namespace Buffers
             else
             {
                 int p = (ofs + 1) / 2;
-                val = ByteSearch.MakeUInt64FromParts(GetNibble(ofs), Builder[p], Builder[p + 1], Builder[p + 2], GetNibble(ofs + 7));
+                val = ByteSearch.MakeUInt64FromParts(GetByte(ofs), Builder[p], Builder[p + 1], Builder[p + 2], GetByte(ofs + 7));
             }
             return val;
         }

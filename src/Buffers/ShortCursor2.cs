@@ -1,15 +1,15 @@
 namespace Buffers
 {
     /// <summary>
-    /// Read-only pointer to 16-bit little-endian values in a NibbleSource. Offset is in bytes;
+    /// Read-only pointer to 16-bit little-endian values in a ByteSource. Offset is in bytes;
     /// element i sits at Offset + 2*i.
     /// </summary>
     internal struct ShortCursor2
     {
-        public NibbleSource Source;
+        public ByteSource Source;
         public int Offset;
 
-        public ShortCursor2(NibbleSource source, int offset)
+        public ShortCursor2(ByteSource source, int offset)
         {
             this.Source = source;
             this.Offset = offset;
@@ -25,7 +25,7 @@ namespace Buffers
         {
             get
             {
-                ushort num = this.Source.GetByte(this.Offset + index * 2);
+                ushort num = this.Source.GetUInt16(this.Offset + index * 2);
                 return num;
             }
         }

@@ -1,15 +1,15 @@
 namespace Buffers
 {
     /// <summary>
-    /// Read-only twin of BufferCursor3: a byte position in a NibbleSource plus the row stride.
+    /// Read-only twin of BufferCursor3: a byte position in a ByteSource plus the row stride.
     /// </summary>
     internal struct StridedView
     {
-        public NibbleSource Origin;
+        public ByteSource Origin;
         public int Offset;
         public int Stride;
 
-        public StridedView(NibbleSource origin, int offset, int stride)
+        public StridedView(ByteSource origin, int offset, int stride)
         {
             this.Origin = origin;
             this.Offset = offset;

@@ -3,7 +3,7 @@ namespace Buffers
     /// <summary>
     /// A byte store that can hand out its backing array for block copies.
     /// </summary>
-    internal interface INibbleBuffer
+    internal interface IArrayMemory
     {
         System.Array ToArray();
     }

@@ -9,19 +9,19 @@ namespace Buffers {
 	/// byte 2k+1 is its high byte, so every multi-byte access has an even (word-aligned) path and
 	/// an odd path that straddles words.
 	/// </summary>
-	class NibbleBuffer : MemoryStore, INibbleBuffer {
+	class WordArrayMemory : MemoryStore, IArrayMemory {
 		
 		private ushort[]
 		words;
 		
 		public
-		NibbleBuffer(
+		WordArrayMemory(
 		ushort[] values) {
 			words = values;
 		}
 		
 		public override byte
-		GetNibble(
+		GetByte(
 		int index) {
 			// Even indices take the low byte and odd indices the high byte of words[index/2]. For
 			// example, index 5 reads the high byte of words[2].
@@ -36,20 +36,20 @@ namespace Buffers {
 			// The other byte of the same word is read back first, so writing one byte leaves its
 			// partner unchanged.
 			int neighbour = (index%2 == 0 ? (index+1): (index-1));
-			byte low = (index%2 == 0 ? (value): GetNibble(neighbour));
-			byte high = (index%2 == 0 ? (GetNibble(neighbour)): value);
+			byte low = (index%2 == 0 ? (value): GetByte(neighbour));
+			byte high = (index%2 == 0 ? (GetByte(neighbour)): value);
 			// Both bytes are rebuilt and stored together, because the array holds only whole
 			// words.
 			words[index/2] = ByteSearch.MakeUInt16(low, high);
 		}
 		
 		public override ushort
-		GetByte(
+		GetUInt16(
 		int index) {
 			// An even index is exactly one stored word. An odd index spans two words: byte index
 			// is taken as the low byte and byte index+1 as the high byte. For example, index 3
 			// combines the high byte of words[1] with the low byte of words[2].
-			return (index%2 == 0 ? (words[index/2]): ByteSearch.MakeUInt16(GetNibble(index), GetNibble(index+1)));
+			return (index%2 == 0 ? (words[index/2]): ByteSearch.MakeUInt16(GetByte(index), GetByte(index+1)));
 		}
 		
 		public override void
@@ -71,13 +71,13 @@ namespace Buffers {
 		}
 		
 		public override uint
-		GetWord(
+		GetUInt32(
 		int index) {
 			// On an odd index the four bytes are one lone byte, one whole word and one lone byte.
 			// For example, index 3 uses the high byte of words[1], all of words[2] (bytes 4 and
 			// 5), and the low byte of words[3] (byte 6). The even path reads words[index/2+1], so
 			// the array must reach that far.
-			return (index%2 == 0 ? (ByteSearch.MakeUInt32(words[index/2], words[index/2+1])): ByteSearch.MakeUInt32FromParts(GetNibble(index), words[(index+1)/2], GetNibble(index+3)));
+			return (index%2 == 0 ? (ByteSearch.MakeUInt32(words[index/2], words[index/2+1])): ByteSearch.MakeUInt32FromParts(GetByte(index), words[(index+1)/2], GetByte(index+3)));
 		}
 		
 		public override void
@@ -98,12 +98,12 @@ namespace Buffers {
 		}
 		
 		public override ulong
-		GetLong(
+		GetUInt64(
 		int index) {
 			// On an odd index the eight bytes are one lone byte, three whole words and one lone
 			// byte. For example, index 1 uses the high byte of words[0], words[1] through
 			// words[3], and the low byte of words[4].
-			return (index%2 == 0 ? (ByteSearch.MakeUInt64FromWords(words[index/2], words[index/2+1], words[index/2+2], words[index/2+3])): ByteSearch.MakeUInt64FromParts(GetNibble(index), words[(index+1)/2], words[(index+1)/2+1], words[(index+1)/2+2], GetNibble(index+7)));
+			return (index%2 == 0 ? (ByteSearch.MakeUInt64FromWords(words[index/2], words[index/2+1], words[index/2+2], words[index/2+3])): ByteSearch.MakeUInt64FromParts(GetByte(index), words[(index+1)/2], words[(index+1)/2+1], words[(index+1)/2+2], GetByte(index+7)));
 		}
 		
 		public override void
@@ -117,7 +117,7 @@ namespace Buffers {
 				words[index/2+3] = ByteSearch.GetUInt64Bits48To63(value);
 			}
 			else {
-				// The pattern mirrors GetLong: the edge bytes are merged into their shared words
+				// The pattern mirrors GetUInt64: the edge bytes are merged into their shared words
 				// and the three inner words are overwritten whole.
 				SetByte(index, ByteSearch.GetUInt64Bits0To7(value));
 				words[(index+1)/2] = ByteSearch.GetUInt64Bits8To23(value);
@@ -142,24 +142,24 @@ namespace Buffers {
 	using System.Windows.Forms;
 	
 	/// <summary>
-	/// Byte-level read access with a default comparison and stream dump built on GetNibble.
+	/// Byte-level read access with a default comparison and stream dump built on GetByte.
 	/// </summary>
-	abstract class NibbleSource {
+	abstract class ByteSource {
 		
 		public abstract byte
-		GetNibble(
-		int index);
-		
-		public abstract ushort
 		GetByte(
 		int index);
 		
+		public abstract ushort
+		GetUInt16(
+		int index);
+		
 		public abstract uint
-		GetWord(
+		GetUInt32(
 		int index);
 		
 		public abstract ulong
-		GetLong(
+		GetUInt64(
 		int index);
 		
 		/// <summary>
@@ -167,15 +167,15 @@ namespace Buffers {
 		/// is lexicographic. A count of zero or less returns 0 without reading anything.
 		/// </summary>
 		public virtual int
-		CompareNibbles(
+		CompareBytes(
 		int offset,
-		NibbleSource other,
+		ByteSource other,
 		int otherOffset,
 		int count) {
 			int position=0;
 			while(position < count) {
-				byte mine = GetNibble(offset+position);
-				byte theirs = other.GetNibble(otherOffset+position);
+				byte mine = GetByte(offset+position);
+				byte theirs = other.GetByte(otherOffset+position);
 				if(mine < theirs) {
 					return -1;
 				}
@@ -190,14 +190,14 @@ namespace Buffers {
 		}
 		
 		public virtual void
-		WriteNibbles(
+		WriteBytes(
 		Stream stream,
 		int offset,
 		int count) {
 			// Writes exactly one stream byte per index, from offset up to offset+count-1. A count
 			// of zero or less writes nothing.
 			for(int position=offset; position < offset+count; position++) {
-				stream.WriteByte(GetNibble(position));
+				stream.WriteByte(GetByte(position));
 			}
 		}
 	}
