@@ -90,7 +90,7 @@ internal partial struct RecordArray4
     public RecordCell this[int index] {
         get
         {
-            uint temp0 = RecordCell.RecordBits();
+            uint temp0 = RecordCell.RecordSize();
             uint temp1 = (uint)((int) temp0 * index);
             BufferPointer temp2 = BufferPointer.Add(ref this.record.Buffer, (int)temp1);
             RecordCell temp3 = new RecordCell(temp2);
@@ -100,11 +100,11 @@ internal partial struct RecordArray4
         // Writes copy the full 32 bytes of the value into the slot.
         set
         {
-            uint temp0 = RecordCell.RecordBits();
+            uint temp0 = RecordCell.RecordSize();
             uint temp4 = (uint)((int) temp0 * index);
             BufferPointer temp5 = BufferPointer.Add(ref this.record.Buffer, (int)temp4);
             BytePointer temp6 = BufferPointer.ToBytePointer(ref ((RecordCell) value).Buffer);
-            BufferPointer.CopyFromBytes(ref temp6, ref temp5, (int)RecordCell.RecordBits());
+            BufferPointer.CopyFromBytes(ref temp6, ref temp5, (int)RecordCell.RecordSize());
         }
     }
 }

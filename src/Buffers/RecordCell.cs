@@ -90,10 +90,10 @@ internal class RecordCell
     }
     
     /// <summary>
-    /// Allocates its own zeroed buffer of RecordBits() bytes.
+    /// Allocates its own zeroed buffer of RecordSize() bytes.
     /// </summary>
     public RecordCell() {
-        byte[] arg1 = new byte[(int)RecordBits()];
+        byte[] arg1 = new byte[(int)RecordSize()];
         BufferPointer pointer = new BufferPointer((MemoryStore) new ByteArrayMemory(arg1), 0);
         Buffer = pointer;
     }
@@ -119,7 +119,7 @@ internal class RecordCell
     [SpecialName()]
     public RecordCell CopyFrom(RecordCell arg) {
         BytePointer temp1 = BufferPointer.ToBytePointer(ref arg.Buffer);
-        BufferPointer.CopyFromBytes(ref temp1, ref this.Buffer, (int)RecordBits());
+        BufferPointer.CopyFromBytes(ref temp1, ref this.Buffer, (int)RecordSize());
         RecordCell _ = this;
         return _;
     }
@@ -127,7 +127,7 @@ internal class RecordCell
     /// <summary>
     /// Size of a record in bytes; this is the stride for arrays and the copy length.
     /// </summary>
-    public static uint RecordBits() {
+    public static uint RecordSize() {
         uint _ = (uint)32;
         return _;
     }

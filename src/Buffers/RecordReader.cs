@@ -101,7 +101,7 @@ internal struct RecordReader
     public RecordCell this[int index] {
         get
         {
-            uint temp0 = RecordCell.RecordBits();
+            uint temp0 = RecordCell.RecordSize();
             uint temp1 = (uint)((int) temp0 * index);
             BufferPointer temp2 = BufferPointer.Add(ref this.Records.Buffer, (int)temp1);
             RecordCell temp3 = new RecordCell(temp2);

@@ -102,7 +102,7 @@ internal struct WordArray2
     public WordCell this[int index] {
         get
         {
-            uint temp0 = WordCell.WordBits();
+            uint temp0 = WordCell.WordSize();
             uint temp1 = (uint)((int) temp0 * index);
             BufferPointer temp2 = BufferPointer.Add(ref this.cell.Data, (int)temp1);
             WordCell temp3 = new WordCell(temp2);
@@ -115,11 +115,11 @@ internal struct WordArray2
         // cell.
         set
         {
-            uint temp0 = WordCell.WordBits();
+            uint temp0 = WordCell.WordSize();
             uint temp4 = (uint)((int) temp0 * index);
             BufferPointer temp5 = BufferPointer.Add(ref this.cell.Data, (int)temp4);
             BytePointer temp6 = BufferPointer.ToBytePointer(ref ((WordCell) value).Data);
-            BufferPointer.CopyFromBytes(ref temp6, ref temp5, (int)WordCell.WordBits());
+            BufferPointer.CopyFromBytes(ref temp6, ref temp5, (int)WordCell.WordSize());
         }
     }
 }

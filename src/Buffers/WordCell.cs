@@ -84,7 +84,7 @@ internal class WordCell
     /// Allocates a fresh zeroed 32-byte buffer that only this cell owns.
     /// </summary>
     public WordCell() {
-        byte[] arg1 = new byte[(int)WordBits()];
+        byte[] arg1 = new byte[(int)WordSize()];
         BufferPointer pointer = new BufferPointer((MemoryStore) new ByteArrayMemory(arg1), 0);
         Data = pointer;
     }
@@ -110,16 +110,15 @@ internal class WordCell
     [SpecialName()]
     public WordCell CopyFrom(WordCell arg) {
         BytePointer temp1 = BufferPointer.ToBytePointer(ref arg.Data);
-        BufferPointer.CopyFromBytes(ref temp1, ref this.Data, (int)WordBits());
+        BufferPointer.CopyFromBytes(ref temp1, ref this.Data, (int)WordSize());
         WordCell _ = this;
         return _;
     }
     
     /// <summary>
-    /// Despite the name this is the cell size in bytes, and every stride and copy length relies on
-    /// it.
+    /// The cell size in bytes; every stride and copy length relies on it.
     /// </summary>
-    public static uint WordBits() {
+    public static uint WordSize() {
         uint _ = (uint)32;
         return _;
     }

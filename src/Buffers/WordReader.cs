@@ -97,7 +97,7 @@ internal struct WordReader
     public WordCell this[int index] {
         get
         {
-            uint temp0 = WordCell.WordBits();
+            uint temp0 = WordCell.WordSize();
             uint temp1 = (uint)((int) temp0 * index);
             BufferPointer temp2 = BufferPointer.Add(ref this.Cells.Data, (int)temp1);
             WordCell temp3 = new WordCell(temp2);
