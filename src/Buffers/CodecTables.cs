@@ -19,7 +19,7 @@ namespace Buffers
 
 		public static readonly CompareFunc[] Compare = new CompareFunc[] {
 			ByteSearch.CompareBytes, ByteSearch.CompareBytesWith, ByteSearch.CompareUtf8Codepoints,
-			ByteSearch.CompareUtf16, ByteSearch.CompareUtf16CaseInsensitive };
+			ByteSearch.CompareUtf16Le, ByteSearch.CompareUtf16Be };
 
 		public static readonly DecodeFunc[] Digit = new DecodeFunc[] {
 			ByteSearch.TryParseUInt, ByteSearch.TryParseUIntDefault, ByteSearch.TryParseUIntDefault,

@@ -1065,11 +1065,11 @@ namespace App.Bytes {
 			return cp;
 		}
 
-		public static int CompareUtf16CaseInsensitive(BytePointer left, uint leftLength, BytePointer right, uint rightLength, byte ignoreCase) {
+		public static int CompareUtf16Be(BytePointer left, uint leftLength, BytePointer right, uint rightLength, byte ignoreCase) {
 			return CompareUtf16Codepoints(left, leftLength, right, rightLength, ignoreCase, 1);
 		}
 
-		public static int CompareUtf16(BytePointer left, uint leftLength, BytePointer right, uint rightLength, byte ignoreCase) {
+		public static int CompareUtf16Le(BytePointer left, uint leftLength, BytePointer right, uint rightLength, byte ignoreCase) {
 			return CompareUtf16Codepoints(left, leftLength, right, rightLength, ignoreCase, 0);
 		}
 
