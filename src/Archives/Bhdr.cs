@@ -368,7 +368,7 @@ namespace Archives
                 ByteSearch.InitChunkCursor(ref staff, size, 0, u);
                 while (ByteSearch.HasChunkRemaining(ref staff) != 0)
                 {
-                    k = ByteSearch.WriteFileData(Device, di, staff.ChunkLength, ti);
+                    k = ByteSearch.ReadFileData(Device, di, staff.ChunkLength, ti);
                     if (k != 0)
                         break;
 

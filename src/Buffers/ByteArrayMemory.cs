@@ -350,8 +350,8 @@ namespace Buffers
             Bytes[index] = value;
         }
         /// <summary>
-        /// Despite its name, this reads two bytes: bytes 0x34, 0x12 give 0x1234. The index + 1
-        /// element must exist.
+        /// Reads two bytes, low byte first: bytes 0x34, 0x12 give 0x1234. The index + 1 element
+        /// must exist.
         /// </summary>
         public override ushort GetUInt16(int index)
         {

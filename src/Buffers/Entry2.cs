@@ -4,7 +4,7 @@ using App.Bytes;
 namespace Buffers
 {
 	/// <summary>
-	/// exFAT file read state (SeekFile/WriteFileData): First the current cluster, Second the offset in it, Kind the stream flags (1 = follow the FAT), Stamp the file length, Payload the current cluster's bytes.
+	/// exFAT file read state (SeekFile/ReadFileData): First the current cluster, Second the offset in it, Kind the stream flags (1 = follow the FAT), Stamp the file length, Payload the current cluster's bytes.
 	/// </summary>
 	internal class Entry2
 	{

@@ -969,7 +969,7 @@ namespace Buffers {
 		}
 		
 		public static int TransferVolume(object @as, uint by, uint @do, BufferPointer hn, uint @if) {
-			int @in = ByteSearch.FillUpcaseTable((Meta)@as, by, @do, hn, @if);
+			int @in = ByteSearch.FillUsedBlockMap((Meta)@as, by, @do, hn, @if);
 			return @in;
 		}
 		

@@ -430,7 +430,7 @@ internal class PackedFileItem : IArchiveNode {
 	}
 	public virtual int IndexOf(ArchiveEntry entry){
 		TarEntry record = (TarEntry)entry;
-		int result = App.Bytes.ByteSearch.Decompress(this.Source, record.Flags);
+		int result = App.Bytes.ByteSearch.ReadWholeFile(this.Source, record.Flags);
 		if (result != 0) {
 			return result;
 		}

@@ -1413,13 +1413,13 @@ namespace Buffers
 
         public static int ReadFromJoiner(object @as, long by, uint @do, BufferPointer hn)
         {
-            int @if = ByteSearch.WriteImageBytes((Joiner) @as, by, @do, hn);
+            int @if = ByteSearch.ReadImageBytes((Joiner) @as, by, @do, hn);
             return @if;
         }
 
         public static int ReadFromArchive(object @as, long by, uint @do, BufferPointer hn)
         {
-            int @if = ByteSearch.WriteExtent((ArchiveState) @as, by, @do, hn);
+            int @if = ByteSearch.ReadExtent((ArchiveState) @as, by, @do, hn);
             return @if;
         }
 

@@ -101,7 +101,7 @@ internal partial class ByteSearch {
 			sz = CountCharsWith (s0.Bytes, cset);
 			if (CompareStrings (s0.Bytes, sz, pb.Bytes, pb.ByteLength, 0, cset) == 0) {
 				r = 0;
-			} else if (LastIndexOfBuffer (ref s0, ref pr, cset) != uint.MaxValue) {
+			} else if (FirstIndexOfBuffer (ref s0, ref pr, cset) != uint.MaxValue) {
 				r = 0;
 			} else {
 				r = 1;
@@ -123,7 +123,7 @@ internal partial class ByteSearch {
 			r = 1;
 		} else if (CountMatchesLimit (ref s0, ref pl, cset) != uint.MaxValue) {
 			r = 0;
-		} else if (LastIndexOfBuffer (ref s0, ref pr, cset) != uint.MaxValue) {
+		} else if (FirstIndexOfBuffer (ref s0, ref pr, cset) != uint.MaxValue) {
 			r = 0;
 		} else {
 			r = 1;

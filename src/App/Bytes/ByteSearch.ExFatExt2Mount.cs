@@ -774,7 +774,7 @@ namespace App.Bytes
 			return status;
 		}
 
-		public static int WriteFileData(Node node, Entry2 state, uint size, BufferPointer target)
+		public static int ReadFileData(Node node, Entry2 state, uint size, BufferPointer target)
 		{
 			if (size == 0u || state.Second == state.Stamp)
 			{
@@ -854,7 +854,7 @@ namespace App.Bytes
 			ByteSearch.ResetBitmapState(meta);
 		}
 
-		public static int LoadUpcaseTable(Meta meta, Tag tag, uint startSector, uint sectorCount)
+		public static int LoadBlockBitmap(Meta meta, Tag tag, uint startSector, uint sectorCount)
 		{
 			BufferRecord superBlock = new BufferRecord();
 			BufferPointer bitmap = BufferPointer.FromValue(null);
@@ -960,7 +960,7 @@ namespace App.Bytes
 			return status;
 		}
 
-		public static int FillUpcaseTable(Meta meta, uint start, uint count, BufferPointer target, uint targetIndex)
+		public static int FillUsedBlockMap(Meta meta, uint start, uint count, BufferPointer target, uint targetIndex)
 		{
 			for (uint i = 0u; i < count; i += 1u)
 			{
@@ -1025,7 +1025,7 @@ namespace App.Bytes
 			ByteSearch.ResetFileSystemState(state);
 		}
 
-		public static int WriteDirectoryCluster(StateHeader state, uint index, ViewWrapper target)
+		public static int ReadInode(StateHeader state, uint index, ViewWrapper target)
 		{
 			SmallRecord groupDescriptor = new SmallRecord();
 			index -= 1u;
@@ -1042,7 +1042,7 @@ namespace App.Bytes
 			return status;
 		}
 
-		public static int WriteSectorData(StateHeader state, uint block, BufferPointer target)
+		public static int ReadDataBlock(StateHeader state, uint block, BufferPointer target)
 		{
 			uint group = block / state.FifthValue;
 			block %= state.FifthValue;

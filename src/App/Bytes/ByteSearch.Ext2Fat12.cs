@@ -30,7 +30,7 @@ namespace App.Bytes
 				if(entry.GetChunk().Inode != 0)
 				{
 					Buffers.ViewWrapper view = Buffers.ViewWrapper.FromItemView(Buffers.PageHeader.Identity(header));
-					int result = WriteDirectoryCluster(state, entry.GetChunk().Inode, view);
+					int result = ReadInode(state, entry.GetChunk().Inode, view);
 					if(result != 0)
 					{
 						return result;
@@ -83,7 +83,7 @@ namespace App.Bytes
 					++index;
 					continue;
 				}
-				int result = WriteSectorData(state, blocks[(int)index], state.Data);
+				int result = ReadDataBlock(state, blocks[(int)index], state.Data);
 				if(result != 0)
 				{
 					return result;
@@ -127,7 +127,7 @@ namespace App.Bytes
 						while(blockIndex < node.GetNode().ShortAt4)
 						{
 							int result;
-							result = WriteSectorData(state, node.GetNode().UIntAt8+blockIndex, state.Data);
+							result = ReadDataBlock(state, node.GetNode().UIntAt8+blockIndex, state.Data);
 							if(result != 0)
 							{
 								return result;
@@ -158,7 +158,7 @@ namespace App.Bytes
 						Buffers.BytePointer leaves = Buffers.BytePointer.Add(ref table, (int)Buffers.EntryRecord.BufferSize());
 						leaf = Buffers.LeafRef.FromSpan(Buffers.BytePointer.Add(ref leaves, (int)(Buffers.LeafRecord.BufferSize()*leafIndex)));
 						int result;
-						result = WriteSectorData(state, leaf.GetLeaf().UIntAt4, buffer);
+						result = ReadDataBlock(state, leaf.GetLeaf().UIntAt4, buffer);
 						if(result != 0)
 						{
 							return result;
@@ -195,7 +195,7 @@ namespace App.Bytes
 			{
 				Buffers.BufferPointer target = Buffers.UIntPointer.ToBufferPointer(ref pointers);
 				int result;
-				result = WriteSectorData(state, block, target);
+				result = ReadDataBlock(state, block, target);
 				if(result != 0)
 				{
 					return result;
@@ -243,7 +243,7 @@ namespace App.Bytes
 			count = 0;
 			Buffers.ViewWrapper view = Buffers.ViewWrapper.FromItemView(Buffers.PageHeader.Identity(header));
 			int result;
-			result = WriteDirectoryCluster(state, inode, view);
+			result = ReadInode(state, inode, view);
 			if(result != 0)
 			{
 				return result;
@@ -356,7 +356,7 @@ namespace App.Bytes
 					}
 				}
 				Buffers.BufferPointer target = Buffers.UIntPointer.ToBufferPointer(ref decoder.Pages[(int)level]);
-				result = WriteSectorData(state, block, target);
+				result = ReadDataBlock(state, block, target);
 				if(result != 0)
 				{
 					return result;
@@ -397,7 +397,7 @@ namespace App.Bytes
 				}
 				if(depth == 0)
 				{
-					result = WriteSectorData(state, decoder.Pages[(int)level][(int)index], decoder.Buffer);
+					result = ReadDataBlock(state, decoder.Pages[(int)level][(int)index], decoder.Buffer);
 					if(result != 0)
 					{
 						return result;
@@ -439,7 +439,7 @@ namespace App.Bytes
 						continue;
 					}
 					decoder.Entries[0] = index;
-					result = WriteSectorData(state, decoder.Pages[0][(int)index], decoder.Buffer);
+					result = ReadDataBlock(state, decoder.Pages[0][(int)index], decoder.Buffer);
 					if(result != 0)
 					{
 						return result;
@@ -547,7 +547,7 @@ namespace App.Bytes
 						Buffers.BytePointer leaves = Buffers.BytePointer.Add(ref table, (int)Buffers.EntryRecord.BufferSize());
 						leaf = Buffers.LeafRef.FromSpan(Buffers.BytePointer.Add(ref leaves, (int)(Buffers.LeafRecord.BufferSize()*leafIndex)));
 						int result;
-						result = WriteSectorData(state, leaf.GetLeaf().UIntAt4, buffer);
+						result = ReadDataBlock(state, leaf.GetLeaf().UIntAt4, buffer);
 						if(result != 0)
 						{
 							return result;
@@ -584,7 +584,7 @@ namespace App.Bytes
 				return -212;
 			}
 			int result;
-			result = WriteSectorData(state, decoder.Span.Items[decoder.Span.Start+(int)decoder.PageSize].FirstBlock+decoder.PageCount, decoder.Buffer);
+			result = ReadDataBlock(state, decoder.Span.Items[decoder.Span.Start+(int)decoder.PageSize].FirstBlock+decoder.PageCount, decoder.Buffer);
 			if(result != 0)
 			{
 				return result;
@@ -596,7 +596,7 @@ namespace App.Bytes
 			Buffers.PageHeader header = new Buffers.PageHeader();
 			Buffers.ViewWrapper view = Buffers.ViewWrapper.FromItemView(Buffers.PageHeader.Identity(header));
 			int result;
-			result = WriteDirectoryCluster(state, inode, view);
+			result = ReadInode(state, inode, view);
 			if(result != 0)
 			{
 				ReleaseDecoderState(state, decoder);
@@ -640,7 +640,7 @@ namespace App.Bytes
 						continue;
 					}
 					decoder.Entries[0] = index;
-					result = WriteSectorData(state, decoder.Pages[0][(int)index], decoder.Buffer);
+					result = ReadDataBlock(state, decoder.Pages[0][(int)index], decoder.Buffer);
 					if(result != 0)
 					{
 						ReleaseDecoderState(state, decoder);
@@ -705,7 +705,7 @@ namespace App.Bytes
 					ReleaseDecoderState(state, decoder);
 					return result;
 				}
-				result = runCount == 0 ? 0 : WriteSectorData(state, runs.Items[runs.Start].FirstBlock, decoder.Buffer);
+				result = runCount == 0 ? 0 : ReadDataBlock(state, runs.Items[runs.Start].FirstBlock, decoder.Buffer);
 				if(result != 0)
 				{
 					ReleaseObject(runs);
@@ -774,7 +774,7 @@ namespace App.Bytes
 			}
 			return 0;
 		}
-		public static int Decompress(Buffers.StateHeader state, uint inode)
+		public static int ReadWholeFile(Buffers.StateHeader state, uint inode)
 		{
 			Buffers.BufferPointer chunk = new Buffers.BufferPointer(4096);
 			Buffers.BitCursor cursor;

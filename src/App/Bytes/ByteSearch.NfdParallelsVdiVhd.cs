@@ -127,7 +127,7 @@ namespace App.Bytes
             GetFlatGeometry(FileState.Identity(file.State), ref info);
         }
 
-        public static int WriteImageBytes(Joiner file, long off, uint size, BufferPointer buf)
+        public static int ReadImageBytes(Joiner file, long off, uint size, BufferPointer buf)
         {
             return ReadFlatBlock(FileState.Identity(file.State), off, size, buf);
         }

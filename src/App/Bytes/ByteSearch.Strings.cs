@@ -1274,16 +1274,15 @@ namespace App.Bytes {
 		}
 
 		public static uint IndexOfBuffer(ref NativeString text, ref NativeString pattern) {
-			return LastIndexOfBuffer(ref text, ref pattern, NativeString.EncodingKind);
+			return FirstIndexOfBuffer(ref text, ref pattern, NativeString.EncodingKind);
 		}
 
 		/// <summary>
-		/// Despite its name, this returns the byte offset of the first place where the whole
-		/// pattern occurs. An empty pattern matches at 0. It first finds the pattern's first
-		/// character, then checks the full pattern there. On a miss it moves past that one
-		/// character.
+		/// Returns the byte offset of the first place where the whole pattern occurs. An empty
+		/// pattern matches at 0. It first finds the pattern's first character, then checks the full
+		/// pattern there. On a miss it moves past that one character.
 		/// </summary>
-		public static uint LastIndexOfBuffer(ref NativeString text, ref NativeString pattern, uint encoding) {
+		public static uint FirstIndexOfBuffer(ref NativeString text, ref NativeString pattern, uint encoding) {
 			NativeString ptar = default;
 			NativeString str2 = default;
 

@@ -456,7 +456,7 @@ namespace App.Bytes
                             else
                             {
                                 Buffers.BufferPointer map = session.SecondBufferProperty;
-                                // Absent tracks get slot 0. WriteSegment checks the flag before it
+                                // Absent tracks get slot 0. ReadSegment checks the flag before it
                                 // uses the map, so this slot is not used to read data.
                                 map[(int)track] = 0;
                             }
@@ -487,7 +487,7 @@ namespace App.Bytes
         /// Bounds-checks the range against the whole disk, then passes it on one track (Length
         /// bytes) at a time.
         /// </summary>
-        public static int WriteExtent(Buffers.ArchiveState session, long offset, uint length, Buffers.BufferPointer buffer)
+        public static int ReadExtent(Buffers.ArchiveState session, long offset, uint length, Buffers.BufferPointer buffer)
         {
             Buffers.ClusterRange range = default(Buffers.ClusterRange);
             int result;
@@ -499,7 +499,7 @@ namespace App.Bytes
 
                 while (HasChunkRemaining(ref range) != 0)
                 {
-                    int status = WriteSegment(session, range.ChunkIndex, range.ChunkOffset, range.ChunkLength, buffer);
+                    int status = ReadSegment(session, range.ChunkIndex, range.ChunkOffset, range.ChunkLength, buffer);
                     if (status != 0)
                     {
                         return status;
@@ -515,7 +515,7 @@ namespace App.Bytes
         /// Fills the buffer from one track. A present track is read from its mapped slot after the
         /// 162-byte header. An absent track reads as all zeros.
         /// </summary>
-        public static int WriteSegment(Buffers.ArchiveState session, uint track, uint offset, uint length, Buffers.BufferPointer buffer)
+        public static int ReadSegment(Buffers.ArchiveState session, uint track, uint offset, uint length, Buffers.BufferPointer buffer)
         {
             Buffers.BufferPointer flags = session.FirstBufferProperty;
             if (flags[(int)track] != 0)
@@ -1109,7 +1109,7 @@ namespace App.Bytes
         /// bytes at a time. A mismatch is not an error: the function returns 0 and puts the compare
         /// result in difference. Only read failures are returned as status.
         /// </summary>
-        public static int CopyStream(Buffers.BytePointer expected, Buffers.Tag driver, long offset, uint length, ref int difference)
+        public static int CompareStream(Buffers.BytePointer expected, Buffers.Tag driver, long offset, uint length, ref int difference)
         {
             Buffers.BufferPointer buffer = new Buffers.BufferPointer(512u);
             while (length > 0)
@@ -1536,7 +1536,7 @@ namespace App.Bytes
         }
         public static int ReadVolumeSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
         {
-            return LoadVolumeState(block, CreateBitmapState(), ResetBitmapState, LoadUpcaseTable, ReleaseBitmapState, driver, first, count);
+            return LoadVolumeState(block, CreateBitmapState(), ResetBitmapState, LoadBlockBitmap, ReleaseBitmapState, driver, first, count);
         }
         public static int ReadSessionSectors(Buffers.BlockRecord block, Buffers.Tag driver, uint first, uint count)
         {
