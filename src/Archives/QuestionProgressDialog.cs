@@ -15,8 +15,8 @@ namespace Archives
         public int ResultCode;
 
         private Label pPdHstrFileLabel;
-        private Label vfydVfdSctNumLabel;
-        private ProgressBar vfydVfdProgressBar;
+        private Label pProgressLabel;
+        private ProgressBar pProgressBar;
 
         private WorkerStartFunc pDoContinueFunction;
 
@@ -60,18 +60,18 @@ namespace Archives
             Button pPdCancelButton = ControlFactory.CreateButton(18, 8, 7, 2, "PdCancelButton", 1);
             pPdCancelButton.Click += new EventHandler(this.PdCancelButton_Click);
             this.pPdHstrFileLabel = ControlFactory.CreateLabel(1, 1, 24, 2, "", 2);
-            this.vfydVfdSctNumLabel = ControlFactory.CreateLabel(2, 7, 11, 2, "", 3);
-            this.vfydVfdProgressBar = ControlFactory.CreateProgressBar(1, 4, 24, 2, 4);
+            this.pProgressLabel = ControlFactory.CreateLabel(2, 7, 11, 2, "", 3);
+            this.pProgressBar = ControlFactory.CreateProgressBar(1, 4, 24, 2, 4);
 
             this.Controls.Add(pPdCancelButton);
             this.Controls.Add(this.pPdHstrFileLabel);
-            this.Controls.Add(this.vfydVfdSctNumLabel);
-            this.Controls.Add(this.vfydVfdProgressBar);
+            this.Controls.Add(this.pProgressLabel);
+            this.Controls.Add(this.pProgressBar);
 
             this.AcceptButton = pPdCancelButton;
 
-            Load += new EventHandler(this.PrintVerifyDialog_Load);
-            FormClosing += new FormClosingEventHandler(this.PrintVerifyDialog_FormClosing);
+            Load += new EventHandler(this.QuestionProgressDialog_Load);
+            FormClosing += new FormClosingEventHandler(this.QuestionProgressDialog_FormClosing);
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace Archives
             }
         }
 
-        private void PrintVerifyDialog_Load(object sender, EventArgs e)
+        private void QuestionProgressDialog_Load(object sender, EventArgs e)
         {
             this.flgDoContinue = true;
 
@@ -107,7 +107,7 @@ namespace Archives
         /// Closing the window while the worker runs counts as Cancel. The window stays until the
         /// worker has stopped, so its callbacks never reach a disposed form.
         /// </summary>
-        private void PrintVerifyDialog_FormClosing(object sender, FormClosingEventArgs e)
+        private void QuestionProgressDialog_FormClosing(object sender, FormClosingEventArgs e)
         {
             if (!this.flgFinished)
             {
@@ -119,9 +119,9 @@ namespace Archives
         [return: MarshalAs(UnmanagedType.U1)]
         private bool UpdateProgress(ulong ulPos, ulong ulAll)
         {
-            this.vfydVfdSctNumLabel.Text
+            this.pProgressLabel.Text
                     = String.Format("{0} / {1}", ulPos, ulAll);
-            this.vfydVfdProgressBar.Minimum = 0;
+            this.pProgressBar.Minimum = 0;
             // A total under 128 would give a maximum of 0, so the maximum is raised to 1 and the
             // bar stays valid.
             int iMax = (int)(ulAll / 128);
@@ -129,8 +129,8 @@ namespace Archives
             {
                 iMax = 1;
             }
-            this.vfydVfdProgressBar.Maximum = iMax;
-            this.vfydVfdProgressBar.Value = (int)(ulPos / 128);
+            this.pProgressBar.Maximum = iMax;
+            this.pProgressBar.Value = (int)(ulPos / 128);
             return this.flgDoContinue;
         }
 
@@ -225,16 +225,16 @@ namespace Archives
         private bool UpdateFileProgress(string hstrName, ulong ulPos, ulong ulAll)
         {
             this.pPdHstrFileLabel.Text = hstrName;
-            this.vfydVfdSctNumLabel.Text
+            this.pProgressLabel.Text
                     = String.Format("{0} / {1}", ulPos, ulAll);
-            this.vfydVfdProgressBar.Minimum = 0;
+            this.pProgressBar.Minimum = 0;
             int iMax = (int)(ulAll / 128);
             if (iMax == 0)
             {
                 iMax = 1;
             }
-            this.vfydVfdProgressBar.Maximum = iMax;
-            this.vfydVfdProgressBar.Value = (int)(ulPos / 128);
+            this.pProgressBar.Maximum = iMax;
+            this.pProgressBar.Value = (int)(ulPos / 128);
             return this.flgDoContinue;
         }
 
