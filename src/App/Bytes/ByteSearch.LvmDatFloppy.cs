@@ -601,7 +601,7 @@ namespace App.Bytes
                             if (status == 0)
                             {
                                 AssignBytes(ref path, imagePath);
-                                ReplaceDefault(ref path, ref directory, ref name, ref suffix);
+                                SplitSuffixDefault(ref path, ref directory, ref name, ref suffix);
                                 InitBuffer(ref dataPath, pathBuffer, 0u, 260u);
                                 TryAppendSlice(ref dataPath, ref directory);
                                 TryAppendSlice(ref dataPath, ref name);

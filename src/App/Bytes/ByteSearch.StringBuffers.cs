@@ -682,85 +682,85 @@ namespace App.Bytes
             return 1;
         }
 
-        public static void JoinDefault(ref NativeString left, ref NativeString right, ref NativeString result)
+        public static void SplitPathDefault(ref NativeString path, ref NativeString directory, ref NativeString name)
         {
             if (NativeString.PlatformKind == 0u)
             {
-                JoinWithFirst(ref left, ref right, ref result);
+                SplitPathWithFirst(ref path, ref directory, ref name);
                 return;
             }
 
-            JoinWithSecond(ref left, ref right, ref result);
+            SplitPathWithSecond(ref path, ref directory, ref name);
         }
 
-        public static void JoinWithWidth(ref NativeString left, ref NativeString right, ref NativeString result, uint encoding)
+        public static void SplitPathWithWidth(ref NativeString path, ref NativeString directory, ref NativeString name, uint encoding)
         {
             if (NativeString.PlatformKind == 0u)
             {
-                JoinWithWidthFirst(ref left, ref right, ref result, encoding);
+                SplitPathWithWidthFirst(ref path, ref directory, ref name, encoding);
                 return;
             }
 
-            JoinWithWidthSecond(ref left, ref right, ref result, encoding);
+            SplitPathWithWidthSecond(ref path, ref directory, ref name, encoding);
         }
 
-        public static void JoinWithFirst(ref NativeString left, ref NativeString right, ref NativeString result)
+        public static void SplitPathWithFirst(ref NativeString path, ref NativeString directory, ref NativeString name)
         {
             BytePointer separator = GetTrailBytes(NativeString.EncodingKind);
-            JoinCore(ref left, ref right, ref result, separator, NativeString.EncodingKind);
+            SplitPathCore(ref path, ref directory, ref name, separator, NativeString.EncodingKind);
         }
 
-        public static void JoinWithSecond(ref NativeString left, ref NativeString right, ref NativeString result)
+        public static void SplitPathWithSecond(ref NativeString path, ref NativeString directory, ref NativeString name)
         {
             BytePointer separator = GetDefaultBytes(NativeString.EncodingKind);
-            JoinCore(ref left, ref right, ref result, separator, NativeString.EncodingKind);
+            SplitPathCore(ref path, ref directory, ref name, separator, NativeString.EncodingKind);
         }
 
-        public static void JoinWithWidthFirst(ref NativeString left, ref NativeString right, ref NativeString result, uint encoding)
+        public static void SplitPathWithWidthFirst(ref NativeString path, ref NativeString directory, ref NativeString name, uint encoding)
         {
             BytePointer separator = GetTrailBytes(encoding);
-            JoinCore(ref left, ref right, ref result, separator, encoding);
+            SplitPathCore(ref path, ref directory, ref name, separator, encoding);
         }
 
-        public static void JoinWithWidthSecond(ref NativeString left, ref NativeString right, ref NativeString result, uint encoding)
+        public static void SplitPathWithWidthSecond(ref NativeString path, ref NativeString directory, ref NativeString name, uint encoding)
         {
             BytePointer separator = GetDefaultBytes(encoding);
-            JoinCore(ref left, ref right, ref result, separator, encoding);
+            SplitPathCore(ref path, ref directory, ref name, separator, encoding);
         }
 
-        public static void ReplaceDefault(ref NativeString text, ref NativeString search, ref NativeString replacement, ref NativeString result)
+        public static void SplitSuffixDefault(ref NativeString path, ref NativeString directory, ref NativeString name, ref NativeString suffix)
         {
             if (NativeString.PlatformKind == 0u)
             {
-                ReplaceFirst(ref text, ref search, ref replacement, ref result);
+                SplitSuffixFirst(ref path, ref directory, ref name, ref suffix);
                 return;
             }
 
-            ReplaceSecond(ref text, ref search, ref replacement, ref result);
+            SplitSuffixSecond(ref path, ref directory, ref name, ref suffix);
         }
 
-        public static void ReplaceFirst(ref NativeString text, ref NativeString search, ref NativeString replacement, ref NativeString result)
+        public static void SplitSuffixFirst(ref NativeString path, ref NativeString directory, ref NativeString name, ref NativeString suffix)
         {
             BytePointer separator = GetTrailBytes(NativeString.EncodingKind);
-            ReplaceCore(ref text, ref search, ref replacement, ref result, separator, NativeString.EncodingKind);
+            SplitSuffixCore(ref path, ref directory, ref name, ref suffix, separator, NativeString.EncodingKind);
         }
 
-        public static void ReplaceSecond(ref NativeString text, ref NativeString search, ref NativeString replacement, ref NativeString result)
+        public static void SplitSuffixSecond(ref NativeString path, ref NativeString directory, ref NativeString name, ref NativeString suffix)
         {
             BytePointer separator = GetDefaultBytes(NativeString.EncodingKind);
-            ReplaceCore(ref text, ref search, ref replacement, ref result, separator, NativeString.EncodingKind);
+            SplitSuffixCore(ref path, ref directory, ref name, ref suffix, separator, NativeString.EncodingKind);
         }
 
-        public static void ReplaceWithWidth(ref NativeString text, ref NativeString search, ref NativeString replacement, ref NativeString result, uint encoding)
+        public static void SplitSuffixWithWidth(ref NativeString path, ref NativeString directory, ref NativeString name, ref NativeString suffix, uint encoding)
         {
             BytePointer separator = GetTrailBytes(encoding);
-            ReplaceCore(ref text, ref search, ref replacement, ref result, separator, encoding);
+            SplitSuffixCore(ref path, ref directory, ref name, ref suffix, separator, encoding);
         }
 
-        public static void ReplaceWithWidthSecond(ref NativeString text, ref NativeString search, ref NativeString replacement, ref NativeString result, uint encoding)
+        public static void SplitSuffixWithWidthSecond(ref NativeString path, ref NativeString directory, ref NativeString name, ref NativeString suffix, uint encoding)
         {
             BytePointer separator = GetDefaultBytes(encoding);
-            ReplaceCore(ref text, ref search, ref replacement, ref result, separator, encoding);
+            SplitSuffixCore(ref path, ref directory, ref name, ref suffix, separator, encoding);
         }
 
         public static void ResetBuffer(ref StringBuffer buffer)
@@ -1040,43 +1040,43 @@ namespace App.Bytes
             }
         }
 
-        public static byte ReplaceAllInto(ref NativeString source, ref StringBuffer output)
+        public static byte TidyPathInto(ref NativeString source, ref StringBuffer output)
         {
             byte result;
             if (NativeString.PlatformKind == 0u)
             {
-                result = ReplaceAllIntoDefault(ref source, ref output);
+                result = TidyPathIntoDefault(ref source, ref output);
                 return result;
             }
 
-            result = ReplaceAllIntoWide(ref source, ref output);
+            result = TidyPathIntoWide(ref source, ref output);
             return result;
         }
 
-        public static byte ReplaceAllIntoDefault(ref NativeString source, ref StringBuffer output)
+        public static byte TidyPathIntoDefault(ref NativeString source, ref StringBuffer output)
         {
-            byte result = ReplaceAllIntoNarrow(ref source, ref output, NativeString.EncodingKind);
-
-            return result;
-        }
-
-        public static byte ReplaceAllIntoWide(ref NativeString source, ref StringBuffer output)
-        {
-            byte result = ReplaceAllIntoFixed(ref source, ref output, NativeString.EncodingKind);
+            byte result = TidyPathIntoNarrow(ref source, ref output, NativeString.EncodingKind);
 
             return result;
         }
 
-        public static byte ReplaceAllIntoNarrow(ref NativeString source, ref StringBuffer output, uint encoding)
+        public static byte TidyPathIntoWide(ref NativeString source, ref StringBuffer output)
         {
-            byte result = ReplaceAllCore(ref source, ref output, ref GetBuffer9(encoding), encoding);
+            byte result = TidyPathIntoFixed(ref source, ref output, NativeString.EncodingKind);
 
             return result;
         }
 
-        public static byte ReplaceAllIntoFixed(ref NativeString source, ref StringBuffer output, uint encoding)
+        public static byte TidyPathIntoNarrow(ref NativeString source, ref StringBuffer output, uint encoding)
         {
-            byte result = ReplaceAllCore(ref source, ref output, ref GetBuffer10(encoding), encoding);
+            byte result = TidyPathCore(ref source, ref output, ref GetBuffer9(encoding), encoding);
+
+            return result;
+        }
+
+        public static byte TidyPathIntoFixed(ref NativeString source, ref StringBuffer output, uint encoding)
+        {
+            byte result = TidyPathCore(ref source, ref output, ref GetBuffer10(encoding), encoding);
 
             return result;
         }
@@ -1087,7 +1087,7 @@ namespace App.Bytes
         /// plus separator prefix is copied over unchanged. Returns 0 on overflow, or when a parent
         /// segment would climb above that prefix.
         /// </summary>
-        public static byte ReplaceAllCore(ref NativeString source, ref StringBuffer output, ref NativeString separator, uint encoding)
+        public static byte TidyPathCore(ref NativeString source, ref StringBuffer output, ref NativeString separator, uint encoding)
         {
             StringBuffer target = new StringBuffer();
 
@@ -1261,43 +1261,43 @@ namespace App.Bytes
             }
         }
 
-        public static byte ReplaceOnce(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output)
+        public static byte MakeRelativePath(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output)
         {
             byte result;
             if (NativeString.PlatformKind == 0u)
             {
-                result = ReplaceOnceDefault(ref basePath, ref targetPath, ref output);
+                result = MakeRelativePathDefault(ref basePath, ref targetPath, ref output);
                 return result;
             }
 
-            result = ReplaceOnceWide(ref basePath, ref targetPath, ref output);
+            result = MakeRelativePathWide(ref basePath, ref targetPath, ref output);
             return result;
         }
 
-        public static byte ReplaceOnceDefault(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output)
+        public static byte MakeRelativePathDefault(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output)
         {
-            byte result = ReplaceOnceNarrow(ref basePath, ref targetPath, ref output, NativeString.EncodingKind);
-
-            return result;
-        }
-
-        public static byte ReplaceOnceWide(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output)
-        {
-            byte result = ReplaceOnceFixed(ref basePath, ref targetPath, ref output, NativeString.EncodingKind);
+            byte result = MakeRelativePathNarrow(ref basePath, ref targetPath, ref output, NativeString.EncodingKind);
 
             return result;
         }
 
-        public static byte ReplaceOnceNarrow(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output, uint encoding)
+        public static byte MakeRelativePathWide(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output)
         {
-            byte result = ReplaceOnceCore(ref basePath, ref targetPath, ref output, ref GetBuffer9(encoding), encoding);
+            byte result = MakeRelativePathFixed(ref basePath, ref targetPath, ref output, NativeString.EncodingKind);
 
             return result;
         }
 
-        public static byte ReplaceOnceFixed(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output, uint encoding)
+        public static byte MakeRelativePathNarrow(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output, uint encoding)
         {
-            byte result = ReplaceOnceCore(ref basePath, ref targetPath, ref output, ref GetBuffer10(encoding), encoding);
+            byte result = MakeRelativePathCore(ref basePath, ref targetPath, ref output, ref GetBuffer9(encoding), encoding);
+
+            return result;
+        }
+
+        public static byte MakeRelativePathFixed(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output, uint encoding)
+        {
+            byte result = MakeRelativePathCore(ref basePath, ref targetPath, ref output, ref GetBuffer10(encoding), encoding);
 
             return result;
         }
@@ -1308,7 +1308,7 @@ namespace App.Bytes
         /// in basePath, the parent segment plus a separator is written, and the rest of targetPath
         /// follows. Returns 0 when output runs out of capacity.
         /// </summary>
-        public static byte ReplaceOnceCore(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output, ref NativeString separator, uint encoding)
+        public static byte MakeRelativePathCore(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output, ref NativeString separator, uint encoding)
         {
             BytePointer separatorBytes = GetTrailBytes(encoding);
 
@@ -1606,7 +1606,7 @@ namespace App.Bytes
         /// Splits path after its last separator: directory keeps the separator, name is the rest.
         /// With no separator, directory is empty and name is the whole path.
         /// </summary>
-        public static void JoinCore(ref NativeString path, ref NativeString directory, ref NativeString name, BytePointer separator, uint encoding)
+        public static void SplitPathCore(ref NativeString path, ref NativeString directory, ref NativeString name, BytePointer separator, uint encoding)
         {
             NativeString text = path;
             uint index = FindLastOf(ref text, separator, encoding);
@@ -1623,11 +1623,11 @@ namespace App.Bytes
         /// Splits path into directory (with its separator), base name and suffix. The suffix
         /// starts at the last '.' of the file name and is empty when there is none.
         /// </summary>
-        public static void ReplaceCore(ref NativeString path, ref NativeString directory, ref NativeString name, ref NativeString suffix, BytePointer separator, uint encoding)
+        public static void SplitSuffixCore(ref NativeString path, ref NativeString directory, ref NativeString name, ref NativeString suffix, BytePointer separator, uint encoding)
         {
             NativeString fileName = default(NativeString);
 
-            JoinCore(ref path, ref directory, ref fileName, separator, encoding);
+            SplitPathCore(ref path, ref directory, ref fileName, separator, encoding);
 
             uint dot = FindLastOf(ref fileName, GetBuffer7(encoding).Bytes, encoding);
 

@@ -55,7 +55,7 @@ namespace App.Bytes {
 
 			GetBufferSlice(ref scratch, ref joined);
 
-			return ReplaceAllInto(ref joined, ref output);
+			return TidyPathInto(ref joined, ref output);
 		}
 
 		public static void Reset(Segment3 segment) {
