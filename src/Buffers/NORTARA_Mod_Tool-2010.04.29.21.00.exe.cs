@@ -13,11 +13,11 @@ namespace Buffers
         public int Offset;
 
         // Methods
-        public BufferCursor(uint @as)
+        public BufferCursor(uint count)
         {
             // Takes an element count, not a byte count. For example, 4 gives a 32-byte zeroed
             // buffer with the cursor at its start.
-            this.Storage = new ByteArrayMemory(new byte[((int) @as) * 8]);
+            this.Storage = new ByteArrayMemory(new byte[((int) count) * 8]);
             this.Offset = 0;
         }
 
@@ -25,40 +25,40 @@ namespace Buffers
         /// Shares the given store and keeps the byte offset as it is, so writes through this cursor
         /// show in every other view of the same store.
         /// </summary>
-        public BufferCursor(MemoryStore @as, int by)
+        public BufferCursor(MemoryStore storage, int offset)
         {
-            this.Storage = @as;
-            this.Offset = by;
+            this.Storage = storage;
+            this.Offset = offset;
         }
 
         [SpecialName]
-        public static BufferCursor FromPointer(ref BufferPointer @as)
+        public static BufferCursor FromPointer(ref BufferPointer pointer)
         {
-            BufferCursor by = new BufferCursor(@as.Storage, @as.Offset);
-            BufferCursor @do = by;
-            return @do;
+            BufferCursor cursor = new BufferCursor(pointer.Storage, pointer.Offset);
+            BufferCursor result = cursor;
+            return result;
         }
 
         [SpecialName]
-        public static BufferCursor FromInterval(ref Cursor2 @as)
+        public static BufferCursor FromInterval(ref Cursor2 interval)
         {
-            BufferCursor by = new BufferCursor((object) @as.Page as MemoryStore, @as.Offset);
-            BufferCursor @do = by;
-            return @do;
+            BufferCursor cursor = new BufferCursor((object) interval.Page as MemoryStore, interval.Offset);
+            BufferCursor result = cursor;
+            return result;
         }
 
         [SpecialName]
-        public static BufferCursor Unbox(System.ValueType @as)
+        public static BufferCursor Unbox(System.ValueType boxed)
         {
             // A null box unboxes to the default cursor, whose Storage is null and Offset is 0.
-            if (object.ReferenceEquals(@as, null))
+            if (object.ReferenceEquals(boxed, null))
             {
-                BufferCursor hn2 = new BufferCursor();
-                return hn2;
+                BufferCursor empty = new BufferCursor();
+                return empty;
             }
-            BufferCursor by2 = new BufferCursor(((BufferCursor) @as).Storage, ((BufferCursor) @as).Offset);
-            BufferCursor hn = by2;
-            return hn;
+            BufferCursor cursor = new BufferCursor(((BufferCursor) boxed).Storage, ((BufferCursor) boxed).Offset);
+            BufferCursor result = cursor;
+            return result;
         }
 
         /// <summary>
@@ -67,131 +67,131 @@ namespace Buffers
         /// byte offset.
         /// </summary>
         [SpecialName] [return: MarshalAs(UnmanagedType.U1)]
-        public static bool IsSameCursor(System.ValueType @as, System.ValueType by)
+        public static bool IsSameCursor(System.ValueType left, System.ValueType right)
         {
-            bool @do;
-            if (object.ReferenceEquals(@as, null) && object.ReferenceEquals(by, null))
+            bool result;
+            if (object.ReferenceEquals(left, null) && object.ReferenceEquals(right, null))
             {
-                @do = true;
+                result = true;
             }
-            else if (object.ReferenceEquals(@as, null))
+            else if (object.ReferenceEquals(left, null))
             {
-                @do = object.ReferenceEquals(((BufferCursor) by).Storage, null);
+                result = object.ReferenceEquals(((BufferCursor) right).Storage, null);
             }
-            else if (object.ReferenceEquals(by, null))
+            else if (object.ReferenceEquals(right, null))
             {
-                @do = object.ReferenceEquals(((BufferCursor) @as).Storage, null);
+                result = object.ReferenceEquals(((BufferCursor) left).Storage, null);
             }
             else
             {
-                int hn;
-                if (object.ReferenceEquals(((BufferCursor) @as).Storage, ((BufferCursor) by).Storage) && (((BufferCursor) @as).Offset == ((BufferCursor) by).Offset))
+                int matches;
+                if (object.ReferenceEquals(((BufferCursor) left).Storage, ((BufferCursor) right).Storage) && (((BufferCursor) left).Offset == ((BufferCursor) right).Offset))
                 {
-                    hn = 1;
+                    matches = 1;
                 }
                 else
                 {
-                    hn = 0;
+                    matches = 0;
                 }
-                @do = hn != 0;
+                result = matches != 0;
             }
-            return @do;
+            return result;
         }
 
         [SpecialName] [return: MarshalAs(UnmanagedType.U1)]
-        public static bool IsSameCursorRef(ref BufferCursor @as, ref BufferCursor by)
+        public static bool IsSameCursorRef(ref BufferCursor left, ref BufferCursor right)
         {
             // Compares the store by reference, so two stores holding the same bytes still count as
             // different.
-            return object.ReferenceEquals(@as.Storage, by.Storage) && (@as.Offset == by.Offset);
+            return object.ReferenceEquals(left.Storage, right.Storage) && (left.Offset == right.Offset);
         }
 
         [return: MarshalAs(UnmanagedType.U1)] [SpecialName]
-        public static bool Differs(System.ValueType @as, System.ValueType by)
+        public static bool Differs(System.ValueType left, System.ValueType right)
         {
-            return !IsSameCursor(@as, by);
+            return !IsSameCursor(left, right);
         }
 
         [return: MarshalAs(UnmanagedType.U1)] [SpecialName]
-        public static bool DiffersRef(ref BufferCursor @as, ref BufferCursor by)
+        public static bool DiffersRef(ref BufferCursor left, ref BufferCursor right)
         {
-            return !IsSameCursorRef(ref @as, ref by);
+            return !IsSameCursorRef(ref left, ref right);
         }
 
         [IndexerName("Values")]
-        public ulong this[int @as]
+        public ulong this[int index]
         {
             get
             {
-                return this.Storage.GetUInt64(this.Offset + (@as * 8));
+                return this.Storage.GetUInt64(this.Offset + (index * 8));
             }
             set
             {
-                this.Storage.SetUInt64(this.Offset + (@as * 8), value);
+                this.Storage.SetUInt64(this.Offset + (index * 8), value);
             }
         }
         [SpecialName]
-        public static BufferCursor Advance(ref BufferCursor @as, int by)
+        public static BufferCursor Advance(ref BufferCursor cursor, int count)
         {
-            BufferCursor @do = new BufferCursor(@as.Storage, @as.Offset + (by * 8));
-            BufferCursor hn = @do;
-            return hn;
+            BufferCursor moved = new BufferCursor(cursor.Storage, cursor.Offset + (count * 8));
+            BufferCursor result = moved;
+            return result;
         }
 
         [SpecialName]
-        public static int Distance(ref BufferCursor @as, ref BufferCursor by)
+        public static int Distance(ref BufferCursor left, ref BufferCursor right)
         {
-            return ((@as.Offset - by.Offset) / 8);
+            return ((left.Offset - right.Offset) / 8);
         }
 
         [SpecialName]
-        public static BufferCursor Retreat(ref BufferCursor @as, int by)
+        public static BufferCursor Retreat(ref BufferCursor cursor, int count)
         {
-            BufferCursor @do = new BufferCursor(@as.Storage, @as.Offset - (by * 8));
-            BufferCursor hn = @do;
-            return hn;
+            BufferCursor moved = new BufferCursor(cursor.Storage, cursor.Offset - (count * 8));
+            BufferCursor result = moved;
+            return result;
         }
 
         [SpecialName]
-        public static Reader ToReader(ref BufferCursor @as)
+        public static Reader ToReader(ref BufferCursor cursor)
         {
-            Reader by = (Reader) ByteSearch.PassThrough(new Reader(@as.Storage, @as.Offset));
-            return by;
+            Reader result = (Reader) ByteSearch.PassThrough(new Reader(cursor.Storage, cursor.Offset));
+            return result;
         }
 
         [SpecialName]
-        public static Cursor2 ToInterval(ref BufferCursor @as)
+        public static Cursor2 ToInterval(ref BufferCursor cursor)
         {
-            Cursor2 by = new Cursor2(@as.Storage, @as.Offset);
-            Cursor2 @do = by;
-            return @do;
+            Cursor2 interval = new Cursor2(cursor.Storage, cursor.Offset);
+            Cursor2 result = interval;
+            return result;
         }
 
-        public static void WriteFrom(ref Cursor2 @as, ref BufferCursor by, int @do)
+        public static void WriteFrom(ref Cursor2 source, ref BufferCursor destination, int count)
         {
-            by.Storage.CopyBytes(by.Offset, @as.Page, @as.Offset, @do);
+            destination.Storage.CopyBytes(destination.Offset, source.Page, source.Offset, count);
         }
 
         /// <summary>
         /// Works in bytes, not 8-byte elements, starting at the cursor's byte offset. A count of
         /// zero or less writes nothing.
         /// </summary>
-        public static void Fill(BufferCursor @as, byte by, int @do)
+        public static void Fill(BufferCursor cursor, byte value, int count)
         {
-            int hn = 0;
-            while (hn < @do)
+            int index = 0;
+            while (index < count)
             {
-                @as.Storage.SetByte(@as.Offset + hn, by);
-                hn++;
+                cursor.Storage.SetByte(cursor.Offset + index, value);
+                index++;
             }
         }
 
         [SpecialName]
-        public static BufferPointer ToPointer(ref BufferCursor @as)
+        public static BufferPointer ToPointer(ref BufferCursor cursor)
         {
-            BufferPointer by = new BufferPointer(@as.Storage, @as.Offset);
-            BufferPointer @do = by;
-            return @do;
+            BufferPointer pointer = new BufferPointer(cursor.Storage, cursor.Offset);
+            BufferPointer result = pointer;
+            return result;
         }
 
         /// <summary>
@@ -204,17 +204,17 @@ namespace Buffers
             private int offset;
 
             // Methods
-            public Reader(MemoryStore @as, int by)
+            public Reader(MemoryStore storage, int offset)
             {
-                this.storage = @as;
-                this.offset = by;
+                this.storage = storage;
+                this.offset = offset;
             }
 
             [SpecialName]
             public ulong ReadValue()
             {
-                ulong @as = this.storage.GetUInt64(this.offset);
-                return @as;
+                ulong result = this.storage.GetUInt64(this.offset);
+                return result;
             }
 
             public void WriteValue(ulong value)
@@ -233,27 +233,27 @@ namespace Buffers
         public int Index;
 
         // Methods
-        public ElementCursor(ElementItem[] @as)
+        public ElementCursor(ElementItem[] elements)
         {
-            this.Elements = @as;
+            this.Elements = elements;
             this.Index = 0;
         }
 
-        public ElementCursor(ElementItem[] @as, int by)
+        public ElementCursor(ElementItem[] elements, int index)
         {
-            this.Elements = @as;
-            this.Index = by;
+            this.Elements = elements;
+            this.Index = index;
         }
 
         /// <summary>
         /// If the allocation throws, Elements is left null instead of passing the exception on.
         /// Callers must check Elements before use.
         /// </summary>
-        public ElementCursor(uint @as)
+        public ElementCursor(uint count)
         {
             try
             {
-                this.Elements = new ElementItem[@as];
+                this.Elements = new ElementItem[count];
             }
             catch (Exception)
             {
@@ -263,16 +263,16 @@ namespace Buffers
         }
 
         [SpecialName]
-        public static ElementCursor Unbox(System.ValueType @as)
+        public static ElementCursor Unbox(System.ValueType boxed)
         {
-            if (object.ReferenceEquals(@as, null))
+            if (object.ReferenceEquals(boxed, null))
             {
-                ElementCursor hn2 = new ElementCursor();
-                return hn2;
+                ElementCursor empty = new ElementCursor();
+                return empty;
             }
-            ElementCursor by2 = new ElementCursor(((ElementCursor) @as).Elements, ((ElementCursor) @as).Index);
-            ElementCursor hn = by2;
-            return hn;
+            ElementCursor cursor = new ElementCursor(((ElementCursor) boxed).Elements, ((ElementCursor) boxed).Index);
+            ElementCursor result = cursor;
+            return result;
         }
 
         /// <summary>
@@ -280,9 +280,9 @@ namespace Buffers
         /// empty.
         /// </summary>
         [SpecialName]
-        public static ref ElementItem FirstElement(ref ElementCursor @as)
+        public static ref ElementItem FirstElement(ref ElementCursor cursor)
         {
-            return ref @as.Elements[0];
+            return ref cursor.Elements[0];
         }
 
         /// <summary>
@@ -290,61 +290,61 @@ namespace Buffers
         /// both the array reference and the Index must match.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)] [SpecialName]
-        public static bool IsSameElements(System.ValueType @as, System.ValueType by)
+        public static bool IsSameElements(System.ValueType left, System.ValueType right)
         {
-            bool @do;
-            if (object.ReferenceEquals(@as, null) && object.ReferenceEquals(by, null))
+            bool result;
+            if (object.ReferenceEquals(left, null) && object.ReferenceEquals(right, null))
             {
-                @do = true;
+                result = true;
             }
-            else if (object.ReferenceEquals(@as, null))
+            else if (object.ReferenceEquals(left, null))
             {
-                @do = object.ReferenceEquals(((ElementCursor) by).Elements, null);
+                result = object.ReferenceEquals(((ElementCursor) right).Elements, null);
             }
-            else if (object.ReferenceEquals(by, null))
+            else if (object.ReferenceEquals(right, null))
             {
-                @do = object.ReferenceEquals(((ElementCursor) @as).Elements, null);
+                result = object.ReferenceEquals(((ElementCursor) left).Elements, null);
             }
             else
             {
-                int hn;
-                if (object.ReferenceEquals(((ElementCursor) @as).Elements, ((ElementCursor) by).Elements) && (((ElementCursor) @as).Index == ((ElementCursor) by).Index))
+                int matches;
+                if (object.ReferenceEquals(((ElementCursor) left).Elements, ((ElementCursor) right).Elements) && (((ElementCursor) left).Index == ((ElementCursor) right).Index))
                 {
-                    hn = 1;
+                    matches = 1;
                 }
                 else
                 {
-                    hn = 0;
+                    matches = 0;
                 }
-                @do = hn != 0;
+                result = matches != 0;
             }
-            return @do;
+            return result;
         }
 
         [SpecialName] [return: MarshalAs(UnmanagedType.U1)]
-        public static bool IsSameElementsRef(ref ElementCursor @as, ref ElementCursor by)
+        public static bool IsSameElementsRef(ref ElementCursor left, ref ElementCursor right)
         {
-            return object.ReferenceEquals(@as.Elements, by.Elements) && (@as.Index == by.Index);
+            return object.ReferenceEquals(left.Elements, right.Elements) && (left.Index == right.Index);
         }
 
         [return: MarshalAs(UnmanagedType.U1)] [SpecialName]
-        public static bool Differs(System.ValueType @as, System.ValueType by)
+        public static bool Differs(System.ValueType left, System.ValueType right)
         {
-            return !IsSameElements(@as, by);
+            return !IsSameElements(left, right);
         }
 
         [return: MarshalAs(UnmanagedType.U1)] [SpecialName]
-        public static bool DiffersRef(ref ElementCursor @as, ref ElementCursor by)
+        public static bool DiffersRef(ref ElementCursor left, ref ElementCursor right)
         {
-            return !IsSameElementsRef(ref @as, ref by);
+            return !IsSameElementsRef(ref left, ref right);
         }
 
         [SpecialName]
-        public static ElementCursor Skip(ref ElementCursor @as, int by)
+        public static ElementCursor Skip(ref ElementCursor cursor, int count)
         {
-            ElementCursor @do = new ElementCursor(@as.Elements, @as.Index + by);
-            ElementCursor hn = @do;
-            return hn;
+            ElementCursor moved = new ElementCursor(cursor.Elements, cursor.Index + count);
+            ElementCursor result = moved;
+            return result;
         }
     }
 
@@ -356,51 +356,51 @@ namespace Buffers
         private Record record;
 
         // Methods
-        public RecordView(BufferPointer @as)
+        public RecordView(BufferPointer buffer)
         {
-            this.record = new Record(@as);
+            this.record = new Record(buffer);
         }
 
-        public RecordView(Record @as)
+        public RecordView(Record record)
         {
-            this.record = @as;
-        }
-
-        [SpecialName]
-        public static RecordView FromRecord(Record @as)
-        {
-            RecordView by = new RecordView(@as);
-            RecordView @do = by;
-            return @do;
+            this.record = record;
         }
 
         [SpecialName]
-        public static RecordView FromRef(BufferPointer @as)
+        public static RecordView FromRecord(Record record)
         {
-            RecordView by = new RecordView(@as);
-            RecordView @do = by;
-            return @do;
+            RecordView view = new RecordView(record);
+            RecordView result = view;
+            return result;
         }
 
         [SpecialName]
-        public static BufferPointer ToRef(RecordView @as)
+        public static RecordView FromRef(BufferPointer buffer)
         {
-            BufferPointer by = Record.ToBuffer(@as.record);
-            return by;
+            RecordView view = new RecordView(buffer);
+            RecordView result = view;
+            return result;
+        }
+
+        [SpecialName]
+        public static BufferPointer ToRef(RecordView view)
+        {
+            BufferPointer result = Record.ToBuffer(view.record);
+            return result;
         }
 
         [SpecialName]
         public Record GetRecord()
         {
-            Record @as = this.record;
-            return @as;
+            Record result = this.record;
+            return result;
         }
 
         [SpecialName]
         public Record ReadRecord()
         {
-            Record @as = this.record;
-            return @as;
+            Record result = this.record;
+            return result;
         }
 
         /// <summary>
@@ -408,45 +408,45 @@ namespace Buffers
         /// whose record wraps a null buffer.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)] [SpecialName]
-        public static bool IsEqual(RecordView @as, RecordView by)
+        public static bool IsEqual(RecordView left, RecordView right)
         {
-            bool @do;
-            if ((@as.record == null) && (by.record == null))
+            bool result;
+            if ((left.record == null) && (right.record == null))
             {
-                @do = true;
+                result = true;
             }
-            else if (@as.record == null)
+            else if (left.record == null)
             {
-                BufferPointer hn = ToRef(by);
-                BufferPointer @if = BufferPointer.FromValue((System.ValueType) null);
-                @do = BufferPointer.AreEqual(ref @if, ref hn);
+                BufferPointer rightBuffer = ToRef(right);
+                BufferPointer nullBuffer = BufferPointer.FromValue((System.ValueType) null);
+                result = BufferPointer.AreEqual(ref nullBuffer, ref rightBuffer);
             }
-            else if (by.record == null)
+            else if (right.record == null)
             {
-                BufferPointer @in = BufferPointer.FromValue((System.ValueType) null);
-                BufferPointer @is = ToRef(@as);
-                @do = BufferPointer.AreEqual(ref @is, ref @in);
+                BufferPointer nullBuffer = BufferPointer.FromValue((System.ValueType) null);
+                BufferPointer leftBuffer = ToRef(left);
+                result = BufferPointer.AreEqual(ref leftBuffer, ref nullBuffer);
             }
             else
             {
-                BufferPointer on = ToRef(by);
-                BufferPointer @or = ToRef(@as);
-                @do = BufferPointer.AreEqual(ref @or, ref on);
+                BufferPointer rightBuffer = ToRef(right);
+                BufferPointer leftBuffer = ToRef(left);
+                result = BufferPointer.AreEqual(ref leftBuffer, ref rightBuffer);
             }
-            return @do;
+            return result;
         }
 
         [return: MarshalAs(UnmanagedType.U1)] [SpecialName]
-        public static bool NotEqual(RecordView @as, RecordView by)
+        public static bool NotEqual(RecordView left, RecordView right)
         {
-            return !IsEqual(@as, by);
+            return !IsEqual(left, right);
         }
 
         [SpecialName]
-        public static Record RecordOf(RecordView @as)
+        public static Record RecordOf(RecordView view)
         {
-            Record by = @as.record;
-            return by;
+            Record result = view.record;
+            return result;
         }
 
         /// <summary>
@@ -454,23 +454,23 @@ namespace Buffers
         /// at byte 48.
         /// </summary>
         [IndexerName("Records")]
-        public Record this[int @as]
+        public Record this[int index]
         {
             get
             {
                 // The getter returns a new Record over the same bytes, so setting its fields
                 // writes straight into this view's buffer.
-                Record by = new Record(BufferPointer.Add(ref this.record.Data, ((int) Record.HeaderSize()) * @as));
-                Record @do = (Record) ByteSearch.PassThrough(by);
-                return @do;
+                Record slot = new Record(BufferPointer.Add(ref this.record.Data, ((int) Record.HeaderSize()) * index));
+                Record result = (Record) ByteSearch.PassThrough(slot);
+                return result;
             }
             set
             {
                 // The setter copies exactly 16 bytes from the given record into slot i. Later
                 // changes to that record do not carry over.
-                BufferPointer by = BufferPointer.Add(ref this.record.Data, ((int) Record.HeaderSize()) * @as);
-                BytePointer @do = BufferPointer.ToBytePointer(ref value.Data);
-                BufferPointer.CopyFromBytes(ref @do, ref by, (int) Record.HeaderSize());
+                BufferPointer slot = BufferPointer.Add(ref this.record.Data, ((int) Record.HeaderSize()) * index);
+                BytePointer pointer = BufferPointer.ToBytePointer(ref value.Data);
+                BufferPointer.CopyFromBytes(ref pointer, ref slot, (int) Record.HeaderSize());
             }
         }
     }
@@ -484,15 +484,15 @@ namespace Buffers
         public BufferPointer Data;
 
         // Methods
-        public Record(Record @as)
+        public Record(Record source)
         {
-            ref BufferPointer by = ref this.Data;
-            by = @as.Data;
+            ref BufferPointer data = ref this.Data;
+            data = source.Data;
         }
 
-        public Record(BufferPointer @as)
+        public Record(BufferPointer buffer)
         {
-            this.Data = @as;
+            this.Data = buffer;
         }
 
         /// <summary>
@@ -500,38 +500,38 @@ namespace Buffers
         /// </summary>
         public Record()
         {
-            BufferPointer @as = new BufferPointer(new ByteArrayMemory(new byte[HeaderSize()]), 0);
-            this.Data = @as;
+            BufferPointer buffer = new BufferPointer(new ByteArrayMemory(new byte[HeaderSize()]), 0);
+            this.Data = buffer;
         }
 
         [SpecialName]
-        public static Record Copy(Record @as)
+        public static Record Copy(Record source)
         {
-            Record by = @as;
-            return by;
+            Record result = source;
+            return result;
         }
 
         [SpecialName]
-        public static BytePointer ToBytePointer(Record @as)
+        public static BytePointer ToBytePointer(Record record)
         {
-            BytePointer by = BufferPointer.ToBytePointer(ref @as.Data);
-            return by;
+            BytePointer result = BufferPointer.ToBytePointer(ref record.Data);
+            return result;
         }
 
         [SpecialName]
-        public static BufferPointer ToBuffer(Record @as)
+        public static BufferPointer ToBuffer(Record record)
         {
-            BufferPointer by = @as.Data;
-            return by;
+            BufferPointer result = record.Data;
+            return result;
         }
 
         [SpecialName]
-        public Record CopyFrom(Record @as)
+        public Record CopyFrom(Record source)
         {
-            BytePointer by = BufferPointer.ToBytePointer(ref @as.Data);
-            BufferPointer.CopyFromBytes(ref by, ref this.Data, (int) HeaderSize());
-            Record @do = this;
-            return @do;
+            BytePointer pointer = BufferPointer.ToBytePointer(ref source.Data);
+            BufferPointer.CopyFromBytes(ref pointer, ref this.Data, (int) HeaderSize());
+            Record self = this;
+            return self;
         }
 
         /// <summary>
@@ -540,8 +540,8 @@ namespace Buffers
         /// </summary>
         public static uint HeaderSize()
         {
-            uint @as = 0x10;
-            return @as;
+            uint result = 0x10;
+            return result;
         }
 
         // Properties
@@ -549,56 +549,56 @@ namespace Buffers
         {
             get
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 0);
-                byte by = BufferPointer.ToReader(ref @as).ReadByte();
-                return by;
+                BufferPointer position = BufferPointer.Add(ref this.Data, 0);
+                byte result = BufferPointer.ToReader(ref position).ReadByte();
+                return result;
             }
             set
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 0);
-                BufferPointer.ToReader(ref @as).WriteByte(value);
+                BufferPointer position = BufferPointer.Add(ref this.Data, 0);
+                BufferPointer.ToReader(ref position).WriteByte(value);
             }
         }
         public byte Tag
         {
             get
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 1);
-                byte by = BufferPointer.ToReader(ref @as).ReadByte();
-                return by;
+                BufferPointer position = BufferPointer.Add(ref this.Data, 1);
+                byte result = BufferPointer.ToReader(ref position).ReadByte();
+                return result;
             }
             set
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 1);
-                BufferPointer.ToReader(ref @as).WriteByte(value);
+                BufferPointer position = BufferPointer.Add(ref this.Data, 1);
+                BufferPointer.ToReader(ref position).WriteByte(value);
             }
         }
         public byte Level
         {
             get
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 2);
-                byte by = BufferPointer.ToReader(ref @as).ReadByte();
-                return by;
+                BufferPointer position = BufferPointer.Add(ref this.Data, 2);
+                byte result = BufferPointer.ToReader(ref position).ReadByte();
+                return result;
             }
             set
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 2);
-                BufferPointer.ToReader(ref @as).WriteByte(value);
+                BufferPointer position = BufferPointer.Add(ref this.Data, 2);
+                BufferPointer.ToReader(ref position).WriteByte(value);
             }
         }
         public byte Mode
         {
             get
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 3);
-                byte by = BufferPointer.ToReader(ref @as).ReadByte();
-                return by;
+                BufferPointer position = BufferPointer.Add(ref this.Data, 3);
+                byte result = BufferPointer.ToReader(ref position).ReadByte();
+                return result;
             }
             set
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 3);
-                BufferPointer.ToReader(ref @as).WriteByte(value);
+                BufferPointer position = BufferPointer.Add(ref this.Data, 3);
+                BufferPointer.ToReader(ref position).WriteByte(value);
             }
         }
         /// <summary>
@@ -608,58 +608,58 @@ namespace Buffers
         {
             get
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 4);
-                ShortCursor by = ShortCursor.FromBuffer(ref @as);
-                ushort @do = ShortCursor.ToReader(ref by).Read();
-                return @do;
+                BufferPointer position = BufferPointer.Add(ref this.Data, 4);
+                ShortCursor cursor = ShortCursor.FromBuffer(ref position);
+                ushort result = ShortCursor.ToReader(ref cursor).Read();
+                return result;
             }
             set
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 4);
-                ShortCursor by = ShortCursor.FromBuffer(ref @as);
-                ShortCursor.ToReader(ref by).Write(value);
+                BufferPointer position = BufferPointer.Add(ref this.Data, 4);
+                ShortCursor cursor = ShortCursor.FromBuffer(ref position);
+                ShortCursor.ToReader(ref cursor).Write(value);
             }
         }
         public byte Reserved
         {
             get
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 6);
-                byte by = BufferPointer.ToReader(ref @as).ReadByte();
-                return by;
+                BufferPointer position = BufferPointer.Add(ref this.Data, 6);
+                byte result = BufferPointer.ToReader(ref position).ReadByte();
+                return result;
             }
             set
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 6);
-                BufferPointer.ToReader(ref @as).WriteByte(value);
+                BufferPointer position = BufferPointer.Add(ref this.Data, 6);
+                BufferPointer.ToReader(ref position).WriteByte(value);
             }
         }
         public byte Status
         {
             get
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 7);
-                byte by = BufferPointer.ToReader(ref @as).ReadByte();
-                return by;
+                BufferPointer position = BufferPointer.Add(ref this.Data, 7);
+                byte result = BufferPointer.ToReader(ref position).ReadByte();
+                return result;
             }
             set
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 7);
-                BufferPointer.ToReader(ref @as).WriteByte(value);
+                BufferPointer position = BufferPointer.Add(ref this.Data, 7);
+                BufferPointer.ToReader(ref position).WriteByte(value);
             }
         }
         public byte Extra
         {
             get
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 8);
-                byte by = BufferPointer.ToReader(ref @as).ReadByte();
-                return by;
+                BufferPointer position = BufferPointer.Add(ref this.Data, 8);
+                byte result = BufferPointer.ToReader(ref position).ReadByte();
+                return result;
             }
             set
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 8);
-                BufferPointer.ToReader(ref @as).WriteByte(value);
+                BufferPointer position = BufferPointer.Add(ref this.Data, 8);
+                BufferPointer.ToReader(ref position).WriteByte(value);
             }
         }
         /// <summary>
@@ -670,8 +670,8 @@ namespace Buffers
         {
             get
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 9);
-                return @as;
+                BufferPointer position = BufferPointer.Add(ref this.Data, 9);
+                return position;
             }
         }
         /// <summary>
@@ -681,16 +681,16 @@ namespace Buffers
         {
             get
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 14);
-                ShortCursor by = ShortCursor.FromBuffer(ref @as);
-                ushort @do = ShortCursor.ToReader(ref by).Read();
-                return @do;
+                BufferPointer position = BufferPointer.Add(ref this.Data, 14);
+                ShortCursor cursor = ShortCursor.FromBuffer(ref position);
+                ushort result = ShortCursor.ToReader(ref cursor).Read();
+                return result;
             }
             set
             {
-                BufferPointer @as = BufferPointer.Add(ref this.Data, 14);
-                ShortCursor by = ShortCursor.FromBuffer(ref @as);
-                ShortCursor.ToReader(ref by).Write(value);
+                BufferPointer position = BufferPointer.Add(ref this.Data, 14);
+                ShortCursor cursor = ShortCursor.FromBuffer(ref position);
+                ShortCursor.ToReader(ref cursor).Write(value);
             }
         }
     }
@@ -713,10 +713,10 @@ namespace Buffers
 
         // Methods
         [SpecialName]
-        public static ArchiveState Self(ArchiveState @as)
+        public static ArchiveState Self(ArchiveState source)
         {
-            ArchiveState by = @as;
-            return by;
+            ArchiveState result = source;
+            return result;
         }
 
         /// <summary>
@@ -724,11 +724,11 @@ namespace Buffers
         /// share any referenced objects.
         /// </summary>
         [SpecialName]
-        public ArchiveState CopyFrom(ArchiveState @as)
+        public ArchiveState CopyFrom(ArchiveState source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            ArchiveState by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            ArchiveState self = this;
+            return self;
         }
 
         // Properties
@@ -740,13 +740,13 @@ namespace Buffers
             {
                 if (BufferPointer.AreEqual(this.FirstBuffer, null))
                 {
-                    BufferPointer @as = new BufferPointer(0xa2);
-                    this.FirstBuffer = @as;
-                    BufferPointer by = this.FirstBuffer;
-                    return by;
+                    BufferPointer allocated = new BufferPointer(0xa2);
+                    this.FirstBuffer = allocated;
+                    BufferPointer created = this.FirstBuffer;
+                    return created;
                 }
-                BufferPointer @do = this.FirstBuffer;
-                return @do;
+                BufferPointer existing = this.FirstBuffer;
+                return existing;
             }
         }
         /// <summary>
@@ -758,13 +758,13 @@ namespace Buffers
             {
                 if (BufferPointer.AreEqual(this.SecondBuffer, null))
                 {
-                    BufferPointer @as = new BufferPointer(0xa2);
-                    this.SecondBuffer = @as;
-                    BufferPointer by = this.SecondBuffer;
-                    return by;
+                    BufferPointer allocated = new BufferPointer(0xa2);
+                    this.SecondBuffer = allocated;
+                    BufferPointer created = this.SecondBuffer;
+                    return created;
                 }
-                BufferPointer @do = this.SecondBuffer;
-                return @do;
+                BufferPointer existing = this.SecondBuffer;
+                return existing;
             }
         }
     }
@@ -787,18 +787,18 @@ namespace Buffers
         }
 
         [SpecialName]
-        public static Writer Self(Writer @as)
+        public static Writer Self(Writer source)
         {
-            Writer by = @as;
-            return by;
+            Writer result = source;
+            return result;
         }
 
         [SpecialName]
-        public Writer CopyFrom(Writer @as)
+        public Writer CopyFrom(Writer source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            Writer by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            Writer self = this;
+            return self;
         }
     }
 
@@ -828,18 +828,18 @@ namespace Buffers
         }
 
         [SpecialName]
-        public static Packer Self(Packer @as)
+        public static Packer Self(Packer source)
         {
-            Packer by = @as;
-            return by;
+            Packer result = source;
+            return result;
         }
 
         [SpecialName]
-        public Packer CopyFrom(Packer @as)
+        public Packer CopyFrom(Packer source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            Packer by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            Packer self = this;
+            return self;
         }
     }
 
@@ -852,18 +852,18 @@ namespace Buffers
 
         // Methods
         [SpecialName]
-        public static Slot Self(Slot @as)
+        public static Slot Self(Slot source)
         {
-            Slot by = @as;
-            return by;
+            Slot result = source;
+            return result;
         }
 
         [SpecialName]
-        public Slot CopyFrom(Slot @as)
+        public Slot CopyFrom(Slot source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            Slot by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            Slot self = this;
+            return self;
         }
     }
 
@@ -877,18 +877,18 @@ namespace Buffers
 
         // Methods
         [SpecialName]
-        public static Reader Self(Reader @as)
+        public static Reader Self(Reader source)
         {
-            Reader by = @as;
-            return by;
+            Reader result = source;
+            return result;
         }
 
         [SpecialName]
-        public Reader CopyFrom(Reader @as)
+        public Reader CopyFrom(Reader source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            Reader by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            Reader self = this;
+            return self;
         }
     }
 
@@ -901,11 +901,11 @@ namespace Buffers
 
         // Methods
         [SpecialName]
-        public Scanner CopyFrom(Scanner @as)
+        public Scanner CopyFrom(Scanner source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            Scanner by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            Scanner self = this;
+            return self;
         }
     }
 
@@ -950,18 +950,18 @@ namespace Buffers
         }
 
         [SpecialName]
-        public static Encryptor Self(Encryptor @as)
+        public static Encryptor Self(Encryptor source)
         {
-            Encryptor by = @as;
-            return by;
+            Encryptor result = source;
+            return result;
         }
 
         [SpecialName]
-        public Encryptor CopyFrom(Encryptor @as)
+        public Encryptor CopyFrom(Encryptor source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            Encryptor by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            Encryptor self = this;
+            return self;
         }
     }
 
@@ -985,18 +985,18 @@ namespace Buffers
         }
 
         [SpecialName]
-        public static Decoder Self(Decoder @as)
+        public static Decoder Self(Decoder source)
         {
-            Decoder by = @as;
-            return by;
+            Decoder result = source;
+            return result;
         }
 
         [SpecialName]
-        public Decoder CopyFrom(Decoder @as)
+        public Decoder CopyFrom(Decoder source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            Decoder by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            Decoder self = this;
+            return self;
         }
     }
 
@@ -1006,18 +1006,18 @@ namespace Buffers
 
         // Methods
         [SpecialName]
-        public static Splitter Self(Splitter @as)
+        public static Splitter Self(Splitter source)
         {
-            Splitter by = @as;
-            return by;
+            Splitter result = source;
+            return result;
         }
 
         [SpecialName]
-        public Splitter CopyFrom(Splitter @as)
+        public Splitter CopyFrom(Splitter source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            Splitter by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            Splitter self = this;
+            return self;
         }
     }
 
@@ -1027,18 +1027,18 @@ namespace Buffers
 
         // Methods
         [SpecialName]
-        public static Joiner Self(Joiner @as)
+        public static Joiner Self(Joiner source)
         {
-            Joiner by = @as;
-            return by;
+            Joiner result = source;
+            return result;
         }
 
         [SpecialName]
-        public Joiner CopyFrom(Joiner @as)
+        public Joiner CopyFrom(Joiner source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            Joiner by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            Joiner self = this;
+            return self;
         }
     }
 
@@ -1055,18 +1055,18 @@ namespace Buffers
 
         // Methods
         [SpecialName]
-        public static Loader Self(Loader @as)
+        public static Loader Self(Loader source)
         {
-            Loader by = @as;
-            return by;
+            Loader result = source;
+            return result;
         }
 
         [SpecialName]
-        public Loader CopyFrom(Loader @as)
+        public Loader CopyFrom(Loader source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            Loader by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            Loader self = this;
+            return self;
         }
     }
 
@@ -1080,18 +1080,18 @@ namespace Buffers
 
         // Methods
         [SpecialName]
-        public static Saver Self(Saver @as)
+        public static Saver Self(Saver source)
         {
-            Saver by = @as;
-            return by;
+            Saver result = source;
+            return result;
         }
 
         [SpecialName]
-        public Saver CopyFrom(Saver @as)
+        public Saver CopyFrom(Saver source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            Saver by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            Saver self = this;
+            return self;
         }
     }
 
@@ -1165,274 +1165,274 @@ namespace Buffers
         }
 
         // Methods
-        public static void CloseWriter(object @as)
+        public static void CloseWriter(object state)
         {
-            ByteSearch.DisposeLoader((Writer) @as);
+            ByteSearch.DisposeLoader((Writer) state);
         }
 
-        public static void ClosePacker(object @as)
+        public static void ClosePacker(object state)
         {
-            ByteSearch.DisposeExtendedState((Packer) @as);
+            ByteSearch.DisposeExtendedState((Packer) state);
         }
 
         /// <summary>
         /// Slot and Saver both close through CloseContext, which is chosen by the overload matching
         /// the cast type.
         /// </summary>
-        public static void CloseSlot(object @as)
+        public static void CloseSlot(object state)
         {
-            ByteSearch.CloseContext((Slot) @as);
+            ByteSearch.CloseContext((Slot) state);
         }
 
-        public static void CloseReader(object @as)
+        public static void CloseReader(object state)
         {
-            ByteSearch.ReleaseState((FileContext) @as);
+            ByteSearch.ReleaseState((FileContext) state);
         }
 
-        public static void CloseScanner(object @as)
+        public static void CloseScanner(object state)
         {
-            ByteSearch.ReleaseCursor((Scanner) @as);
+            ByteSearch.ReleaseCursor((Scanner) state);
         }
 
-        public static void ClosePageWriter(object @as)
+        public static void ClosePageWriter(object state)
         {
-            ByteSearch.CloseRedoImage((PageWriter) @as);
+            ByteSearch.CloseRedoImage((PageWriter) state);
         }
 
-        public static void CloseTableWriter(object @as)
+        public static void CloseTableWriter(object state)
         {
-            ByteSearch.CloseGrowingImage((TableWriter) @as);
+            ByteSearch.CloseGrowingImage((TableWriter) state);
         }
 
-        public static void CloseEncryptor(object @as)
+        public static void CloseEncryptor(object state)
         {
-            ByteSearch.DisposeDiskContext((Encryptor) @as);
+            ByteSearch.DisposeDiskContext((Encryptor) state);
         }
 
-        public static void CloseDecoder(object @as)
+        public static void CloseDecoder(object state)
         {
-            ByteSearch.DisposeLayeredState((Decoder) @as);
+            ByteSearch.DisposeLayeredState((Decoder) state);
         }
 
         /// <summary>
         /// ResetDiskState is the FDI call that closes the file (CloseDiskState only clears fields).
         /// </summary>
-        public static void CloseFileHost(object @as)
+        public static void CloseFileHost(object state)
         {
-            ByteSearch.ResetDiskState((FileHost) @as);
+            ByteSearch.ResetDiskState((FileHost) state);
         }
 
-        public static void CloseIndexWriter(object @as)
+        public static void CloseIndexWriter(object state)
         {
-            ByteSearch.CloseSnapshotImage((IndexWriter) @as);
+            ByteSearch.CloseSnapshotImage((IndexWriter) state);
         }
 
-        public static void CloseSplitter(object @as)
+        public static void CloseSplitter(object state)
         {
-            ByteSearch.CloseFileStream((Splitter) @as);
+            ByteSearch.CloseFileStream((Splitter) state);
         }
 
-        public static void CloseJoiner(object @as)
+        public static void CloseJoiner(object state)
         {
-            ByteSearch.ReleaseImageStream((Joiner) @as);
+            ByteSearch.ReleaseImageStream((Joiner) state);
         }
 
-        public static void CloseArchive(object @as)
+        public static void CloseArchive(object state)
         {
-            ByteSearch.ReleaseSession((ArchiveState) @as);
+            ByteSearch.ReleaseSession((ArchiveState) state);
         }
 
-        public static void CloseLoader(object @as)
+        public static void CloseLoader(object state)
         {
-            ByteSearch.ReleaseReaderState((Loader) @as);
+            ByteSearch.ReleaseReaderState((Loader) state);
         }
 
-        public static void CloseSaver(object @as)
+        public static void CloseSaver(object state)
         {
-            ByteSearch.CloseContext((Saver) @as);
+            ByteSearch.CloseContext((Saver) state);
         }
 
         /// <summary>
         /// Fills the caller's geometry through the ref argument and returns nothing.
         /// </summary>
-        public static void GetWriterGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetWriterGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetLoaderGeometry((Writer) @as, ref by);
+            ByteSearch.GetLoaderGeometry((Writer) state, ref geometry);
         }
 
-        public static void GetPackerGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetPackerGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetGeometry((Packer) @as, ref by);
+            ByteSearch.GetGeometry((Packer) state, ref geometry);
         }
 
-        public static void GetSlotGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetSlotGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetContextGeometry((Slot) @as, ref by);
+            ByteSearch.GetContextGeometry((Slot) state, ref geometry);
         }
 
-        public static void GetReaderGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetReaderGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetHeader((FileContext) @as, ref by);
+            ByteSearch.GetHeader((FileContext) state, ref geometry);
         }
 
-        public static void GetScannerGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetScannerGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetGeometry((Scanner) @as, ref by);
+            ByteSearch.GetGeometry((Scanner) state, ref geometry);
         }
 
-        public static void GetPageWriterGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetPageWriterGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetRedoGeometry((PageWriter) @as, ref by);
+            ByteSearch.GetRedoGeometry((PageWriter) state, ref geometry);
         }
 
-        public static void GetTableWriterGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetTableWriterGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetGrowingGeometry((TableWriter) @as, ref by);
+            ByteSearch.GetGrowingGeometry((TableWriter) state, ref geometry);
         }
 
-        public static void GetEncryptorGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetEncryptorGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetImageGeometry((Encryptor) @as, ref by);
+            ByteSearch.GetImageGeometry((Encryptor) state, ref geometry);
         }
 
-        public static void GetDecoderGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetDecoderGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetLayerGeometry((Decoder) @as, ref by);
+            ByteSearch.GetLayerGeometry((Decoder) state, ref geometry);
         }
 
-        public static void GetFileHostGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetFileHostGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetDiskGeometry((FileHost) @as, ref by);
+            ByteSearch.GetDiskGeometry((FileHost) state, ref geometry);
         }
 
-        public static void GetIndexWriterGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetIndexWriterGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetSnapshotGeometry((IndexWriter) @as, ref by);
+            ByteSearch.GetSnapshotGeometry((IndexWriter) state, ref geometry);
         }
 
-        public static void GetSplitterGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetSplitterGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetFileGeometry((Splitter) @as, ref by);
+            ByteSearch.GetFileGeometry((Splitter) state, ref geometry);
         }
 
-        public static void GetJoinerGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetJoinerGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.ReadImageGeometry((Joiner) @as, ref by);
+            ByteSearch.ReadImageGeometry((Joiner) state, ref geometry);
         }
 
-        public static void GetArchiveGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetArchiveGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetGeometry((ArchiveState) @as, ref by);
+            ByteSearch.GetGeometry((ArchiveState) state, ref geometry);
         }
 
-        public static void GetLoaderGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetLoaderGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetReaderParams((Loader) @as, ref by);
+            ByteSearch.GetReaderParams((Loader) state, ref geometry);
         }
 
-        public static void GetSaverGeometry(object @as, ref DiskGeometry2 by)
+        public static void GetSaverGeometry(object state, ref DiskGeometry2 geometry)
         {
-            ByteSearch.GetGeometry((Saver) @as, ref by);
+            ByteSearch.GetGeometry((Saver) state, ref geometry);
         }
 
         /// <summary>
         /// Common read shape: state, byte offset as long, length as uint, and destination buffer.
         /// The int result is passed back as the format handler returns it.
         /// </summary>
-        public static int ReadFromWriter(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromWriter(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadBytes((Writer) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadBytes((Writer) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromPacker(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromPacker(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadRange((Packer) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadRange((Packer) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromSlot(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromSlot(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadFromContext((Slot) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadFromContext((Slot) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromReader(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromReader(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadBytes((FileContext) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadBytes((FileContext) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromScanner(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromScanner(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadSectors((Scanner) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadSectors((Scanner) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromPageWriter(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromPageWriter(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadRedoData((PageWriter) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadRedoData((PageWriter) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromTableWriter(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromTableWriter(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadGrowingData((TableWriter) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadGrowingData((TableWriter) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromEncryptor(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromEncryptor(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadImageBytes((Encryptor) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadImageBytes((Encryptor) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromDecoder(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromDecoder(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadLayerBytes((Decoder) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadLayerBytes((Decoder) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromFileHost(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromFileHost(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadDiskBlock((FileHost) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadDiskBlock((FileHost) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromIndexWriter(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromIndexWriter(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadExtent((IndexWriter) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadExtent((IndexWriter) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromSplitter(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromSplitter(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadFileSectors((Splitter) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadFileSectors((Splitter) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromJoiner(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromJoiner(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadImageBytes((Joiner) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadImageBytes((Joiner) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromArchive(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromArchive(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadExtent((ArchiveState) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadExtent((ArchiveState) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromLoader(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromLoader(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadRangeInto((Loader) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadRangeInto((Loader) state, offset, count, buffer);
+            return result;
         }
 
-        public static int ReadFromSaver(object @as, long by, uint @do, BufferPointer hn)
+        public static int ReadFromSaver(object state, long offset, uint count, BufferPointer buffer)
         {
-            int @if = ByteSearch.ReadFromContext((Saver) @as, by, @do, hn);
-            return @if;
+            int result = ByteSearch.ReadFromContext((Saver) state, offset, count, buffer);
+            return result;
         }
     }
 
@@ -1445,26 +1445,26 @@ namespace Buffers
         public int Index;
 
         // Methods
-        public ElementSpan(BytePointer[] @as)
+        public ElementSpan(BytePointer[] items)
         {
-            this.Items = @as;
+            this.Items = items;
             this.Index = 0;
         }
 
-        public ElementSpan(BytePointer[] @as, int by)
+        public ElementSpan(BytePointer[] items, int index)
         {
-            this.Items = @as;
-            this.Index = by;
+            this.Items = items;
+            this.Index = index;
         }
 
         /// <summary>
         /// As in ElementCursor, a failed allocation leaves Items null and Index 0.
         /// </summary>
-        public ElementSpan(uint @as)
+        public ElementSpan(uint count)
         {
             try
             {
-                this.Items = new BytePointer[@as];
+                this.Items = new BytePointer[count];
             }
             catch (Exception)
             {
@@ -1474,25 +1474,25 @@ namespace Buffers
         }
 
         [SpecialName]
-        public static ElementSpan Unbox(System.ValueType @as)
+        public static ElementSpan Unbox(System.ValueType boxed)
         {
-            if (object.ReferenceEquals(@as, null))
+            if (object.ReferenceEquals(boxed, null))
             {
-                ElementSpan hn2 = new ElementSpan();
-                return hn2;
+                ElementSpan empty = new ElementSpan();
+                return empty;
             }
-            ElementSpan by2 = new ElementSpan(((ElementSpan) @as).Items, ((ElementSpan) @as).Index);
-            ElementSpan hn = by2;
-            return hn;
+            ElementSpan span = new ElementSpan(((ElementSpan) boxed).Items, ((ElementSpan) boxed).Index);
+            ElementSpan result = span;
+            return result;
         }
 
         /// <summary>
         /// Always returns slot 0 and ignores Index. It throws when Items is null or empty.
         /// </summary>
         [SpecialName]
-        public static ref BytePointer FirstItem(ref ElementSpan @as)
+        public static ref BytePointer FirstItem(ref ElementSpan span)
         {
-            return ref @as.Items[0];
+            return ref span.Items[0];
         }
 
         /// <summary>
@@ -1500,61 +1500,61 @@ namespace Buffers
         /// Index must match.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)] [SpecialName]
-        public static bool IsSameSpan(System.ValueType @as, System.ValueType by)
+        public static bool IsSameSpan(System.ValueType left, System.ValueType right)
         {
-            bool @do;
-            if (object.ReferenceEquals(@as, null) && object.ReferenceEquals(by, null))
+            bool result;
+            if (object.ReferenceEquals(left, null) && object.ReferenceEquals(right, null))
             {
-                @do = true;
+                result = true;
             }
-            else if (object.ReferenceEquals(@as, null))
+            else if (object.ReferenceEquals(left, null))
             {
-                @do = object.ReferenceEquals(((ElementSpan) by).Items, null);
+                result = object.ReferenceEquals(((ElementSpan) right).Items, null);
             }
-            else if (object.ReferenceEquals(by, null))
+            else if (object.ReferenceEquals(right, null))
             {
-                @do = object.ReferenceEquals(((ElementSpan) @as).Items, null);
+                result = object.ReferenceEquals(((ElementSpan) left).Items, null);
             }
             else
             {
-                int hn;
-                if (object.ReferenceEquals(((ElementSpan) @as).Items, ((ElementSpan) by).Items) && (((ElementSpan) @as).Index == ((ElementSpan) by).Index))
+                int matches;
+                if (object.ReferenceEquals(((ElementSpan) left).Items, ((ElementSpan) right).Items) && (((ElementSpan) left).Index == ((ElementSpan) right).Index))
                 {
-                    hn = 1;
+                    matches = 1;
                 }
                 else
                 {
-                    hn = 0;
+                    matches = 0;
                 }
-                @do = hn != 0;
+                result = matches != 0;
             }
-            return @do;
+            return result;
         }
 
         [return: MarshalAs(UnmanagedType.U1)] [SpecialName]
-        public static bool IsSameSpanRef(ref ElementSpan @as, ref ElementSpan by)
+        public static bool IsSameSpanRef(ref ElementSpan left, ref ElementSpan right)
         {
-            return object.ReferenceEquals(@as.Items, by.Items) && (@as.Index == by.Index);
+            return object.ReferenceEquals(left.Items, right.Items) && (left.Index == right.Index);
         }
 
         [return: MarshalAs(UnmanagedType.U1)] [SpecialName]
-        public static bool Differs(System.ValueType @as, System.ValueType by)
+        public static bool Differs(System.ValueType left, System.ValueType right)
         {
-            return !IsSameSpan(@as, by);
+            return !IsSameSpan(left, right);
         }
 
         [return: MarshalAs(UnmanagedType.U1)] [SpecialName]
-        public static bool DiffersRef(ref ElementSpan @as, ref ElementSpan by)
+        public static bool DiffersRef(ref ElementSpan left, ref ElementSpan right)
         {
-            return !IsSameSpanRef(ref @as, ref by);
+            return !IsSameSpanRef(ref left, ref right);
         }
 
         [SpecialName]
-        public static ElementSpan Skip(ref ElementSpan @as, int by)
+        public static ElementSpan Skip(ref ElementSpan span, int count)
         {
-            ElementSpan @do = new ElementSpan(@as.Items, @as.Index + by);
-            ElementSpan hn = @do;
-            return hn;
+            ElementSpan moved = new ElementSpan(span.Items, span.Index + count);
+            ElementSpan result = moved;
+            return result;
         }
     }
 
@@ -1577,18 +1577,18 @@ namespace Buffers
 
         // Methods
         [SpecialName]
-        public static Cursor Self(Cursor @as)
+        public static Cursor Self(Cursor source)
         {
-            Cursor by = @as;
-            return by;
+            Cursor result = source;
+            return result;
         }
 
         [SpecialName]
-        public Cursor CopyFrom(Cursor @as)
+        public Cursor CopyFrom(Cursor source)
         {
-            ByteSearch.CopyFieldValues(Self(@as), this);
-            Cursor by = this;
-            return by;
+            ByteSearch.CopyFieldValues(Self(source), this);
+            Cursor self = this;
+            return self;
         }
     }
 }
