@@ -16,179 +16,179 @@ namespace Buffers {
 		// Properties
 		public BufferPointer Bytes {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 0);
-				return @as;
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 0);
+				return pointer;
 			}
 		}
 		
 		public byte Byte11 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 11);
-				byte num = BufferPointer.ToReader(ref @as).ReadByte();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 11);
+				byte num = BufferPointer.ToReader(ref pointer).ReadByte();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 11);
-				BufferPointer.ToReader(ref @as).WriteByte(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 11);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 				return;
 			}
 		}
 		
 		public byte Byte12 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 12);
-				byte num = BufferPointer.ToReader(ref @as).ReadByte();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 12);
+				byte num = BufferPointer.ToReader(ref pointer).ReadByte();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 12);
-				BufferPointer.ToReader(ref @as).WriteByte(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 12);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 				return;
 			}
 		}
 		
 		public byte Byte13 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 13);
-				byte num = BufferPointer.ToReader(ref @as).ReadByte();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 13);
+				byte num = BufferPointer.ToReader(ref pointer).ReadByte();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 13);
-				BufferPointer.ToReader(ref @as).WriteByte(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 13);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 				return;
 			}
 		}
 		
 		public ushort Word14 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 14);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).Read();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 14);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ushort num = ShortCursor.ToReader(ref cursor).Read();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 14);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).Write(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 14);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ShortCursor.ToReader(ref cursor).Write(value);
 				return;
 			}
 		}
 		
 		public ushort Word16 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 16);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).Read();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 16);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ushort num = ShortCursor.ToReader(ref cursor).Read();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 16);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).Write(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 16);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ShortCursor.ToReader(ref cursor).Write(value);
 				return;
 			}
 		}
 		
 		public ushort Word18 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 18);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).Read();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 18);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ushort num = ShortCursor.ToReader(ref cursor).Read();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 18);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).Write(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 18);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ShortCursor.ToReader(ref cursor).Write(value);
 				return;
 			}
 		}
 		
 		public ushort Word20 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 20);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).Read();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 20);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ushort num = ShortCursor.ToReader(ref cursor).Read();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 20);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).Write(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 20);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ShortCursor.ToReader(ref cursor).Write(value);
 				return;
 			}
 		}
 		
 		public ushort Word22 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 22);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).Read();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 22);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ushort num = ShortCursor.ToReader(ref cursor).Read();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 22);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).Write(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 22);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ShortCursor.ToReader(ref cursor).Write(value);
 				return;
 			}
 		}
 		
 		public ushort Word24 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 24);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).Read();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 24);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ushort num = ShortCursor.ToReader(ref cursor).Read();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 24);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).Write(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 24);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ShortCursor.ToReader(ref cursor).Write(value);
 				return;
 			}
 		}
 		
 		public ushort Word26 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 26);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).Read();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 26);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ushort num = ShortCursor.ToReader(ref cursor).Read();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 26);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).Write(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 26);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ShortCursor.ToReader(ref cursor).Write(value);
 				return;
 			}
 		}
 		
 		public uint DWord28 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 28);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 28);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				uint num = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 28);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 28);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 				return;
 			}
 		}
 		
 		// Methods
-		public BootSector(BootSector @as) {
-			ref BufferPointer by = ref this.Data;
-			by = @as.Data;
+		public BootSector(BootSector source) {
+			ref BufferPointer target = ref this.Data;
+			target = source.Data;
 			return;
 		}
 		
-		public BootSector(BufferPointer @as) {
-			this.Data = @as;
+		public BootSector(BufferPointer buffer) {
+			this.Data = buffer;
 			return;
 		}
 		
@@ -196,35 +196,35 @@ namespace Buffers {
 		/// Allocates a private zero-filled buffer of RecordSize bytes.
 		/// </summary>
 		public BootSector() {
-			BufferPointer @as = new BufferPointer(new ByteArrayMemory(new byte[BootSector.RecordSize()]) as MemoryStore, 0);
-			this.Data = @as;
+			BufferPointer buffer = new BufferPointer(new ByteArrayMemory(new byte[BootSector.RecordSize()]) as MemoryStore, 0);
+			this.Data = buffer;
 			return;
 		}
 		
 		[SpecialName]
-		public static BootSector Identity(BootSector @as) {
-			BootSector by = @as;
-			return by;
+		public static BootSector Identity(BootSector bootSector) {
+			BootSector result = bootSector;
+			return result;
 		}
 		
 		[SpecialName]
-		public static BytePointer GetBytes(BootSector @as) {
-			BytePointer by = BufferPointer.ToBytePointer(ref @as.Data);
-			return by;
+		public static BytePointer GetBytes(BootSector bootSector) {
+			BytePointer result = BufferPointer.ToBytePointer(ref bootSector.Data);
+			return result;
 		}
 		
 		[SpecialName]
-		public static BufferPointer GetBuffer(BootSector @as) {
-			BufferPointer by = @as.Data;
-			return by;
+		public static BufferPointer GetBuffer(BootSector bootSector) {
+			BufferPointer result = bootSector.Data;
+			return result;
 		}
 		
 		[SpecialName]
-		public BootSector CopyFrom(BootSector @as) {
-			BytePointer by = BufferPointer.ToBytePointer(ref @as.Data);
-			BufferPointer.CopyFromBytes(ref by, ref this.Data, (int)BootSector.RecordSize());
-			BootSector @do = this;
-			return @do;
+		public BootSector CopyFrom(BootSector source) {
+			BytePointer sourceBytes = BufferPointer.ToBytePointer(ref source.Data);
+			BufferPointer.CopyFromBytes(ref sourceBytes, ref this.Data, (int)BootSector.RecordSize());
+			BootSector result = this;
+			return result;
 		}
 		
 		/// <summary>
@@ -232,8 +232,8 @@ namespace Buffers {
 		/// still reach the end of DWord28.
 		/// </summary>
 		public static uint RecordSize() {
-			uint @as = 32;
-			return @as;
+			uint size = 32;
+			return size;
 		}
 	}
 
@@ -243,61 +243,61 @@ namespace Buffers {
 		public DirectoryEntry Records;
 		
 		// Methods
-		public DirectoryEntryList(BytePointer @as) {
-			BufferPointer by = BufferPointer.FromBytePointer(ref @as);
-			this.Records = new DirectoryEntry(by);
+		public DirectoryEntryList(BytePointer bytes) {
+			BufferPointer buffer = BufferPointer.FromBytePointer(ref bytes);
+			this.Records = new DirectoryEntry(buffer);
 			return;
 		}
 		
-		public DirectoryEntryList(BufferPointer @as) {
-			this.Records = new DirectoryEntry(@as);
+		public DirectoryEntryList(BufferPointer buffer) {
+			this.Records = new DirectoryEntry(buffer);
 			return;
 		}
 		
-		public DirectoryEntryList(DirectoryEntry @as) {
-			this.Records = @as;
+		public DirectoryEntryList(DirectoryEntry entry) {
+			this.Records = entry;
 			return;
 		}
 		
 		[SpecialName]
-		public static DirectoryEntryList From(DirectoryEntryBuffer @as) {
-			DirectoryEntryList by = new DirectoryEntryList(@as.GetEntry());
-			DirectoryEntryList @do = by;
-			return @do;
+		public static DirectoryEntryList From(DirectoryEntryBuffer entryBuffer) {
+			DirectoryEntryList list = new DirectoryEntryList(entryBuffer.GetEntry());
+			DirectoryEntryList result = list;
+			return result;
 		}
 		
 		[SpecialName]
-		public static DirectoryEntryList From(DirectoryEntry @as) {
-			DirectoryEntryList by = new DirectoryEntryList(@as);
-			DirectoryEntryList @do = by;
-			return @do;
+		public static DirectoryEntryList From(DirectoryEntry entry) {
+			DirectoryEntryList list = new DirectoryEntryList(entry);
+			DirectoryEntryList result = list;
+			return result;
 		}
 		
 		[SpecialName]
-		public static DirectoryEntryList From(BytePointer @as) {
-			BufferPointer by = BufferPointer.FromBytePointer(ref @as);
-			DirectoryEntryList @do = new DirectoryEntryList(by);
-			DirectoryEntryList hn = @do;
-			return hn;
+		public static DirectoryEntryList From(BytePointer bytes) {
+			BufferPointer buffer = BufferPointer.FromBytePointer(ref bytes);
+			DirectoryEntryList list = new DirectoryEntryList(buffer);
+			DirectoryEntryList result = list;
+			return result;
 		}
 		
 		[SpecialName]
-		public static DirectoryEntryList From(BufferPointer @as) {
-			DirectoryEntryBuffer by = new DirectoryEntryBuffer(@as);
-			DirectoryEntryList @do = DirectoryEntryList.From(by);
-			return @do;
+		public static DirectoryEntryList From(BufferPointer buffer) {
+			DirectoryEntryBuffer entryBuffer = new DirectoryEntryBuffer(buffer);
+			DirectoryEntryList result = DirectoryEntryList.From(entryBuffer);
+			return result;
 		}
 		
 		[SpecialName]
-		public static BytePointer ToBytes(DirectoryEntryList @as) {
-			BytePointer by = DirectoryEntry.ToBytes(@as.Records);
-			return by;
+		public static BytePointer ToBytes(DirectoryEntryList list) {
+			BytePointer result = DirectoryEntry.ToBytes(list.Records);
+			return result;
 		}
 		
 		[SpecialName]
 		public DirectoryEntry GetRecords() {
-			DirectoryEntry @as = this.Records;
-			return @as;
+			DirectoryEntry result = this.Records;
+			return result;
 		}
 		
 		/// <summary>
@@ -305,33 +305,33 @@ namespace Buffers {
 		/// buffer position; a missing entry stands for a null pointer.
 		/// </summary>
 		[SpecialName]
-		public static bool IsEqual(DirectoryEntryList @as, DirectoryEntryList by) {
-			BufferPointer left = (@as.Records == null) ? BufferPointer.FromValue(null) : DirectoryEntry.ToBuffer(@as.Records);
-			BufferPointer right = (by.Records == null) ? BufferPointer.FromValue(null) : DirectoryEntry.ToBuffer(by.Records);
-			if (@as.Records == null && by.Records == null) {
+		public static bool IsEqual(DirectoryEntryList leftList, DirectoryEntryList rightList) {
+			BufferPointer left = (leftList.Records == null) ? BufferPointer.FromValue(null) : DirectoryEntry.ToBuffer(leftList.Records);
+			BufferPointer right = (rightList.Records == null) ? BufferPointer.FromValue(null) : DirectoryEntry.ToBuffer(rightList.Records);
+			if (leftList.Records == null && rightList.Records == null) {
 				return true;
 			}
 			return BufferPointer.AreEqual(ref left, ref right);
 		}
 		
 		[SpecialName]
-		public static bool IsNotEqual(DirectoryEntryList @as, DirectoryEntryList by) {
-			int hn;
+		public static bool IsNotEqual(DirectoryEntryList left, DirectoryEntryList right) {
+			int notEqual;
 
-			if (!DirectoryEntryList.IsEqual(@as, by)) {
-				hn = 1;
+			if (!DirectoryEntryList.IsEqual(left, right)) {
+				notEqual = 1;
 			} else {
-				hn = (0);
+				notEqual = (0);
 			}
 
-			bool @do = hn != (0);
-			return @do;
+			bool result = notEqual != (0);
+			return result;
 		}
 		
 		[SpecialName]
-		public static DirectoryEntry RecordsOf(DirectoryEntryList @as) {
-			DirectoryEntry by = @as.Records;
-			return by;
+		public static DirectoryEntry RecordsOf(DirectoryEntryList list) {
+			DirectoryEntry result = list.Records;
+			return result;
 		}
 		
 		/// <summary>
@@ -339,11 +339,11 @@ namespace Buffers {
 		/// not checked here, and negative values reach memory before the base.
 		/// </summary>
 		[IndexerName("Entry")]
-		public DirectoryEntry this[int @as] {
+		public DirectoryEntry this[int index] {
 	 		get {
-				DirectoryEntry by = new DirectoryEntry(BufferPointer.Add(ref this.Records.Data, (int)DirectoryEntry.RecordSize() * @as));
-				DirectoryEntry @do = (DirectoryEntry)ByteSearch.PassThrough(by);
-				return @do;
+				DirectoryEntry entry = new DirectoryEntry(BufferPointer.Add(ref this.Records.Data, (int)DirectoryEntry.RecordSize() * index));
+				DirectoryEntry result = (DirectoryEntry)ByteSearch.PassThrough(entry);
+				return result;
 			}
 		}
 	}
@@ -354,108 +354,108 @@ namespace Buffers {
 		private DirectoryEntry entries;
 		
 		// Methods
-		public DirectoryEntryBuffer(BufferPointer @as) {
-			this.entries = new DirectoryEntry(@as);
+		public DirectoryEntryBuffer(BufferPointer buffer) {
+			this.entries = new DirectoryEntry(buffer);
 			return;
 		}
 		
-		public DirectoryEntryBuffer(DirectoryEntry @as) {
-			this.entries = @as;
+		public DirectoryEntryBuffer(DirectoryEntry entry) {
+			this.entries = entry;
 			return;
 		}
 		
 		[SpecialName]
-		public static DirectoryEntryBuffer From(DirectoryEntry @as) {
-			DirectoryEntryBuffer by = new DirectoryEntryBuffer(@as);
-			DirectoryEntryBuffer @do = by;
-			return @do;
+		public static DirectoryEntryBuffer From(DirectoryEntry entry) {
+			DirectoryEntryBuffer entryBuffer = new DirectoryEntryBuffer(entry);
+			DirectoryEntryBuffer result = entryBuffer;
+			return result;
 		}
 		
 		[SpecialName]
-		public static DirectoryEntryBuffer From(BufferPointer @as) {
-			DirectoryEntryBuffer by = new DirectoryEntryBuffer(@as);
-			DirectoryEntryBuffer @do = by;
-			return @do;
+		public static DirectoryEntryBuffer From(BufferPointer buffer) {
+			DirectoryEntryBuffer entryBuffer = new DirectoryEntryBuffer(buffer);
+			DirectoryEntryBuffer result = entryBuffer;
+			return result;
 		}
 		
 		[SpecialName]
-		public static BufferPointer ToBuffer(DirectoryEntryBuffer @as) {
-			BufferPointer by = DirectoryEntry.ToBuffer(@as.entries);
-			return by;
+		public static BufferPointer ToBuffer(DirectoryEntryBuffer entryBuffer) {
+			BufferPointer result = DirectoryEntry.ToBuffer(entryBuffer.entries);
+			return result;
 		}
 		
 		[SpecialName]
 		public DirectoryEntry GetEntries() {
-			DirectoryEntry @as = this.entries;
-			return @as;
+			DirectoryEntry result = this.entries;
+			return result;
 		}
 		
 		[SpecialName]
 		public DirectoryEntry GetEntry() {
-			DirectoryEntry @as = this.entries;
-			return @as;
+			DirectoryEntry result = this.entries;
+			return result;
 		}
 		
 		[SpecialName]
-		public static bool IsEqual(DirectoryEntryBuffer @as, DirectoryEntryBuffer by) {
-			bool @do;
+		public static bool IsEqual(DirectoryEntryBuffer left, DirectoryEntryBuffer right) {
+			bool result;
 
 			// A null entries field is compared as the pointer made from a null value. An empty
 			// buffer therefore equals one wrapping such a pointer, not just another empty buffer.
-			if (@as.entries == null && by.entries == null) {
-				@do = true;
-			} else if (@as.entries == null) {
-				BufferPointer hn = DirectoryEntryBuffer.ToBuffer(by);
-				BufferPointer @if = BufferPointer.FromValue((ValueType)null);
-				@do = BufferPointer.AreEqual(ref @if, ref hn);
-			} else if (by.entries == null) {
-				BufferPointer @in = BufferPointer.FromValue((ValueType)null);
-				BufferPointer @is = DirectoryEntryBuffer.ToBuffer(@as);
-				@do = BufferPointer.AreEqual(ref @is, ref @in);
+			if (left.entries == null && right.entries == null) {
+				result = true;
+			} else if (left.entries == null) {
+				BufferPointer rightBuffer = DirectoryEntryBuffer.ToBuffer(right);
+				BufferPointer nullBuffer = BufferPointer.FromValue((ValueType)null);
+				result = BufferPointer.AreEqual(ref nullBuffer, ref rightBuffer);
+			} else if (right.entries == null) {
+				BufferPointer nullBuffer = BufferPointer.FromValue((ValueType)null);
+				BufferPointer leftBuffer = DirectoryEntryBuffer.ToBuffer(left);
+				result = BufferPointer.AreEqual(ref leftBuffer, ref nullBuffer);
 			} else {
-				BufferPointer on = DirectoryEntryBuffer.ToBuffer(by);
-				BufferPointer @or = DirectoryEntryBuffer.ToBuffer(@as);
-				@do = BufferPointer.AreEqual(ref @or, ref on);
+				BufferPointer rightBuffer = DirectoryEntryBuffer.ToBuffer(right);
+				BufferPointer leftBuffer = DirectoryEntryBuffer.ToBuffer(left);
+				result = BufferPointer.AreEqual(ref leftBuffer, ref rightBuffer);
 			}
 
-			return @do;
+			return result;
 		}
 		
 		[SpecialName]
-		public static bool IsNotEqual(DirectoryEntryBuffer @as, DirectoryEntryBuffer by) {
-			int hn;
+		public static bool IsNotEqual(DirectoryEntryBuffer left, DirectoryEntryBuffer right) {
+			int notEqual;
 
-			if (!DirectoryEntryBuffer.IsEqual(@as, by)) {
-				hn = 1;
+			if (!DirectoryEntryBuffer.IsEqual(left, right)) {
+				notEqual = 1;
 			} else {
-				hn = (0);
+				notEqual = (0);
 			}
 
-			bool @do = hn != (0);
-			return @do;
+			bool result = notEqual != (0);
+			return result;
 		}
 		
 		[SpecialName]
-		public static DirectoryEntry EntriesOf(DirectoryEntryBuffer @as) {
-			DirectoryEntry by = @as.entries;
-			return by;
+		public static DirectoryEntry EntriesOf(DirectoryEntryBuffer entryBuffer) {
+			DirectoryEntry result = entryBuffer.entries;
+			return result;
 		}
 		
 		[IndexerName("Entry")]
-		public DirectoryEntry this[int @as] {
+		public DirectoryEntry this[int index] {
 	 		get {
 				// Returns a view into the same buffer rather than a copy, so writes through the
 				// returned entry change the underlying directory bytes.
-				DirectoryEntry by = new DirectoryEntry(BufferPointer.Add(ref this.entries.Data, (int)DirectoryEntry.RecordSize() * @as));
-				DirectoryEntry @do = (DirectoryEntry)ByteSearch.PassThrough(by);
-				return @do;
+				DirectoryEntry entry = new DirectoryEntry(BufferPointer.Add(ref this.entries.Data, (int)DirectoryEntry.RecordSize() * index));
+				DirectoryEntry result = (DirectoryEntry)ByteSearch.PassThrough(entry);
+				return result;
 			}
 			// Copies exactly 32 bytes from the given entry into slot i. Afterwards the slot and
 			// value stay separate buffers.
 			set {
-				BufferPointer by = BufferPointer.Add(ref this.entries.Data, (int)DirectoryEntry.RecordSize() * @as);
-				BytePointer @do = BufferPointer.ToBytePointer(ref value.Data);
-				BufferPointer.CopyFromBytes(ref @do, ref by, (int)DirectoryEntry.RecordSize());
+				BufferPointer slot = BufferPointer.Add(ref this.entries.Data, (int)DirectoryEntry.RecordSize() * index);
+				BytePointer sourceBytes = BufferPointer.ToBytePointer(ref value.Data);
+				BufferPointer.CopyFromBytes(ref sourceBytes, ref slot, (int)DirectoryEntry.RecordSize());
 				return;
 			}
 		}
@@ -473,13 +473,13 @@ namespace Buffers {
 		// Properties
 		public byte Byte0 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 0);
-				byte num = BufferPointer.ToReader(ref @as).ReadByte();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 0);
+				byte num = BufferPointer.ToReader(ref pointer).ReadByte();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 0);
-				BufferPointer.ToReader(ref @as).WriteByte(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 0);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 				return;
 			}
 		}
@@ -490,91 +490,91 @@ namespace Buffers {
 		/// </summary>
 		public ShortCursor View1 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 1);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				return by;
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 1);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				return cursor;
 			}
 		}
 		
 		public byte Byte11 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 11);
-				byte num = BufferPointer.ToReader(ref @as).ReadByte();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 11);
+				byte num = BufferPointer.ToReader(ref pointer).ReadByte();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 11);
-				BufferPointer.ToReader(ref @as).WriteByte(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 11);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 				return;
 			}
 		}
 		
 		public byte Byte12 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 12);
-				byte num = BufferPointer.ToReader(ref @as).ReadByte();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 12);
+				byte num = BufferPointer.ToReader(ref pointer).ReadByte();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 12);
-				BufferPointer.ToReader(ref @as).WriteByte(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 12);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 				return;
 			}
 		}
 		
 		public byte Byte13 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 13);
-				byte num = BufferPointer.ToReader(ref @as).ReadByte();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 13);
+				byte num = BufferPointer.ToReader(ref pointer).ReadByte();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 13);
-				BufferPointer.ToReader(ref @as).WriteByte(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 13);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 				return;
 			}
 		}
 		
 		public ShortCursor View14 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 14);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				return by;
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 14);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				return cursor;
 			}
 		}
 		
 		public ushort Word26 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 26);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).Read();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 26);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ushort num = ShortCursor.ToReader(ref cursor).Read();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 26);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).Write(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 26);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ShortCursor.ToReader(ref cursor).Write(value);
 				return;
 			}
 		}
 		
 		public ShortCursor View28 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 28);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				return by;
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 28);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				return cursor;
 			}
 		}
 		
 		// Methods
-		public DirectoryEntry(DirectoryEntry @as) {
-			ref BufferPointer by = ref this.Data;
-			by = @as.Data;
+		public DirectoryEntry(DirectoryEntry source) {
+			ref BufferPointer target = ref this.Data;
+			target = source.Data;
 			return;
 		}
 		
-		public DirectoryEntry(BufferPointer @as) {
-			this.Data = @as;
+		public DirectoryEntry(BufferPointer buffer) {
+			this.Data = buffer;
 			return;
 		}
 		
@@ -583,8 +583,8 @@ namespace Buffers {
 		/// alone.
 		/// </summary>
 		public DirectoryEntry() {
-			BufferPointer @as = new BufferPointer(new ByteArrayMemory(new byte[DirectoryEntry.RecordSize()]) as MemoryStore, 0);
-			this.Data = @as;
+			BufferPointer buffer = new BufferPointer(new ByteArrayMemory(new byte[DirectoryEntry.RecordSize()]) as MemoryStore, 0);
+			this.Data = buffer;
 			return;
 		}
 		
@@ -592,21 +592,21 @@ namespace Buffers {
 		/// Returns the same reference. No bytes are duplicated. Use CopyFrom to copy bytes.
 		/// </summary>
 		[SpecialName]
-		public static DirectoryEntry Clone(DirectoryEntry @as) {
-			DirectoryEntry by = @as;
-			return by;
+		public static DirectoryEntry Clone(DirectoryEntry entry) {
+			DirectoryEntry result = entry;
+			return result;
 		}
 		
 		[SpecialName]
-		public static BytePointer ToBytes(DirectoryEntry @as) {
-			BytePointer by = BufferPointer.ToBytePointer(ref @as.Data);
-			return by;
+		public static BytePointer ToBytes(DirectoryEntry entry) {
+			BytePointer result = BufferPointer.ToBytePointer(ref entry.Data);
+			return result;
 		}
 		
 		[SpecialName]
-		public static BufferPointer ToBuffer(DirectoryEntry @as) {
-			BufferPointer by = @as.Data;
-			return by;
+		public static BufferPointer ToBuffer(DirectoryEntry entry) {
+			BufferPointer result = entry.Data;
+			return result;
 		}
 		
 		/// <summary>
@@ -614,16 +614,16 @@ namespace Buffers {
 		/// this. The source buffer must hold at least 32 bytes.
 		/// </summary>
 		[SpecialName]
-		public DirectoryEntry CopyFrom(DirectoryEntry @as) {
-			BytePointer by = BufferPointer.ToBytePointer(ref @as.Data);
-			BufferPointer.CopyFromBytes(ref by, ref this.Data, (int)DirectoryEntry.RecordSize());
-			DirectoryEntry @do = this;
-			return @do;
+		public DirectoryEntry CopyFrom(DirectoryEntry source) {
+			BytePointer sourceBytes = BufferPointer.ToBytePointer(ref source.Data);
+			BufferPointer.CopyFromBytes(ref sourceBytes, ref this.Data, (int)DirectoryEntry.RecordSize());
+			DirectoryEntry result = this;
+			return result;
 		}
 		
 		public static uint RecordSize() {
-			uint @as = 32;
-			return @as;
+			uint size = 32;
+			return size;
 		}
 	}
 
@@ -641,16 +641,16 @@ namespace Buffers {
 		
 		// Methods
 		[SpecialName]
-		public static VolumeContext Identity(VolumeContext @as) {
-			VolumeContext by = @as;
-			return by;
+		public static VolumeContext Identity(VolumeContext context) {
+			VolumeContext result = context;
+			return result;
 		}
 		
 		[SpecialName]
-		public VolumeContext Attach(VolumeContext @as) {
-			ByteSearch.CopyFieldValues(VolumeContext.Identity(@as), this);
-			VolumeContext by = this;
-			return by;
+		public VolumeContext Attach(VolumeContext source) {
+			ByteSearch.CopyFieldValues(VolumeContext.Identity(source), this);
+			VolumeContext result = this;
+			return result;
 		}
 	}
 
@@ -677,21 +677,21 @@ namespace Buffers {
 		// Properties
 		public BufferPointer LazyData {
 	 		get {
-				BufferPointer @as;
+				BufferPointer buffer;
 
 				// The 512-byte buffer (a long name holds up to 255 UTF-16 chars) is created on first
 				// read only when Payload compares equal to a null pointer. Later reads return that
 				// same buffer until Payload is replaced.
 				if (BufferPointer.AreEqual((ValueType)this.Payload, null)) {
-					@as = new BufferPointer(512);
+					buffer = new BufferPointer(512);
 					// This stores into the struct the getter runs on. Reading LazyData from a copy
 					// or from a readonly field leaves the original Payload unset, so the next read
 					// there allocates again.
-					this.Payload = @as;
+					this.Payload = buffer;
 				}
 
-				BufferPointer by = this.Payload;
-				return by;
+				BufferPointer payload = this.Payload;
+				return payload;
 			}
 		}
 	}
@@ -707,15 +707,15 @@ namespace Buffers {
 		public int Offset;
 		
 		// Methods
-		public CacheBlockSpan(CacheBlock[] @as) {
-			this.Blocks = @as;
+		public CacheBlockSpan(CacheBlock[] blocks) {
+			this.Blocks = blocks;
 			this.Offset = (0);
 			return;
 		}
 		
-		public CacheBlockSpan(CacheBlock[] @as, int by) {
-			this.Blocks = @as;
-			this.Offset = by;
+		public CacheBlockSpan(CacheBlock[] blocks, int offset) {
+			this.Blocks = blocks;
+			this.Offset = offset;
 			return;
 		}
 
@@ -723,9 +723,9 @@ namespace Buffers {
 		/// If allocation throws, for example on a huge count, Blocks is left null instead of the
 		/// exception propagating. Callers must check Blocks before indexing.
 		/// </summary>
-		public CacheBlockSpan(uint @as) {
+		public CacheBlockSpan(uint count) {
 			try {
-				this.Blocks = new CacheBlock[@as];
+				this.Blocks = new CacheBlock[count];
 			} catch (Exception) {
 				this.Blocks = null;
 			}
@@ -734,106 +734,106 @@ namespace Buffers {
 		}
 		
 		[SpecialName]
-		public static CacheBlockSpan FromValue(ValueType @as) {
-			CacheBlockSpan by, @do;
+		public static CacheBlockSpan FromValue(ValueType value) {
+			CacheBlockSpan empty, result;
 
 			// A null boxed value maps to the default span, which has null Blocks and Offset 0.
 			// This matches what AreEqual treats as equal to null.
-			if (object.ReferenceEquals((object)@as, (object)null)) {
-				by = new CacheBlockSpan();
-				@do = by;
-				return @do;
+			if (object.ReferenceEquals((object)value, (object)null)) {
+				empty = new CacheBlockSpan();
+				result = empty;
+				return result;
 			} else {
-				CacheBlockSpan hn = new CacheBlockSpan(((CacheBlockSpan)@as).Blocks, ((CacheBlockSpan)@as).Offset);
-				@do = hn;
+				CacheBlockSpan span = new CacheBlockSpan(((CacheBlockSpan)value).Blocks, ((CacheBlockSpan)value).Offset);
+				result = span;
 			}
 
-			return @do;
+			return result;
 		}
 		
 		[SpecialName]
-		public static ref CacheBlock First(ref CacheBlockSpan @as) {
+		public static ref CacheBlock First(ref CacheBlockSpan span) {
 			// This indexes element 0 of the whole array and does not apply Offset.
-			return ref @as.Blocks[0];
+			return ref span.Blocks[0];
 		}
 		
 		[SpecialName]
-		public static bool AreEqual(ValueType @as, ValueType by) {
-			bool @do;
+		public static bool AreEqual(ValueType left, ValueType right) {
+			bool result;
 
 			// Null and a span whose Blocks is null compare equal in either argument order. Two
 			// nulls are also equal.
-			if (object.ReferenceEquals((object)@as, (object)null) && object.ReferenceEquals((object)by, (object)null)) {
-				@do = true;
-			} else if (object.ReferenceEquals((object)by, (object)null)) {
-				@do = object.ReferenceEquals((object)((CacheBlockSpan)@as).Blocks, null);
-			} else if (object.ReferenceEquals((object)@as, (object)null)) {
-				@do = object.ReferenceEquals((object)((CacheBlockSpan)by).Blocks, null);
+			if (object.ReferenceEquals((object)left, (object)null) && object.ReferenceEquals((object)right, (object)null)) {
+				result = true;
+			} else if (object.ReferenceEquals((object)right, (object)null)) {
+				result = object.ReferenceEquals((object)((CacheBlockSpan)left).Blocks, null);
+			} else if (object.ReferenceEquals((object)left, (object)null)) {
+				result = object.ReferenceEquals((object)((CacheBlockSpan)right).Blocks, null);
 			} else {
-				int hn;
+				int equal;
 
-				if (object.ReferenceEquals((object)((CacheBlockSpan)@as).Blocks, (object)((CacheBlockSpan)by).Blocks) && ((CacheBlockSpan)@as).Offset == ((CacheBlockSpan)by).Offset) {
-					hn = 1;
+				if (object.ReferenceEquals((object)((CacheBlockSpan)left).Blocks, (object)((CacheBlockSpan)right).Blocks) && ((CacheBlockSpan)left).Offset == ((CacheBlockSpan)right).Offset) {
+					equal = 1;
 				} else {
-					hn = (0);
+					equal = (0);
 				}
 
-				@do = hn != (0);
+				result = equal != (0);
 			}
 
-			return @do;
+			return result;
 		}
 		
 		[SpecialName]
-		public static bool AreEqual(ref CacheBlockSpan @as, ref CacheBlockSpan by) {
-			int @do;
+		public static bool AreEqual(ref CacheBlockSpan left, ref CacheBlockSpan right) {
+			int equal;
 
-			if (object.ReferenceEquals((object)@as.Blocks, (object)by.Blocks) && @as.Offset == by.Offset) {
-				@do = 1;
+			if (object.ReferenceEquals((object)left.Blocks, (object)right.Blocks) && left.Offset == right.Offset) {
+				equal = 1;
 			} else {
-				@do = (0);
+				equal = (0);
 			}
 
-			bool hn = @do != (0);
-			return hn;
+			bool result = equal != (0);
+			return result;
 		}
 		
 		[SpecialName]
-		public static bool AreNotEqual(ValueType @as, ValueType by) {
-			int hn;
+		public static bool AreNotEqual(ValueType left, ValueType right) {
+			int notEqual;
 
-			if (!CacheBlockSpan.AreEqual(@as, by)) {
-				hn = 1;
+			if (!CacheBlockSpan.AreEqual(left, right)) {
+				notEqual = 1;
 			} else {
-				hn = (0);
+				notEqual = (0);
 			}
 
-			bool @do = hn != (0);
-			return @do;
+			bool result = notEqual != (0);
+			return result;
 		}
 		
 		[SpecialName]
-		public static bool AreNotEqual(ref CacheBlockSpan @as, ref CacheBlockSpan by) {
-			int hn;
+		public static bool AreNotEqual(ref CacheBlockSpan left, ref CacheBlockSpan right) {
+			int notEqual;
 
-			if (!CacheBlockSpan.AreEqual(ref @as, ref by)) {
-				hn = 1;
+			if (!CacheBlockSpan.AreEqual(ref left, ref right)) {
+				notEqual = 1;
 			} else {
-				hn = (0);
+				notEqual = (0);
 			}
 
-			bool @do = hn != (0);
-			return @do;
+			bool result = notEqual != (0);
+			return result;
 		}
 		
 		[SpecialName]
-		public static CacheBlockSpan Slice(ref CacheBlockSpan @as, int by) {
+		public static CacheBlockSpan Slice(ref CacheBlockSpan span, int offset) {
 			// No copy is made. The new span shares Blocks and only moves Offset, so offset 3
 			// sliced by 2 gives offset 5 on the same array. Nothing here checks that against the
 			// array length.
-			CacheBlockSpan @do = new CacheBlockSpan(@as.Blocks, @as.Offset + by);
-			CacheBlockSpan hn = @do;
-			return hn;
+			CacheBlockSpan slice = new CacheBlockSpan(span.Blocks, span.Offset + offset);
+			CacheBlockSpan result = slice;
+			return result;
 		}
 	}
 
@@ -847,16 +847,16 @@ namespace Buffers {
 		
 		// Methods
 		[SpecialName]
-		public static FileNode Identity(FileNode @as) {
-			FileNode by = @as;
-			return by;
+		public static FileNode Identity(FileNode node) {
+			FileNode result = node;
+			return result;
 		}
 		
 		[SpecialName]
-		public FileNode Attach(FileNode @as) {
-			ByteSearch.CopyFieldValues(FileNode.Identity(@as), this);
-			FileNode by = this;
-			return by;
+		public FileNode Attach(FileNode source) {
+			ByteSearch.CopyFieldValues(FileNode.Identity(source), this);
+			FileNode result = this;
+			return result;
 		}
 	}
 
@@ -879,16 +879,16 @@ namespace Buffers {
 		
 		// Methods
 		[SpecialName]
-		public static SectorInfo Identity(SectorInfo @as) {
-			SectorInfo by = @as;
-			return by;
+		public static SectorInfo Identity(SectorInfo info) {
+			SectorInfo result = info;
+			return result;
 		}
 		
 		[SpecialName]
-		public SectorInfo CopyFrom(SectorInfo @as) {
-			ByteSearch.CopyFieldValues(SectorInfo.Identity(@as), this);
-			SectorInfo by = this;
-			return by;
+		public SectorInfo CopyFrom(SectorInfo source) {
+			ByteSearch.CopyFieldValues(SectorInfo.Identity(source), this);
+			SectorInfo result = this;
+			return result;
 		}
 	}
 
@@ -903,9 +903,9 @@ namespace Buffers {
 		
 		// Methods
 		[SpecialName]
-		public static DiskGeometry Identity(DiskGeometry @as) {
-			DiskGeometry by = @as;
-			return by;
+		public static DiskGeometry Identity(DiskGeometry geometry) {
+			DiskGeometry result = geometry;
+			return result;
 		}
 	}
 
@@ -917,9 +917,9 @@ namespace Buffers {
 		
 		// Methods
 		[SpecialName]
-		public static ControllerState Identity(ControllerState @as) {
-			ControllerState by = @as;
-			return by;
+		public static ControllerState Identity(ControllerState state) {
+			ControllerState result = state;
+			return result;
 		}
 		/// <summary>
 		/// One table instance per controller, created with the object and never replaced.
@@ -935,67 +935,67 @@ namespace Buffers {
 	internal struct IoDispatch {
 		
 		// Methods
-		public static void ReleasePartition(object @as) {
-			ByteSearch.ReleaseVolumeState((PartitionInfo)@as);
+		public static void ReleasePartition(object state) {
+			ByteSearch.ReleaseVolumeState((PartitionInfo)state);
 		}
 		
-		public static void ReleaseVolume(object @as) {
-			ByteSearch.ReleaseBitmapState((Meta)@as);
+		public static void ReleaseVolume(object state) {
+			ByteSearch.ReleaseBitmapState((Meta)state);
 		}
 		
-		public static void ReleaseSession(object @as) {
-			ByteSearch.ReleaseChainHandle((TagInfo)@as);
+		public static void ReleaseSession(object state) {
+			ByteSearch.ReleaseChainHandle((TagInfo)state);
 		}
 		
-		public static void ReleaseFile(object @as) {
-			ByteSearch.ReleaseChainState((SectorInfo)@as);
+		public static void ReleaseFile(object state) {
+			ByteSearch.ReleaseChainState((SectorInfo)state);
 		}
 		
-		public static void ReleaseNode(object @as) {
-			ByteSearch.ReleaseChainState((Descriptor)@as);
+		public static void ReleaseNode(object state) {
+			ByteSearch.ReleaseChainState((Descriptor)state);
 		}
 		
-		public static void ReleaseGeometry(object @as) {
-			ByteSearch.FinishSession((DiskGeometry)@as);
+		public static void ReleaseGeometry(object state) {
+			ByteSearch.FinishSession((DiskGeometry)state);
 		}
 		
-		public static void ReleaseController(object @as) {
-			ByteSearch.ReleaseControllerState((ControllerState)@as);
+		public static void ReleaseController(object state) {
+			ByteSearch.ReleaseControllerState((ControllerState)state);
 		}
 		
-		public static int TransferPartition(object @as, uint by, uint @do, BufferPointer hn, uint @if) {
-			int @in = ByteSearch.FillSectorMap((PartitionInfo)@as, by, @do, hn, @if);
-			return @in;
+		public static int TransferPartition(object state, uint start, uint count, BufferPointer target, uint targetIndex) {
+			int result = ByteSearch.FillSectorMap((PartitionInfo)state, start, count, target, targetIndex);
+			return result;
 		}
 		
-		public static int TransferVolume(object @as, uint by, uint @do, BufferPointer hn, uint @if) {
-			int @in = ByteSearch.FillUsedBlockMap((Meta)@as, by, @do, hn, @if);
-			return @in;
+		public static int TransferVolume(object state, uint start, uint count, BufferPointer target, uint targetIndex) {
+			int result = ByteSearch.FillUsedBlockMap((Meta)state, start, count, target, targetIndex);
+			return result;
 		}
 		
-		public static int TransferSession(object @as, uint by, uint @do, BufferPointer hn, uint @if) {
-			int @in = ByteSearch.ReadChainRange((TagInfo)@as, by, @do, hn, @if);
-			return @in;
+		public static int TransferSession(object state, uint start, uint count, BufferPointer target, uint targetIndex) {
+			int result = ByteSearch.ReadChainRange((TagInfo)state, start, count, target, targetIndex);
+			return result;
 		}
 		
-		public static int TransferFile(object @as, uint by, uint @do, BufferPointer hn, uint @if) {
-			int @in = ByteSearch.FillClusterMap((SectorInfo)@as, by, @do, hn, @if);
-			return @in;
+		public static int TransferFile(object state, uint start, uint count, BufferPointer target, uint targetIndex) {
+			int result = ByteSearch.FillClusterMap((SectorInfo)state, start, count, target, targetIndex);
+			return result;
 		}
 		
-		public static int TransferNode(object @as, uint by, uint @do, BufferPointer hn, uint @if) {
-			int @in = ByteSearch.FillSectorRange((Descriptor)@as, by, @do, hn, @if);
-			return @in;
+		public static int TransferNode(object state, uint start, uint count, BufferPointer target, uint targetIndex) {
+			int result = ByteSearch.FillSectorRange((Descriptor)state, start, count, target, targetIndex);
+			return result;
 		}
 		
-		public static int TransferGeometry(object @as, uint by, uint @do, BufferPointer hn, uint @if) {
-			int @in = ByteSearch.WriteUpdate((DiskGeometry)@as, by, @do, hn, @if);
-			return @in;
+		public static int TransferGeometry(object state, uint start, uint count, BufferPointer target, uint targetIndex) {
+			int result = ByteSearch.WriteUpdate((DiskGeometry)state, start, count, target, targetIndex);
+			return result;
 		}
 		
-		public static int TransferController(object @as, uint by, uint @do, BufferPointer hn, uint @if) {
-			int @in = ByteSearch.TransferControllerRange((ControllerState)@as, by, @do, hn, @if);
-			return @in;
+		public static int TransferController(object state, uint start, uint count, BufferPointer target, uint targetIndex) {
+			int result = ByteSearch.TransferControllerRange((ControllerState)state, start, count, target, targetIndex);
+			return result;
 		}
 
 		/// <summary>
@@ -1061,166 +1061,166 @@ namespace Buffers {
 		// Properties
 		public byte Byte0 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 0);
-				byte num = BufferPointer.ToReader(ref @as).ReadByte();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 0);
+				byte num = BufferPointer.ToReader(ref pointer).ReadByte();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 0);
-				BufferPointer.ToReader(ref @as).WriteByte(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 0);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 				return;
 			}
 		}
 		
 		public byte Byte1 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 1);
-				byte num = BufferPointer.ToReader(ref @as).ReadByte();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 1);
+				byte num = BufferPointer.ToReader(ref pointer).ReadByte();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 1);
-				BufferPointer.ToReader(ref @as).WriteByte(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 1);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 				return;
 			}
 		}
 		
 		public ushort Word2 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 2);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).Read();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 2);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ushort num = ShortCursor.ToReader(ref cursor).Read();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 2);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).Write(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 2);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ShortCursor.ToReader(ref cursor).Write(value);
 				return;
 			}
 		}
 		
 		public byte Byte4 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 4);
-				byte num = BufferPointer.ToReader(ref @as).ReadByte();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 4);
+				byte num = BufferPointer.ToReader(ref pointer).ReadByte();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 4);
-				BufferPointer.ToReader(ref @as).WriteByte(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 4);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 				return;
 			}
 		}
 		
 		public byte Byte5 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 5);
-				byte num = BufferPointer.ToReader(ref @as).ReadByte();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 5);
+				byte num = BufferPointer.ToReader(ref pointer).ReadByte();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 5);
-				BufferPointer.ToReader(ref @as).WriteByte(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 5);
+				BufferPointer.ToReader(ref pointer).WriteByte(value);
 				return;
 			}
 		}
 		
 		public ushort Word6 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 6);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ushort num = ShortCursor.ToReader(ref by).Read();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 6);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ushort num = ShortCursor.ToReader(ref cursor).Read();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 6);
-				ShortCursor by = ShortCursor.FromBuffer(ref @as);
-				ShortCursor.ToReader(ref by).Write(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 6);
+				ShortCursor cursor = ShortCursor.FromBuffer(ref pointer);
+				ShortCursor.ToReader(ref cursor).Write(value);
 				return;
 			}
 		}
 		
 		public uint DWord8 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 8);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 8);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				uint num = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 8);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 8);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 				return;
 			}
 		}
 		
 		public uint DWord12 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 12);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 12);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				uint num = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Data, 12);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Data, 12);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 				return;
 			}
 		}
 		
 		// Methods
-		public FileHeader(FileHeader @as) {
-			ref BufferPointer by = ref this.Data;
-			by = @as.Data;
+		public FileHeader(FileHeader source) {
+			ref BufferPointer target = ref this.Data;
+			target = source.Data;
 			return;
 		}
 		
-		public FileHeader(BufferPointer @as) {
-			this.Data = @as;
+		public FileHeader(BufferPointer buffer) {
+			this.Data = buffer;
 			return;
 		}
 		
 		public FileHeader() {
-			BufferPointer @as = new BufferPointer(new ByteArrayMemory(new byte[FileHeader.RecordSize()]) as MemoryStore, 0);
-			this.Data = @as;
+			BufferPointer buffer = new BufferPointer(new ByteArrayMemory(new byte[FileHeader.RecordSize()]) as MemoryStore, 0);
+			this.Data = buffer;
 			return;
 		}
 		
 		[SpecialName]
-		public static FileHeader Identity(FileHeader @as) {
-			FileHeader by = @as;
-			return by;
+		public static FileHeader Identity(FileHeader header) {
+			FileHeader result = header;
+			return result;
 		}
 		
 		[SpecialName]
-		public static BytePointer ToBytes(FileHeader @as) {
-			BytePointer by = BufferPointer.ToBytePointer(ref @as.Data);
-			return by;
+		public static BytePointer ToBytes(FileHeader header) {
+			BytePointer result = BufferPointer.ToBytePointer(ref header.Data);
+			return result;
 		}
 		
 		[SpecialName]
-		public static BufferPointer ToBuffer(FileHeader @as) {
-			BufferPointer by = @as.Data;
-			return by;
+		public static BufferPointer ToBuffer(FileHeader header) {
+			BufferPointer result = header.Data;
+			return result;
 		}
 		
 		/// <summary>
 		/// Copies 16 bytes into the existing buffer and returns this.
 		/// </summary>
 		[SpecialName]
-		public FileHeader CopyFrom(FileHeader @as) {
-			BytePointer by = BufferPointer.ToBytePointer(ref @as.Data);
-			BufferPointer.CopyFromBytes(ref by, ref this.Data, (int)FileHeader.RecordSize());
-			FileHeader @do = this;
-			return @do;
+		public FileHeader CopyFrom(FileHeader source) {
+			BytePointer sourceBytes = BufferPointer.ToBytePointer(ref source.Data);
+			BufferPointer.CopyFromBytes(ref sourceBytes, ref this.Data, (int)FileHeader.RecordSize());
+			FileHeader result = this;
+			return result;
 		}
 		
 		public static uint RecordSize() {
-			uint @as = 16;
-			return @as;
+			uint size = 16;
+			return size;
 		}
 	}
 
@@ -1236,214 +1236,214 @@ namespace Buffers {
 		// Properties
 		public BufferPointer View0 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 0);
-				return @as;
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 0);
+				return pointer;
 			}
 		}
 		
 		public uint DWord8 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 8);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 8);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				uint num = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 8);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 8);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 				return;
 			}
 		}
 		
 		public uint DWord12 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 12);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 12);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				uint num = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 12);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 12);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 				return;
 			}
 		}
 		
 		public uint DWord16 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 16);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 16);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				uint num = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 16);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 16);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 				return;
 			}
 		}
 		
 		public uint DWord20 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 20);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 20);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				uint num = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 20);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 20);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 				return;
 			}
 		}
 		
 		public ulong QWord24 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 24);
-				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				ulong num = BufferCursor.ToReader(ref by).ReadValue();
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 24);
+				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
+				ulong num = BufferCursor.ToReader(ref cursor).ReadValue();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 24);
-				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				BufferCursor.ToReader(ref by).WriteValue(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 24);
+				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 				return;
 			}
 		}
 		
 		public ulong QWord32 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 32);
-				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				ulong num = BufferCursor.ToReader(ref by).ReadValue();
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 32);
+				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
+				ulong num = BufferCursor.ToReader(ref cursor).ReadValue();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 32);
-				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				BufferCursor.ToReader(ref by).WriteValue(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 32);
+				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 				return;
 			}
 		}
 		
 		public ulong QWord40 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 40);
-				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				ulong num = BufferCursor.ToReader(ref by).ReadValue();
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 40);
+				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
+				ulong num = BufferCursor.ToReader(ref cursor).ReadValue();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 40);
-				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				BufferCursor.ToReader(ref by).WriteValue(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 40);
+				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 				return;
 			}
 		}
 		
 		public ulong QWord48 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 48);
-				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				ulong num = BufferCursor.ToReader(ref by).ReadValue();
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 48);
+				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
+				ulong num = BufferCursor.ToReader(ref cursor).ReadValue();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 48);
-				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				BufferCursor.ToReader(ref by).WriteValue(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 48);
+				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 				return;
 			}
 		}
 		
 		public BufferPointer View56 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 56);
-				return @as;
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 56);
+				return pointer;
 			}
 		}
 		
 		public ulong QWord72 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 72);
-				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				ulong num = BufferCursor.ToReader(ref by).ReadValue();
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 72);
+				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
+				ulong num = BufferCursor.ToReader(ref cursor).ReadValue();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 72);
-				BufferCursor by = BufferCursor.FromPointer(ref @as);
-				BufferCursor.ToReader(ref by).WriteValue(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 72);
+				BufferCursor cursor = BufferCursor.FromPointer(ref pointer);
+				BufferCursor.ToReader(ref cursor).WriteValue(value);
 				return;
 			}
 		}
 		
 		public uint DWord80 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 80);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 80);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				uint num = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 80);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 80);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 				return;
 			}
 		}
 		
 		public uint DWord84 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 84);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 84);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				uint num = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 84);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 84);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 				return;
 			}
 		}
 		
 		public uint DWord88 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 88);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				uint num = UIntPointer.ToUIntReader(ref by).ReadUInt();
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 88);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				uint num = UIntPointer.ToUIntReader(ref cursor).ReadUInt();
 				return num;
 			}
 			set {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 88);
-				UIntPointer by = UIntPointer.FromBufferPointer(ref @as);
-				UIntPointer.ToUIntReader(ref by).WriteUInt(value);
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 88);
+				UIntPointer cursor = UIntPointer.FromBufferPointer(ref pointer);
+				UIntPointer.ToUIntReader(ref cursor).WriteUInt(value);
 				return;
 			}
 		}
 		
 		public BufferPointer View92 {
 	 		get {
-				BufferPointer @as = BufferPointer.Add(ref this.Buffer, 92);
-				return @as;
+				BufferPointer pointer = BufferPointer.Add(ref this.Buffer, 92);
+				return pointer;
 			}
 		}
 		
 		// Methods
-		public SectorImage(SectorImage @as) {
-			ref BufferPointer by = ref this.Buffer;
-			by = @as.Buffer;
+		public SectorImage(SectorImage source) {
+			ref BufferPointer target = ref this.Buffer;
+			target = source.Buffer;
 			return;
 		}
 		
-		public SectorImage(BufferPointer @as) {
-			this.Buffer = @as;
+		public SectorImage(BufferPointer buffer) {
+			this.Buffer = buffer;
 			return;
 		}
 		
@@ -1451,27 +1451,27 @@ namespace Buffers {
 		/// Allocates a private zero-filled 512-byte buffer.
 		/// </summary>
 		public SectorImage() {
-			BufferPointer @as = new BufferPointer(new ByteArrayMemory(new byte[SectorImage.RecordSize()]) as MemoryStore, 0);
-			this.Buffer = @as;
+			BufferPointer buffer = new BufferPointer(new ByteArrayMemory(new byte[SectorImage.RecordSize()]) as MemoryStore, 0);
+			this.Buffer = buffer;
 			return;
 		}
 		
 		[SpecialName]
-		public static SectorImage Identity(SectorImage @as) {
-			SectorImage by = @as;
-			return by;
+		public static SectorImage Identity(SectorImage image) {
+			SectorImage result = image;
+			return result;
 		}
 		
 		[SpecialName]
-		public static BytePointer ToBytes(SectorImage @as) {
-			BytePointer by = BufferPointer.ToBytePointer(ref @as.Buffer);
-			return by;
+		public static BytePointer ToBytes(SectorImage image) {
+			BytePointer result = BufferPointer.ToBytePointer(ref image.Buffer);
+			return result;
 		}
 		
 		[SpecialName]
-		public static BufferPointer ToBuffer(SectorImage @as) {
-			BufferPointer by = @as.Buffer;
-			return by;
+		public static BufferPointer ToBuffer(SectorImage image) {
+			BufferPointer result = image.Buffer;
+			return result;
 		}
 		
 		/// <summary>
@@ -1479,16 +1479,16 @@ namespace Buffers {
 		/// that many bytes.
 		/// </summary>
 		[SpecialName]
-		public SectorImage CopyFrom(SectorImage @as) {
-			BytePointer by = BufferPointer.ToBytePointer(ref @as.Buffer);
-			BufferPointer.CopyFromBytes(ref by, ref this.Buffer, (int)SectorImage.RecordSize());
-			SectorImage @do = this;
-			return @do;
+		public SectorImage CopyFrom(SectorImage source) {
+			BytePointer sourceBytes = BufferPointer.ToBytePointer(ref source.Buffer);
+			BufferPointer.CopyFromBytes(ref sourceBytes, ref this.Buffer, (int)SectorImage.RecordSize());
+			SectorImage result = this;
+			return result;
 		}
 		
 		public static uint RecordSize() {
-			uint @as = 512;
-			return @as;
+			uint size = 512;
+			return size;
 		}
 	}
 }
