@@ -54,9 +54,9 @@ internal partial class ByteSearch {
 	{
 		Buffers.NativeString	s0;
 		byte	r;
-		ref Buffers.NativeString	pl = ref GetBuffer11 (cset);
-		ref Buffers.NativeString	pr = ref GetBuffer13 (cset);
-		ref Buffers.NativeString	pb = ref GetBuffer9 (cset);
+		ref Buffers.NativeString	pl = ref GetWindowsInvalid (cset);
+		ref Buffers.NativeString	pr = ref GetWindowsDoubleSeparator (cset);
+		ref Buffers.NativeString	pb = ref GetBackslash (cset);
 		Buffers.NativeString	s;
 		uint	sz;
 
@@ -69,7 +69,7 @@ internal partial class ByteSearch {
 				s.Bytes = Buffers.BytePointer.Add (ref s.Bytes, (int)sz);
 				s.ByteLength -= sz;
 				if (s.ByteLength > 0) {
-					ref Buffers.NativeString ps = ref GetBuffer8 (cset);
+					ref Buffers.NativeString ps = ref GetColon (cset);
 					sz = CountCharsWith (s.Bytes, cset);
 					if (CompareStrings (s.Bytes, sz, ps.Bytes, ps.ByteLength, 0, cset) == 0) {
 						s.Bytes = Buffers.BytePointer.Add (ref s.Bytes, (int)sz);
@@ -114,8 +114,8 @@ internal partial class ByteSearch {
 	{
 		Buffers.NativeString	s0;
 		byte	r;
-		ref Buffers.NativeString	pl = ref GetBuffer12 (cset);
-		ref Buffers.NativeString	pr = ref GetBuffer14 (cset);
+		ref Buffers.NativeString	pl = ref GetUnixInvalid (cset);
+		ref Buffers.NativeString	pr = ref GetUnixDoubleSeparator (cset);
 
 		s0 = sd;
 
@@ -160,7 +160,7 @@ internal partial class ByteSearch {
 	public static byte
 	CheckForwardRange (ref Buffers.NativeString sd, uint cset)
 	{
-		ref Buffers.NativeString	pb = ref GetBuffer9 (cset);
+		ref Buffers.NativeString	pb = ref GetBackslash (cset);
 		Buffers.NativeString	s0, s;
 		byte	r;
 		uint	sz;
@@ -174,7 +174,7 @@ internal partial class ByteSearch {
 				s.Bytes = Buffers.BytePointer.Add (ref s.Bytes, (int)sz);
 				s.ByteLength -= sz;
 				if (s.ByteLength > 0) {
-					ref Buffers.NativeString ps = ref GetBuffer8 (cset);
+					ref Buffers.NativeString ps = ref GetColon (cset);
 					sz = CountCharsWith (s.Bytes, cset);
 					if (CompareStrings (s.Bytes, sz, ps.Bytes, ps.ByteLength, 0, cset) == 0) {
 						s.Bytes = Buffers.BytePointer.Add (ref s.Bytes, (int)sz);
@@ -206,7 +206,7 @@ internal partial class ByteSearch {
 	public static byte
 	CheckReverseRange (ref Buffers.NativeString sd, uint cset)
 	{
-		ref Buffers.NativeString	pb = ref GetBuffer10 (cset);
+		ref Buffers.NativeString	pb = ref GetSlash (cset);
 		Buffers.NativeString	s0;
 		byte	r;
 		uint	sz;
@@ -545,24 +545,24 @@ internal partial class ByteSearch {
 	public static Buffers.BytePointer
 	ResolveBytePointer (uint cset)
 	{
-		Buffers.BytePointer	r = GetLeadBytes (cset);
+		Buffers.BytePointer	r = GetTerminator (cset);
 
 		return r;
 	}
 	public static ref Buffers.NativeString
 	ResolveRecordRef (uint cset)
 	{
-		return ref GetBuffer5 (cset);
+		return ref GetSeparatorText (cset);
 	}
 	public static ref Buffers.NativeString
 	ResolveBitmapRef (uint cset)
 	{
-		return ref GetBuffer7 (cset);
+		return ref GetCurrentSegment (cset);
 	}
 	public static ref Buffers.NativeString
 	ResolveFileRef (uint cset)
 	{
-		return ref GetBuffer6 (cset);
+		return ref GetParentSegment (cset);
 	}
 
 	public static uint

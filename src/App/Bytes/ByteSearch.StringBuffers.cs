@@ -226,7 +226,7 @@ namespace App.Bytes
         public static byte SplitAtFirstMatch(ref NativeString text, ref NativeString head, ref NativeString tail, uint encoding)
         {
             BytePointer none = BytePointer.FromValue(null);
-            UInt32 index = FindPatternForward(text.Bytes, text.ByteLength, ref GetPrimaryBuffer(encoding), 1, none, encoding);
+            UInt32 index = FindPatternForward(text.Bytes, text.ByteLength, ref GetLineBreaks(encoding), 1, none, encoding);
 
             BytePointer end;
 
@@ -248,7 +248,7 @@ namespace App.Bytes
 
             NativeString remainder; remainder = default(NativeString);
 
-            ref NativeString separator = ref GetSecondaryBuffer(encoding);
+            ref NativeString separator = ref GetCarriageReturn(encoding);
             ref BytePointer headStart = ref head.Bytes;
             headStart = text.Bytes;
 
@@ -267,7 +267,7 @@ namespace App.Bytes
             // is added to index, so tail starts after both of them.
             if (CompareStrings(remainder.Bytes, width, separator.Bytes, separator.ByteLength, 0, encoding) == 0)
             {
-                ref NativeString follower = ref GetTertiaryBuffer(encoding);
+                ref NativeString follower = ref GetLineFeed(encoding);
                 next = BytePointer.Add(ref remainder.Bytes, (int)width);
                 remainder.Bytes = next;
                 remainder.ByteLength = remainder.ByteLength - width;
@@ -299,7 +299,7 @@ namespace App.Bytes
         /// </summary>
         public static byte ReadQuotedField(ref NativeString text, ref NativeString field, ref NativeString rest, ref byte isEmpty, uint encoding)
         {
-            uint index = FindFirst(ref text, ref GetBuffer4(encoding), encoding);
+            uint index = FindFirst(ref text, ref GetBlanks(encoding), encoding);
 
             if (index == uint.MaxValue)
             {
@@ -355,7 +355,7 @@ namespace App.Bytes
             }
 
             UInt32 quoteIndex = 0u;
-            index = FindNextSpanRange(ref field, ref GetBuffer4(encoding), ref quote, ref quoteIndex, encoding);
+            index = FindNextSpanRange(ref field, ref GetBlanks(encoding), ref quote, ref quoteIndex, encoding);
 
             if (index == uint.MaxValue)
             {
@@ -401,7 +401,7 @@ namespace App.Bytes
             target.Bytes = bytes;
 
             BytePointer none = BytePointer.FromValue(null);
-            BytePointer terminator = GetLeadBytes(encoding);
+            BytePointer terminator = GetTerminator(encoding);
 
             target.ByteLength = FindPatternBackward(bytes, uint.MaxValue, terminator, 1, none, encoding);
         }
@@ -417,7 +417,7 @@ namespace App.Bytes
         /// </summary>
         public static void TrimToken(ref NativeString text, ref NativeString token, uint encoding)
         {
-            ref NativeString blanks = ref GetBuffer4(encoding);
+            ref NativeString blanks = ref GetBlanks(encoding);
             BytePointer none = BytePointer.FromValue(null);
             UInt32 start = FindPatternForward(text.Bytes, text.ByteLength, ref blanks, 0, none, encoding);
 
@@ -666,7 +666,7 @@ namespace App.Bytes
         /// </summary>
         public static byte AppendBytesChecked(ref NativeString text, BufferPointer destination, uint capacity, uint encoding)
         {
-            BytePointer terminator = GetLeadBytes(encoding);
+            BytePointer terminator = GetTerminator(encoding);
             UInt32 terminatorLength = CountCharsWith(terminator, encoding);
 
             if (text.ByteLength + terminatorLength > capacity)
@@ -706,25 +706,25 @@ namespace App.Bytes
 
         public static void SplitPathWithFirst(ref NativeString path, ref NativeString directory, ref NativeString name)
         {
-            BytePointer separator = GetTrailBytes(NativeString.EncodingKind);
+            BytePointer separator = GetPathSeparator(NativeString.EncodingKind);
             SplitPathCore(ref path, ref directory, ref name, separator, NativeString.EncodingKind);
         }
 
         public static void SplitPathWithSecond(ref NativeString path, ref NativeString directory, ref NativeString name)
         {
-            BytePointer separator = GetDefaultBytes(NativeString.EncodingKind);
+            BytePointer separator = GetAltSeparator(NativeString.EncodingKind);
             SplitPathCore(ref path, ref directory, ref name, separator, NativeString.EncodingKind);
         }
 
         public static void SplitPathWithWidthFirst(ref NativeString path, ref NativeString directory, ref NativeString name, uint encoding)
         {
-            BytePointer separator = GetTrailBytes(encoding);
+            BytePointer separator = GetPathSeparator(encoding);
             SplitPathCore(ref path, ref directory, ref name, separator, encoding);
         }
 
         public static void SplitPathWithWidthSecond(ref NativeString path, ref NativeString directory, ref NativeString name, uint encoding)
         {
-            BytePointer separator = GetDefaultBytes(encoding);
+            BytePointer separator = GetAltSeparator(encoding);
             SplitPathCore(ref path, ref directory, ref name, separator, encoding);
         }
 
@@ -741,25 +741,25 @@ namespace App.Bytes
 
         public static void SplitSuffixFirst(ref NativeString path, ref NativeString directory, ref NativeString name, ref NativeString suffix)
         {
-            BytePointer separator = GetTrailBytes(NativeString.EncodingKind);
+            BytePointer separator = GetPathSeparator(NativeString.EncodingKind);
             SplitSuffixCore(ref path, ref directory, ref name, ref suffix, separator, NativeString.EncodingKind);
         }
 
         public static void SplitSuffixSecond(ref NativeString path, ref NativeString directory, ref NativeString name, ref NativeString suffix)
         {
-            BytePointer separator = GetDefaultBytes(NativeString.EncodingKind);
+            BytePointer separator = GetAltSeparator(NativeString.EncodingKind);
             SplitSuffixCore(ref path, ref directory, ref name, ref suffix, separator, NativeString.EncodingKind);
         }
 
         public static void SplitSuffixWithWidth(ref NativeString path, ref NativeString directory, ref NativeString name, ref NativeString suffix, uint encoding)
         {
-            BytePointer separator = GetTrailBytes(encoding);
+            BytePointer separator = GetPathSeparator(encoding);
             SplitSuffixCore(ref path, ref directory, ref name, ref suffix, separator, encoding);
         }
 
         public static void SplitSuffixWithWidthSecond(ref NativeString path, ref NativeString directory, ref NativeString name, ref NativeString suffix, uint encoding)
         {
-            BytePointer separator = GetDefaultBytes(encoding);
+            BytePointer separator = GetAltSeparator(encoding);
             SplitSuffixCore(ref path, ref directory, ref name, ref suffix, separator, encoding);
         }
 
@@ -810,7 +810,7 @@ namespace App.Bytes
         /// </summary>
         public static byte TryAppendChunk(ref StringBuffer buffer, BufferPointer destination, uint capacity)
         {
-            BytePointer terminator = GetLeadBytes(NativeString.EncodingKind);
+            BytePointer terminator = GetTerminator(NativeString.EncodingKind);
             UInt32 terminatorLength = GetByteCountFunc(NativeString.EncodingKind)(terminator);
 
             if (buffer.Length + terminatorLength > capacity)
@@ -851,7 +851,7 @@ namespace App.Bytes
         /// </summary>
         public static byte TryAppendNulWidth(ref StringBuffer buffer, uint encoding)
         {
-            BytePointer terminator = GetLeadBytes(encoding);
+            BytePointer terminator = GetTerminator(encoding);
             UInt32 terminatorLength = GetByteCountFunc(encoding)(terminator);
 
             if (buffer.Length + terminatorLength > buffer.Capacity)
@@ -1069,14 +1069,14 @@ namespace App.Bytes
 
         public static byte TidyPathIntoNarrow(ref NativeString source, ref StringBuffer output, uint encoding)
         {
-            byte result = TidyPathCore(ref source, ref output, ref GetBuffer9(encoding), encoding);
+            byte result = TidyPathCore(ref source, ref output, ref GetBackslash(encoding), encoding);
 
             return result;
         }
 
         public static byte TidyPathIntoFixed(ref NativeString source, ref StringBuffer output, uint encoding)
         {
-            byte result = TidyPathCore(ref source, ref output, ref GetBuffer10(encoding), encoding);
+            byte result = TidyPathCore(ref source, ref output, ref GetSlash(encoding), encoding);
 
             return result;
         }
@@ -1093,8 +1093,8 @@ namespace App.Bytes
 
             NativeString rest = new NativeString();
 
-            ref NativeString skipSegment = ref GetBuffer7(encoding);
-            ref NativeString parentSegment = ref GetBuffer6(encoding);
+            ref NativeString skipSegment = ref GetCurrentSegment(encoding);
+            ref NativeString parentSegment = ref GetParentSegment(encoding);
 
             output.Length = 0u;
             // target is a copy that starts where output's storage starts. Its Data pointer later
@@ -1115,7 +1115,7 @@ namespace App.Bytes
                 {
                     BytePointer second = BytePointer.Add(ref source.Bytes, (int)firstWidth);
 
-                    ref NativeString prefixMarker = ref GetBuffer8(encoding);
+                    ref NativeString prefixMarker = ref GetColon(encoding);
 
                     uint secondWidth = CountCharsWith(second, encoding);
 
@@ -1155,7 +1155,7 @@ namespace App.Bytes
             for (; ; )
             {
                 BytePointer none = BytePointer.FromValue(null);
-                BytePointer separatorBytes = GetTrailBytes(encoding);
+                BytePointer separatorBytes = GetPathSeparator(encoding);
                 UInt32 index = FindPatternBackward(rest.Bytes, rest.ByteLength, separatorBytes, 1, none, encoding);
 
                 // The final segment has no separator after it. It is appended as it is, and
@@ -1290,14 +1290,14 @@ namespace App.Bytes
 
         public static byte MakeRelativePathNarrow(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output, uint encoding)
         {
-            byte result = MakeRelativePathCore(ref basePath, ref targetPath, ref output, ref GetBuffer9(encoding), encoding);
+            byte result = MakeRelativePathCore(ref basePath, ref targetPath, ref output, ref GetBackslash(encoding), encoding);
 
             return result;
         }
 
         public static byte MakeRelativePathFixed(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output, uint encoding)
         {
-            byte result = MakeRelativePathCore(ref basePath, ref targetPath, ref output, ref GetBuffer10(encoding), encoding);
+            byte result = MakeRelativePathCore(ref basePath, ref targetPath, ref output, ref GetSlash(encoding), encoding);
 
             return result;
         }
@@ -1310,9 +1310,9 @@ namespace App.Bytes
         /// </summary>
         public static byte MakeRelativePathCore(ref NativeString basePath, ref NativeString targetPath, ref StringBuffer output, ref NativeString separator, uint encoding)
         {
-            BytePointer separatorBytes = GetTrailBytes(encoding);
+            BytePointer separatorBytes = GetPathSeparator(encoding);
 
-            ref NativeString parentSegment = ref GetBuffer6(encoding);
+            ref NativeString parentSegment = ref GetParentSegment(encoding);
 
             NativeString baseRest = new NativeString();
 
@@ -1629,7 +1629,7 @@ namespace App.Bytes
 
             SplitPathCore(ref path, ref directory, ref fileName, separator, encoding);
 
-            uint dot = FindLastOf(ref fileName, GetBuffer7(encoding).Bytes, encoding);
+            uint dot = FindLastOf(ref fileName, GetCurrentSegment(encoding).Bytes, encoding);
 
             if (dot == uint.MaxValue)
             {

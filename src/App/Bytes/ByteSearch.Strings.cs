@@ -40,7 +40,7 @@ namespace App.Bytes {
 			output.Length = 0;
 
 			if (CheckByMode(ref relative) == 0) {
-				BytePointer separator = GetTrailBytes(encoding);
+				BytePointer separator = GetPathSeparator(encoding);
 				uint cut = FindLastOf(ref baseFile, separator, encoding);
 
 				if (cut != uint.MaxValue) {
@@ -190,75 +190,75 @@ namespace App.Bytes {
 			return CodecTables.Letter[(int)encoding];
 		}
 
-		public static BytePointer GetLeadBytes(uint encoding) {
+		public static BytePointer GetTerminator(uint encoding) {
 			return CodecTables.Terminator[(int)encoding];
 		}
 
-		public static BytePointer GetTrailBytes(uint encoding) {
+		public static BytePointer GetPathSeparator(uint encoding) {
 			return CodecTables.PathSeparator[(int)encoding];
 		}
 
-		public static BytePointer GetDefaultBytes(uint encoding) {
+		public static BytePointer GetAltSeparator(uint encoding) {
 			return CodecTables.AltSeparator[(int)encoding];
 		}
 
-		public static BytePointer GetMaskBytes(uint encoding) {
+		public static BytePointer GetDriveMarker(uint encoding) {
 			return CodecTables.DriveMarker[(int)encoding];
 		}
 
-		public static ref NativeString GetPrimaryBuffer(uint encoding) {
+		public static ref NativeString GetLineBreaks(uint encoding) {
 			return ref CodecTables.LineBreaks[(int)encoding];
 		}
 
-		public static ref NativeString GetSecondaryBuffer(uint encoding) {
+		public static ref NativeString GetCarriageReturn(uint encoding) {
 			return ref CodecTables.CarriageReturn[(int)encoding];
 		}
 
-		public static ref NativeString GetTertiaryBuffer(uint encoding) {
+		public static ref NativeString GetLineFeed(uint encoding) {
 			return ref CodecTables.LineFeed[(int)encoding];
 		}
 
-		public static ref NativeString GetBuffer4(uint encoding) {
+		public static ref NativeString GetBlanks(uint encoding) {
 			return ref CodecTables.Blanks[(int)encoding];
 		}
 
-		public static ref NativeString GetBuffer5(uint encoding) {
+		public static ref NativeString GetSeparatorText(uint encoding) {
 			return ref CodecTables.SeparatorText[(int)encoding];
 		}
 
-		public static ref NativeString GetBuffer6(uint encoding) {
+		public static ref NativeString GetParentSegment(uint encoding) {
 			return ref CodecTables.ParentSegment[(int)encoding];
 		}
 
-		public static ref NativeString GetBuffer7(uint encoding) {
+		public static ref NativeString GetCurrentSegment(uint encoding) {
 			return ref CodecTables.CurrentSegment[(int)encoding];
 		}
 
-		public static ref NativeString GetBuffer8(uint encoding) {
+		public static ref NativeString GetColon(uint encoding) {
 			return ref CodecTables.Colon[(int)encoding];
 		}
 
-		public static ref NativeString GetBuffer9(uint encoding) {
+		public static ref NativeString GetBackslash(uint encoding) {
 			return ref CodecTables.Backslash[(int)encoding];
 		}
 
-		public static ref NativeString GetBuffer10(uint encoding) {
+		public static ref NativeString GetSlash(uint encoding) {
 			return ref CodecTables.Slash[(int)encoding];
 		}
 
-		public static ref NativeString GetBuffer11(uint encoding) {
+		public static ref NativeString GetWindowsInvalid(uint encoding) {
 			return ref CodecTables.WindowsInvalid[(int)encoding];
 		}
 
-		public static ref NativeString GetBuffer12(uint encoding) {
+		public static ref NativeString GetUnixInvalid(uint encoding) {
 			return ref CodecTables.UnixInvalid[(int)encoding];
 		}
 
-		public static ref NativeString GetBuffer13(uint encoding) {
+		public static ref NativeString GetWindowsDoubleSeparator(uint encoding) {
 			return ref CodecTables.WindowsDoubleSeparator[(int)encoding];
 		}
 
-		public static ref NativeString GetBuffer14(uint encoding) {
+		public static ref NativeString GetUnixDoubleSeparator(uint encoding) {
 			return ref CodecTables.UnixDoubleSeparator[(int)encoding];
 		}
 
