@@ -40,54 +40,54 @@ namespace Archives
             else
             {
                 // The first pass uses an empty span, so EnumerateClusters only reports the entry
-                // count in tj.
-                CacheBlockSpan tx = CacheBlockSpan.FromValue(null);
-                ulong tj = 0;
-                int tk = ByteSearch.EnumerateClusters(Handle, ItemId, tx, ref tj);
-                if (tk != 0)
+                // count.
+                CacheBlockSpan probe = CacheBlockSpan.FromValue(null);
+                ulong count = 0;
+                int result = ByteSearch.EnumerateClusters(Handle, ItemId, probe, ref count);
+                if (result != 0)
                 {
-                    return tk;
+                    return result;
                 }
                 else
                 {
                     // The second pass fills a buffer sized to the count from the first pass.
-                    CacheBlockSpan rx = new CacheBlockSpan((uint)tj);
-                    CacheBlockSpan qx = rx;
-                    if (CacheBlockSpan.AreEqual(qx, null))
+                    CacheBlockSpan allocated = new CacheBlockSpan((uint)count);
+                    CacheBlockSpan span = allocated;
+                    if (CacheBlockSpan.AreEqual(span, null))
                     {
                         return -205;
                     }
                     else
                     {
-                        // tj is passed again by reference and may be updated, so the list capacity
+                        // count is passed again by reference and may be updated, so the list capacity
                         // and loop bound use the value from this second call.
-                        tk = ByteSearch.EnumerateClusters(Handle, ItemId, qx, ref tj);
-                        if (tk != 0)
+                        result = ByteSearch.EnumerateClusters(Handle, ItemId, span, ref count);
+                        if (result != 0)
                         {
-                            ByteSearch.ReleaseObject(qx);
-                            return tk;
+                            ByteSearch.ReleaseObject(span);
+                            return result;
                         }
                         else
                         {
-                            Children = new List<ArchiveEntry>((int)tj);
-                            for (uint t = 0; t < tj; ++t)
+                            Children = new List<ArchiveEntry>((int)count);
+                            for (uint index = 0; index < count; ++index)
                             {
-                                FatEntry ra = new FatEntry();
+                                FatEntry fileEntry = new FatEntry();
                                 // A single bad entry discards every entry already added. This
                                 // leaves Children empty but non-null, so later calls return 0
                                 // without retrying.
-                                tk = ra.LoadFromCacheBlock(ref qx.Blocks[qx.Offset + t], t);
-                                if (tk != 0)
+                                result = fileEntry.LoadFromCacheBlock(ref span.Blocks[span.Offset + index], index);
+                                if (result != 0)
                                 {
                                     Children.Clear();
-                                    ByteSearch.ReleaseObject(qx);
-                                    return tk;
+                                    ByteSearch.ReleaseObject(span);
+                                    return result;
                                 }
 
-                                Children.Add(ra);
+                                Children.Add(fileEntry);
                             }
 
-                            ByteSearch.ReleaseObject(qx);
+                            ByteSearch.ReleaseObject(span);
                             return 0;
                         }
                     }
@@ -96,20 +96,20 @@ namespace Archives
         }
 
         /// <summary>
-        /// Builds a child node for entry u, which must be a valid index into Children. It links the
-        /// entry back to that node through Parent.
+        /// Builds a child node for entry index, which must be a valid index into Children. It links
+        /// the entry back to that node through Parent.
         /// </summary>
-        public virtual IArchiveNode GetEntry(uint u)
+        public virtual IArchiveNode GetEntry(uint index)
         {
-            FatEntry v = ((FatEntry)Children[(int)u]);
-            VolumeNode ra = new VolumeNode();
-            ra.Handle = Handle;
+            FatEntry fileEntry = ((FatEntry)Children[(int)index]);
+            VolumeNode node = new VolumeNode();
+            node.Handle = Handle;
             // The entry's Flags value becomes the child's ItemId, which the next enumeration uses.
-            ra.ItemId = v.Flags;
-            ra.Children = null;
-            ra.ItemName = v.GetName();
-            v.Parent = ra;
-            return ra;
+            node.ItemId = fileEntry.Flags;
+            node.Children = null;
+            node.ItemName = fileEntry.GetName();
+            fileEntry.Parent = node;
+            return node;
         }
 
         public virtual string GetPath()
@@ -117,7 +117,7 @@ namespace Archives
             return ItemName;
         }
 
-        public virtual int IndexOf(ArchiveEntry su)
+        public virtual int IndexOf(ArchiveEntry entry)
         {
             return 0;
         }
@@ -138,73 +138,73 @@ namespace Archives
         }
 
         /// <summary>
-        /// Copies one entry into stm in chunks of at most size bytes through buffer ti. Returns 0
-        /// on success, 1 if proc asks to stop, -203 if writing stm throws, -205 if no state can be
-        /// created, or a reader error code.
+        /// Copies one entry into stream in chunks of at most size bytes through buffer. Returns 0 on
+        /// success, 1 if onProgress asks to stop, -203 if writing stream throws, -205 if no state can
+        /// be created, or a reader error code.
         /// </summary>
-        public virtual int ExtractEntry(System.IO.FileStream stm, ArchiveEntry su, BufferPointer ti, uint size, QuestionProgressDialog.ContinueFunc proc, object obj)
+        public virtual int ExtractEntry(System.IO.FileStream stream, ArchiveEntry entry, BufferPointer buffer, uint size, QuestionProgressDialog.ContinueFunc onProgress, object progressParam)
         {
-            FatEntry v = (FatEntry)su;
-            uint u = v.Size;
-            ClusterRange staff;
-            staff = new ClusterRange();
-            FileNode di = ByteSearch.CreateEnumerationState();
-            if (di == null)
+            FatEntry fileEntry = (FatEntry)entry;
+            uint length = fileEntry.Size;
+            ClusterRange chunks;
+            chunks = new ClusterRange();
+            FileNode state = ByteSearch.CreateEnumerationState();
+            if (state == null)
                 return -205;
-            ByteSearch.ResetEnumerationState(Handle, di);
-            int k = ByteSearch.SeekEnumerationCluster(Handle, di, v.Flags, v.Size);
-            if (k == 0)
+            ByteSearch.ResetEnumerationState(Handle, state);
+            int result = ByteSearch.SeekEnumerationCluster(Handle, state, fileEntry.Flags, fileEntry.Size);
+            if (result == 0)
             {
-                // The cursor walks the entry's byte count in steps of size. staff.ChunkLength holds the
+                // The cursor walks the entry's byte count in steps of size. chunks.ChunkLength holds the
                 // length of the current chunk.
-                ByteSearch.InitChunkCursor(ref staff, size, 0, u);
-                while (ByteSearch.HasChunkRemaining(ref staff) != 0)
+                ByteSearch.InitChunkCursor(ref chunks, size, 0, length);
+                while (ByteSearch.HasChunkRemaining(ref chunks) != 0)
                 {
-                    k = ByteSearch.ReadEnumerationBytes(Handle, di, staff.ChunkLength, ti);
-                    if (k != 0)
+                    result = ByteSearch.ReadEnumerationBytes(Handle, state, chunks.ChunkLength, buffer);
+                    if (result != 0)
                         break;
 
                     try
                     {
                         // Only the bytes read for this chunk are written, so a short final chunk
                         // does not write stale buffer data.
-                        ti.WriteTo(stm, (int)staff.ChunkLength);
+                        buffer.WriteTo(stream, (int)chunks.ChunkLength);
                     }
                     catch (Exception)
                     {
-                        k = -203;
+                        result = -203;
                         break;
                     }
 
                     // Progress is chunk index times chunk size. With size 4096 after three chunks
-                    // this reports 12288 of u.
-                    if (!proc((ulong)staff.ChunkIndex * (ulong)staff.ChunkSize, u, obj))
+                    // this reports 12288 of length.
+                    if (!onProgress((ulong)chunks.ChunkIndex * (ulong)chunks.ChunkSize, length, progressParam))
                     {
-                        k = 1;
+                        result = 1;
                         break;
                     }
 
-                    ByteSearch.AdvanceChunkCursor(ref staff);
+                    ByteSearch.AdvanceChunkCursor(ref chunks);
                 }
-                // A final call at u of u lets the dialog reach 100 percent even when the last
-                // chunk is short. That call can still cancel.
-                if (k == 0)
+                // A final call reporting length of length lets the dialog reach 100 percent even when
+                // the last chunk is short. That call can still cancel.
+                if (result == 0)
                 {
-                    if (!proc(u, u, obj))
+                    if (!onProgress(length, length, progressParam))
                     {
-                        k = 1;
+                        result = 1;
                     }
                     else
                     {
-                        k = 0;
+                        result = 0;
                     }
                 }
             }
             // The state is released on every path after it was created, including errors and
             // cancel.
-            ByteSearch.ReleaseEnumerationState(Handle, di);
-            ByteSearch.ReleaseObject(di);
-            return k;
+            ByteSearch.ReleaseEnumerationState(Handle, state);
+            ByteSearch.ReleaseObject(state);
+            return result;
         }
 
         public virtual bool CanExtract()
@@ -260,49 +260,49 @@ namespace Archives
             }
             else
             {
-                Segment zv = Segment.FromValue(null);
-                ulong uj = 0;
-                int uk = ByteSearch.ReadDirectoryEntries(Device, Offset, Flags, Size, zv, ref uj);
-                if (uk != 0)
+                Segment probe = Segment.FromValue(null);
+                ulong count = 0;
+                int result = ByteSearch.ReadDirectoryEntries(Device, Offset, Flags, Size, probe, ref count);
+                if (result != 0)
                 {
-                    return uk;
+                    return result;
                 }
                 else
                 {
-                    Segment yv = new Segment((uint)uj);
-                    Segment xv = yv;
-                    if (Segment.Equal(xv, null))
+                    Segment allocated = new Segment((uint)count);
+                    Segment span = allocated;
+                    if (Segment.Equal(span, null))
                     {
                         return -205;
                     }
                     else
                     {
-                        uk = ByteSearch.ReadDirectoryEntries(Device, Offset, Flags, Size, xv, ref uj);
-                        if (uk != 0)
+                        result = ByteSearch.ReadDirectoryEntries(Device, Offset, Flags, Size, span, ref count);
+                        if (result != 0)
                         {
-                            ByteSearch.ReleaseObject(xv);
-                            return uk;
+                            ByteSearch.ReleaseObject(span);
+                            return result;
                         }
                         else
                         {
-                            Children = new List<ArchiveEntry>((int)uj);
-                            for (uint v = 0; v < uj; ++v)
+                            Children = new List<ArchiveEntry>((int)count);
+                            for (uint index = 0; index < count; ++index)
                             {
-                                ZipEntry wv = new ZipEntry();
+                                ZipEntry fileEntry = new ZipEntry();
                                 // One failing header empties the list and returns that error.
                                 // Children stays non-null.
-                                uk = wv.LoadFromZipHeader(ref xv.Items[xv.Start + v], v);
-                                if (uk != 0)
+                                result = fileEntry.LoadFromZipHeader(ref span.Items[span.Start + index], index);
+                                if (result != 0)
                                 {
                                     Children.Clear();
-                                    ByteSearch.ReleaseObject(xv);
-                                    return uk;
+                                    ByteSearch.ReleaseObject(span);
+                                    return result;
                                 }
 
-                                Children.Add(wv);
+                                Children.Add(fileEntry);
                             }
 
-                            ByteSearch.ReleaseObject(xv);
+                            ByteSearch.ReleaseObject(span);
                             return 0;
                         }
                     }
@@ -313,18 +313,18 @@ namespace Archives
         /// <summary>
         /// The child's Offset, Flags and Size come from the entry's Flags, Method and Size fields.
         /// </summary>
-        public virtual IArchiveNode GetEntry(uint u)
+        public virtual IArchiveNode GetEntry(uint index)
         {
-            ZipEntry v = ((ZipEntry)Children[(int)u]);
-            ExtendedVolumeNode wv = new ExtendedVolumeNode();
-            wv.Device = Device;
-            wv.Offset = v.Flags;
-            wv.Flags = v.Method;
-            wv.Size = v.Size;
-            wv.Children = null;
-            wv.Label = v.GetName();
-            v.Parent = wv;
-            return wv;
+            ZipEntry fileEntry = ((ZipEntry)Children[(int)index]);
+            ExtendedVolumeNode node = new ExtendedVolumeNode();
+            node.Device = Device;
+            node.Offset = fileEntry.Flags;
+            node.Flags = fileEntry.Method;
+            node.Size = fileEntry.Size;
+            node.Children = null;
+            node.Label = fileEntry.GetName();
+            fileEntry.Parent = node;
+            return node;
         }
 
         public virtual string GetPath()
@@ -332,7 +332,7 @@ namespace Archives
             return Label;
         }
 
-        public virtual int IndexOf(ArchiveEntry su)
+        public virtual int IndexOf(ArchiveEntry entry)
         {
             return 0;
         }
@@ -352,59 +352,59 @@ namespace Archives
         /// Chunked copy with the same return codes and progress reporting as
         /// VolumeNode.ExtractEntry. The total here is a 64-bit size.
         /// </summary>
-        public virtual int ExtractEntry(System.IO.FileStream stm, ArchiveEntry su, BufferPointer ti, uint size, QuestionProgressDialog.ContinueFunc proc, object obj)
+        public virtual int ExtractEntry(System.IO.FileStream stream, ArchiveEntry entry, BufferPointer buffer, uint size, QuestionProgressDialog.ContinueFunc onProgress, object progressParam)
         {
-            ZipEntry v = (ZipEntry)su;
-            ulong u = v.Size;
-            ClusterRange staff;
-            staff = new ClusterRange();
-            Entry2 di = ByteSearch.CreateReadState();
-            if (di == null)
+            ZipEntry fileEntry = (ZipEntry)entry;
+            ulong length = fileEntry.Size;
+            ClusterRange chunks;
+            chunks = new ClusterRange();
+            Entry2 state = ByteSearch.CreateReadState();
+            if (state == null)
                 return -205;
-            ByteSearch.ResetReadState(Device, di);
-            int k = ByteSearch.SeekFile(Device, di, v.Flags, v.Method, v.Size);
-            if (k == 0)
+            ByteSearch.ResetReadState(Device, state);
+            int result = ByteSearch.SeekFile(Device, state, fileEntry.Flags, fileEntry.Method, fileEntry.Size);
+            if (result == 0)
             {
-                ByteSearch.InitChunkCursor(ref staff, size, 0, u);
-                while (ByteSearch.HasChunkRemaining(ref staff) != 0)
+                ByteSearch.InitChunkCursor(ref chunks, size, 0, length);
+                while (ByteSearch.HasChunkRemaining(ref chunks) != 0)
                 {
-                    k = ByteSearch.ReadFileData(Device, di, staff.ChunkLength, ti);
-                    if (k != 0)
+                    result = ByteSearch.ReadFileData(Device, state, chunks.ChunkLength, buffer);
+                    if (result != 0)
                         break;
 
                     try
                     {
-                        ti.WriteTo(stm, (int)staff.ChunkLength);
+                        buffer.WriteTo(stream, (int)chunks.ChunkLength);
                     }
                     catch (Exception)
                     {
-                        k = -203;
+                        result = -203;
                         break;
                     }
 
-                    if (!proc((ulong)staff.ChunkIndex * (ulong)staff.ChunkSize, u, obj))
+                    if (!onProgress((ulong)chunks.ChunkIndex * (ulong)chunks.ChunkSize, length, progressParam))
                     {
-                        k = 1;
+                        result = 1;
                         break;
                     }
 
-                    ByteSearch.AdvanceChunkCursor(ref staff);
+                    ByteSearch.AdvanceChunkCursor(ref chunks);
                 }
-                if (k == 0)
+                if (result == 0)
                 {
-                    if (!proc(u, u, obj))
+                    if (!onProgress(length, length, progressParam))
                     {
-                        k = 1;
+                        result = 1;
                     }
                     else
                     {
-                        k = 0;
+                        result = 0;
                     }
                 }
             }
-            ByteSearch.ReleaseReadState(Device, di);
-            ByteSearch.ReleaseObject(di);
-            return k;
+            ByteSearch.ReleaseReadState(Device, state);
+            ByteSearch.ReleaseObject(state);
+            return result;
         }
 
         public virtual bool CanExtract()
@@ -451,50 +451,50 @@ namespace Archives
             }
             else
             {
-                PageSpan2 yw = PageSpan2.FromValue(null);
-                ulong wj = 0;
-                // The first pass passes an empty span to get only the count in wj.
-                int wk = ByteSearch.DecodeBlock(Device, ItemId, yw, ref wj);
-                if (wk != 0)
+                PageSpan2 probe = PageSpan2.FromValue(null);
+                ulong count = 0;
+                // The first pass passes an empty span to get only the count.
+                int result = ByteSearch.DecodeBlock(Device, ItemId, probe, ref count);
+                if (result != 0)
                 {
-                    return wk;
+                    return result;
                 }
                 else
                 {
-                    PageSpan2 xw = new PageSpan2((uint)wj);
-                    PageSpan2 ww = xw;
-                    if (PageSpan2.IsEqual(ww, null))
+                    PageSpan2 allocated = new PageSpan2((uint)count);
+                    PageSpan2 span = allocated;
+                    if (PageSpan2.IsEqual(span, null))
                     {
                         return -205;
                     }
                     else
                     {
-                        wk = ByteSearch.DecodeBlock(Device, ItemId, ww, ref wj);
-                        if (wk != 0)
+                        result = ByteSearch.DecodeBlock(Device, ItemId, span, ref count);
+                        if (result != 0)
                         {
-                            ByteSearch.ReleaseObject(ww);
-                            return wk;
+                            ByteSearch.ReleaseObject(span);
+                            return result;
                         }
                         else
                         {
-                            Children = new List<ArchiveEntry>((int)wj);
-                            for (uint x = 0; x < wj; ++x)
+                            Children = new List<ArchiveEntry>((int)count);
+                            for (uint index = 0; index < count; ++index)
                             {
-                                HfsEntry vw = new HfsEntry();
+                                HfsEntry fileEntry = new HfsEntry();
                                 // A failed sector load clears the list and returns that error
                                 // code.
-                                wk = vw.LoadFromSector(ref ww.Pages[ww.Offset + x], x);
-                                if (wk != 0)
+                                result = fileEntry.LoadFromSector(ref span.Pages[span.Offset + index], index);
+                                if (result != 0)
                                 {
                                     Children.Clear();
-                                    ByteSearch.ReleaseObject(ww);
-                                    return wk;
+                                    ByteSearch.ReleaseObject(span);
+                                    return result;
                                 }
 
-                                Children.Add(vw);
+                                Children.Add(fileEntry);
                             }
 
-                            ByteSearch.ReleaseObject(ww);
+                            ByteSearch.ReleaseObject(span);
                             return 0;
                         }
                     }
@@ -502,17 +502,17 @@ namespace Archives
             }
         }
 
-        public virtual IArchiveNode GetEntry(uint u)
+        public virtual IArchiveNode GetEntry(uint index)
         {
-            HfsEntry v = ((HfsEntry)Children[(int)u]);
-            PartitionNode vw = new PartitionNode();
-            vw.Device = Device;
+            HfsEntry fileEntry = ((HfsEntry)Children[(int)index]);
+            PartitionNode node = new PartitionNode();
+            node.Device = Device;
             // The entry's Crc value becomes the child's ItemId.
-            vw.ItemId = v.Crc;
-            vw.Children = null;
-            vw.Label = v.GetName();
-            v.Parent = vw;
-            return vw;
+            node.ItemId = fileEntry.Crc;
+            node.Children = null;
+            node.Label = fileEntry.GetName();
+            fileEntry.Parent = node;
+            return node;
         }
 
         public virtual string GetPath()
@@ -523,12 +523,12 @@ namespace Archives
         /// <summary>
         /// Returns the nonzero code from ReadBlockHeader, or 0.
         /// </summary>
-        public virtual int IndexOf(ArchiveEntry su)
+        public virtual int IndexOf(ArchiveEntry entry)
         {
-            HfsEntry v = (HfsEntry)su;
-            int u = ByteSearch.ReadBlockHeader(Device, v.Crc);
-            if (u != 0)
-                return u;
+            HfsEntry fileEntry = (HfsEntry)entry;
+            int result = ByteSearch.ReadBlockHeader(Device, fileEntry.Crc);
+            if (result != 0)
+                return result;
             else
                 return 0;
         }
@@ -548,59 +548,59 @@ namespace Archives
         /// Chunked copy with the same return codes and progress reporting as the other ExtractEntry
         /// methods.
         /// </summary>
-        public virtual int ExtractEntry(System.IO.FileStream stm, ArchiveEntry su, BufferPointer ti, uint size, QuestionProgressDialog.ContinueFunc proc, object obj)
+        public virtual int ExtractEntry(System.IO.FileStream stream, ArchiveEntry entry, BufferPointer buffer, uint size, QuestionProgressDialog.ContinueFunc onProgress, object progressParam)
         {
-            HfsEntry v = (HfsEntry)su;
-            ulong u = v.Size;
-            ClusterRange staff;
-            staff = new ClusterRange();
-            Frame di = ByteSearch.CreateParserState();
-            if (di == null)
+            HfsEntry fileEntry = (HfsEntry)entry;
+            ulong length = fileEntry.Size;
+            ClusterRange chunks;
+            chunks = new ClusterRange();
+            Frame state = ByteSearch.CreateParserState();
+            if (state == null)
                 return -205;
-            ByteSearch.ResetParserState(Device, di);
-            int k = ByteSearch.OpenHfsFork(Device, di, v.Crc);
-            if (k == 0)
+            ByteSearch.ResetParserState(Device, state);
+            int result = ByteSearch.OpenHfsFork(Device, state, fileEntry.Crc);
+            if (result == 0)
             {
-                ByteSearch.InitChunkCursor(ref staff, size, 0, u);
-                while (ByteSearch.HasChunkRemaining(ref staff) != 0)
+                ByteSearch.InitChunkCursor(ref chunks, size, 0, length);
+                while (ByteSearch.HasChunkRemaining(ref chunks) != 0)
                 {
-                    k = ByteSearch.CopyDataBlocks(Device, di, staff.ChunkLength, ti);
-                    if (k != 0)
+                    result = ByteSearch.CopyDataBlocks(Device, state, chunks.ChunkLength, buffer);
+                    if (result != 0)
                         break;
 
                     try
                     {
-                        ti.WriteTo(stm, (int)staff.ChunkLength);
+                        buffer.WriteTo(stream, (int)chunks.ChunkLength);
                     }
                     catch (Exception)
                     {
-                        k = -203;
+                        result = -203;
                         break;
                     }
 
-                    if (!proc((ulong)staff.ChunkIndex * (ulong)staff.ChunkSize, u, obj))
+                    if (!onProgress((ulong)chunks.ChunkIndex * (ulong)chunks.ChunkSize, length, progressParam))
                     {
-                        k = 1;
+                        result = 1;
                         break;
                     }
 
-                    ByteSearch.AdvanceChunkCursor(ref staff);
+                    ByteSearch.AdvanceChunkCursor(ref chunks);
                 }
-                if (k == 0)
+                if (result == 0)
                 {
-                    if (!proc(u, u, obj))
+                    if (!onProgress(length, length, progressParam))
                     {
-                        k = 1;
+                        result = 1;
                     }
                     else
                     {
-                        k = 0;
+                        result = 0;
                     }
                 }
             }
-            ByteSearch.DisposeParserState(Device, di);
-            ByteSearch.ReleaseObject(di);
-            return k;
+            ByteSearch.DisposeParserState(Device, state);
+            ByteSearch.ReleaseObject(state);
+            return result;
         }
 
         public virtual bool CanExtract()
