@@ -1003,8 +1003,8 @@ namespace App.Bytes
 
         /// <summary>
         /// Writes replacement over each match in place and continues searching after the written
-        /// bytes. The buffer length never changes, so replacement is expected to be no longer than
-        /// the match.
+        /// bytes, or after the match when replacement is empty. The buffer length never changes, so
+        /// replacement is expected to be no longer than the match.
         /// </summary>
         public static void RemoveOccurrences(ref StringBuffer buffer, ref NativeString search, ref NativeString replacement)
         {
