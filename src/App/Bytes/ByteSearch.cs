@@ -1044,8 +1044,8 @@ namespace App.Bytes
         }
         /// <summary>
         /// A tag with no payload only has its kind cleared. Otherwise the kind's close handler runs
-        /// first, then the payload is released. Kinds that are neither below 35 nor -1 are released
-        /// without a close handler.
+        /// first, then the payload is released. Kinds other than those below 35, -1 and -5 are
+        /// released without a close handler.
         /// </summary>
         public static void CloseDriver(Buffers.Tag tag)
         {
@@ -1062,6 +1062,10 @@ namespace App.Bytes
                 else if (tag.Kind == 4294967295)
                 {
                     CloseFlatImage((Buffers.FileState)tag.Payload);
+                }
+                else if (tag.Kind == 4294967291 /* -5 */)
+                {
+                    CloseReader((Buffers.Entry)tag.Payload);
                 }
                 tag.Kind = 0;
                 ReleaseObject(tag.Payload);
@@ -1082,6 +1086,10 @@ namespace App.Bytes
             {
                 GetFlatGeometry((Buffers.FileState)tag.Payload, ref geometry);
             }
+            else if (tag.Kind == 4294967291 /* -5 */)
+            {
+                GetReaderStatus((Buffers.Entry)tag.Payload, ref geometry);
+            }
         }
         /// <summary>
         /// Passes the read to the handler for the tag's kind. Kinds without a handler, including
@@ -1097,6 +1105,10 @@ namespace App.Bytes
             else if (tag.Kind == 4294967295 /* -1 */)
             {
                 result = ReadFlatBlock((Buffers.FileState)tag.Payload, offset, length, buffer);
+            }
+            else if (tag.Kind == 4294967291 /* -5 */)
+            {
+                result = ReadRange((Buffers.Entry)tag.Payload, offset, length, buffer);
             }
             else
             {
@@ -1292,8 +1304,8 @@ namespace App.Bytes
             int result;
             if (status == 0)
             {
-                // 4294967291 is -5 stored in a uint. It is not below 35 and not -1, so read,
-                // geometry and close give it no handler.
+                // 4294967291 is -5 stored in a uint. Like -1, read, geometry and close handle it
+                // outside the handler tables.
                 tag.Kind = 4294967291;
                 tag.Payload = image;
                 result = 0;
