@@ -40,17 +40,27 @@ namespace Tests
 			Assert.Equal(expected, ReadDisk(image, 0u, 0, expected.Length));
 		}
 
-		[Fact]
-		public void ReadsThroughParent()
+		/// <summary>
+		/// A child larger than its parent reads the parent through a driver sized to the child; a
+		/// child with nothing written yet holds no grain and reads the parent unchanged.
+		/// </summary>
+		[Theory]
+		[InlineData("", true)]
+		[InlineData(" 32M", true)]
+		[InlineData("", false)]
+		public void ReadsThroughParent(string childSize, bool written)
 		{
 			string parent = Path.Combine(dir, "parent.vmdk");
 			string child = Path.Combine(dir, "child.vmdk");
 			Run("qemu-img", "convert -O vmdk \"" + raw + "\" \"" + parent + "\"");
-			Run("qemu-img", "create -f vmdk -b parent.vmdk -F vmdk \"" + child + "\"");
-			Run("qemu-io", "-f vmdk -c \"write -P 0x5a 8388608 65536\" \"" + child + "\"");
+			Run("qemu-img", "create -f vmdk -b parent.vmdk -F vmdk \"" + child + "\"" + childSize);
 			byte[] expected = File.ReadAllBytes(raw);
-			for (int i = 0; i < 65536; i++)
-				expected[8388608 + i] = 0x5a;
+			if (written)
+			{
+				Run("qemu-io", "-f vmdk -c \"write -P 0x5a 8388608 65536\" \"" + child + "\"");
+				for (int i = 0; i < 65536; i++)
+					expected[8388608 + i] = 0x5a;
+			}
 			Assert.Equal(expected, ReadDisk(child, 0u, 0, expected.Length));
 		}
 

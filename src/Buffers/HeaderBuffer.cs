@@ -43,6 +43,10 @@ namespace Buffers
 		/// </summary>
 		public ulong DirectoryOffset { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 56); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 56); BufferCursor cursor = BufferCursor.FromPointer(ref field); BufferCursor.ToReader(ref cursor).WriteValue(value); } } // offset = 56
 		/// <summary>
+		/// Sectors before the first grain: header, descriptor, directories and grain tables.
+		/// </summary>
+		public ulong Overhead { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 64); BufferCursor cursor = BufferCursor.FromPointer(ref field); ulong result = BufferCursor.ToReader(ref cursor).ReadValue(); return result; } } // offset = 64
+		/// <summary>
 		/// Unclean-shutdown byte followed by the three line-end check characters "\n", " ", "\r".
 		/// </summary>
 		public uint LineEndMarker { get { BufferPointer field = BufferPointer.Add(ref this.Buffer, 72); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); uint result = UIntPointer.ToUIntReader(ref pointer).ReadUInt(); return result; } set { BufferPointer field = BufferPointer.Add(ref this.Buffer, 72); UIntPointer pointer = UIntPointer.FromBufferPointer(ref field); UIntPointer.ToUIntReader(ref pointer).WriteUInt(value); } } // offset = 72

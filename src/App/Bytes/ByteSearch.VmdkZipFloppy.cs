@@ -49,9 +49,8 @@ namespace App.Bytes
 					int status;
 					if (flag3)
 					{
-						// Each piece goes to a duplicate of the extent or stream. Any state the
-						// read changes, such as the loaded table or cached grain, lands on the
-						// copy.
+						// Duplicate hands back the extent or stream itself, so the state the
+						// read changes, such as the loaded table or cached grain, stays with it.
 						status = ByteSearch.ReadExtent(FileHandle.Duplicate(writer.Items[(int)index]), position, chunk, target);
 					}
 					else
@@ -464,17 +463,17 @@ namespace App.Bytes
 											else
 											{
 												// When no grain is allocated, the file must be
-												// exactly Capacity sectors long.
+												// exactly Overhead sectors long.
 												bool flag28 = highestGrain == 0u;
 												if (flag28)
 												{
-													handle.ImageSectors = handle.Header.Capacity;
-													bool flag29 = (long)(unchecked(handle.Header.Capacity * 512uL)) != fileLength;
+													handle.ImageSectors = handle.Header.Overhead;
+													bool flag29 = (long)(unchecked(handle.Header.Overhead * 512uL)) != fileLength;
 													if (flag29)
 													{
 														return ByteSearch.FailLoad(handle, backupTable, -206);
 													}
-													handle.ImageSectors = handle.Header.Capacity;
+													handle.ImageSectors = handle.Header.Overhead;
 												}
 												else
 												{
