@@ -1058,7 +1058,7 @@ namespace App.Bytes
             return result;
         }
 
-        public static uint ReadUInt32BigEndian(BytePointer data)
+        public static uint ReadUInt32LittleEndian(BytePointer data)
         {
             uint value = 0u;
             for (uint index = 0u; index < 4u; index += 1u)
@@ -1071,7 +1071,7 @@ namespace App.Bytes
             return result;
         }
 
-        public static uint ReadUInt32LittleEndian(BytePointer data)
+        public static uint ReadUInt32BigEndian(BytePointer data)
         {
             uint value = 0u;
             for (uint index = 0u; index < 4u; index += 1u)
@@ -1084,7 +1084,7 @@ namespace App.Bytes
             return result;
         }
 
-        public static ulong ReadUInt64BigEndian(BytePointer data)
+        public static ulong ReadUInt64LittleEndian(BytePointer data)
         {
             ulong value = 0ul;
             for (uint index = 0u; index < 8u; index += 1u)
@@ -1097,7 +1097,7 @@ namespace App.Bytes
             return result;
         }
 
-        public static ulong ReadUInt64LittleEndian(BytePointer data)
+        public static ulong ReadUInt64BigEndian(BytePointer data)
         {
             ulong value = 0ul;
             for (uint index = 0u; index < 8u; index += 1u)

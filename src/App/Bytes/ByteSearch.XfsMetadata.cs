@@ -553,13 +553,13 @@ namespace App.Bytes
                             {
                                 BytePointer shortLength = BytePointer.Add(ref cursor, 1);
                                 BytePointer shortName = BytePointer.Add(ref shortLength, 2);
-                                inodeNumber = ReadUInt32LittleEndian(BytePointer.Add(ref shortName, cursor[0] + (int) EntryTypeSize(state)));
+                                inodeNumber = ReadUInt32BigEndian(BytePointer.Add(ref shortName, cursor[0] + (int) EntryTypeSize(state)));
                             }
                             else
                             {
                                 BytePointer longLength = BytePointer.Add(ref cursor, 1);
                                 BytePointer longName = BytePointer.Add(ref longLength, 2);
-                                inodeNumber = ReadUInt64LittleEndian(BytePointer.Add(ref longName, cursor[0] + (int) EntryTypeSize(state)));
+                                inodeNumber = ReadUInt64BigEndian(BytePointer.Add(ref longName, cursor[0] + (int) EntryTypeSize(state)));
                             }
                             slot.Position = inodeNumber;
                             RecordHandle6 handle = RecordHandle6.FromRecord(RecordView5.Identity(inode));
@@ -634,7 +634,7 @@ namespace App.Bytes
                 {
                     tailStart = BufferPointer.Add(ref buffer, (int) blockBytes - 8);
                     end = BufferPointer.ToBytePointer(ref tailStart);
-                    leafCount = ReadUInt32LittleEndian(end);
+                    leafCount = ReadUInt32BigEndian(end);
                     if (blockBytes < 8u + DirectoryHeaderSize(state) || leafCount > (blockBytes - 8u - DirectoryHeaderSize(state))/8u)
                     {
                         return -212;
