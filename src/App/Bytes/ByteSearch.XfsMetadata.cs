@@ -102,7 +102,7 @@ namespace App.Bytes
                         uint group;
                         for (group = 0u; group < superBlock.GroupCount; group += 1u)
                         {
-                            result = LoadBlockRun(device, startSector, superBlock.GroupBlocks*(superBlock.BlockSize/512u)*group, superBlock.GroupBlocks*group, superBlock.BlockSize, bitmap);
+                            result = LoadBlockRun(device, startSector, (ulong) superBlock.GroupBlocks*(superBlock.BlockSize/512u)*group, superBlock.GroupBlocks*group, superBlock.BlockSize, bitmap);
                             if (result != 0)
                             {
                                 break;
@@ -130,12 +130,12 @@ namespace App.Bytes
             return finalResult;
         }
 
-        public static int LoadBlockRun(Tag device, uint baseSector, uint groupSector, uint firstBlock, uint blockSize, BufferPointer bitmap)
+        public static int LoadBlockRun(Tag device, uint baseSector, ulong groupSector, uint firstBlock, uint blockSize, BufferPointer bitmap)
         {
             BootSector3 superBlock = new BootSector3();
             Record64 groupHeader = new Record64();
             UIntPointer sector = new UIntPointer(128u);
-            long offset = (baseSector + groupSector) * 512L;
+            long offset = (long) (baseSector + groupSector) * 512L;
             BufferPointer raw = BootSector3.ToBytes(BootSector3.Identity(superBlock));
             int result = ReadFromDriver(device, offset, BootSector3.GetRecordSize(), raw);
             if (result == 0)
@@ -187,7 +187,7 @@ namespace App.Bytes
             return finalResult;
         }
 
-        public static int WalkIndexTree(Tag device, uint baseSector, uint groupSector, uint firstBlock, uint blockSize, uint nodeBlock, BufferPointer bitmap)
+        public static int WalkIndexTree(Tag device, uint baseSector, ulong groupSector, uint firstBlock, uint blockSize, uint nodeBlock, BufferPointer bitmap)
         {
             BufferPointer block = BufferPointer.FromValue(null);
             Record16Span node = default(Record16Span);
@@ -203,7 +203,7 @@ namespace App.Bytes
             }
             else
             {
-                long offset = (baseSector + groupSector) * 512L + blockSize * (long) nodeBlock;
+                long offset = (long) (baseSector + groupSector) * 512L + blockSize * (long) nodeBlock;
                 result = ReadFromDriver(device, offset, blockSize, block);
                 if (result == 0)
                 {
@@ -373,7 +373,7 @@ namespace App.Bytes
                     for (group = 0u; group < superBlock.GroupCount; group += 1u)
                     {
                         AttributeList attributes = AttributeList.FromRecord(BootSector3.Identity(superBlock));
-                        result = LoadExtentTail(device, startSector, superBlock.GroupBlocks*(superBlock.BlockSize/512u)*group, attributes);
+                        result = LoadExtentTail(device, startSector, (ulong) superBlock.GroupBlocks*(superBlock.BlockSize/512u)*group, attributes);
                         if (result != 0)
                         {
                             break;
@@ -415,11 +415,11 @@ namespace App.Bytes
             return finalResult;
         }
 
-        public static int LoadExtentTail(Tag device, uint baseSector, uint groupSector, AttributeList attributes)
+        public static int LoadExtentTail(Tag device, uint baseSector, ulong groupSector, AttributeList attributes)
         {
             BootSector3 superBlock = new BootSector3();
             Record44 groupIndex = new Record44();
-            long offset = (baseSector + groupSector) * 512L;
+            long offset = (long) (baseSector + groupSector) * 512L;
             BufferPointer raw = BootSector3.ToBytes(BootSector3.Identity(superBlock));
             int result = ReadFromDriver(device, offset, BootSector3.GetRecordSize(), raw);
 
