@@ -678,7 +678,7 @@ public static void EncryptSectorRun(Buffers.BytePointer source,Buffers.BufferPoi
 uint sectorSize,uint sectorCount,uint sectorNumber){
 for(uint index=0u;index<sectorCount;index++){
 byte[] iv=new byte[16];
-ulong number=sectorNumber;
+ulong number=(ulong)sectorNumber+index;
 number=WriteUInt64LittleEndian(number);
 iv[0x00]=GetUInt64Bits0To7(number);
 iv[0x01]=GetUInt64Bits8To15(number);
